@@ -1,0 +1,13 @@
+namespace Belnedex.Seacd.View
+{
+    /// <summary>
+    /// リソースのクリア処理をオーバーライドするインターフェース
+    /// </summary>
+    public interface IClearViewable
+    {
+        /// <summary>
+        /// リソースのクリア
+        /// </summary>
+        void ClearView();
+    }
+}

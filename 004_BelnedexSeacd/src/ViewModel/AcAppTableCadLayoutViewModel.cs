@@ -1,0 +1,166 @@
+using System.Windows.Input;
+using Belnedex.Seacd.Command;
+using Belnedex.Seacd.Logic;
+using Belnedex.Seacd.Model;
+
+namespace Belnedex.Seacd.ViewModel
+{
+    /// <summary>
+    /// 空調機器表Cadレイアウト画面ViewModelクラス
+    /// </summary>
+    internal class AcAppTableCadLayoutViewModel : ViewModelBase
+    {
+        /// <summary>
+        /// 空調機器表CADレイアウト画面のViewModelを初期化します。
+        /// </summary>
+        public AcAppTableCadLayoutViewModel()
+        {
+        }
+
+        /// <summary>
+        /// 空調機器表CADレイアウトの出力コマンド
+        /// </summary>
+        public ICommand OutputCommand
+        {
+            get
+            {
+                return ReportCommands.AcAppTableCad;
+            }
+        }
+
+        /// <summary>
+        /// 表示しているシートのインデックス
+        /// </summary>
+        public int ActivePageIndex
+        {
+            get
+            {
+                // The index is kept in the project's view cache, so the page shown survives the
+                // view being recreated.
+                return Project.Current.ViewCache.AcAppTableCadLayoutPageActiveIndex;
+            }
+
+            set
+            {
+                Project.Current.ViewCache.AcAppTableCadLayoutPageActiveIndex = value;
+            }
+        }
+
+        /// <summary>
+        /// 表示しているシート情報
+        /// </summary>
+        public DrawingPageInfo ActivePageInfo
+        {
+            get
+            {
+                DrawingPageInfo pageInfo = null;
+                // Only the upper bound is checked; an index past the end, such as one left over
+                // after the page list got shorter, gives null instead of throwing.
+                if (this.ActivePageIndex < Project.Current.ViewCache.AcAppTableCadLayoutPageInfos.Count)
+                {
+                    pageInfo = Project.Current.ViewCache.AcAppTableCadLayoutPageInfos[this.ActivePageIndex];
+                }
+
+                return pageInfo;
+            }
+        }
+
+        /// <summary>
+        /// 全体表示コマンドのCanExecute
+        /// </summary>
+        public bool ZoomAllCanExecute()
+        {
+            bool canExecute = false;
+            if (this.ActivePageInfo != null)
+            {
+                canExecute = true;
+            }
+
+            return canExecute;
+        }
+
+        /// <summary>
+        /// 全体表示コマンドのImplementation
+        /// </summary>
+        public void ZoomAllExecuted()
+        {
+            // Assumes ActivePageInfo is not null, which ZoomAllCanExecute requires before this
+            // runs.
+            this.ActivePageInfo.Page.ZoomAll();
+            this.OnBindReset();
+        }
+
+        /// <summary>
+        /// 前のページへコマンドのCanExecute
+        /// </summary>
+        public bool PrevPageCanExecute()
+        {
+            bool canExecute = false;
+            if (Project.IsCurrent)
+            {
+                canExecute = this.ActivePageIndex > 0;
+            }
+
+            return canExecute;
+        }
+
+        /// <summary>
+        /// 前のページへコマンドのImplementation
+        /// </summary>
+        public void PrevPageExecute()
+        {
+            // CanExecute is checked again, so calling this directly at page 0 does nothing.
+            if (this.PrevPageCanExecute())
+            {
+                this.ActivePageIndex--;
+                OnBindReset();
+            }
+        }
+
+        /// <summary>
+        /// 次のページへコマンドのCanExecute
+        /// </summary>
+        public bool NextPageCanExecute()
+        {
+            bool canExecute = false;
+            if (Project.IsCurrent)
+            {
+                // With no pages, Count - 1 is -1, so this is false even at index 0.
+                canExecute = this.ActivePageIndex < Project.Current.ViewCache.AcAppTableCadLayoutPageInfos.Count - 1;
+            }
+
+            return canExecute;
+        }
+
+        /// <summary>
+        /// 次のページへコマンドのImplementation
+        /// </summary>
+        public void NextPageExecute()
+        {
+            if (this.NextPageCanExecute())
+            {
+                this.ActivePageIndex++;
+                this.OnBindReset();
+            }
+        }
+
+        /// <summary>
+        /// ページ番号テキスト
+        /// </summary>
+        public string PageNumber
+        {
+            get
+            {
+                var pageInfoCount = Project.Current.ViewCache.AcAppTableCadLayoutPageInfos.Count;
+                var pageNumber = 0;
+                if (pageInfoCount > 0)
+                {
+                    // Shown as one-based; with no pages it shows "Page: 0 / 0".
+                    pageNumber = this.ActivePageIndex + 1;
+                }
+
+                return string.Format("Page: {0} / {1}", pageNumber, pageInfoCount);
+            }
+        }
+    }
+}

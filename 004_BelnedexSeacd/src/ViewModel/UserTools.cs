@@ -1,0 +1,95 @@
+using System.Linq;
+using System.Text;
+
+using System.Runtime.Serialization.Json;
+using Belnedex.Seacd.Model;
+using BelnedexFw.Common;
+using System.IO;
+
+namespace Belnedex.Seacd.ViewModel
+{
+    /// <summary>
+    /// Static helpers for writing user-made appliance data and formatting values for display.
+    /// </summary>
+    public class UserTools
+    {
+        #region Methods
+
+        /// <summary>
+        /// Appliances\ユーザー作成\UserAppliance配下にUserMaster_info.json を放り込む
+        /// </summary>
+        /// <param name="maker"></param>
+        public static void OutputJson(ApplianceMaker maker)
+        {
+            var json = ToJson(maker);
+            // パス取得
+            var root = Root.Current;
+            var filePath = Path.Combine(root.UserApplianceDirPath, "UserMaster_info.json");
+            // This tests the file path, not the directory, so it is true whenever the file is
+            // absent; CreateDirectory does nothing when the directory already exists.
+            if (!Directory.Exists(filePath))
+            {
+                Directory.CreateDirectory(Root.Current.UserApplianceDirPath);
+            }
+            
+            // Overwrites any existing file. Encoding.UTF8 writes a byte order mark at the start of
+            // the file.
+            File.WriteAllText(filePath, json, Encoding.UTF8);
+        }
+
+        // データをJSON形式に変換
+        private static string ToJson(object obj)
+        {
+
+            // 変換してみる
+            var serialize = new DataContractJsonSerializer(obj.GetType());
+            using (var mem = new MemoryStream())
+            {
+                serialize.WriteObject(mem, obj);
+                // The serializer writes UTF-8, so decoding with the same encoding gives back the
+                // JSON text unchanged.
+                return Encoding.UTF8.GetString(mem.ToArray());
+            }
+        }
+
+        /// <summary>
+        /// データをstring型に変換
+        /// </summary>
+        /// <param name="obj"></param>
+        /// <returns></returns>
+        public static string ConvertToString(object obj)
+        {
+            if (obj == null)
+            {
+                // Returns null, not an empty string, so callers can tell a missing value from an
+                // empty one.
+                return null;
+            }
+            return obj.ToString();
+        }
+
+        /// <summary>
+        /// 接続電源周波数変換
+        /// </summary>
+        /// <param name="powerSupplyFrequency"></param>
+        /// <returns></returns>
+        public static string ConvertPowerSupplyFrequencys(ModelConstants.AppliancePowerSupplyFrequencys powerSupplyFrequency)
+        {
+            // Any value outside the three known frequencies, including None, maps to the display
+            // name of None.
+            switch (powerSupplyFrequency)
+            {
+                case ModelConstants.AppliancePowerSupplyFrequencys.Value50Hz:
+                    return ModelConstants.AppliancePowerSupplyFrequencys.Value50Hz.DisplayName();
+                case ModelConstants.AppliancePowerSupplyFrequencys.Value60Hz:
+                    return ModelConstants.AppliancePowerSupplyFrequencys.Value60Hz.DisplayName();
+                case ModelConstants.AppliancePowerSupplyFrequencys.Value50_60Hz:
+                    return ModelConstants.AppliancePowerSupplyFrequencys.Value50_60Hz.DisplayName();
+                default:
+                    return ModelConstants.AppliancePowerSupplyFrequencys.None.DisplayName();
+            }
+        }
+
+        #endregion
+    }
+}

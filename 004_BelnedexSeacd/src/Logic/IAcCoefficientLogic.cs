@@ -1,10 +1,5 @@
 using Belnedex.Seacd.Command;
 using Belnedex.Seacd.Model;
-using Belnedex.Stabro.AcLoad7.Model.Models.DataSet;
-using Belnedex.Stabro.AcLoad7.Model.Models.Tables;
-using Belnedex.Stabro.AcLoad7.Model.Models.Views;
-using Belnedex.Stabro.AcLoad7.Model.Tools;
-using Belnedex.Stabro.AcLoad7.Model.Tools.ModelLogic;
 
 namespace Belnedex.Seacd.Logic
 {

@@ -3,8 +3,6 @@ using Belnedex.CommonEntity;
 using Belnedex.DoRecord.Seacd.Logic;
 using Belnedex.EqDataModel.Logic;
 using Belnedex.Seacd.Logic;
-using Belnedex.Stabro.AcLoad7.Logic;
-using Belnedex.Stabro.AcLoad7.Model;
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;

@@ -13,10 +13,6 @@ using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
 using Belnedex.Seacd.Properties;
 using Belnedex.Seacd.View;
-using Belnedex.Stabro.AcLoad7.Model;
-using Belnedex.Stabro.AcLoad6.Model;
-using Belnedex.Stabro.AcLoad7.Transfer;
-using Belnedex.Stabro.AcLoad6.Transfer;
 
 using ModelConstants = Belnedex.Seacd.Model.ModelConstants;
 

@@ -1,0 +1,61 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Belnedex.Stabro.AcLoad.Model.Entity;
+
+namespace Belnedex.Stabro.AcLoad.Model
+{
+    /// <summary>
+    /// 負荷計算ドキュメント（H30 版）。
+    /// </summary>
+    public class AlmDocument
+    {
+        public AlmInformationEntity Information { get; set; } = new AlmInformationEntity();
+
+        public BuildingInfo BuildingInfo { get; set; } = new BuildingInfo();
+
+        public List<Zone> Zones { get; set; } = new List<Zone>();
+
+        public List<Room> Rooms { get; set; } = new List<Room>();
+
+        public List<IndoorCondition> IndoorConditions { get; set; } = new List<IndoorCondition>();
+
+        public DesignDistrict DesignDistrict { get; set; }
+
+        public OutdoorCondition OutdoorCondition { get; set; }
+
+        public List<OutdoorConditionByTime> OutdoorConditionByTimes { get; set; } = new List<OutdoorConditionByTime>();
+
+        public UndergroundTemperature UndergroundTemp { get; set; }
+
+        public SunAngleDistrict SunAngleDistrict { get; set; }
+
+        public List<SunAngle> SunAngles { get; set; } = new List<SunAngle>();
+
+        public ApparentSunAngleDistrict ApparentSunAngleDistrict { get; set; }
+
+        public List<ApparentSunAngle> ApparentSunAngles { get; set; } = new List<ApparentSunAngle>();
+
+        public EtdDistrict EtdDistrict { get; set; }
+
+        public List<Etd> Etds { get; set; } = new List<Etd>();
+
+        public GlassSurfaceSolarHeatDistrict GlassSurfaceSolarHeatDistrict { get; set; }
+
+        public List<GlassSurfaceSolarHeat> GlassSurfaceSolarHeats { get; set; } = new List<GlassSurfaceSolarHeat>();
+
+        /// <summary>
+        /// 季節・時刻の設計用屋外条件を返します。無い場合は追加して返します。
+        /// </summary>
+        public OutdoorConditionByTime ReadOutdoorConditionByTime(SeasonType season, int time)
+        {
+            var item = OutdoorConditionByTimes.FirstOrDefault(x => x.Season == season && x.Time == time);
+            if (item == null)
+            {
+                item = new OutdoorConditionByTime { Season = season, Time = time };
+                OutdoorConditionByTimes.Add(item);
+            }
+            return item;
+        }
+    }
+}

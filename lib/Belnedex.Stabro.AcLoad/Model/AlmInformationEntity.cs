@@ -1,0 +1,12 @@
+using System;
+
+namespace Belnedex.Stabro.AcLoad.Model
+{
+    /// <summary>ファイルのデータIDと形式のバージョン</summary>
+    public class AlmInformationEntity
+    {
+        public string DataID { get; set; }
+
+        public Version FormatVersion { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace Belnedex.Stabro.AcLoad.Model.Entity
+{
+    /// <summary>ガラス面標準日射熱取得の地区</summary>
+    public class GlassSurfaceSolarHeatDistrict : Entity
+    {
+        public int ID { get; set; }
+    }
+}

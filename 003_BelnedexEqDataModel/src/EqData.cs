@@ -4,7 +4,6 @@ using System.Net.Http;
 using System.IO;
 using System.Threading;
 using System.Drawing;
-using C1.WPF.Excel;
 
 namespace Belnedex.EqDataModel
 {

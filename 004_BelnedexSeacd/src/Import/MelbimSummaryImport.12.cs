@@ -1,5 +1,4 @@
 using Belnedex.Seacd.Model;
-using ExcelCreator.XlsxCreator;
 using Belnedex.Seacd.BkObjects;
 using BelnedexFw.Plugin.Seacd;
 using AssemblyInfo = Belnedex.Seacd.AssemblyInfo;

@@ -1,4 +1,3 @@
-using Aspose.Cells;
 using Belnedex.CommonEntity;
 using Belnedex.DrawingObjects;
 using Belnedex.Seacd.Command;

@@ -1,4 +1,3 @@
-using Aspose.Cells;
 using Belnedex.Seacd.Model;
 using Belnedex.Seacd.View;
 using Belnedex.Seacd.ViewModel;

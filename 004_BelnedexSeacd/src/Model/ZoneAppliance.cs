@@ -1,4 +1,3 @@
-using Aspose.Cells.Charts;
 using Belnedex.CommonEntity;
 using Belnedex.DoRecord;
 using Belnedex.EqDataModel;

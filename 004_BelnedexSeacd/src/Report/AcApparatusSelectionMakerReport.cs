@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Belnedex.ExBook.EC;
 using Belnedex.EqDataModel;
 using Belnedex.Seacd.Model;
-using ExcelCreator6.Util;
 using ExcelCreator6;
 
 namespace Belnedex.Seacd.Report {

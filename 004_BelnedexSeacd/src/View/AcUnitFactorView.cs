@@ -1,4 +1,3 @@
-using Aspose.Cells;
 using GrapeCity.Windows.SpreadGrid;
 using Belnedex.CommonEntity;
 using Belnedex.ExBook.EC;

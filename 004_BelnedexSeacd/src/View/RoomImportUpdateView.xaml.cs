@@ -11,7 +11,6 @@ using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
 using Belnedex.Seacd.Model.Collection;
 using Belnedex.Seacd.ViewModel;
-using XlsExport.V2;
 
 namespace Belnedex.Seacd.View
 {

@@ -13,7 +13,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
-using XlsExport.V2;
 
 namespace Belnedex.Seacd.View
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 
 using C1.WPF;
-using Aspose.Cells;
 using Belnedex.CommonEntity;
 using Belnedex.DrawingObjects;
 

@@ -17,7 +17,6 @@ using Belnedex.Utilities;
 using static Belnedex.Seacd.Logic.VDiagramDrawing;
 using Belnedex.Seacd.ViewParts;
 using System.Windows.Threading;
-using C1.WPF.Excel;
 
 namespace Belnedex.Seacd.ViewModel
 {

@@ -24,14 +24,14 @@ namespace ExcelCreator6
             this.savePath = fileName;
         }
 
-        /// <summary>Loads a workbook to read; CloseBook(true) writes it back to the same file.</summary>
+        /// <summary>Loads a workbook to read only: closing it never writes the file.</summary>
         public void ReadBook(string fileName)
         {
             this.Load(fileName);
-            this.savePath = fileName;
+            this.savePath = null;
         }
 
-        /// <summary>Closes the book, writing it first when save is true.</summary>
+        /// <summary>Closes the book, first writing it to the OpenBook file when save is true.</summary>
         public void CloseBook(bool save)
         {
             if (this.workbook == null)
@@ -40,8 +40,10 @@ namespace ExcelCreator6
             }
             try
             {
-                if (save)
+                if (save && this.savePath != null)
                 {
+                    // Formulas of the template are worked out again when the file is next opened.
+                    this.workbook.SetForceFormulaRecalculation(true);
                     using (var stream = File.Create(this.savePath))
                     {
                         this.workbook.Write(stream, true);

@@ -12,7 +12,7 @@ namespace ExcelCreator6
     /// </summary>
     public class XlsxCreator
     {
-        private IWorkbook workbook;
+        private XSSFWorkbook workbook;
         private string savePath;
         private int sheetNo;
         private CellStyles styles;

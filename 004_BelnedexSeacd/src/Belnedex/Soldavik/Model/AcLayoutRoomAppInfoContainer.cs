@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Ink;
 
-using Belnedex.Soldavik.Model.Plugin;
+using Belnedex.Seacd.Model;
 
 namespace Belnedex.Soldavik.Model
 {

@@ -2,7 +2,8 @@ using System.Linq;
 using System.Windows;
 
 using Belnedex.ExBook.EC;
-using Belnedex.Soldavik.Model;
+using Belnedex.Seacd.Model;
+using Belnedex.Seacd.Report;
 
 namespace Belnedex.Soldavik.Report
 {

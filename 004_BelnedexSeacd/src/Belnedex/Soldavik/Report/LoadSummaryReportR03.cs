@@ -3,7 +3,8 @@ using System.Linq;
 using System.Windows;
 
 using Belnedex.ExBook.EC;
-using Belnedex.Soldavik.Model;
+using Belnedex.Seacd.Model;
+using Belnedex.Seacd.Report;
 
 namespace Belnedex.Soldavik.Report
 {
@@ -112,7 +113,7 @@ namespace Belnedex.Soldavik.Report
             var tableRecordList = new List<IDictionary<int, object>>();
 
             // 室内負荷集計表。
-            foreach (var item in Belnedex.Soldavik.Model.Project.Current.RoomContainer.Items.Where(item => item.IsEnabled && item.IsAirCondition))
+            foreach (var item in Belnedex.Seacd.Model.Project.Current.RoomContainer.Items.Where(item => item.IsEnabled && item.IsAirCondition))
             {
                 // GetLoadValue is cast to ILoadValue, which throws if the room returns another
                 // type; the RoomLoad view below is only needed for the simple-selection totals.

@@ -6,8 +6,6 @@ using BelnedexFw.Revit.Model;
 using BelnedexFw.WPF;
 using Belnedex.Seacd.Revit.Addon.Core.ViewModel;
 using Belnedex.Seacd.Revit.Plugin.Core;
-using Belnedex.Seacd.Revit.Plugin.Core.DataStorage;
-using Belnedex.Seacd.Revit.Plugin.Core.ExtensibleStorage;
 using Belnedex.Seacd.Revit.Plugin.Core.Logic;
 using System.IO;
 using System.Reflection;

@@ -35,7 +35,7 @@ namespace Belnedex.Seacd.Revit.Addon.Core.Command
                 BelnedexFw.Common.ExceptionUtilities.DebugException(ex);
                 TaskDialog.Show(
                     BelnedexFw.Common.StringUtilities.GetMessage(BelnedexFw.Common.CommonParams.マニュアル_インストールエラー_タイトル),
-                    BelnedexFw.Common.StringUtilities.GetMessage(BelnedexFw.Common.CommonParams.マニュアル_インストールエラー_メッセージ, Belnedex.Seacd.Revit.Plugin.Core.Application.RevitDocument.Title)
+                    BelnedexFw.Common.StringUtilities.GetMessage(BelnedexFw.Common.CommonParams.マニュアル_インストールエラー_メッセージ, Belnedex.Seacd.Revit.Plugin.Core.Application.ProgramName)
                 );
                 return Result.Failed;
             }

@@ -20,7 +20,6 @@ namespace Belnedex.Seacd
     using Belnedex.Seacd.View;
     using Belnedex.Seacd.ViewModel;
     using GrapeCity.Windows.SpreadGrid;
-    using BelnedexFw.Common;
     using Belnedex.Data;
 
     /// <summary>

@@ -9,7 +9,6 @@ using Microsoft.Win32;
 
 using SupportInfo;
 
-using Belnedex.LicenseObjects;
 using Belnedex.Seacd;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;

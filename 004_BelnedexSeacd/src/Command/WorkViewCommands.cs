@@ -4,7 +4,6 @@ using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
 using Belnedex.Seacd.View;
 using Belnedex.Seacd.ViewModel;
-using BelnedexFw.Common;
 
 namespace Belnedex.Seacd.Command
 {

@@ -1,6 +1,5 @@
 using C1.WPF.Excel;
 using Belnedex.Seacd.Model;
-using BelnedexFw.Common;
 using System;
 using System.IO;
 

@@ -7,8 +7,6 @@ using Belnedex.Seacd.View;
 using Belnedex.Seacd.ViewModel;
 using Belnedex.Stabro.AcLoad.Model;
 using Belnedex.Stabro.AcLoad.Model.Entity;
-using BelnedexFw.Common;
-using BelnedexFw.Plugin.Seacd;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
@@ -239,7 +237,7 @@ namespace Belnedex.Seacd.Logic
             almProject.BuildingInfo.PenthouseFloorCount = project.BuildingInfo.PenthouseFloorCount;
             // Total floor space is rounded to a whole number because the STABRO area field holds
             // an integer.
-            almProject.BuildingInfo.Area = (int?)BelnedexFw.Common.MathUtilities.Round(project.BuildingInfo.TotalFloorSpace, 0);
+            almProject.BuildingInfo.Area = (int?)MathUtilities.Round(project.BuildingInfo.TotalFloorSpace, 0);
             almProject.BuildingInfo.Writer = project.BuildingInfo.ReportWriter;
             almProject.BuildingInfo.Note = project.BuildingInfo.Remark;
         }
@@ -532,7 +530,7 @@ namespace Belnedex.Seacd.Logic
                 // The Seacd lighting form enum is offset by one from STABRO's LightingLoadType
                 // because of its leading 指定なし entry; for example, form value 2 maps to
                 // LightingLoadType 1, and 指定なし maps to null.
-                result.LightingLoadType = room.Lighting.LightingFormType == ModelConstants.LightingFormTypes.指定なし ? null as LightingLoadType? : BelnedexFw.Common.ConvertUtilities.ToEnum<LightingLoadType>(((int)room.Lighting.LightingFormType - 1));
+                result.LightingLoadType = room.Lighting.LightingFormType == ModelConstants.LightingFormTypes.指定なし ? null as LightingLoadType? : ConvertUtilities.ToEnum<LightingLoadType>(((int)room.Lighting.LightingFormType - 1));
                 result.LightingLoadStandardIllumination = room.Lighting.StandardIllumination;
                 result.LightingLoadPowerConsumption = room.Lighting.StandardPower;
                 result.LightingLoadCorrectedIllumination = room.Lighting.Illumination;
@@ -596,13 +594,13 @@ namespace Belnedex.Seacd.Logic
             result.OutdoorAirIsCalc = room.Ventilation.HeatExchangerExists;                 // 全熱交換器を使用
             if (room.Ventilation.HeatExchangerExists)
             {
-                result.OutdoorAirSummerRate = BelnedexFw.Common.MathUtilities.Round(room.Ventilation.CoolingTotalHeatExchangeEfficiency, 0);        // 全熱交冷房効率
-                result.OutdoorAirWinterRate = BelnedexFw.Common.MathUtilities.Round(room.Ventilation.HeatingTotalHeatExchangeEfficiency, 0);        // 全熱交暖房効率
+                result.OutdoorAirSummerRate = MathUtilities.Round(room.Ventilation.CoolingTotalHeatExchangeEfficiency, 0);        // 全熱交冷房効率
+                result.OutdoorAirWinterRate = MathUtilities.Round(room.Ventilation.HeatingTotalHeatExchangeEfficiency, 0);        // 全熱交暖房効率
             }
 
 
             // 計算方法
-            result.AirconCalcType = room.AirConditionCalcType == ModelConstants.AirConditionCalcTypes.指定なし ? AirconCalcType.空調機計算法 : BelnedexFw.Common.ConvertUtilities.ToEnum<AirconCalcType>((int)room.AirConditionCalcType - 1);
+            result.AirconCalcType = room.AirConditionCalcType == ModelConstants.AirConditionCalcTypes.指定なし ? AirconCalcType.空調機計算法 : ConvertUtilities.ToEnum<AirconCalcType>((int)room.AirConditionCalcType - 1);
             // The ceiling temperature correction is fixed at coefficient 0 and its direct-input
             // value at 1.00, whatever the Seacd room says.
             result.CeilingTempCorrectionCondition = CeilingTempCorrectionConditionType.係数0;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Belnedex.Seacd.Model;
-using BelnedexFw.Common;
 using Belnedex.Stabro.AcLoad6.Model;
 using Belnedex.Stabro.AcLoad6.Model.Entity;
 using System.Reflection;

@@ -7,7 +7,6 @@ using GrapeCity.Windows.SpreadGrid;
 
 using Microsoft.Win32;
 
-using BelnedexFw.Common;
 
 using Belnedex.DoRecord;
 using Belnedex.Seacd.Command;

@@ -1,4 +1,3 @@
-using BelnedexFw.Common;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,7 +7,6 @@ using Belnedex.Seacd.Model;
 using System.IO;
 using System.ComponentModel;
 using Belnedex.Seacd.Command;
-using BelnedexFw.Plugin;
 using Belnedex.CommonEntity.Shared;
 using System.Windows.Threading;
 using System.Windows;

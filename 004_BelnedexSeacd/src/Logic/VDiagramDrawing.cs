@@ -483,7 +483,7 @@ namespace Belnedex.Seacd.Logic
             // 文字(ポイント値)〜ミリ値に変換
             decimal pM = (decimal)DrawingTools.PointToMillimeter(point);
             // 1ドットあたりの文字を表示するための、ドット数に変換
-            int doubleTs = (int)BelnedexFw.Common.MathUtilities.RoundDown(pM * dpi / new decimal(25.4), 0);
+            int doubleTs = (int)MathUtilities.RoundDown(pM * dpi / new decimal(25.4), 0);
             // The dot count is turned back into a world height at the current screen scale, so
             // text keeps a constant on-screen size.
             float standardSize = (float)page.ScreenDevice.GetWorldHeight(doubleTs);

@@ -4,7 +4,6 @@ using System.Runtime.Serialization;
 
 using Belnedex.DoRecord;
 using Belnedex.CommonEntity;
-using BelnedexFw.Common;
 using DataContractAttribute = Belnedex.CommonEntity.SeacdDataContractAttribute;
 using Belnedex.CadDrawing.Common;
 

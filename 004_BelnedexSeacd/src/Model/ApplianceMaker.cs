@@ -1,7 +1,6 @@
 using Belnedex.CommonEntity;
 using Belnedex.DoRecord;
 using Belnedex.Seacd.Logic;
-using BelnedexFw.Common;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -6,7 +6,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 
-using Belnedex.CadColor;
+using Seacd.LicenseDialog;
 using Belnedex.DoRecord;
 using Belnedex.Seacd.Command;
 using Belnedex.Seacd.Logic;

@@ -3,7 +3,6 @@ using System.Text;
 
 using System.Runtime.Serialization.Json;
 using Belnedex.Seacd.Model;
-using BelnedexFw.Common;
 using System.IO;
 
 namespace Belnedex.Seacd.ViewModel

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows.Input;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
-using BelnedexFw.Common;
 using static Belnedex.Seacd.Model.ModelConstants;
 
 namespace Belnedex.Seacd.ViewModel

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Input;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
-using BelnedexFw.Common;
 
 namespace Belnedex.Seacd.ViewModel
 {

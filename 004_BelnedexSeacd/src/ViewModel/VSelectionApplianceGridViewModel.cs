@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using Belnedex.Seacd.Logic;
-using BelnedexFw.Common;
 
 namespace Belnedex.Seacd.ViewModel
 {

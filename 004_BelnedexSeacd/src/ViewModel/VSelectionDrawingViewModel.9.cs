@@ -10,7 +10,6 @@ using System.Windows;
 
 namespace Belnedex.Seacd.ViewModel
 {
-    using static BelnedexFw.PrismCore.PrismManager;
 
     /// <summary>
     /// ダクト構成図の選択画面ViewModel

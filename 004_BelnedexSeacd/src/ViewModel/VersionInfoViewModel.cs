@@ -1,4 +1,4 @@
-using BelnedexFw.Plugin.Seacd;
+using Seacd.LicenseDialog;
 using Belnedex.Seacd.Model;
 using System;
 using System.Windows;

@@ -17,7 +17,7 @@ namespace Seacd.LicenseDialog
         private const int maxDateMonth = 1;
         private const int maxDateDay = 19;
 
-        public static string GetShortMessage(Belnedex.NetworkLicense.LicenseManager lm)
+        public static string GetShortMessage(Belnedex.Seacd.LicenseManager lm)
         {
             string message = "";
             int i = lm.ContractRemainderDays;
@@ -42,7 +42,7 @@ namespace Seacd.LicenseDialog
             return message;
         }
 
-        public static string GetLongMessage(Belnedex.NetworkLicense.LicenseManager lm)
+        public static string GetLongMessage(Belnedex.Seacd.LicenseManager lm)
         {
             string message = null;
             int i = lm.ContractRemainderDays;
@@ -70,7 +70,7 @@ namespace Seacd.LicenseDialog
             return message;
         }
 
-        public static string GetVersionInfoMessage(Belnedex.NetworkLicense.LicenseManager lm)
+        public static string GetVersionInfoMessage(Belnedex.Seacd.LicenseManager lm)
         {
             string message = null;
             int i = lm.ContractRemainderDays;
@@ -107,7 +107,7 @@ namespace Seacd.LicenseDialog
             return "ライセンス期間: " + message;
         }
 
-        public static System.Windows.Visibility GetMessageVisibility(Belnedex.NetworkLicense.LicenseManager lm)
+        public static System.Windows.Visibility GetMessageVisibility(Belnedex.Seacd.LicenseManager lm)
         {
             System.Windows.Visibility visibility = System.Windows.Visibility.Hidden;
             int i = lm.ContractRemainderDays;
@@ -120,7 +120,7 @@ namespace Seacd.LicenseDialog
             return visibility;
         }
 
-        public static System.Windows.Media.Brush GetMessageBrush(Belnedex.NetworkLicense.LicenseManager lm)
+        public static System.Windows.Media.Brush GetMessageBrush(Belnedex.Seacd.LicenseManager lm)
         {
             System.Windows.Media.Brush brush = System.Windows.Media.Brushes.Black;
             int i = lm.ContractRemainderDays;

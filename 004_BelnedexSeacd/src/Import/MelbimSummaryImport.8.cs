@@ -12,7 +12,6 @@ using Belnedex.Seacd.Model;
 using Belnedex.Seacd.Models;
 using Belnedex.Seacd.UI;
 using Belnedex.Seacd.ViewModel;
-using Belnedex.UpdateCheck.WPF;
 using Belnedex.Utilities;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using Microsoft.WindowsAPICodePack.Shell;

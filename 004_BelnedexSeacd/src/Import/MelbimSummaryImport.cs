@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Belnedex.EqDataModel;
 using Belnedex.Seacd.Model;
-using Belnedex.Utilities;
 using System.Windows;
 using Microsoft.VisualBasic;
 

@@ -1,4 +1,3 @@
-using Belnedex.Utilities;
 using System;
 using System.Reflection;
 using System.Text;

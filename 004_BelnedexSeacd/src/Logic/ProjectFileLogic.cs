@@ -3,7 +3,6 @@ using Belnedex.Seacd.Command;
 using Belnedex.Seacd.Model;
 using Belnedex.Seacd.View;
 using Belnedex.Seacd.ViewModel;
-using Belnedex.Utilities;
 using Microsoft.Win32;
 using System;
 using System.Globalization;

@@ -4,7 +4,6 @@ using Belnedex.Seacd.View;
 using Belnedex.Seacd.ViewModel;
 using Belnedex.Stabro.AcLoad6.Model.Entity;
 using Belnedex.Stabro.AcLoad6.Model;
-using Belnedex.Utilities;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;

@@ -11,7 +11,6 @@ using Belnedex.Seacd.Model;
 using Belnedex.Seacd.View;
 using Belnedex.Seacd.ViewModel;
 using Belnedex.Seacd.Command;
-using Belnedex.Utilities;
 
 namespace Belnedex.Seacd.Logic
 {

@@ -1,6 +1,5 @@
 using Belnedex.EqDataModel;
 using Belnedex.Seacd.Model;
-using Belnedex.Utilities;
 using BelnedexFw.Common;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Runtime.Serialization;
 using Belnedex.CommonEntity;
 using Belnedex.DoRecord;
-using Belnedex.Utilities;
 
 namespace Belnedex.Seacd.Model
 {

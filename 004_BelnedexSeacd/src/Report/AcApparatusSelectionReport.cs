@@ -1,7 +1,6 @@
 using Belnedex.EqDataModel;
 using Belnedex.ExBook.EC;
 using Belnedex.Seacd.Model;
-using Belnedex.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;

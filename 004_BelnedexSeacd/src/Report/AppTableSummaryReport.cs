@@ -5,17 +5,12 @@ using System.Windows;
 
 using ExcelCreator6;
 
-using Belnedex.CadDrawing.CadCommand;
 using Belnedex.CommonEntity;
 using Belnedex.DrawingObjects;
 using Belnedex.ExBook.EC;
 using Belnedex.ExBook.EC.Extension;
 using Belnedex.ExBook.EC.Office;
 using Belnedex.EqDataModel;
-using Belnedex.Net;
-using Belnedex.UI;
-using Belnedex.Utilities;
-using Belnedex.UpdateCheck;
 
 using Belnedex.Seacd;
 using Belnedex.Seacd.Extensions;

@@ -3,7 +3,6 @@ using Belnedex.ExBook.EC;
 using Belnedex.Seacd.Command;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
-using Belnedex.Utilities;
 using System;
 using System.Collections.Generic;
 using System.IO;

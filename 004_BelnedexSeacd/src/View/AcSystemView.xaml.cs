@@ -4,7 +4,6 @@ using Belnedex.Seacd.Model;
 using Belnedex.Seacd.Model.Function;
 using Belnedex.Seacd.Model.Result;
 using Belnedex.Seacd.ViewModel;
-using Belnedex.Utilities;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

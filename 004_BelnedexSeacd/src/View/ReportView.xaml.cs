@@ -5,7 +5,6 @@ using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
 using Belnedex.Seacd.Report;
 using Belnedex.Seacd.ViewModel;
-using Belnedex.Utilities;
 
 namespace Belnedex.Seacd.View
 {

@@ -6,7 +6,6 @@ using Belnedex.DrawingObjects;
 using Belnedex.Seacd.Model;
 using Belnedex.Seacd.Report;
 using Belnedex.Seacd.ViewModel;
-using Belnedex.Utilities;
 
 namespace Belnedex.Seacd.View
 {

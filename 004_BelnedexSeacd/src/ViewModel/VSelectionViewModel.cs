@@ -2,7 +2,6 @@ using Belnedex.EqDataModel;
 using Belnedex.Seacd.Command;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
-using Belnedex.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;

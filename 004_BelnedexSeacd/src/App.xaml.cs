@@ -20,7 +20,6 @@ namespace Belnedex.Seacd
     using Belnedex.Seacd.View;
     using Belnedex.Seacd.ViewModel;
     using GrapeCity.Windows.SpreadGrid;
-    using Belnedex.Data;
 
     /// <summary>
     /// App.xaml の相互作用ロジック

@@ -1,6 +1,5 @@
 using Aspose.Cells;
 using GrapeCity.Windows.SpreadGrid;
-using Belnedex.Cad;
 using Belnedex.CommonEntity;
 using Belnedex.DoRecord;
 using Belnedex.DrawingObjects;

@@ -1,7 +1,5 @@
 using Belnedex.DoRecord;
 using Belnedex.EqDataModel;
-using Belnedex.IO;
-using Belnedex.Utility;
 using Belnedex.Seacd.Logic;
 using System;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using Belnedex.CommonEntity;
 using Belnedex.DoRecord;
 using Belnedex.EqDataModel;
 using Belnedex.Seacd.Logic;
-using Belnedex.Warning;
 using System;
 using System.Collections.Generic;
 using System.Linq;

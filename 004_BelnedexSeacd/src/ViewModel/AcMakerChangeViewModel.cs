@@ -6,7 +6,6 @@ using SysBinding = System.Windows.Data.Binding;
 using System.Windows.Input;
 using Belnedex.Seacd.Logic;
 using Belnedex.EqDataModel;
-using Belnedex.Uidd;
 using System.Collections;
 using Belnedex.Seacd.Command;
 using System.Collections.ObjectModel;

@@ -1,4 +1,3 @@
-using Belnedex.CadDrawing.O19_12;
 using Belnedex.CommonEntity;
 using Belnedex.DoRecord;
 using Belnedex.EqDataModel;

@@ -8,9 +8,6 @@ namespace Belnedex.Soldavik.ViewModel {
 	using System.Windows.Controls.Primitives;
 	using System.Collections.Generic;
 	using Belnedex;
-	using Belnedex.Media.Imaging;
-	using Belnedex.W1;
-	using Belnedex.W1.ViewModel;
 	using Belnedex.Soldavik;
 	using Belnedex.Soldavik.Model;
 	using Belnedex.Soldavik.Logic;
@@ -21,7 +18,6 @@ namespace Belnedex.Soldavik.ViewModel {
 	using Belnedex.DrawingObjects;
 	using SdoPoint = System.Windows.Point;
 	using SdoRect = System.Windows.Rect;
-	using Belnedex.Security;
 	using Belnedex.DoRecord;
 	using DoRecordEntity;
 	using RoomMoveDirections = System.Collections.Generic.Dictionary<Belnedex.Soldavik.Model.VRoom, Belnedex.Soldavik.Logic.VDiagramDrawing.MoveDirection>;

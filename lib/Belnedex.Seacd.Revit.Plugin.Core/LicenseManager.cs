@@ -1,3 +1,5 @@
+using Belnedex.LicenseObjects;
+using Belnedex.NetworkLicense;
 using Microsoft.Win32;
 using System;
 
@@ -5,7 +7,7 @@ namespace Belnedex.Seacd.Revit.Plugin.Core
 {
     /// <summary>
     /// The program's licence as the add-on sees it: the licence registered for the program on
-    /// this machine, confirmed by the licence server.
+    /// this machine, confirmed through the program's licence client.
     /// </summary>
     public class LicenseManager
     {
@@ -18,8 +20,14 @@ namespace Belnedex.Seacd.Revit.Plugin.Core
             LicenseID,  // ライセンスID
         }
 
-        /// <summary>The program's licence key (the same as the program's).</summary>
-        private const string LicenseRegKeyPath = @"SOFTWARE\Belnedex System Planning\Seacd\2\License";
+        /// <summary>The program's registry names (the licence is the program's).</summary>
+        private const string RegProgramCompanyName = "Belnedex System Planning";
+        private const string RegProgramName = "Seacd";
+        private const string RegAppMajorAndMinorVersion = "2";
+        private const string LicenseRegKeyName = "License";
+        private const string InstallFolderRegValueName = "InstallFolder";
+        private const string ProductKeyFirstName = "SCD";
+        private const string LicenseRegKeyPath = @"SOFTWARE\" + RegProgramCompanyName + @"\" + RegProgramName + @"\" + RegAppMajorAndMinorVersion + @"\" + LicenseRegKeyName;
 
         /// <summary>The program's application number (general edition).</summary>
         private const int ProgramAppNumberOfUniversal = 241;
@@ -60,13 +68,34 @@ namespace Belnedex.Seacd.Revit.Plugin.Core
         }
 
         /// <summary>
-        /// Confirms the licence. Only the licence server confirms a key (through the licence
-        /// client the program uses); the add-on has no such client, so nothing is confirmed and
-        /// IsLicense stays false: a key alone never passes.
+        /// Confirms the licence through the licence client, as the program does at start: an
+        /// online key with the licence server, a USB key or licence ID on this machine. Nothing
+        /// else makes IsLicense true.
         /// </summary>
         public void TryActivate()
         {
             IsLicense = false;
+            switch (LicenseType)
+            {
+                case LicenseTypes.Online:
+                    if (ProductManage.IsProductKeyValid(ProductKey))
+                    {
+                        var productManage = new ProductManage();
+                        productManage.TryActivate(new ProductManageArgs(Application.SefrWebConfig?.LicenseServerDir ?? "", ProductKey, AppNumberOfUniversal, Application.ProgramVersion, "", "", "", ""), 1, 1);
+                        IsLicense = productManage.IsActivate;
+                        ContractRemainderDays = productManage.DaysLeftOfContract;
+                        UserNumber = ProductManage.GetUserNumber(ProductKey);
+                    }
+                    break;
+                case LicenseTypes.UsbKey:
+                case LicenseTypes.LicenseID:
+                    var mode = LicenseType == LicenseTypes.UsbKey ? LicenseModes.USB : LicenseModes.ProductId;
+                    using (var license = new License(RegProgramCompanyName, RegProgramName, RegAppMajorAndMinorVersion, LicenseRegKeyName, InstallFolderRegValueName, AppNumberOfUniversal, ProductKeyFirstName, mode))
+                    {
+                        IsLicense = license.IsLicense();
+                    }
+                    break;
+            }
         }
     }
 }

@@ -13,6 +13,9 @@ namespace Belnedex.Seacd.Revit.Plugin.Core
         /// <summary>The address of the update history; {0}, {1} and {2} take the version's major, minor and build.</summary>
         public string UpdateHistoryUrlFormat { get; set; }
 
+        /// <summary>The licence server the licence client asks.</summary>
+        public string LicenseServerDir { get; set; }
+
         /// <summary>The settings in the file; null when it is missing or unreadable.</summary>
         public static SefrWebConfig Load(string filePath)
         {

@@ -7,6 +7,8 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Belnedex.Seacd.Revit;
 using Belnedex.Seacd.Revit.Addon.Core.Command;
+using Belnedex.Seacd.Revit.Addon.Core.ViewModel;
+using Belnedex.Seacd.Revit.Plugin.Core;
 using Belnedex.Seacd.Revit.Plugin.Core.Logic;
 using Xunit;
 using Application = Belnedex.Seacd.Revit.Plugin.Core.Application;
@@ -117,6 +119,37 @@ namespace Seacd.Tests.Revit
             {
                 File.Delete(manual);
                 File.Delete(marker);
+            }
+        }
+
+        [Fact]
+        public void OptionViewModel_SavesTheFamilyFolderForTheNextStart()
+        {
+            // The options dialog is where SeacdOpen sends the user to correct the family folder.
+            string path = Application.SefrAppConfigFilePath;
+            string saved = File.Exists(path) ? File.ReadAllText(path) : null;
+            string before = Application.SefrAppConfig.RugGenericFamilyDirectoryPath;
+            try
+            {
+                var vm = new OptionViewModel();
+                Assert.Equal(before, vm.RugGenericFamilyDirectoryPath);
+                vm.RugGenericFamilyDirectoryPath = @"D:\RUG\4_機械設備\機械設備";
+                vm.Save();
+
+                Assert.Equal(@"D:\RUG\4_機械設備\機械設備", Application.SefrAppConfig.RugGenericFamilyDirectoryPath);
+                Assert.Equal(@"D:\RUG\4_機械設備\機械設備", SefrAppConfig.Load(path).RugGenericFamilyDirectoryPath);
+            }
+            finally
+            {
+                Application.SefrAppConfig.RugGenericFamilyDirectoryPath = before;
+                if (saved == null)
+                {
+                    File.Delete(path);
+                }
+                else
+                {
+                    File.WriteAllText(path, saved);
+                }
             }
         }
 

@@ -14,8 +14,6 @@ using Belnedex.Seacd.UI;
 using Belnedex.Seacd.ViewModel;
 using Belnedex.UpdateCheck.WPF;
 using Belnedex.Utilities;
-using Microsoft.WindowsAPICodePack.Dialogs;
-using Microsoft.WindowsAPICodePack.Shell;
 using Seacd;
 using System;
 using System.Collections.Generic;

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Interop;
 using Belnedex.CommonEntity;
 using Belnedex.DoRecord;
-using Microsoft.WindowsAPICodePack.Shell;
 
 namespace Belnedex.Seacd.Model
 {

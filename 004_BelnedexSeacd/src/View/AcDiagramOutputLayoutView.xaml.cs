@@ -1,5 +1,3 @@
-using GrapeCity.Windows.SpreadGrid.CellTypes;
-using GrapeCity.Windows.SpreadGrid.Input;
 using Belnedex.Seacd.Command;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Belnedex.Seacd.ViewModel;
-using C1.WPF.DataGrid;
 
 namespace Belnedex.Seacd.View
 {

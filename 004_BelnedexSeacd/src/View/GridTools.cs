@@ -1,6 +1,4 @@
 using GrapeCity.Windows.SpreadGrid;
-using GrapeCity.Windows.SpreadGrid.Data;
-using GrapeCity.Windows.SpreadGrid.Data.Foundation;
 using GrapeCity.Windows.SpreadGrid.Editors;
 using Belnedex.Seacd.Logic;
 using System.Collections.Generic;

@@ -3,15 +3,12 @@ using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
 using Belnedex.Seacd.ViewModel;
 using GrapeCity.Windows.SpreadGrid;
-using GrapeCity.Windows.SpreadGrid.Editors;
-using GrapeCity.Windows.SpreadGrid.Operations;
 using System.Windows;
 using System;
 using System.Windows.Input;
 using System.ComponentModel;
 
 using Belnedex.CommonEntity;
-using GrapeCity.Windows.SpreadGrid.Data.Foundation;
 using PlacementInfo = Belnedex.Seacd.View.WindowInitializeTools.PlacementInfo;
 using System.Linq;
 

@@ -1,6 +1,5 @@
 using GrapeCity.Windows.SpreadGrid;
 using GrapeCity.Windows.SpreadGrid.Editors;
-using GrapeCity.Windows.SpreadGrid.Data;
 using Belnedex.CommonEntity;
 using Belnedex.Seacd.Command;
 using Belnedex.Seacd.Logic;

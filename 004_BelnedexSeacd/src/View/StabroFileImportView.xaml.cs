@@ -5,7 +5,6 @@ using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
 using System.Windows;
 using GrapeCity.Windows.SpreadGrid;
-using GrapeCity.Windows.SpreadGrid.Data;
 using System.Windows.Media;
 
 namespace Belnedex.Seacd.View

@@ -5,7 +5,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Belnedex.Seacd.ViewModel;
 using GrapeCity.Windows.SpreadGrid;
-using GrapeCity.Windows.SpreadGrid.Data;
 using Belnedex.Seacd.Logic;
 
 namespace Belnedex.Seacd.View

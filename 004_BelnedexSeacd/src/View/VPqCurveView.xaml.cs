@@ -4,8 +4,6 @@ using Belnedex.Seacd.Logic;
 using System.Windows;
 using System.ComponentModel;
 using System.Windows.Controls;
-using GrapeCity.Windows.SpreadGrid.RepeatableBehaviors;
-using GrapeCity.Windows.SpreadGrid.Input;
 using System.Windows.Input;
 
 namespace Belnedex.Seacd.View

@@ -12,7 +12,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Interop;
 using System.Xml.Linq;
-using System.Windows.Interactivity;
 
 namespace Belnedex.Seacd.View
 {

@@ -1,5 +1,3 @@
-using GrapeCity.Windows.SpreadGrid.CellTypes;
-using GrapeCity.Windows.SpreadGrid.Input;
 using Belnedex.CommonEntity;
 using Belnedex.Seacd.Command;
 using Belnedex.Seacd.Logic;

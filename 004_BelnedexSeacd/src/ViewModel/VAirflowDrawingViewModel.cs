@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using GrapeCity.Windows.SpreadGrid.SpreadSheet;
 using Belnedex.CommonEntity;
 using Belnedex.DoRecord;
 using Belnedex.DrawingObjects;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 
-using C1.WPF;
 using Aspose.Cells;
 using Belnedex.CommonEntity;
 using Belnedex.DrawingObjects;

@@ -25,11 +25,8 @@ namespace Belnedex.Soldavik.ViewModel {
 	using Belnedex.DoRecord;
 	using DoRecordEntity;
 	using RoomMoveDirections = System.Collections.Generic.Dictionary<Belnedex.Soldavik.Model.VRoom, Belnedex.Soldavik.Logic.VDiagramDrawing.MoveDirection>;
-	using C1.WPF.Docking;
-	using C1.WPF.C1Ribbon;
 	using System.Windows.Forms;
 	using System.Drawing;
-	using Microsoft.WindowsAPICodePack.Dialogs;
 	using Belnedex.Soldavik.Utility;
 
 	public partial class VSelectionDrawingViewModel : ViewModelBase {

@@ -70,11 +70,13 @@ namespace GrapeCity.Windows.SpreadGrid
     /// <summary>One cell. The row keeps its cells by column, so they move with inserted or removed rows and columns.</summary>
     public class Cell : SpreadElement
     {
+        private readonly GcSpreadGrid grid;
         private readonly Row row;
         private readonly Column column;
 
-        internal Cell(Row row, Column column)
+        internal Cell(GcSpreadGrid grid, Row row, Column column)
         {
+            this.grid = grid;
             this.row = row;
             this.column = column;
         }
@@ -91,8 +93,8 @@ namespace GrapeCity.Windows.SpreadGrid
             set => this.Value = value;
         }
 
-        /// <summary>The cell's own lock, else its row's, else its column's; unlocked when none is set.</summary>
-        public bool InheritedLocked => this.Locked ?? this.row.Locked ?? this.column.Locked ?? false;
+        /// <summary>The cell's own lock, else its row's, else its column's, else the grid's.</summary>
+        public bool InheritedLocked => this.Locked ?? this.row.Locked ?? this.column.Locked ?? this.grid.Locked;
 
         /// <summary>The cell's own type, else its row's, else its column's.</summary>
         public CellType InheritedCellType => this.CellType ?? this.row.CellType ?? this.column.CellType;
@@ -100,11 +102,11 @@ namespace GrapeCity.Windows.SpreadGrid
         /// <summary>True while the cell's editor is open; this grid opens none.</summary>
         public bool IsEditing => false;
 
-        internal static Cell Get(Row row, Column column)
+        internal static Cell Get(GcSpreadGrid grid, Row row, Column column)
         {
             if (!row.Cells.TryGetValue(column, out Cell cell))
             {
-                cell = new Cell(row, column);
+                cell = new Cell(grid, row, column);
                 row.Cells[column] = cell;
             }
             return cell;
@@ -119,12 +121,12 @@ namespace GrapeCity.Windows.SpreadGrid
         public int Count => this.items.Count;
         public T this[int index] => this.items[index];
 
-        public void Add(int count)
+        internal void Add(int count)
         {
             this.Insert(this.items.Count, count);
         }
 
-        public void Insert(int index, int count)
+        internal void Insert(int index, int count)
         {
             for (int i = 0; i < count; i++)
             {
@@ -132,13 +134,7 @@ namespace GrapeCity.Windows.SpreadGrid
             }
         }
 
-        public void Remove(int index, int count)
-        {
-            this.Release(index, count);
-            this.items.RemoveRange(index, count);
-        }
-
-        public int IndexOf(T item) => this.items.IndexOf(item);
+        internal int IndexOf(T item) => this.items.IndexOf(item);
 
         internal void SetCount(int count)
         {
@@ -177,16 +173,18 @@ namespace GrapeCity.Windows.SpreadGrid
     /// <summary>The cells of a block of rows and columns, by row and column index.</summary>
     public class CellCollection
     {
+        private readonly GcSpreadGrid grid;
         private readonly RowCollection rows;
         private readonly ColumnCollection columns;
 
-        internal CellCollection(RowCollection rows, ColumnCollection columns)
+        internal CellCollection(GcSpreadGrid grid, RowCollection rows, ColumnCollection columns)
         {
+            this.grid = grid;
             this.rows = rows;
             this.columns = columns;
         }
 
-        public Cell this[int row, int column] => Cell.Get(this.rows[row], this.columns[column]);
+        public Cell this[int row, int column] => Cell.Get(this.grid, this.rows[row], this.columns[column]);
         public Cell this[CellPosition position] => this[position.Row, position.Column];
     }
 
@@ -198,11 +196,11 @@ namespace GrapeCity.Windows.SpreadGrid
     {
         private readonly List<CellRange> spans = new List<CellRange>();
 
-        internal SpreadHeader(RowCollection rows, ColumnCollection columns)
+        internal SpreadHeader(GcSpreadGrid grid, RowCollection rows, ColumnCollection columns)
         {
             this.Rows = rows;
             this.Columns = columns;
-            this.Cells = new CellCollection(rows, columns);
+            this.Cells = new CellCollection(grid, rows, columns);
         }
 
         public RowCollection Rows { get; }

@@ -44,7 +44,7 @@ namespace GrapeCity.Windows.SpreadGrid
             }
         }
 
-        public bool Contains(int row, int column)
+        internal bool Contains(int row, int column)
         {
             return (this.Row < 0 || (row >= this.Row && row < this.Row + this.RowCount))
                 && (this.Column < 0 || (column >= this.Column && column < this.Column + this.ColumnCount));

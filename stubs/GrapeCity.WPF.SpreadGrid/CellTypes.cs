@@ -27,7 +27,6 @@ namespace GrapeCity.Windows.SpreadGrid
 
     public class ButtonCellType : CellType
     {
-        public object Content { get; set; }
         public ICommand Command { get; set; }
     }
 

@@ -14,7 +14,7 @@ namespace GrapeCity.Windows.SpreadGrid
 
     public class EditElementShowingEventArgs : EventArgs
     {
-        public EditElementShowingEventArgs(CellPosition cellPosition, FrameworkElement editElement)
+        internal EditElementShowingEventArgs(CellPosition cellPosition, FrameworkElement editElement)
         {
             this.CellPosition = cellPosition;
             this.EditElement = editElement;
@@ -26,7 +26,7 @@ namespace GrapeCity.Windows.SpreadGrid
 
     public class SpreadCellEditEndingEventArgs : EventArgs
     {
-        public SpreadCellEditEndingEventArgs(CellPosition cellPosition, SpreadEditAction editAction)
+        internal SpreadCellEditEndingEventArgs(CellPosition cellPosition, SpreadEditAction editAction)
         {
             this.CellPosition = cellPosition;
             this.EditAction = editAction;
@@ -39,7 +39,7 @@ namespace GrapeCity.Windows.SpreadGrid
 
     public class SpreadCellEditEndedEventArgs : EventArgs
     {
-        public SpreadCellEditEndedEventArgs(CellPosition cellPosition, SpreadEditAction editAction)
+        internal SpreadCellEditEndedEventArgs(CellPosition cellPosition, SpreadEditAction editAction)
         {
             this.CellPosition = cellPosition;
             this.EditAction = editAction;
@@ -51,7 +51,7 @@ namespace GrapeCity.Windows.SpreadGrid
 
     public class SpreadCellEnterEventArgs : EventArgs
     {
-        public SpreadCellEnterEventArgs(CellPosition cellPosition)
+        internal SpreadCellEnterEventArgs(CellPosition cellPosition)
         {
             this.CellPosition = cellPosition;
         }
@@ -62,7 +62,7 @@ namespace GrapeCity.Windows.SpreadGrid
     /// <summary>Raised before a paste into <see cref="CellRange"/>; a handler that sets Handled stops the paste.</summary>
     public class ClipboardPastingEventArgs : EventArgs
     {
-        public ClipboardPastingEventArgs(CellRange cellRange)
+        internal ClipboardPastingEventArgs(CellRange cellRange)
         {
             this.CellRange = cellRange;
         }
@@ -73,7 +73,7 @@ namespace GrapeCity.Windows.SpreadGrid
 
     public class ClipboardPastedEventArgs : EventArgs
     {
-        public ClipboardPastedEventArgs(CellRange cellRange)
+        internal ClipboardPastedEventArgs(CellRange cellRange)
         {
             this.CellRange = cellRange;
         }
@@ -97,7 +97,7 @@ namespace GrapeCity.Windows.SpreadGrid
     /// <summary>What lies under a point of the grid.</summary>
     public class HitTestInfo
     {
-        public HitTestInfo(SpreadArea area)
+        internal HitTestInfo(SpreadArea area)
         {
             this.Area = area;
         }
@@ -107,7 +107,7 @@ namespace GrapeCity.Windows.SpreadGrid
 
     public class CellHitTestInfo : HitTestInfo
     {
-        public CellHitTestInfo(SpreadArea area, int rowIndex, int columnIndex)
+        internal CellHitTestInfo(SpreadArea area, int rowIndex, int columnIndex)
             : base(area)
         {
             this.RowIndex = rowIndex;

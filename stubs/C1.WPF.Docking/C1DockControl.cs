@@ -135,7 +135,7 @@ namespace C1.WPF.Docking
 
     public class ItemDockModeChangedEventArgs : EventArgs
     {
-        public ItemDockModeChangedEventArgs(C1DockTabControl item, DockMode oldMode, DockMode newMode)
+        internal ItemDockModeChangedEventArgs(C1DockTabControl item, DockMode oldMode, DockMode newMode)
         {
             this.Item = item;
             this.OldDockMode = oldMode;
@@ -150,7 +150,7 @@ namespace C1.WPF.Docking
     /// <summary>Which drop targets the docking picker offers while <see cref="Source"/> is dragged over <see cref="Target"/>.</summary>
     public class PickerLoadingEventArgs : EventArgs
     {
-        public PickerLoadingEventArgs(object source, C1DockTabControl target)
+        internal PickerLoadingEventArgs(object source, C1DockTabControl target)
         {
             this.Source = source;
             this.Target = target;

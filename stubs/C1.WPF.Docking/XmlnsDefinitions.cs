@@ -2,4 +2,3 @@
 using System.Windows.Markup;
 
 [assembly: XmlnsDefinition("http://schemas.componentone.com/winfx/2006/xaml", "C1.WPF.Docking")]
-[assembly: XmlnsPrefix("http://schemas.componentone.com/winfx/2006/xaml", "c1")]

@@ -1,6 +1,5 @@
 using Aspose.Cells;
 using GrapeCity.Windows.SpreadGrid;
-using Belnedex.Cad;
 using Belnedex.CommonEntity;
 using Belnedex.DoRecord;
 using Belnedex.DrawingObjects;
@@ -12,7 +11,6 @@ using Belnedex.Seacd.Model;
 using Belnedex.Seacd.Models;
 using Belnedex.Seacd.UI;
 using Belnedex.Seacd.ViewModel;
-using Belnedex.UpdateCheck.WPF;
 using Belnedex.Utilities;
 using Seacd;
 using System;

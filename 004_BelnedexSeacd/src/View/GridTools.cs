@@ -275,7 +275,7 @@ namespace Belnedex.Seacd.View
         /// <param name="cellRanges"></param>
         /// <param name="cellRangeType"></param>
         /// <returns></returns>
-        public static bool IsCellRangeType(IEnumerable<CellRange> cellRanges, CellRangeType cellRangeType)
+        public static bool IsCellRangeType(this IEnumerable<CellRange> cellRanges, CellRangeType cellRangeType)
         {
             // This returns true for an empty list, because no range has a different type.
             bool ret = !cellRanges.Any(cell => cell.RangeType != cellRangeType);
@@ -351,7 +351,7 @@ namespace Belnedex.Seacd.View
             return ret;
         }
 
-        public static bool IsGridEditing(GcSpreadGrid grid)
+        public static bool IsGridEditing(this GcSpreadGrid grid)
         {
             return grid != null && grid.ActiveCell != null && grid.ActiveCell.IsEditing;
 

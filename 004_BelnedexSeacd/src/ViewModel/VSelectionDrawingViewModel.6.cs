@@ -18,8 +18,6 @@ using Belnedex.Seacd.ViewCommon;
 using Belnedex.WindowBases;
 using Belnedex.WindowBases.Commands;
 using Belnedex.WindowBases.Properties;
-using Reactive.Bindings;
-using Reactive.Bindings.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;

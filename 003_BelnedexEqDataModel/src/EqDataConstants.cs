@@ -69,6 +69,16 @@ namespace Belnedex.EqDataModel
             外気処理機_RAなし_加湿なし = 206010020,
             外気処理機_RAなし_加湿あり = 206010021,
             その他送風機 = 209010900,
+
+            // 範囲 (ApplianceGroup の判定用)
+            MultiAcStart = 101010000,
+            MultiAcEnd = 101019999,
+            PackageAcStart = 101020000,
+            PackageAcEnd = 101029999,
+            IndoorAcStart = 102010000,
+            IndoorAcEnd = 102019999,
+            VentilatorStart = 201000000,
+            VentilatorEnd = 209999999,
         }
 
         /// <summary>

@@ -4,6 +4,7 @@ using System.IO.Compression;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Json;
 using System.Text;
+using Belnedex.DoRecord;
 
 namespace Belnedex.CommonEntity
 {
@@ -12,7 +13,7 @@ namespace Belnedex.CommonEntity
     /// ファイルは zip 書庫で、エンティティの JSON を <see cref="DataEntryName"/> に持つ。
     /// </summary>
     [DataContract]
-    public abstract class EntityBase
+    public abstract class EntityBase : DoRecordEntity
     {
         /// <summary>ファイル (zip 書庫) 内のデータ本体の名前</summary>
         public const string DataEntryName = "Data.json";
@@ -22,13 +23,7 @@ namespace Belnedex.CommonEntity
         /// </summary>
         public T DeepClone<T>() where T : EntityBase
         {
-            var serializer = new DataContractSerializer(this.GetType());
-            using (var stream = new MemoryStream())
-            {
-                serializer.WriteObject(stream, this);
-                stream.Position = 0;
-                return (T)serializer.ReadObject(stream);
-            }
+            return (T)EntityExtensions.DeepClone<EntityBase>(this);
         }
 
         /// <summary>

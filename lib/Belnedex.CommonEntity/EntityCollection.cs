@@ -1,19 +1,17 @@
-using System.Collections.Generic;
+using System;
 using System.Collections.ObjectModel;
 
 namespace Belnedex.CommonEntity
 {
     /// <summary>
-    /// エンティティの一覧 (変更を記録しない)。
+    /// Uid で引けるエンティティの一覧 (変更を記録しない)。
     /// </summary>
-    public class EntityCollection<T> : Collection<T>
+    public class EntityCollection<T> : KeyedCollection<Guid, T>
+        where T : IEntityUid
     {
-        public void AddRange(IEnumerable<T> items)
+        protected override Guid GetKeyForItem(T item)
         {
-            foreach (var item in items)
-            {
-                this.Add(item);
-            }
+            return item.Uid;
         }
     }
 }

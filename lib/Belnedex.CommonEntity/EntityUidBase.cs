@@ -3,12 +3,6 @@ using System.Runtime.Serialization;
 
 namespace Belnedex.CommonEntity
 {
-    /// <summary>Uid で識別されるエンティティ</summary>
-    public interface IEntityUid
-    {
-        Guid Uid { get; }
-    }
-
     /// <summary>
     /// Uid を持つエンティティの基底。Uid は作成時に新しく振られ、読込時はファイルの値になる。
     /// </summary>

@@ -13,7 +13,11 @@ namespace Belnedex.DoRecord
     /// </summary>
     public class DoRecordServer
     {
-        /// <summary>記録を開いているサーバ (開いていなければ null)</summary>
+        /// <summary>
+        /// このスレッドで記録を開いているサーバ (開いていなければ null)。
+        /// スレッドごと: 記録は画面のスレッドで開かれ、裏のスレッド (検証など) の変更はそれに入らない。
+        /// </summary>
+        [ThreadStatic]
         private static DoRecordServer recordingServer;
 
         /// <summary>開いている記録 (入れ子の場合は末尾が最も内側)</summary>

@@ -31,6 +31,20 @@ namespace Belnedex.DoRecord
             return this.FirstOrDefault(item => item != null && item.Uid == uid);
         }
 
+        /// <summary>Uid の要素があるか</summary>
+        public bool Contains(Guid uid)
+        {
+            return this.Any(item => item != null && item.Uid == uid);
+        }
+
+        /// <summary>Uid の要素を取り除く</summary>
+        /// <returns>取り除いたか</returns>
+        public bool Remove(Guid uid)
+        {
+            T item = this.TryItem(uid);
+            return item != null && this.Remove(item);
+        }
+
         /// <summary>追加する。すでにある Uid の要素は加えない。</summary>
         public new void AddRange(IEnumerable<T> items)
         {

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.Serialization;
-using Belnedex.CommonEntity;
 
 namespace Belnedex.DoRecord
 {
@@ -8,7 +7,7 @@ namespace Belnedex.DoRecord
     /// キー (Key) を持つエンティティの基底。Key の変更も記録される。
     /// </summary>
     [DataContract]
-    public abstract class EntityKeyBase<T> : EntityBase
+    public abstract class EntityKeyBase<T> : DoRecordEntity
     {
         private T key;
 

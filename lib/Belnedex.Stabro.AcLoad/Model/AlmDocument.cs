@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.Serialization;
+using Belnedex.CommonEntity;
 using Belnedex.Stabro.AcLoad.Model.Entity;
 
 namespace Belnedex.Stabro.AcLoad.Model
@@ -8,40 +10,58 @@ namespace Belnedex.Stabro.AcLoad.Model
     /// <summary>
     /// 負荷計算ドキュメント（H30 版）。
     /// </summary>
-    public class AlmDocument
+    [DataContract]
+    public class AlmDocument : EntityBase
     {
-        public AlmInformationEntity Information { get; set; } = new AlmInformationEntity();
+        [DataMember]
+        public InformationEntity Information { get; set; } = new InformationEntity();
 
+        [DataMember]
         public BuildingInfo BuildingInfo { get; set; } = new BuildingInfo();
 
+        [DataMember]
         public List<Zone> Zones { get; set; } = new List<Zone>();
 
+        [DataMember]
         public List<Room> Rooms { get; set; } = new List<Room>();
 
+        [DataMember]
         public List<IndoorCondition> IndoorConditions { get; set; } = new List<IndoorCondition>();
 
+        [DataMember]
         public DesignDistrict DesignDistrict { get; set; }
 
+        [DataMember]
         public OutdoorCondition OutdoorCondition { get; set; }
 
+        [DataMember]
         public List<OutdoorConditionByTime> OutdoorConditionByTimes { get; set; } = new List<OutdoorConditionByTime>();
 
+        [DataMember]
         public UndergroundTemperature UndergroundTemp { get; set; }
 
+        [DataMember]
         public SunAngleDistrict SunAngleDistrict { get; set; }
 
+        [DataMember]
         public List<SunAngle> SunAngles { get; set; } = new List<SunAngle>();
 
+        [DataMember]
         public ApparentSunAngleDistrict ApparentSunAngleDistrict { get; set; }
 
+        [DataMember]
         public List<ApparentSunAngle> ApparentSunAngles { get; set; } = new List<ApparentSunAngle>();
 
+        [DataMember]
         public EtdDistrict EtdDistrict { get; set; }
 
+        [DataMember]
         public List<Etd> Etds { get; set; } = new List<Etd>();
 
+        [DataMember]
         public GlassSurfaceSolarHeatDistrict GlassSurfaceSolarHeatDistrict { get; set; }
 
+        [DataMember]
         public List<GlassSurfaceSolarHeat> GlassSurfaceSolarHeats { get; set; } = new List<GlassSurfaceSolarHeat>();
 
         /// <summary>

@@ -1,10 +1,14 @@
 using System;
+using System.Runtime.Serialization;
+using Belnedex.CommonEntity;
 
 namespace Belnedex.Stabro.AcLoad.Model.Entity
 {
     /// <summary>実効温度差の地区</summary>
-    public class EtdDistrict : Entity
+    [DataContract]
+    public class EtdDistrict : EntityUidBase
     {
+        [DataMember]
         public int ID { get; set; }
     }
 }

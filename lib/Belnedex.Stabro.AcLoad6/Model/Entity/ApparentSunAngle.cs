@@ -1,10 +1,14 @@
 using System;
+using System.Runtime.Serialization;
+using Belnedex.CommonEntity;
 
 namespace Belnedex.Stabro.AcLoad6.Model.Entity
 {
     /// <summary>見掛けの太陽高度と方位角</summary>
-    public class ApparentSunAngle : Entity
+    [DataContract]
+    public class ApparentSunAngle : EntityUidBase
     {
+        [DataMember]
         public int DistrictID { get; set; }
     }
 }

@@ -1,27 +1,38 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.Serialization;
+using Belnedex.CommonEntity;
 
 namespace Belnedex.Stabro.AcLoad6.Model.Entity
 {
     /// <summary>設計用屋外条件（地区）</summary>
-    public class OutdoorCondition : Entity
+    [DataContract]
+    public class OutdoorCondition : EntityUidBase
     {
+        [DataMember]
         public int ID { get; set; }
 
+        [DataMember]
         public string Name { get; set; }
 
+        [DataMember]
         public decimal? SummerDBMaxOfDay { get; set; }
 
+        [DataMember]
         public decimal? WinterDBMaxOfDay { get; set; }
 
+        [DataMember]
         public decimal? WinterRH { get; set; }
 
+        [DataMember]
         public decimal? WinterH { get; set; }
 
+        [DataMember]
         public decimal? WinterX { get; set; }
 
         /// <summary>季節・時刻ごとの値</summary>
+        [DataMember]
         public List<OutdoorConditionByTime> Times { get; set; } = new List<OutdoorConditionByTime>();
 
         public decimal? DB(SeasonType season, int time) => Find(season, time)?.DB;

@@ -1,10 +1,14 @@
 using System;
+using System.Runtime.Serialization;
+using Belnedex.CommonEntity;
 
 namespace Belnedex.Stabro.AcLoad6.Model.Entity
 {
     /// <summary>太陽高度・方位</summary>
-    public class SunAngle : Entity
+    [DataContract]
+    public class SunAngle : EntityUidBase
     {
+        [DataMember]
         public int DistrictID { get; set; }
     }
 }

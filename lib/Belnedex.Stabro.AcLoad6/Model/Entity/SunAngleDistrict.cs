@@ -1,10 +1,14 @@
 using System;
+using System.Runtime.Serialization;
+using Belnedex.CommonEntity;
 
 namespace Belnedex.Stabro.AcLoad6.Model.Entity
 {
     /// <summary>太陽高度・方位の地区</summary>
-    public class SunAngleDistrict : Entity
+    [DataContract]
+    public class SunAngleDistrict : EntityUidBase
     {
+        [DataMember]
         public int ID { get; set; }
     }
 }

@@ -1,10 +1,14 @@
 using System;
+using System.Runtime.Serialization;
+using Belnedex.CommonEntity;
 
 namespace Belnedex.Stabro.AcLoad7.Model.Entity
 {
     /// <summary>暖房設計用地中温度</summary>
-    public class UndergroundTemp : Entity
+    [DataContract]
+    public class UndergroundTemp : EntityUidBase
     {
+        [DataMember]
         public int ID { get; set; }
     }
 }

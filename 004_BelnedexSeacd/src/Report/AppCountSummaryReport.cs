@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Belnedex.EqDataModel;
 using Belnedex.ExBook.EC;
-using Belnedex.ExBook.Layout.Kanaic;
 
 namespace Belnedex.Seacd.Report
 {

@@ -8,7 +8,6 @@ using ExcelCreator6;
 using Belnedex.CommonEntity;
 using Belnedex.DrawingObjects;
 using Belnedex.ExBook.EC;
-using Belnedex.ExBook.EC.Extension;
 using Belnedex.ExBook.EC.Office;
 using Belnedex.EqDataModel;
 

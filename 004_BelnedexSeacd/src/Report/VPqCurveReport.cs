@@ -11,7 +11,6 @@ using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.ViewModel;
 using System.IO;
 
-using static Belnedex.ExBook.EC.ExLogic;
 
 namespace Belnedex.Seacd.Report
 {

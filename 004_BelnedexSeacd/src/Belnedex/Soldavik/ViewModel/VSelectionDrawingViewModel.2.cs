@@ -1,15 +1,15 @@
 using Belnedex.DoRecord;
 using Belnedex.DrawingObjects;
-using Belnedex.Soldavik.Command;
-using Belnedex.Soldavik.Logic;
-using Belnedex.Soldavik.Model;
-using Belnedex.Soldavik.Model.ModelConstants;
+using Belnedex.Seacd.Command;
+using Belnedex.Seacd.Logic;
+using Belnedex.Seacd.Model;
+using Belnedex.Seacd.Model.ModelConstants;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static Belnedex.Soldavik.Logic.VDiagramDrawing;
+using static Belnedex.Seacd.Logic.VDiagramDrawing;
 
-namespace Belnedex.Soldavik.ViewModel
+namespace Belnedex.Seacd.ViewModel
 {
     /// <summary>
     /// 換気系統図編集画面の　ViewModelです。

@@ -1,4 +1,4 @@
-namespace Belnedex.Soldavik.ViewModel {
+namespace Belnedex.Seacd.ViewModel {
 	using System;
 	using System.Linq;
 	using System.Windows;
@@ -8,22 +8,17 @@ namespace Belnedex.Soldavik.ViewModel {
 	using System.Windows.Controls.Primitives;
 	using System.Collections.Generic;
 	using Belnedex;
-	using Belnedex.Soldavik;
-	using Belnedex.Soldavik.Model;
-	using Belnedex.Soldavik.Logic;
-	using Belnedex.Soldavik.Logic.VDiagramDrawing;
-	using Belnedex.Soldavik.ViewModel;
-	using Belnedex.Soldavik.Output;
-	using Belnedex.Soldavik.Output.W1w2;
+	using Belnedex.Seacd.Model;
+	using Belnedex.Seacd.Logic;
+	using Belnedex.Seacd.Logic.VDiagramDrawing;
+	using Belnedex.Seacd.ViewModel;
 	using Belnedex.DrawingObjects;
 	using SdoPoint = System.Windows.Point;
 	using SdoRect = System.Windows.Rect;
 	using Belnedex.DoRecord;
-	using DoRecordEntity;
-	using RoomMoveDirections = System.Collections.Generic.Dictionary<Belnedex.Soldavik.Model.VRoom, Belnedex.Soldavik.Logic.VDiagramDrawing.MoveDirection>;
+	using RoomMoveDirections = System.Collections.Generic.Dictionary<Belnedex.Seacd.Model.VRoom, Belnedex.Seacd.Logic.VDiagramDrawing.MoveDirection>;
 	using System.Windows.Forms;
 	using System.Drawing;
-	using Belnedex.Soldavik.Utility;
 
 	public partial class VSelectionDrawingViewModel : ViewModelBase {
 

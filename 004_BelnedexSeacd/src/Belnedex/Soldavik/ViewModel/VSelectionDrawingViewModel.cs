@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Belnedex.Soldavik.ViewModel
+namespace Belnedex.Seacd.ViewModel
 {
     public partial class VSelectionDrawingViewModel : ViewModelBase
     {

@@ -2,9 +2,6 @@ using System;
 using System.Linq;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Outdoor;
-using Belnedex.Stabro.AcLoad6.Model;
-using Belnedex.Stabro.AcLoad6.Model.Entity;
-using AlmRoom = Belnedex.Stabro.AcLoad6.Model.Entity.Room;
 
 namespace Belnedex.Seacd.Model
 {

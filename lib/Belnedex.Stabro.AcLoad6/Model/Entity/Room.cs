@@ -30,9 +30,6 @@ namespace Belnedex.Stabro.AcLoad6.Model.Entity
         public bool? C_IsAirCondition { get; set; }
 
         [DataMember]
-        public bool? C_IsEnabled { get; set; }
-
-        [DataMember]
         public decimal? CeilingHeight { get; set; }
 
         [DataMember]

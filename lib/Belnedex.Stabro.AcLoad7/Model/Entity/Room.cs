@@ -33,9 +33,6 @@ namespace Belnedex.Stabro.AcLoad7.Model.Entity
         public bool? C_IsAirCondition { get; set; }
 
         [DataMember]
-        public bool? C_IsEnabled { get; set; }
-
-        [DataMember]
         public decimal? CeilingHeight { get; set; }
 
         [DataMember]

@@ -129,9 +129,9 @@ namespace Belnedex.Stabro.AcLoad6.Model
         }
 
         /// <summary>室負荷を置く書庫内のフォルダ</summary>
-        public const string RoomLoadsFolderName = "RoomLoads";
+        private const string RoomLoadsFolderName = "RoomLoads";
 
         /// <summary>室負荷の一つのファイルに入れる室の数</summary>
-        public const int RoomLoadsPerFile = 100;
+        private const int RoomLoadsPerFile = 100;
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Aspose.Cells' PDF rendering: a plain PDF that lists each sheet's cell texts, row by row, on pages of the sheet's paper size.
+// Stand-in for Aspose.Cells' PDF rendering: a plain PDF that lists each visible sheet's cell texts, row by row, on pages of the sheet's paper size.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -21,6 +21,13 @@ namespace Aspose.Cells
             var formatter = new DataFormatter(CultureInfo.InvariantCulture);
             foreach (Worksheet sheet in sheets)
             {
+                // Hidden sheets are not printed.
+                var book = sheet.Sheet.Workbook;
+                int index = book.GetSheetIndex(sheet.Sheet);
+                if (book.IsSheetHidden(index) || book.IsSheetVeryHidden(index))
+                {
+                    continue;
+                }
                 sheet.PageSetup.PageSizeInPoints(out double width, out double height);
                 int linesPerPage = Math.Max(1, (int)((height - 2 * Margin) / Leading));
                 var lines = new List<string> { sheet.Name };

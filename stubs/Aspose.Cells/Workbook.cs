@@ -22,7 +22,7 @@ namespace Aspose.Cells
 
         public WorksheetCollection Worksheets { get; }
 
-        /// <summary>Saves the workbook; as PDF, one page run per sheet listing its cell texts by row.</summary>
+        /// <summary>Saves the workbook as PDF: pages for each visible sheet, listing its cell texts by row.</summary>
         public void Save(string fileName, SaveFormat format)
         {
             using (var stream = File.Create(fileName))

@@ -1,23 +1,16 @@
 // Stand-in for C1.WPF.Excel.XLSheet and its collections (ComponentOne), over an NPOI sheet.
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using NPOI.SS.UserModel;
 
 namespace C1.WPF.Excel
 {
-    public class XLSheetCollection : IEnumerable<XLSheet>
+    public class XLSheetCollection
     {
         private readonly C1XLBook book;
 
         internal XLSheetCollection(C1XLBook book)
         {
             this.book = book;
-        }
-
-        public int Count
-        {
-            get { return this.book.Workbook.NumberOfSheets; }
         }
 
         public XLSheet this[int index]
@@ -39,19 +32,6 @@ namespace C1.WPF.Excel
         {
             return new XLSheet(this.book.Workbook.CreateSheet(name));
         }
-
-        public IEnumerator<XLSheet> GetEnumerator()
-        {
-            for (int i = 0; i < this.Count; i++)
-            {
-                yield return this[i];
-            }
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return this.GetEnumerator();
-        }
     }
 
     public class XLSheet
@@ -61,12 +41,6 @@ namespace C1.WPF.Excel
         internal XLSheet(ISheet sheet)
         {
             this.sheet = sheet;
-        }
-
-        public string Name
-        {
-            get { return this.sheet.SheetName; }
-            set { this.sheet.Workbook.SetSheetName(this.sheet.Workbook.GetSheetIndex(this.sheet), value); }
         }
 
         /// <summary>Rows down to the last one that holds a cell.</summary>

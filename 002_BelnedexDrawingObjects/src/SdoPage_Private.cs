@@ -7,7 +7,6 @@ using System.Drawing.Printing;
 using System.Windows.Forms;
 using SWF = System.Windows.Forms;
 using Belnedex.DrawingObjects;
-using Misc;
 
 namespace Belnedex.DrawingObjects
 {
@@ -478,14 +477,14 @@ namespace Belnedex.DrawingObjects
 				// so the two lists stay aligned.
 				foreach (SdoSearchPointDatas spd in searchPointDatasList)
 					{
-					SdoSearchFoundPointDatas spd2 = new SdoSearchFoundPointDatas();
+					SdoSearchFoundPointDatas sfpd = new SdoSearchFoundPointDatas();
 
 					// ここで物体に離れた位置の着マススナップを表示するのでallowFarPointは有効にする
 					if (SearchPoint(spd,
-						spd2,
+						sfpd,
 						true) == true /* allowFarPoint */)
 						{
-						searchFoundPointDatasList.Add(spd2);
+						searchFoundPointDatasList.Add(sfpd);
 						foundPointOwnShapeFlag = true;
 						}
 					else

@@ -161,7 +161,7 @@ namespace Belnedex.DrawingObjects
 		}
 
 		/// <summary>Grows this rectangle to take in r.</summary>
-		public void Union(SdoRectRegion r)
+		public void AddMaxMin(SdoRectRegion r)
 		{
 		X1 = Math.Min(X1, r.X1);
 		Y1 = Math.Min(Y1, r.Y1);
@@ -235,7 +235,7 @@ namespace Belnedex.DrawingObjects
 
 		SdoRectRegion r = new SdoRectRegion(this[0], this[0]);
 		foreach (SdoPoint p in this)
-			r.Union(new SdoRectRegion(p, p));
+			r.AddMaxMin(new SdoRectRegion(p, p));
 		return r;
 		}
 

@@ -634,13 +634,20 @@ namespace Belnedex.DrawingObjects
 	/// </summary>
 	public class SdoGroupShape : SdoShape
 	{
-		internal readonly List<SdoShape> _children = new List<SdoShape>();
+		internal List<SdoShape> _children = new List<SdoShape>();
 
 		internal SdoGroupShape()
 		{
 		}
 
 		public override SdoShapeTypes ShapeType { get { return SdoShapeTypes.グループ; } }
+
+		internal override SdoShape CloneShape()
+		{
+		SdoGroupShape g = (SdoGroupShape)base.CloneShape();
+		g._children = new List<SdoShape>();
+		return g;
+		}
 		public override bool Closed { get { return true; } }
 
 		public override SdoRectRegion RectRegion
@@ -651,7 +658,7 @@ namespace Belnedex.DrawingObjects
 				return new SdoRectRegion();
 			SdoRectRegion r = _children[0].RectRegion;
 			foreach (SdoShape child in _children)
-				r.Union(child.RectRegion);
+				r.AddMaxMin(child.RectRegion);
 			return r;
 			}
 		}

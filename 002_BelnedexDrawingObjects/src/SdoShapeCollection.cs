@@ -60,6 +60,12 @@ namespace Belnedex.DrawingObjects
 			}
 		}
 
+		/// <summary>The shape with the key, or null.</summary>
+		public SdoShape TryItem(int key)
+		{
+		return ItemOfKey(key);
+		}
+
 		public bool Contains(int key)
 		{
 		return ContainsKey(key);
@@ -105,6 +111,11 @@ namespace Belnedex.DrawingObjects
 		public SdoRectangleShape AddRectangle(double x1, double y1, double x2, double y2, int layerKey = -1)
 		{
 		return AddShape(new SdoRectangleShape(x1, y1, x2, y2), layerKey);
+		}
+
+		public SdoRectangleShape AddRectangle(SdoPoint p1, SdoPoint p2, int layerKey = -1)
+		{
+		return AddShape(new SdoRectangleShape(p1.X, p1.Y, p2.X, p2.Y), layerKey);
 		}
 
 		public SdoCircleShape AddCircle(double centerX, double centerY, double radius, int layerKey = -1)
@@ -162,8 +173,8 @@ namespace Belnedex.DrawingObjects
 		/// <summary>
 		/// Copies shape and everything below it into this collection. With layer, all copies go
 		/// on that layer (a layer of another page is matched by name); without, each copy goes on
-		/// the layer named as its original's. A name missing from this page is looked up in layers
-		/// and, when addLayer is set, created and added to layers. Returns the copy of shape
+		/// the layer named as its original's. A name missing from this page is, when addLayer is
+		/// set, created and added to layers (else the first layer is used). Returns the copy of shape
 		/// followed by the copies below it.
 		/// </summary>
 		public SdoShapeList AddShapeCopy(SdoShape shape, SdoLayer layer, ref List<SdoLayer> layers, bool addLayer)
@@ -208,7 +219,6 @@ namespace Belnedex.DrawingObjects
 		if (sourceGroup != null)
 			{
 			SdoGroupShape copyGroup = (SdoGroupShape)copy;
-			copyGroup._children.Clear();
 			foreach (SdoShape child in sourceGroup._children)
 				CopyShape(child, copyGroup, layer, layers, addLayer, result);
 			}
@@ -225,17 +235,14 @@ namespace Belnedex.DrawingObjects
 			return layer;
 
 		SdoLayer found = Page.Layers.ItemOfText(layer.Text);
-		if (found == null)
-			found = layers.FirstOrDefault(item => item.Text == layer.Text && Page.Layers.ItemOfKey(item.Key) == item);
 		if (found == null && addLayer)
 			{
 			found = Page.Layers.Add(layer.Text);
 			found.DrawColor = layer.DrawColor;
 			found.Enabled = layer.Enabled;
 			found.PointSearch = layer.PointSearch;
-			}
-		if (found != null && layers.Contains(found) == false)
 			layers.Add(found);
+			}
 		return found ?? Page.Layers[0];
 		}
 		#endregion
@@ -306,7 +313,7 @@ namespace Belnedex.DrawingObjects
 			if (first)
 				r = s.RectRegion;
 			else
-				r.Union(s.RectRegion);
+				r.AddMaxMin(s.RectRegion);
 			first = false;
 			}
 		return r;

@@ -51,6 +51,8 @@ namespace Belnedex.DrawingObjects
 		ViewBackShapes = new SdoShapeCollection(this);
 		Selection = new SdoShapeList();
 		_screenDevice = new SdoDevice(clientSize);
+		// The world origin starts at the lower-left corner of the screen.
+		_screenDevice.ViewWorldTop = _screenDevice.ViewDeviceHeight;
 		_mouseActionDrawArgs = new SdoMouseActionDrawArgs(this, _screenDevice);
 
 		PaperKey = SdoPaperKeys.None;

@@ -155,6 +155,49 @@ namespace Seacd.Tests.DrawingObjects
             }
         }
 
+        private class TestClient : System.Windows.Forms.Control
+        {
+            public void Press(System.Windows.Forms.MouseButtons button, int x, int y, bool down)
+            {
+                var e = new System.Windows.Forms.MouseEventArgs(button, 1, x, y, 0);
+                if (down)
+                    OnMouseDown(e);
+                else
+                    OnMouseUp(e);
+            }
+        }
+
+        [Fact]
+        public void WindowClient_ClickSelectsAShapeOnAnEnabledLayerAndRaisesWorldLocations()
+        {
+            using (var root = new SdoRoot())
+            using (var page = new SdoPage(root))
+            using (var client = new TestClient { Size = new Size(200, 100) })
+            {
+                page.WindowClient = client;
+                page.ZoomArea(new SdoRectRegion(0, 0, 200, 100));
+                var locked = page.Layers.Add("LOCKED");
+                locked.Enabled = false;
+                var rect = page.Shapes.AddRectangle(20, 10, 60, 30, -1);
+                page.Shapes.AddRectangle(100, 10, 140, 30, locked.Key);
+                var ups = new List<SdoMouseEventArgs>();
+                page.MouseUp += (sender, e) => ups.Add(e);
+
+                client.Press(System.Windows.Forms.MouseButtons.Left, 30, 80, true);
+                client.Press(System.Windows.Forms.MouseButtons.Left, 30, 80, false);
+
+                Assert.Equal(new SdoShape[] { rect }, page.Selection);
+                var up = Assert.Single(ups);
+                Assert.Equal(System.Windows.Forms.MouseButtons.Left, up.Button);
+                Assert.Equal(new SdoPoint(30, 20), up.WorldLocation);
+
+                // A shape on a disabled layer is not picked.
+                client.Press(System.Windows.Forms.MouseButtons.Left, 120, 80, true);
+                client.Press(System.Windows.Forms.MouseButtons.Left, 120, 80, false);
+                Assert.Empty(page.Selection);
+            }
+        }
+
         [Fact]
         public void TextShape_HangsOnItsPinByPinType()
         {

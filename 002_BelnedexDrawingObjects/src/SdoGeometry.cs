@@ -130,14 +130,15 @@ namespace Belnedex.DrawingObjects
 		public SdoPoint ToPoint1() { return new SdoPoint(X1, Y1); }
 		public SdoPoint ToPoint2() { return new SdoPoint(X2, Y2); }
 
+		// The fields may be set in any order, so the tests take the smaller and larger of each pair.
 		public bool InPointX(double x)
 		{
-		return x >= X1 - SdoPoint.IdenticalTolerance && x <= X2 + SdoPoint.IdenticalTolerance;
+		return x >= Math.Min(X1, X2) - SdoPoint.IdenticalTolerance && x <= Math.Max(X1, X2) + SdoPoint.IdenticalTolerance;
 		}
 
 		public bool InPointY(double y)
 		{
-		return y >= Y1 - SdoPoint.IdenticalTolerance && y <= Y2 + SdoPoint.IdenticalTolerance;
+		return y >= Math.Min(Y1, Y2) - SdoPoint.IdenticalTolerance && y <= Math.Max(Y1, Y2) + SdoPoint.IdenticalTolerance;
 		}
 
 		public bool InPoint(SdoPoint p)
@@ -148,8 +149,10 @@ namespace Belnedex.DrawingObjects
 		/// <summary>True when the two rectangles overlap or touch.</summary>
 		public bool IsContact(SdoRectRegion r)
 		{
-		return r.X1 <= X2 + SdoPoint.IdenticalTolerance && r.X2 >= X1 - SdoPoint.IdenticalTolerance &&
-			r.Y1 <= Y2 + SdoPoint.IdenticalTolerance && r.Y2 >= Y1 - SdoPoint.IdenticalTolerance;
+		SdoRectRegion a = new SdoRectRegion(this);
+		SdoRectRegion b = new SdoRectRegion(r);
+		return b.X1 <= a.X2 + SdoPoint.IdenticalTolerance && b.X2 >= a.X1 - SdoPoint.IdenticalTolerance &&
+			b.Y1 <= a.Y2 + SdoPoint.IdenticalTolerance && b.Y2 >= a.Y1 - SdoPoint.IdenticalTolerance;
 		}
 
 		public void Offset(double dx, double dy)

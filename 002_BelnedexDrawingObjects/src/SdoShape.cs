@@ -115,6 +115,9 @@ namespace Belnedex.DrawingObjects
 		/// <summary>True when the outline is a closed polygon.</summary>
 		public virtual bool Closed { get { return false; } }
 
+		/// <summary>True when FillDraw fills the outline (closed shapes; polylines, closed implicitly).</summary>
+		internal virtual bool Fillable { get { return Closed; } }
+
 		public virtual SdoRectRegion RectRegion { get { return WorkDatas.GetRectRegion(); } }
 
 		public virtual SdoPoint Center { get { return RectRegion.Center; } }
@@ -319,7 +322,7 @@ namespace Belnedex.DrawingObjects
 
 		PointF[] pts = GetDevicePoints(d.Device, work);
 		Graphics g = d.Device.Graph;
-		if (Closed && FillDraw && FillColor != Color.Empty)
+		if (Fillable && FillDraw && FillColor != Color.Empty && pts.Length > 2)
 			{
 			using (SolidBrush brush = new SolidBrush(FillColor))
 				g.FillPolygon(brush, pts);
@@ -426,6 +429,7 @@ namespace Belnedex.DrawingObjects
 
 		public override SdoShapeTypes ShapeType { get { return _closed ? SdoShapeTypes.領域 : SdoShapeTypes.ポリライン; } }
 		public override bool Closed { get { return _closed; } }
+		internal override bool Fillable { get { return true; } }
 
 		public SdoVertexCornerTypes VertexCornerType { get; set; }
 		/// <summary>Radius in world units of rounded corners.</summary>

@@ -19,6 +19,7 @@ namespace Belnedex.DrawingObjects
 		private double _fixedWidth;
 		private double _fixedHeight;
 		private SizeF _textSize;
+		private string _measuredKey;
 
 		internal SdoTextShape(SdoPoint pin, string text)
 		{
@@ -79,12 +80,27 @@ namespace Belnedex.DrawingObjects
 
 		private double BoxWidth
 		{
-			get { return TextNonAutoSize ? _fixedWidth : _textSize.Width + TextMarginLeft + TextMarginRight; }
+			get { return TextNonAutoSize ? _fixedWidth : TextSize.Width + TextMarginLeft + TextMarginRight; }
 		}
 
 		private double BoxHeight
 		{
-			get { return TextNonAutoSize ? _fixedHeight : _textSize.Height + TextMarginTop + TextMarginBottom; }
+			get { return TextNonAutoSize ? _fixedHeight : TextSize.Height + TextMarginTop + TextMarginBottom; }
+		}
+
+		/// <summary>Size of the text at TextFontHeight, measured again whenever text or font has changed.</summary>
+		private SizeF TextSize
+		{
+			get
+			{
+			string key = _text + "\u0001" + TextFontHeight + "\u0001" + TextFontName;
+			if (key != _measuredKey)
+				{
+				_textSize = MeasureText(TextFontHeight);
+				_measuredKey = key;
+				}
+			return _textSize;
+			}
 		}
 
 		public override SdoRectRegion RectRegion
@@ -129,7 +145,7 @@ namespace Belnedex.DrawingObjects
 		/// <summary>Measures the text again at the current font, which sets the automatic box size.</summary>
 		public override void Refresh()
 		{
-		_textSize = MeasureText(TextFontHeight);
+		_measuredKey = null;
 		}
 
 		/// <summary>Size in world units of the text at the given character height.</summary>

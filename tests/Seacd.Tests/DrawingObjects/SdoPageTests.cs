@@ -37,6 +37,10 @@ namespace Seacd.Tests.DrawingObjects
                 rect.FillDraw = true;
                 rect.FillColor = Color.Blue;
                 rect.LineColor = Color.Lime;
+                // An open polyline (an arrow head) is filled as if closed.
+                var arrow = page.Shapes.AddPolyline(new SdoPointCollection(new[] { new SdoPoint(150, 10), new SdoPoint(190, 20), new SdoPoint(150, 30) }), false, -1);
+                arrow.FillDraw = true;
+                arrow.FillColor = Color.Green;
 
                 page.Draw();
                 var bmp = page.ScreenDevice.Bitmap;
@@ -45,6 +49,7 @@ namespace Seacd.Tests.DrawingObjects
                 Assert.True(IsColor(Color.Red, bmp.GetPixel(100, 20)));
                 Assert.True(IsColor(Color.Blue, bmp.GetPixel(40, 80)));
                 Assert.True(IsColor(Color.Lime, bmp.GetPixel(20, 80)));
+                Assert.True(IsColor(Color.Green, bmp.GetPixel(160, 80)));
                 Assert.True(IsColor(Color.White, bmp.GetPixel(100, 50)));
                 Assert.True(IsColor(Color.White, bmp.GetPixel(100, 80)));
 

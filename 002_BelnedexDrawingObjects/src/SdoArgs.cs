@@ -32,7 +32,7 @@ namespace Belnedex.DrawingObjects
 
 		public Pen SelectionRectPen { get; private set; }
 		public Pen PoleLinePen { get; private set; }
-		public Pen SnapMarkPen { get; private set; }
+		internal Pen SnapMarkPen { get; private set; }
 
 		public void Dispose()
 		{
@@ -151,6 +151,6 @@ namespace Belnedex.DrawingObjects
 		public Color Background { get; set; } = Color.Gray;
 		public Color Paper { get; set; } = Color.White;
 		public Color PaperBorder { get; set; } = Color.Black;
-		public Color Grid { get; set; } = Color.LightGray;
+		internal Color Grid { get; set; } = Color.LightGray;
 	}
 }

@@ -6,14 +6,12 @@ namespace Belnedex.DrawingObjects
 	/// <summary>A paper size in millimetres, held in portrait (Width &lt;= Height).</summary>
 	public class SdoPaper
 	{
-		public SdoPaper(SdoPaperKeys key, int width, int height)
+		public SdoPaper(int width, int height)
 		{
-		Key = key;
 		Width = width;
 		Height = height;
 		}
 
-		public SdoPaperKeys Key { get; private set; }
 		public int Width { get; private set; }
 		public int Height { get; private set; }
 
@@ -42,13 +40,13 @@ namespace Belnedex.DrawingObjects
 		/// <summary>The ISO 216 A sizes. A SmallSize or None page has no entry and uses its original size.</summary>
 		public static readonly IReadOnlyDictionary<SdoPaperKeys, SdoPaper> Papers = new Dictionary<SdoPaperKeys, SdoPaper>
 			{
-				{ SdoPaperKeys.A1, new SdoPaper(SdoPaperKeys.A1, 594, 841) },
-				{ SdoPaperKeys.A2, new SdoPaper(SdoPaperKeys.A2, 420, 594) },
-				{ SdoPaperKeys.A3, new SdoPaper(SdoPaperKeys.A3, 297, 420) },
-				{ SdoPaperKeys.A4, new SdoPaper(SdoPaperKeys.A4, 210, 297) },
-				{ SdoPaperKeys.ISO_A1, new SdoPaper(SdoPaperKeys.ISO_A1, 594, 841) },
-				{ SdoPaperKeys.ISO_A2, new SdoPaper(SdoPaperKeys.ISO_A2, 420, 594) },
-				{ SdoPaperKeys.ISO_A3, new SdoPaper(SdoPaperKeys.ISO_A3, 297, 420) },
+				{ SdoPaperKeys.A1, new SdoPaper(594, 841) },
+				{ SdoPaperKeys.A2, new SdoPaper(420, 594) },
+				{ SdoPaperKeys.A3, new SdoPaper(297, 420) },
+				{ SdoPaperKeys.A4, new SdoPaper(210, 297) },
+				{ SdoPaperKeys.ISO_A1, new SdoPaper(594, 841) },
+				{ SdoPaperKeys.ISO_A2, new SdoPaper(420, 594) },
+				{ SdoPaperKeys.ISO_A3, new SdoPaper(297, 420) },
 			};
 	}
 }

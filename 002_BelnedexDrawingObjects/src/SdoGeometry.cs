@@ -253,7 +253,7 @@ namespace Belnedex.DrawingObjects
 		return lines;
 		}
 
-		public void Offset(double dx, double dy)
+		internal void Offset(double dx, double dy)
 		{
 		for (int i = 0; i < Count; i++)
 			{

@@ -24,18 +24,18 @@ namespace Belnedex.DrawingObjects.BaseCollections
 		}
 
 		/// <summary>The item with the key, or null.</summary>
-		public T ItemOfKey(int key)
+		internal T ItemOfKey(int key)
 		{
 		T item;
 		return _keyDic.TryGetValue(key, out item) ? item : null;
 		}
 
-		public bool ContainsKey(int key)
+		protected bool ContainsKey(int key)
 		{
 		return _keyDic.ContainsKey(key);
 		}
 
-		public int IndexOf(T item)
+		protected int IndexOf(T item)
 		{
 		return _items.IndexOf(item);
 		}

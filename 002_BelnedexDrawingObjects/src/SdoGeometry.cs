@@ -253,7 +253,7 @@ namespace Belnedex.DrawingObjects
 		return lines;
 		}
 
-		internal void Offset(double dx, double dy)
+		public void Offset(double dx, double dy)
 		{
 		for (int i = 0; i < Count; i++)
 			{

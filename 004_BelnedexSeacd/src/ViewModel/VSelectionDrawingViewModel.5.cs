@@ -3,11 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 
-<<<<<<< HEAD
-using Aspose.Cells;
-=======
-using C1.WPF;
->>>>>>> h-xlsstubs
 using Belnedex.CommonEntity;
 using Belnedex.DrawingObjects;
 

@@ -1197,7 +1197,7 @@ namespace Belnedex.Seacd.Command
                     // GetTempFileName created.
                     File.Copy(summaryReportBase.TemplateFilePath, tempPath, true);
 
-                    ExBook book = new ExBook();
+                    Belnedex.ExBook.EC.ExBook book = new Belnedex.ExBook.EC.ExBook();
                     book.Open(tempPath);
 
                     // ToList takes a snapshot of the sheet collection, so UpdateSheet adding or
@@ -1294,7 +1294,7 @@ namespace Belnedex.Seacd.Command
                 {
                     File.Copy(summaryReportBase.TemplateFilePath, tempPath, true);
 
-                    ExBook book = new ExBook();
+                    Belnedex.ExBook.EC.ExBook book = new Belnedex.ExBook.EC.ExBook();
                     book.Open(tempPath);
 
                     foreach (var sheet in book.Sheets.ToList())

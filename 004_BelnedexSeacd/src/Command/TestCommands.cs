@@ -303,7 +303,7 @@ namespace Belnedex.Seacd.Command
                 {
                     File.Copy(Path.Combine(ReportCommands.reportTemplateDirPath, MasterAppExcelTemplateFile), copyFile, true);
 
-                    ExBook book = new ExBook();
+                    Belnedex.ExBook.EC.ExBook book = new Belnedex.ExBook.EC.ExBook();
                     book.Open(copyFile);
                     ExportMasterData(book, isAll, isAllGroupName);
                     book.SaveAs(destFile);
@@ -341,7 +341,7 @@ namespace Belnedex.Seacd.Command
         /// マスターデータ情報作成
         /// </summary>
         /// <returns></returns>
-        private static void ExportMasterData(ExBook book, bool isAll, bool isAllGroupName)
+        private static void ExportMasterData(Belnedex.ExBook.EC.ExBook book, bool isAll, bool isAllGroupName)
         {
             List<MasterDataInfo> exportDataList = new List<MasterDataInfo>();
             // This is reset on every export, because the Create methods and SetSummayDataRecord

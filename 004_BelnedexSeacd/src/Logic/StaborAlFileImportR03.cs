@@ -71,7 +71,7 @@ namespace Belnedex.Seacd.Logic
 								files.Sort();
 								foreach (var file in files)
 								{
-									var roomLoads = CommonEntity.EntityBase.DeserializeJsonFile<List<RoomLoad>>(file);
+									var roomLoads = CommonEntity.EntityBase.DeserializeJsonFile<List<Stabro.AcLoad6.Model.Entity.RoomLoad>>(file);
 									importAlmDocument.RoomLoads.AddRange(roomLoads);
 								}
 							}

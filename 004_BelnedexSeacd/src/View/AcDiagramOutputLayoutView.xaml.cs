@@ -1,7 +1,7 @@
 using Belnedex.Seacd.Command;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
-using Belnedex.Seacd.Model.ModelConstants;
+using static Belnedex.Seacd.Model.ModelConstants;
 using Belnedex.Seacd.ViewModel;
 using System.ComponentModel;
 using System.Windows;

@@ -10,7 +10,7 @@ using Belnedex.Seacd.Logic.VDiagramDrawing;
 using Belnedex.Seacd.Logic.VThermalFlow.Calculation;
 using Belnedex.Seacd.Model;
 using Belnedex.Seacd.Model.CalculationDatas.Heats;
-using Belnedex.Seacd.Model.ModelConstants;
+using static Belnedex.Seacd.Model.ModelConstants;
 using Belnedex.Seacd.Model.ModelConstants.Heats;
 using Belnedex.Seacd.ModelConstants;
 using Belnedex.Seacd.View;

@@ -3,7 +3,7 @@ using Belnedex.DrawingObjects;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Logic.VDiagramDrawing;
 using Belnedex.Seacd.Model;
-using Belnedex.Seacd.Model.ModelConstants;
+using static Belnedex.Seacd.Model.ModelConstants;
 using Belnedex.Seacd.Model.Message;
 using Belnedex.Seacd.Windows;
 using System.Windows;

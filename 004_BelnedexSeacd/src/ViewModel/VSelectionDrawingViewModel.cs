@@ -8,7 +8,7 @@ using Belnedex.DrawingObjects;
 using Belnedex.Seacd.IF.Logic;
 using System.Collections;
 using System.Windows.Controls;
-using Belnedex.Seacd.Model.ModelConstants;
+using static Belnedex.Seacd.Model.ModelConstants;
 using Belnedex.Seacd.View;
 using Belnedex.Seacd.ViewModel.NameValueObjects;
 using Belnedex.Seacd.Model.ObjInfo;

@@ -3,7 +3,7 @@ using Belnedex.DrawingObjects;
 using Belnedex.Seacd.Command;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
-using Belnedex.Seacd.Model.ModelConstants;
+using static Belnedex.Seacd.Model.ModelConstants;
 using System;
 using System.Collections.Generic;
 using System.Linq;

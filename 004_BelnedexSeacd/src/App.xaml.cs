@@ -12,8 +12,6 @@ namespace Belnedex.Seacd
     using System.Windows.Resources;
     using System.Windows.Threading;
 
-    using Belnedex.Seacd.Data;
-    using Belnedex.Seacd.Information;
     using Belnedex.Seacd.Logic;
     using Belnedex.Seacd.Model;
     using Belnedex.Seacd.Properties;

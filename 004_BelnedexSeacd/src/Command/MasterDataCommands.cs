@@ -7,7 +7,7 @@ using Belnedex.EqDataModel;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
 using Belnedex.Seacd.ViewModel;
-using Belnedex.Seacd.ViewModel.UserEqTools;
+using static Belnedex.Seacd.ViewModel.UserEqTools;
 using Microsoft.Win32;
 using Color = System.Drawing.Color;
 using Point = System.Drawing.Point;

@@ -1,9 +1,6 @@
 using Belnedex.Seacd.Model;
 using ExcelCreator.XlsxCreator;
-using Belnedex.Seacd.BkObjects;
 using BelnedexFw.Plugin.Seacd;
-using AssemblyInfo = Belnedex.Seacd.AssemblyInfo;
-using Belnedex.Seacd.General;
 using Belnedex.Utilities;
 
 

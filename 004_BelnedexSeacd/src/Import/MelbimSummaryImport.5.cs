@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Belnedex.EqDataModel;
-using Belnedex.Seacd.EqData;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
 

@@ -9,8 +9,6 @@ using Belnedex.ExBook;
 using Belnedex.Seacd.Import;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
-using Belnedex.Seacd.Models;
-using Belnedex.Seacd.UI;
 using Belnedex.Seacd.ViewModel;
 using Belnedex.UpdateCheck.WPF;
 using Belnedex.Utilities;

@@ -6,7 +6,7 @@ using System.Drawing.Imaging;
 using System.Linq;
 using Belnedex.DrawingObjects;
 using Belnedex.EqDataModel;
-using Belnedex.EqDataModel.EqDataConstants;
+using static Belnedex.EqDataModel.EqDataConstants;
 using Belnedex.Seacd.Model;
 
 namespace Belnedex.Seacd.Logic {

@@ -1,7 +1,6 @@
 using Belnedex.AlmFileAccess;
 using Belnedex.Seacd.Command;
 using Belnedex.Seacd.Model;
-using Belnedex.Seacd.Window;
 using BelnedexFw.Common;
 using System;
 using System.IO;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using Belnedex.DoRecord;
 using Belnedex.Seacd.Model;
-using Belnedex.Seacd.ExtensionMethod;
 using Belnedex.Seacd.Command;
 using GrapeCity.Windows.SpreadGrid;
 using System.IO;

@@ -1,6 +1,5 @@
 using Belnedex.DrawingObjects;
 using Belnedex.Seacd.Model;
-using Belnedex.Seacd.Model.Calculation;
 using System.Collections.Generic;
 using System.Linq;
 

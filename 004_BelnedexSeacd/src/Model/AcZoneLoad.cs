@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Belnedex.Seacd.Logic;
-using Belnedex.Seacd.Outdoor;
 using Belnedex.Stabro.AcLoad6.Model;
 using Belnedex.Stabro.AcLoad6.Model.Entity;
 using AlmRoom = Belnedex.Stabro.AcLoad6.Model.Entity.Room;

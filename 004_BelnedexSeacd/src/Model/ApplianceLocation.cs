@@ -1,6 +1,5 @@
 using Belnedex.EqDataModel;
 using Belnedex.Seacd.Model;
-using Belnedex.Seacd.Model.Logic;
 
 namespace Belnedex.Seacd.Model
 {

@@ -5,7 +5,6 @@ using System.Net.NetworkInformation;
 using System.Runtime.CompilerServices;
 using System.Text;
 using Belnedex.Seacd.Logic;
-using DC.Support;
 using Belnedex.CommonEntity;
 using Belnedex.DrawingObjects;
 using Belnedex.DoRecord.Seacd;

@@ -1,7 +1,6 @@
 using Belnedex.CommonEntity;
 using Belnedex.DoRecord;
 using Belnedex.Seacd.Logic;
-using Belnedex.Seacd.Result;
 using System;
 using System.Collections.Concurrent;
 using System.Runtime.Serialization;

@@ -1,5 +1,4 @@
 using Belnedex.CommonEntity;
-using Belnedex.Seacd.Model.Properties;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -2,7 +2,6 @@ using System;
 using System.Runtime.Serialization;
 using Belnedex.CommonEntity;
 using Belnedex.DoRecord;
-using Belnedex.Seacd.Model.Logic;
 
 namespace Belnedex.Seacd.Model
 {

@@ -3,7 +3,6 @@ using Belnedex.CommonEntity;
 using Belnedex.DoRecord;
 using Belnedex.EqDataModel;
 using Belnedex.Seacd.Logic;
-using Belnedex.Seacd.Logic.Helper;
 using Belnedex.Seacd.Model;
 using System;
 using System.Collections.Concurrent;

@@ -18,11 +18,8 @@ using Belnedex.Utilities;
 using Belnedex.UpdateCheck;
 
 using Belnedex.Seacd;
-using Belnedex.Seacd.Extensions;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
-using Belnedex.Seacd.Office.Excel;
-using Belnedex.Seacd.Print;
 using Belnedex.Seacd.Properties;
 using static Belnedex.Seacd.Model.ModelConstants;
 

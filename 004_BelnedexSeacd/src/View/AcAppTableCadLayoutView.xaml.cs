@@ -6,7 +6,6 @@ using System.Windows.Input;
 using Belnedex.Seacd.Command;
 using Belnedex.Seacd.Model;
 
-using Belnedex.Seacd.Model.WallItemKinds;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.ViewModel;
 

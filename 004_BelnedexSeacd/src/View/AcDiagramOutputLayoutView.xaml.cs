@@ -3,7 +3,7 @@ using GrapeCity.Windows.SpreadGrid.Input;
 using Belnedex.Seacd.Command;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
-using Belnedex.Seacd.Model.ModelConstants;
+using static Belnedex.Seacd.Model.ModelConstants;
 using Belnedex.Seacd.ViewModel;
 using System.ComponentModel;
 using System.Windows;

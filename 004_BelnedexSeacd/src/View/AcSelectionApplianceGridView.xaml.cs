@@ -2,7 +2,6 @@ using Belnedex.EqDataModel;
 using Belnedex.Seacd.Command;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.ViewModel;
-using Belnedex.Seacd.ViewModel.MasterData;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -2,7 +2,7 @@ using Belnedex.DoRecord;
 using Belnedex.DrawingObjects;
 using Belnedex.Seacd.Command;
 using Belnedex.Seacd.Logic;
-using Belnedex.Seacd.Logic.AcDiagramDrawing;
+using static Belnedex.Seacd.Logic.AcDiagramDrawing;
 using Belnedex.Seacd.Model;
 using Belnedex.Seacd.ViewModel;
 using System;

@@ -2,9 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using GrapeCity.Windows.SpreadGrid;
 using Belnedex.Seacd.Logic;
-using Belnedex.Seacd.Message;
 using Belnedex.Seacd.Model;
-using Belnedex.Seacd.Attribute;
 using Belnedex.Seacd.Command;
 using Belnedex.Seacd.ViewModel;
 

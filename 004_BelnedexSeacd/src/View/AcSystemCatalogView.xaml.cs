@@ -5,8 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Belnedex.Seacd.ViewModel;
-using Belnedex.Seacd.ViewModel.Converter;
-using Belnedex.Seacd.ViewModel.Selector;
 
 namespace Belnedex.Seacd.View
 {

@@ -1,8 +1,6 @@
 using Belnedex.CommonEntity;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
-using Belnedex.Seacd.Model.Function;
-using Belnedex.Seacd.Model.Result;
 using Belnedex.Seacd.ViewModel;
 using Belnedex.Utilities;
 using System;

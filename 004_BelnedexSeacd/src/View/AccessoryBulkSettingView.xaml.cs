@@ -4,11 +4,9 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using GrapeCity.Windows.SpreadGrid;
-using Belnedex.Seacd.Information;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
 using Belnedex.Seacd.ViewModel;
-using Belnedex.Seacd.Data.CLS2RS;
 using Belnedex.CommonEntity;
 
 namespace Belnedex.Seacd.View

@@ -8,7 +8,7 @@ using System.Windows;
 using System.Text.RegularExpressions;
 using System.Windows.Interop;
 using Belnedex.Seacd.Logic;
-using Belnedex.Seacd.Model.ModelConstants;
+using static Belnedex.Seacd.Model.ModelConstants;
 
 namespace Belnedex.Seacd.View
 {

@@ -6,10 +6,8 @@ using System.Windows.Media;
 using GrapeCity.Windows.SpreadGrid;
 using Belnedex.CommonEntity;
 using Belnedex.Seacd.Command;
-using Belnedex.Seacd.Controls;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
-using Belnedex.Seacd.Model.Collection;
 using Belnedex.Seacd.ViewModel;
 using XlsExport.V2;
 

@@ -10,7 +10,7 @@ using System.Windows.Shapes;
 using Belnedex.DrawingObjects;
 using Belnedex.Seacd.Command;
 using Belnedex.Seacd.Logic;
-using Belnedex.Seacd.Logic.VDiagramDrawing;
+using static Belnedex.Seacd.Logic.VDiagramDrawing;
 using Belnedex.Seacd.Model;
 using Belnedex.Seacd.ViewModel;
 using Point = System.Windows.Point;

@@ -10,7 +10,7 @@ using Belnedex.CommonEntity;
 using Belnedex.EqDataModel;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
-using Belnedex.Seacd.Model.VSystem;
+using static Belnedex.Seacd.Model.VSystem;
 using Belnedex.Seacd.ViewModel;
 
 namespace Belnedex.Seacd.View

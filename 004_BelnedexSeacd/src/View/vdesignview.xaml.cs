@@ -18,7 +18,6 @@ using Belnedex.Seacd.Logic;
 using System.Collections.ObjectModel;
 using static Belnedex.Seacd.Model.VSystem;
 using Belnedex.CommonEntity;
-using Belnedex.Seacd.Model.VDesign.VExposition;
 
 namespace Belnedex.Seacd.View
 {

@@ -12,7 +12,6 @@ using Belnedex.Seacd.Command;
 using System.Collections.ObjectModel;
 using Belnedex.DoRecord;
 using System.Windows;
-using Belnedex.Seacd.Logic.Environment;
 using Belnedex.Utilities.WPF.Windows;
 
 namespace Belnedex.Seacd.ViewModel

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Belnedex.CommonEntity.System;
 using Belnedex.Seacd.Command;
-using Belnedex.Seacd.Int.Interface;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using Belnedex.CommonEntity;
 using Belnedex.CommonEntity.System;
 using Belnedex.Seacd.Command;
-using Belnedex.Seacd.Int.Interface;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
 using Belnedex.Seacd.ViewModel;

@@ -1,7 +1,6 @@
 using Belnedex.Seacd.Command;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
-using Belnedex.Seacd.Model.Entities;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,7 @@
 using Belnedex.Seacd.Command;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
-using Belnedex.Seacd.Model.ModelConstants;
+using static Belnedex.Seacd.Model.ModelConstants;
 using Belnedex.Stabro.AcLoad7.Model;
 using System;
 using System.Collections.Generic;

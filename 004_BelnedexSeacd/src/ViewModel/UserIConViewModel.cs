@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Input;
 
 using Belnedex.Seacd.Model;
-using Belnedex.Seacd.Model.Base;
 using BelnedexFw.Common;
 
 namespace Belnedex.Seacd.ViewModel

@@ -10,8 +10,6 @@ using Belnedex.DoRecord;
 using Belnedex.DrawingObjects;
 using Belnedex.Seacd.Command;
 using Belnedex.Seacd.Logic;
-using Belnedex.Seacd.Logic.Excel;
-using Belnedex.Seacd.Logic.PdfDocument;
 using Belnedex.Seacd.Model;
 using static Belnedex.Seacd.Logic.VAirflowDrawing;
 using Size = System.Drawing.Size;

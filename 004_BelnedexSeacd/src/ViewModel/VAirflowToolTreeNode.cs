@@ -1,6 +1,6 @@
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
-using Belnedex.Seacd.Model.Garari;
+using static Belnedex.Seacd.Model.Garari;
 using System;
 using System.ComponentModel;
 using System.Drawing;

@@ -9,7 +9,7 @@ using Belnedex.CommonEntity;
 using Belnedex.DrawingObjects;
 
 using Belnedex.Seacd.Logic;
-using Belnedex.Seacd.Logic.VDiagramDrawing;
+using static Belnedex.Seacd.Logic.VDiagramDrawing;
 using Belnedex.Seacd.Model;
 
 using Belnedex.DoRecord;

@@ -3,13 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Belnedex.DrawingObjects;
 using Belnedex.Seacd.Logic;
-using Belnedex.Seacd.Logic.CadCM;
-using Belnedex.Seacd.Logic.CadCM.DataRepository;
 using Belnedex.Seacd.Model;
-using Belnedex.Seacd.Model.Drawings;
-using Belnedex.Seacd.Model.Properties;
-using Belnedex.Seacd.Services;
-using Belnedex.Seacd.Utils;
 
 namespace Belnedex.Seacd.ViewModel
 {

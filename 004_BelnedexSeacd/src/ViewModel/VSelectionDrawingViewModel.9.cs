@@ -1,11 +1,9 @@
 using Belnedex.DoRecord;
 using Belnedex.DrawingObjects;
 using Belnedex.Seacd.Logic;
-using Belnedex.Seacd.Logic.VDiagramDrawing;
+using static Belnedex.Seacd.Logic.VDiagramDrawing;
 using Belnedex.Seacd.Model;
-using Belnedex.Seacd.Model.ModelConstants;
-using Belnedex.Seacd.Model.Message;
-using Belnedex.Seacd.Windows;
+using static Belnedex.Seacd.Model.ModelConstants;
 using System.Windows;
 
 namespace Belnedex.Seacd.ViewModel

@@ -5,17 +5,12 @@ using System.Windows;
 using Belnedex.Seacd.Model;
 using Belnedex.Seacd.Logic;
 using Belnedex.DrawingObjects;
-using Belnedex.Seacd.IF.Logic;
 using System.Collections;
 using System.Windows.Controls;
-using Belnedex.Seacd.Model.ModelConstants;
+using static Belnedex.Seacd.Model.ModelConstants;
 using Belnedex.Seacd.View;
-using Belnedex.Seacd.ViewModel.NameValueObjects;
-using Belnedex.Seacd.Model.ObjInfo;
-using Belnedex.Seacd.Model.NameValueObjects;
 using Belnedex.Utilities;
 using static Belnedex.Seacd.Logic.VDiagramDrawing;
-using Belnedex.Seacd.ViewParts;
 using System.Windows.Threading;
 using C1.WPF.Excel;
 

@@ -5,7 +5,7 @@ using Belnedex.EqDataModel;
 using Belnedex.Seacd.Command;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
-using Belnedex.Seacd.Model.ModelConstants;
+using static Belnedex.Seacd.Model.ModelConstants;
 using BelnedexFw.Common;
 using System;
 using System.Collections.Generic;

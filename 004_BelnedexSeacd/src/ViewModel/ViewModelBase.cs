@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 
-using Belnedex.Seacd.CommonEntity;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
 

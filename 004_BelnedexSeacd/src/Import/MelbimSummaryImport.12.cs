@@ -1,5 +1,4 @@
 using Belnedex.Seacd.Model;
-using ExcelCreator.XlsxCreator;
 using BelnedexFw.Plugin.Seacd;
 using Belnedex.Utilities;
 

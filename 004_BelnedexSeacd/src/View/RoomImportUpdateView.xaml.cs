@@ -9,7 +9,6 @@ using Belnedex.Seacd.Command;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
 using Belnedex.Seacd.ViewModel;
-using XlsExport.V2;
 
 namespace Belnedex.Seacd.View
 {

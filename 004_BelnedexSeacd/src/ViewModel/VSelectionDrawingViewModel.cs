@@ -12,7 +12,6 @@ using Belnedex.Seacd.View;
 using Belnedex.Utilities;
 using static Belnedex.Seacd.Logic.VDiagramDrawing;
 using System.Windows.Threading;
-using C1.WPF.Excel;
 
 namespace Belnedex.Seacd.ViewModel
 {

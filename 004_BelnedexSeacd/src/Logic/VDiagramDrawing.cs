@@ -820,15 +820,15 @@ namespace Belnedex.Seacd.Logic
             SdoPoint startPoint, SdoSize size,  Guid uid)
         {
             // エラーが存在するなら
-            if (project.ErrorInfoContainer.VErrorItems.Any(item => item.Uid == uid))
+            if (project.ErrorInfoContainer.GetVSelectionErrorInfos().Any(item => item.Uid == uid))
             {
                 // Only the highest error level among this uid's errors decides the icon.
-                var items = project.ErrorInfoContainer.VErrorItems.Where(item => item.Uid == uid);
-                ErrorInfo.Levels level = project.ErrorInfoContainer.GetMaxErrorLevel(items);
+                var items = project.ErrorInfoContainer.GetVSelectionErrorInfos().Where(item => item.Uid == uid);
+                ErrorInfo.Levels level = ErrorInfoContainer.GetMaxErrorLevel(items);
 
                 // The Tag holds the first error at that level, so picking the icon opens that
                 // error.
-                ErrorInfo errorInfo = project.ErrorInfoContainer.VErrorItems.FirstOrDefault(item => item.Uid == uid && item.Level == level);
+                ErrorInfo errorInfo = project.ErrorInfoContainer.GetVSelectionErrorInfos().FirstOrDefault(item => item.Uid == uid && item.Level == level);
                 Bitmap image = ErrorInfo.GetDrawingBitmap(level);
                 SdoImageShape imageShape = page.Shapes.AddImage(startPoint, size, image, -1);
                 imageShape.Tag = errorInfo;

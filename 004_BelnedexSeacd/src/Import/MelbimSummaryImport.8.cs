@@ -1,5 +1,4 @@
 using GrapeCity.Windows.SpreadGrid;
-using Belnedex.Cad;
 using Belnedex.CommonEntity;
 using Belnedex.DoRecord;
 using Belnedex.DrawingObjects;
@@ -9,7 +8,6 @@ using Belnedex.Seacd.Import;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
 using Belnedex.Seacd.ViewModel;
-using Belnedex.UpdateCheck.WPF;
 using Belnedex.Utilities;
 using Seacd;
 using System;

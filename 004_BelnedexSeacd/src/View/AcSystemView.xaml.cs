@@ -2,7 +2,6 @@ using Belnedex.CommonEntity;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
 using Belnedex.Seacd.ViewModel;
-using Belnedex.Utilities;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

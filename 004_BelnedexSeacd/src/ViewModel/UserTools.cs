@@ -72,20 +72,20 @@ namespace Belnedex.Seacd.ViewModel
         /// </summary>
         /// <param name="powerSupplyFrequency"></param>
         /// <returns></returns>
-        public static string ConvertPowerSupplyFrequencys(ModelConstants.AppliancePowerSupplyFrequencys powerSupplyFrequency)
+        public static string ConvertPowerSupplyFrequencys(Belnedex.EqDataModel.EqDataConstants.AppliancePowerSupplyFrequencys powerSupplyFrequency)
         {
             // Any value outside the three known frequencies, including None, maps to the display
             // name of None.
             switch (powerSupplyFrequency)
             {
-                case ModelConstants.AppliancePowerSupplyFrequencys.Value50Hz:
-                    return ModelConstants.AppliancePowerSupplyFrequencys.Value50Hz.DisplayName();
-                case ModelConstants.AppliancePowerSupplyFrequencys.Value60Hz:
-                    return ModelConstants.AppliancePowerSupplyFrequencys.Value60Hz.DisplayName();
-                case ModelConstants.AppliancePowerSupplyFrequencys.Value50_60Hz:
-                    return ModelConstants.AppliancePowerSupplyFrequencys.Value50_60Hz.DisplayName();
+                case Belnedex.EqDataModel.EqDataConstants.AppliancePowerSupplyFrequencys.Value50Hz:
+                    return Belnedex.EqDataModel.EqDataConstants.AppliancePowerSupplyFrequencys.Value50Hz.DisplayName();
+                case Belnedex.EqDataModel.EqDataConstants.AppliancePowerSupplyFrequencys.Value60Hz:
+                    return Belnedex.EqDataModel.EqDataConstants.AppliancePowerSupplyFrequencys.Value60Hz.DisplayName();
+                case Belnedex.EqDataModel.EqDataConstants.AppliancePowerSupplyFrequencys.Value50_60Hz:
+                    return Belnedex.EqDataModel.EqDataConstants.AppliancePowerSupplyFrequencys.Value50_60Hz.DisplayName();
                 default:
-                    return ModelConstants.AppliancePowerSupplyFrequencys.None.DisplayName();
+                    return Belnedex.EqDataModel.EqDataConstants.AppliancePowerSupplyFrequencys.None.DisplayName();
             }
         }
 

@@ -5,7 +5,6 @@ using Belnedex.Seacd.Logic;
 using static Belnedex.Seacd.Logic.VDiagramDrawing;
 using Belnedex.Seacd.Model;
 using static Belnedex.Seacd.Model.ModelConstants;
-using Belnedex.Seacd.Model.ModelConstants.Heats;
 using Belnedex.Seacd.View;
 using Belnedex.WindowBases;
 using Belnedex.WindowBases.Commands;

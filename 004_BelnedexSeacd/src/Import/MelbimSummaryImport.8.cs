@@ -12,8 +12,6 @@ using Belnedex.Seacd.Models;
 using Belnedex.Seacd.UI;
 using Belnedex.Seacd.ViewModel;
 using Belnedex.Utilities;
-using Microsoft.WindowsAPICodePack.Dialogs;
-using Microsoft.WindowsAPICodePack.Shell;
 using Seacd;
 using System;
 using System.Collections.Generic;

@@ -7,7 +7,6 @@ using Belnedex.Seacd.Model;
 using System.IO;
 using System.ComponentModel;
 using Belnedex.Seacd.Command;
-using Belnedex.CommonEntity.Shared;
 using System.Windows.Threading;
 using System.Windows;
 

@@ -7,7 +7,6 @@ using System.Text;
 using Belnedex.Seacd.Logic;
 using Belnedex.CommonEntity;
 using Belnedex.DrawingObjects;
-using Belnedex.DoRecord.Seacd;
 using Belnedex.EqDataModel;
 
 namespace Belnedex.Seacd.Model

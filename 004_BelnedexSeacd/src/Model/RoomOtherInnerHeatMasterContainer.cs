@@ -1,7 +1,6 @@
 using C1.WPF.Excel;
 using Belnedex.CommonEntity;
 using Belnedex.DoRecord.Seacd.Logic;
-using Belnedex.EqDataModel.Logic;
 using Belnedex.Seacd.Logic;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using Belnedex.DoRecord;
-using Belnedex.Linking;
 using Belnedex.Seacd.Command;
 using Belnedex.Seacd.Logic;
 using static Belnedex.Seacd.Logic.VDiagramDrawing;

@@ -5,6 +5,7 @@ using System.Windows.Input;
 
 using Belnedex.Seacd.Model;
 using BelnedexFw.Common;
+using Belnedex.EqDataModel;
 
 namespace Belnedex.Seacd.ViewModel
 {

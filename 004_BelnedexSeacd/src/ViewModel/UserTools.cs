@@ -4,6 +4,7 @@ using System.Text;
 using System.Runtime.Serialization.Json;
 using Belnedex.Seacd.Model;
 using System.IO;
+using Belnedex.EqDataModel;
 
 namespace Belnedex.Seacd.ViewModel
 {

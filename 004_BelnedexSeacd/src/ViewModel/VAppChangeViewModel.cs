@@ -5,6 +5,7 @@ using System.Windows.Input;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
 using static Belnedex.Seacd.Model.ModelConstants;
+using ApplianceSpec = Belnedex.EqDataModel.ApplianceSpec;
 
 namespace Belnedex.Seacd.ViewModel
 {

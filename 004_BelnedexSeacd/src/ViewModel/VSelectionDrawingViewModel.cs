@@ -12,6 +12,7 @@ using Belnedex.Seacd.View;
 using Belnedex.Utilities;
 using static Belnedex.Seacd.Logic.VDiagramDrawing;
 using System.Windows.Threading;
+using Belnedex.EqDataModel;
 
 namespace Belnedex.Seacd.ViewModel
 {

@@ -93,21 +93,10 @@ namespace Belnedex.Seacd.Logic
                 case ModelConstants.WorkViewKeys.空調選定:
                     return new AcSelectionView { DataContext = new AcSelectionViewModel() };
                 case ModelConstants.WorkViewKeys.CAD出力プレビュー:
-                    return CreateCadOutputPreView();
+                    return new CadOutputPreView();
                 default:
                     return null;
             }
-        }
-
-        /// <summary>
-        /// CAD出力プレビュー（機器表CADのレイアウトをタブで並べる）を作ります。
-        /// </summary>
-        private static UserControl CreateCadOutputPreView()
-        {
-            var tabs = new TabControl();
-            tabs.Items.Add(new TabItem { Header = "空調機器表", Content = new AcAppTableCadLayoutView { DataContext = new AcAppTableCadLayoutViewModel() } });
-            tabs.Items.Add(new TabItem { Header = "換気機器表", Content = new VAppTableCadLayoutView { DataContext = new VAppTableCadLayoutViewModel() } });
-            return new UserControl { Content = tabs };
         }
 
         /// <summary>

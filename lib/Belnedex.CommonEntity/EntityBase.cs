@@ -18,6 +18,9 @@ namespace Belnedex.CommonEntity
         /// <summary>ファイル (zip 書庫) 内のデータ本体の名前</summary>
         public const string DataEntryName = "Data.json";
 
+        /// <summary>画面などが付ける任意の情報 (保存しない)</summary>
+        public object Tag { get; set; }
+
         /// <summary>
         /// DataContract で複製する (同じ型の新しいインスタンス)。
         /// </summary>
@@ -31,7 +34,7 @@ namespace Belnedex.CommonEntity
         /// </summary>
         public virtual void SaveFile(string filePath)
         {
-            string json = SerializeJson(this, null);
+            string json = this.SerializeJson();
             string tempPath = filePath + ".tmp";
             using (var fileStream = new FileStream(tempPath, FileMode.Create, FileAccess.Write))
             using (var archive = new ZipArchive(fileStream, ZipArchiveMode.Create))
@@ -79,6 +82,12 @@ namespace Belnedex.CommonEntity
             Directory.CreateDirectory(zipArchiveDirPath);
             ZipFile.ExtractToDirectory(filePath, zipArchiveDirPath);
             return DeserializeJsonFile<T>(Path.Combine(zipArchiveDirPath, DataEntryName));
+        }
+
+        /// <summary>このエンティティを JSON 文字列にする</summary>
+        public string SerializeJson()
+        {
+            return SerializeJson(this, null);
         }
 
         /// <summary>JSON 文字列にする</summary>

@@ -4,7 +4,8 @@ using System.Runtime.Serialization;
 namespace Belnedex
 {
     /// <summary>
-    /// エンティティの複製 (x.DeepClone() の形: 名前空間 Belnedex にあるので Belnedex.* のどのファイルからも見える)。
+    /// エンティティの複製と JSON 化 (x.DeepClone()、x.SerializeJson()、text.DeserializeJsonString&lt;T&gt;() の形:
+    /// 名前空間 Belnedex にあるので Belnedex.* のどのファイルからも見える)。
     /// </summary>
     public static class EntityExtensions
     {
@@ -24,6 +25,18 @@ namespace Belnedex
                 stream.Position = 0;
                 return (T)serializer.ReadObject(stream);
             }
+        }
+
+        /// <summary>JSON 文字列にする</summary>
+        public static string SerializeJson(this object obj)
+        {
+            return Belnedex.CommonEntity.EntityBase.SerializeJson(obj, null);
+        }
+
+        /// <summary>JSON 文字列から作る</summary>
+        public static T DeserializeJsonString<T>(this string json)
+        {
+            return Belnedex.CommonEntity.EntityBase.DeserializeJsonString<T>(json, null);
         }
     }
 }

@@ -40,6 +40,14 @@ namespace Belnedex.DoRecord
             this.undoAction = undoAction;
         }
 
+        /// <param name="newValue">新しい値</param>
+        /// <param name="oldValue">現在(変更前)の値</param>
+        /// <param name="setAction">値を設定する処理 (実行・Redo 時は newValue、Undo 時は oldValue で呼ばれる)</param>
+        public DoRecordValue(T newValue, T oldValue, Action<T> setAction)
+            : this(newValue, oldValue, setAction, setAction)
+        {
+        }
+
         public T NewValue { get; private set; }
 
         public T OldValue { get; private set; }

@@ -9,7 +9,6 @@ using System.IO;
 using System.ComponentModel;
 using Belnedex.Seacd.Command;
 using BelnedexFw.Plugin;
-using Belnedex.CommonEntity.Shared;
 using System.Windows.Threading;
 using System.Windows;
 

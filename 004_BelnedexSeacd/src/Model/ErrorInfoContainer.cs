@@ -8,7 +8,6 @@ using Belnedex.Seacd.Logic;
 using DC.Support;
 using Belnedex.CommonEntity;
 using Belnedex.DrawingObjects;
-using Belnedex.DoRecord.Seacd;
 using Belnedex.EqDataModel;
 
 namespace Belnedex.Seacd.Model

@@ -1,5 +1,4 @@
 using Belnedex.CommonEntity;
-using Belnedex.DoRecord.Seacd.Logic;
 using System;
 using System.Linq;
 using System.Runtime.Serialization;

@@ -1,6 +1,5 @@
 using System.Runtime.Serialization;
 using Belnedex.CommonEntity;
-using Belnedex.DoRecord.Seacd.Logic;
 using System;
 using System.Linq;
 using Belnedex.Seacd.Logic;

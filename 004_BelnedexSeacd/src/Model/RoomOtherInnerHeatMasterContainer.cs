@@ -1,6 +1,5 @@
 using C1.WPF.Excel;
 using Belnedex.CommonEntity;
-using Belnedex.DoRecord.Seacd.Logic;
 using Belnedex.EqDataModel.Logic;
 using Belnedex.Seacd.Logic;
 using Belnedex.Stabro.AcLoad7.Logic;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Belnedex.CommonEntity.System;
 using Belnedex.Seacd.Command;
 using Belnedex.Seacd.Int.Interface;
 using Belnedex.Seacd.Logic;

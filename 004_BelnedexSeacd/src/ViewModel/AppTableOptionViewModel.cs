@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Belnedex.CommonEntity;
-using Belnedex.CommonEntity.System;
 using Belnedex.Seacd.Command;
 using Belnedex.Seacd.Int.Interface;
 using Belnedex.Seacd.Logic;

@@ -8,7 +8,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using Belnedex.CommonEntity.GC;
 using Belnedex.Seacd.Command;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;

@@ -1,0 +1,99 @@
+using System;
+using System.IO;
+using System.Linq;
+using Belnedex.DoRecord;
+using Belnedex.EqDataModel;
+using C1.WPF.Excel;
+using Xunit;
+
+namespace Seacd.Tests.EqDataModel
+{
+    /// <summary>
+    /// A workbook sheet loaded into 003's entities through ExcelDBTools (ApplianceSpecItemCollection.LoadData),
+    /// and the catalogue values those entities then record for undo.
+    /// </summary>
+    public class SpecItemSheetTests
+    {
+        private static readonly Guid CoolingUid = new Guid("11111111-1111-1111-1111-111111111111");
+        private static readonly Guid PhaseUid = new Guid("22222222-2222-2222-2222-222222222222");
+
+        private static ApplianceSpecItemCollection LoadSheet()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".xlsx");
+            try
+            {
+                using (var book = new C1XLBook())
+                {
+                    var sheet = book.Sheets.Add("Items");
+                    object[][] rows =
+                    {
+                        new object[] { "key", "uid", "name", "group_name", "unit_name", "value_type", "input_texts", "text_delimiter", "is_read_only" },
+                        new object[] { "空調_冷房能力", CoolingUid.ToString(), "冷房能力", "空調", "kW", "decimal", null, null, false },
+                        new object[] { null, null, null, null, null, null, null, null, null },
+                        new object[] { 10002.0, PhaseUid.ToString(), "電源相数", "基本情報", null, "list", "単相;三相", ";", "TRUE" },
+                    };
+                    for (int r = 0; r < rows.Length; r++)
+                    {
+                        for (int c = 0; c < rows[r].Length; c++)
+                        {
+                            sheet[r, c].Value = rows[r][c];
+                        }
+                    }
+                    book.Save(path, FileFormat.OpenXml);
+                }
+                using (var stream = File.OpenRead(path))
+                {
+                    return ApplianceSpecItemCollection.LoadData(stream);
+                }
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void SheetRowsBecomeSpecItems()
+        {
+            var items = LoadSheet();
+
+            Assert.Equal(2, items.Count);
+            var cooling = items[ApplianceSpecItemKeys.空調_冷房能力];
+            Assert.Equal((CoolingUid, "冷房能力", "kW", false), (cooling.Uid, cooling.Name, cooling.UnitName, cooling.IsReadOnly));
+            Assert.Null(cooling.InputTextList);
+            Assert.Equal("|", cooling.TextDelimiter);
+
+            var phase = items.TryItem(PhaseUid);
+            Assert.Equal(ApplianceSpecItemKeys.基本情報_電源相数, phase.Key);
+            Assert.True(phase.IsReadOnly);
+            Assert.Equal(new[] { "単相", "三相" }, phase.InputTextList.ToArray());
+        }
+
+        [Fact]
+        public void SpecValueAddedAndRemovedIsUndoneAndRedone()
+        {
+            ApplianceSpecItemCollection.Current = LoadSheet();
+            var server = new DoRecordServer();
+            var spec = new ApplianceSpec();
+
+            var add = server.BeginRecord("add");
+            spec.SetValue(ApplianceSpecItemKeys.空調_冷房能力, "5.6");
+            server.EndRecord(add);
+            var remove = server.BeginRecord("replace, then remove");
+            spec.SetValue(ApplianceSpecItemKeys.空調_冷房能力, "7.1");
+            spec.SetValue(ApplianceSpecItemKeys.空調_冷房能力, null);
+            server.EndRecord(remove);
+            Assert.Null(spec.GetDecimalNValue(ApplianceSpecItemKeys.空調_冷房能力));
+
+            server.UndoExecute();
+            Assert.Equal(5.6m, spec.GetDecimalNValue(ApplianceSpecItemKeys.空調_冷房能力));
+            server.UndoExecute();
+            Assert.Null(spec.GetStringValue(ApplianceSpecItemKeys.空調_冷房能力));
+            server.RedoExecute();
+            server.RedoExecute();
+            Assert.Null(spec.GetStringValue(ApplianceSpecItemKeys.空調_冷房能力));
+            server.UndoExecute();
+            Assert.Equal("5.6", spec.GetStringValue(ApplianceSpecItemKeys.空調_冷房能力));
+        }
+    }
+}

@@ -17,26 +17,30 @@ namespace Seacd.Tests.EqDataModel
         private static readonly Guid CoolingUid = new Guid("11111111-1111-1111-1111-111111111111");
         private static readonly Guid PhaseUid = new Guid("22222222-2222-2222-2222-222222222222");
 
-        private static ApplianceSpecItemCollection LoadSheet()
+        private static readonly object[][] Rows =
+        {
+            new object[] { "key", "uid", "name", "group_name", "unit_name", "value_type", "input_texts", "text_delimiter", "is_read_only" },
+            new object[] { "空調_冷房能力", CoolingUid.ToString(), "冷房能力", "空調", "kW", "decimal", null, null, false },
+            new object[] { null, null, null, null, null, null, null, null, null },
+            new object[] { 10002.0, PhaseUid.ToString(), "電源相数", "基本情報", null, "list", "単相;三相", ";", "TRUE" },
+        };
+
+        private static ApplianceSpecItemCollection LoadSheet(string sheetName = "Items", int skipColumn = -1)
         {
             string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".xlsx");
             try
             {
                 using (var book = new C1XLBook())
                 {
-                    var sheet = book.Sheets.Add("Items");
-                    object[][] rows =
+                    var sheet = book.Sheets.Add(sheetName);
+                    for (int r = 0; r < Rows.Length; r++)
                     {
-                        new object[] { "key", "uid", "name", "group_name", "unit_name", "value_type", "input_texts", "text_delimiter", "is_read_only" },
-                        new object[] { "空調_冷房能力", CoolingUid.ToString(), "冷房能力", "空調", "kW", "decimal", null, null, false },
-                        new object[] { null, null, null, null, null, null, null, null, null },
-                        new object[] { 10002.0, PhaseUid.ToString(), "電源相数", "基本情報", null, "list", "単相;三相", ";", "TRUE" },
-                    };
-                    for (int r = 0; r < rows.Length; r++)
-                    {
-                        for (int c = 0; c < rows[r].Length; c++)
+                        for (int c = 0, column = 0; c < Rows[r].Length; c++)
                         {
-                            sheet[r, c].Value = rows[r][c];
+                            if (c != skipColumn)
+                            {
+                                sheet[r, column++].Value = Rows[r][c];
+                            }
                         }
                     }
                     book.Save(path, FileFormat.OpenXml);
@@ -67,6 +71,13 @@ namespace Seacd.Tests.EqDataModel
             Assert.Equal(ApplianceSpecItemKeys.基本情報_電源相数, phase.Key);
             Assert.True(phase.IsReadOnly);
             Assert.Equal(new[] { "単相", "三相" }, phase.InputTextList.ToArray());
+        }
+
+        [Fact]
+        public void SheetWithoutTheSheetOrARequiredColumnFailsToLoad()
+        {
+            Assert.Throws<InvalidDataException>(() => LoadSheet("Other"));
+            Assert.Throws<ArgumentException>(() => LoadSheet(skipColumn: 1));
         }
 
         [Fact]

@@ -4,9 +4,8 @@ using System.Runtime.Serialization;
 namespace Belnedex.CommonEntity
 {
     /// <summary>
-    /// ファイルに保存するデータの根: ファイル情報・建物情報・階・室。
-    /// 階・室と、ガラス・壁材料・天窓・壁・壁構造の各一覧は、要素・一覧・コンテナの三つの型で与える
-    /// (ガラスから壁構造までは、このプログラムでは型を与えるだけで使わない)。
+    /// ファイルに保存するデータの根: ファイル情報・建物情報・階・室と、ガラス・壁材料・天窓・壁・壁構造の各一覧。
+    /// 各一覧は要素・一覧・コンテナの三つの型で与える。
     /// </summary>
     [DataContract]
     public abstract class RootEntity<
@@ -57,5 +56,25 @@ namespace Belnedex.CommonEntity
         /// <summary>室</summary>
         [DataMember]
         public TRoomContainer RoomContainer { get; set; }
+
+        /// <summary>ガラス</summary>
+        [DataMember]
+        public TGlassContainer GlassContainer { get; set; }
+
+        /// <summary>壁材料</summary>
+        [DataMember]
+        public TWallMaterialContainer WallMaterialContainer { get; set; }
+
+        /// <summary>天窓</summary>
+        [DataMember]
+        public TGlassRoofContainer GlassRoofContainer { get; set; }
+
+        /// <summary>壁</summary>
+        [DataMember]
+        public TWallContainer WallContainer { get; set; }
+
+        /// <summary>壁構造</summary>
+        [DataMember]
+        public TWallStructureContainer WallStructureContainer { get; set; }
     }
 }

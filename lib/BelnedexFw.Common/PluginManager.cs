@@ -34,7 +34,16 @@ namespace BelnedexFw.Common
 
             foreach (string file in Directory.GetFiles(directoryPath, searchPattern ?? "*.dll").OrderBy(f => f, StringComparer.OrdinalIgnoreCase))
             {
-                Assembly assembly = Assembly.LoadFrom(file);
+                Assembly assembly;
+                try
+                {
+                    assembly = Assembly.LoadFrom(file);
+                }
+                catch (BadImageFormatException)
+                {
+                    // A native library beside the plug-ins is no plug-in.
+                    continue;
+                }
                 foreach (Type type in assembly.GetExportedTypes())
                 {
                     if (type.IsClass && !type.IsAbstract && type.Name.EndsWith("Plugin", StringComparison.Ordinal)

@@ -34,6 +34,8 @@ namespace Seacd.Tests.Framework
         public void StartUp_FindsThePluginInTheFolderAndCallsItsStartupHooks()
         {
             var calls = EmitPlugin(pluginDir);
+            // A native library beside the plug-ins is passed over.
+            File.WriteAllBytes(Path.Combine(pluginDir, "native.dll"), new byte[] { 0x4d, 0x5a, 0, 0 });
             var manager = new PluginManager();
 
             manager.LoadPluginAssemblyInDirectory(pluginDir, null);

@@ -289,6 +289,34 @@ namespace Belnedex.Seacd.Model
         }
 
         /// <summary>
+        /// アプリケーションの設定情報から指定の名前の値を取得する（存在しなければnull）
+        /// </summary>
+        public string GetValue(string name)
+        {
+            return GetValue(name, (string)null);
+        }
+
+        /// <summary>
+        /// アプリケーションの設定情報から指定の名前の値を指定の型で取得する（存在しないか変換できなければデフォルト値）
+        /// </summary>
+        public T GetValue<T>(string name, T defaultValue)
+        {
+            string text = GetValue(name, (string)null);
+            if (text == null)
+            {
+                return defaultValue;
+            }
+            try
+            {
+                return (T)Convert.ChangeType(text, typeof(T));
+            }
+            catch
+            {
+                return defaultValue;
+            }
+        }
+
+        /// <summary>
         /// アプリケーションの設定情報から指定の名前の値を取得する
         /// </summary>
         /// <param name="name">設定名を指定する</param>

@@ -12,9 +12,25 @@ namespace Belnedex.CommonEntity
         protected EntityUidBase()
         {
             this.Uid = Guid.NewGuid();
+            this.Initialize(default(StreamingContext));
+        }
+
+        private void Initialize(StreamingContext context)
+        {
+            this.C_IsEnabled = new EnabledFlags();
+        }
+
+        [OnDeserializing]
+        private void OnDeserializing(StreamingContext context)
+        {
+            this.Initialize(context);
         }
 
         [DataMember]
         public Guid Uid { get; set; }
+
+        /// <summary>このデータが有効かどうか (ファイルに無ければ未設定)</summary>
+        [DataMember]
+        public EnabledFlags C_IsEnabled { get; set; }
     }
 }

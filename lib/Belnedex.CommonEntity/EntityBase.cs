@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Runtime.Serialization;
@@ -20,6 +21,15 @@ namespace Belnedex.CommonEntity
 
         /// <summary>画面などが付ける任意の情報 (保存しない)</summary>
         public object Tag { get; set; }
+
+        [DataMember(Name = "Keys", EmitDefaultValue = false)]
+        private Dictionary<string, string> keys;
+
+        /// <summary>名前付きの追加情報 (取込順など、保存する)</summary>
+        public Dictionary<string, string> Keys
+        {
+            get { return this.keys ?? (this.keys = new Dictionary<string, string>()); }
+        }
 
         /// <summary>
         /// DataContract で複製する (同じ型の新しいインスタンス)。

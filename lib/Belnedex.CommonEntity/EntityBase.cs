@@ -45,8 +45,7 @@ namespace Belnedex.CommonEntity
         public virtual void SaveFile(string filePath)
         {
             string json = this.SerializeJson();
-            string tempPath = filePath + ".tmp";
-            using (var fileStream = new FileStream(tempPath, FileMode.Create, FileAccess.Write))
+            using (var fileStream = new FileStream(filePath, FileMode.Create, FileAccess.Write))
             using (var archive = new ZipArchive(fileStream, ZipArchiveMode.Create))
             {
                 var entry = archive.CreateEntry(DataEntryName);
@@ -55,11 +54,6 @@ namespace Belnedex.CommonEntity
                     writer.Write(json);
                 }
             }
-            if (File.Exists(filePath))
-            {
-                File.Delete(filePath);
-            }
-            File.Move(tempPath, filePath);
         }
 
         /// <summary>

@@ -1,0 +1,132 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Belnedex.CadDrawing;
+using Belnedex.DrawingObjects;
+using Belnedex.Utilities;
+using Xunit;
+
+namespace Seacd.Tests.Framework
+{
+    /// <summary>
+    /// The CAD outputs (a drawing page saved as DXF, as ReportCommands does) and the appliance
+    /// figures (DXF files read onto a page, as DxfConverter does).
+    /// </summary>
+    public class CadDxfTests : IDisposable
+    {
+        private readonly string path = Path.Combine(Path.GetTempPath(), "SeacdDxf_" + Guid.NewGuid().ToString("N") + ".dxf");
+
+        public void Dispose()
+        {
+            File.Delete(path);
+        }
+
+        private static SdoPage ReadBack(DirectDXFStream dxf, out int count)
+        {
+            var page = new SdoPage(new SdoRoot());
+            count = new DirectDXFforPage().Load(page, null, "", -1, dxf, false, 0, 0);
+            return page;
+        }
+
+        [Fact]
+        public void CadOutput_SavedAsDxfReadsBackAsTheSameDrawing()
+        {
+            var page = new SdoPage(new SdoRoot());
+            var duct = page.Layers.Add("DUCT");
+            page.Shapes.AddLine(0, 0, 100, 50, duct.Key).LineColor = System.Drawing.Color.Red;
+            page.Shapes.AddCircle(10, 20, 5);
+            page.Shapes.AddArc(new SdoPoint(30, 30), 10, 0, Math.PI / 2);
+            page.Shapes.AddText(5, 60, "換気 V-1");
+
+            using (var cad = new CadPageData())
+            {
+                cad.AddShapes(page);
+                var r = page.Shapes.GetAllRangeRect();
+                cad.LayoutSelecter.ModelLayout.SetView(r.Center, r.Width * 1.05, r.Height * 1.05);
+                cad.SaveFile(path, CadPageData.FileFormats.Dxf, CadPageData.FileVersions.V2000, true);
+            }
+
+            var dxf = new DirectDXFStream();
+            Assert.True(dxf.LoadFile(path, null));
+            var back = ReadBack(dxf, out int count);
+
+            Assert.Equal(4, count);
+            var line = back.Shapes.OfType<SdoLineShape>().Single();
+            Assert.Equal("DUCT", line.Layer.Text);
+            Assert.Equal(System.Drawing.Color.FromArgb(255, 0, 0).ToArgb(), line.LineColor.ToArgb());
+            Assert.Equal(new[] { 0.0, 0.0, 100.0, 50.0 }, line.WorkDatas.SelectMany(p => new[] { p.X, p.Y }));
+            Assert.Equal(5, back.Shapes.OfType<SdoCircleShape>().Single().Radius, 6);
+            var arc = back.Shapes.OfType<SdoArcShape>().Single();
+            Assert.Equal(0, arc.StartRadian, 6);
+            Assert.Equal(Math.PI / 2, arc.EndRadian, 6);
+            var text = back.Shapes.OfType<SdoTextShape>().Single();
+            Assert.Equal("換気 V-1", text.Text);
+            Assert.Equal(5, text.Pin.X, 6);
+            Assert.Equal(60, text.Pin.Y, 6);
+        }
+
+        [Fact]
+        public void CadOutput_DwgIsRefused()
+        {
+            using (var cad = new CadPageData())
+            {
+                Assert.Throws<NotSupportedException>(() => cad.SaveFile(path, CadPageData.FileFormats.Dwg, CadPageData.FileVersions.V2000, true));
+            }
+            Assert.False(File.Exists(path));
+        }
+
+        [Fact]
+        public void ApplianceFigure_BlocksArePlacedAndLayerColoursApply()
+        {
+            // A figure as the catalogues ship it: a block of a closed outline and a circle,
+            // inserted at (100, 0), turned by 90 degrees and doubled; entities coloured BYLAYER.
+            string text = string.Join("\r\n", new[]
+            {
+                "0", "SECTION", "2", "TABLES",
+                "0", "TABLE", "2", "LAYER", "70", "1",
+                "0", "LAYER", "2", "OUTLINE", "70", "0", "62", "1", "6", "CONTINUOUS",
+                "0", "ENDTAB", "0", "ENDSEC",
+                "0", "SECTION", "2", "BLOCKS",
+                "0", "BLOCK", "8", "0", "2", "FAN", "70", "0", "10", "0.0", "20", "0.0", "30", "0.0",
+                "0", "LWPOLYLINE", "8", "OUTLINE", "62", "256", "90", "3", "70", "1",
+                "10", "0.0", "20", "0.0", "10", "10.0", "20", "0.0", "10", "10.0", "20", "5.0",
+                "0", "CIRCLE", "8", "OUTLINE", "62", "3", "10", "10.0", "20", "0.0", "40", "1.5",
+                "0", "ENDBLK", "8", "0",
+                "0", "ENDSEC",
+                "0", "SECTION", "2", "ENTITIES",
+                "0", "INSERT", "8", "0", "2", "FAN", "10", "100.0", "20", "0.0", "41", "2.0", "42", "2.0", "50", "90.0",
+                "0", "MTEXT", "8", "0", "10", "0.0", "20", "-10.0", "40", "2.5", "1", "{\\fMS Gothic;送風機}\\PFAN-1",
+                "0", "ENDSEC", "0", "EOF", "",
+            });
+
+            var dxf = new DirectDXFStream();
+            Assert.True(dxf.LoadFile(new MemoryStream(Encoding.UTF8.GetBytes(text)), null));
+            var page = ReadBack(dxf, out int count);
+
+            Assert.Equal(3, count);
+            var outline = page.Shapes.OfType<SdoPolylineShape>().Single();
+            Assert.True(outline.Closed);
+            Assert.Equal(System.Drawing.Color.FromArgb(255, 0, 0).ToArgb(), outline.LineColor.ToArgb());
+            // (10, 5) of the block: doubled (20, 10), turned (-10, 20), moved (90, 20).
+            var corner = outline.WorkDatas[2];
+            Assert.Equal(90, corner.X, 6);
+            Assert.Equal(20, corner.Y, 6);
+            var circle = page.Shapes.OfType<SdoCircleShape>().Single();
+            Assert.Equal(3, circle.Radius, 6);
+            Assert.Equal(100, circle.Center.X, 6);
+            Assert.Equal(20, circle.Center.Y, 6);
+            Assert.Equal(System.Drawing.Color.FromArgb(0, 255, 0).ToArgb(), circle.LineColor.ToArgb());
+            Assert.Equal("送風機\nFAN-1", page.Shapes.OfType<SdoTextShape>().Single().Text);
+        }
+
+        [Fact]
+        public void ApplianceFigure_AFileThatIsNoDxfIsNotRead()
+        {
+            var dxf = new DirectDXFStream();
+
+            Assert.False(dxf.LoadFile(new MemoryStream(Encoding.UTF8.GetBytes("<svg/>")), null));
+            Assert.False(dxf.LoadFile(path + ".missing", null));
+        }
+    }
+}

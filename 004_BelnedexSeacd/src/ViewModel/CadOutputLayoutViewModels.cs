@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows.Input;
 using Belnedex.DrawingObjects;
+using Belnedex.Seacd.Command;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
 
@@ -18,6 +20,13 @@ namespace Belnedex.Seacd.ViewModel
 
         /// <summary>ページを作り直します。</summary>
         protected abstract IEnumerable<DrawingPageInfo> CreatePages(Project project);
+
+        /// <summary>図面を出力するコマンド（出力のない図面は null）</summary>
+        public abstract ICommand OutputCommand { get; }
+
+        /// <summary>ページ番号（「Page: 表示中 / 全ページ」、ページが無ければ 0 / 0）</summary>
+        public string PageNumber =>
+            string.Format("Page: {0} / {1}", Project.IsCurrent && PageInfos.Count > 0 ? activePageIndex + 1 : 0, Project.IsCurrent ? PageInfos.Count : 0);
 
         /// <summary>表示しているページ（ページが無ければ null）</summary>
         public DrawingPageInfo ActivePageInfo =>
@@ -86,6 +95,8 @@ namespace Belnedex.Seacd.ViewModel
 
         protected override IList<DrawingPageInfo> PageInfos => Project.Current.ViewCache.AcLayoutPageInfos;
 
+        public override ICommand OutputCommand => ReportCommands.AcDiagramCad;
+
         protected override IEnumerable<DrawingPageInfo> CreatePages(Project project)
         {
             return AcDiagramLayoutDrawing.DrawDiagram(project);
@@ -150,6 +161,9 @@ namespace Belnedex.Seacd.ViewModel
     {
         protected override IList<DrawingPageInfo> PageInfos => Project.Current.ViewCache.VLayoutPageInfos;
 
+        /// <summary>換気系統図には出力のコマンドがない。</summary>
+        public override ICommand OutputCommand => null;
+
         protected override IEnumerable<DrawingPageInfo> CreatePages(Project project)
         {
             var root = project.ViewCache.AcLayoutPageRoot;
@@ -177,6 +191,8 @@ namespace Belnedex.Seacd.ViewModel
     public class VAirflowOutputLayoutViewModel : CadOutputLayoutViewModelBase
     {
         protected override IList<DrawingPageInfo> PageInfos => Project.Current.ViewCache.VAirflowLayoutPageInfos;
+
+        public override ICommand OutputCommand => ReportCommands.VAirflowCad;
 
         protected override IEnumerable<DrawingPageInfo> CreatePages(Project project)
         {

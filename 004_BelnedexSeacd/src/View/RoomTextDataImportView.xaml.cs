@@ -362,6 +362,11 @@ namespace Belnedex.Seacd.View
 		/// </summary>
 		private void UpdateGrid()
 		{
+			itemGrid.RowCount = vm.RowItemList.Count;
+			itemGrid.ColumnCount = vm.ColumnCount;
+			for (int row = 0; row < vm.RowItemList.Count; row++)
+				for (int col = 0; col < vm.RowItemList[row].Length; col++)
+					itemGrid[row, col].Value = vm.RowItemList[row][col];
 			// An empty grid has no mapping row to style, so nothing is done.
 			if (itemGrid.RowCount > 0)
 			{

@@ -18,6 +18,9 @@ namespace Belnedex.Seacd
     {
         #region 定義
 
+        /// <summary>起動に失敗して終了する時の終了コード</summary>
+        public enum FailedTerminateCode { OnStartUp = 1, UnhandledException = 2 }
+
         /// <summary>
         /// 起動オプション_「新規作成して起動」
         /// </summary>

@@ -141,5 +141,28 @@ namespace Belnedex.Seacd.Logic
             }
             return LogicalTreeHelper.GetParent(element);
         }
+
+        /// <summary>
+        /// GDI+ の画像を WPF の画像にします（PNG を通して写すので、元の画像とは切り離されます）。
+        /// </summary>
+        public static System.Windows.Media.Imaging.BitmapSource ToBitmapSource(this System.Drawing.Bitmap bitmap)
+        {
+            if (bitmap == null)
+            {
+                return null;
+            }
+            using (var stream = new System.IO.MemoryStream())
+            {
+                bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+                stream.Position = 0;
+                var image = new System.Windows.Media.Imaging.BitmapImage();
+                image.BeginInit();
+                image.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
+                image.StreamSource = stream;
+                image.EndInit();
+                image.Freeze();
+                return image;
+            }
+        }
     }
 }

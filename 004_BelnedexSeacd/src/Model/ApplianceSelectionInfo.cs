@@ -24,7 +24,7 @@ namespace Belnedex.Seacd.Model
         /// <summary>外観画像（FigureImageBase64 から復元したもの）</summary>
         private Bitmap figureImage;
 
-        /// <summary>立面図形（DxfFilePathAC から読み込んだもの）</summary>
+        /// <summary>空調図用の機器図形（FigureDxfZipBase64AC から作ったもの）</summary>
         private SdoGroupShape figureGroupShapeAC;
 
         /// <summary>メーカーUid</summary>
@@ -47,22 +47,43 @@ namespace Belnedex.Seacd.Model
         [DataMember]
         public ApplianceGroup Group { get; set; }
 
-        /// <summary>平面図DXFファイルのパス</summary>
-        [DataMember]
-        public string DxfFilePathV { get; set; }
+        /// <summary>平面図DXFファイルのパス（図形の元。案件には FigureDxfZipBase64V を保存します）</summary>
+        public string DxfFilePathV
+        {
+            get { return dxfFilePathV; }
+            set { dxfFilePathV = value; FigureDxfZipBase64V = null; }
+        }
+        private string dxfFilePathV;
 
-        /// <summary>立面図DXFファイルのパス</summary>
-        [DataMember]
+        /// <summary>立面図DXFファイルのパス（図形の元。案件には FigureDxfZipBase64AC を保存します）</summary>
         public string DxfFilePathAC
         {
             get { return dxfFilePathAC; }
-            set
-            {
-                dxfFilePathAC = value;
-                figureGroupShapeAC = null;
-            }
+            set { dxfFilePathAC = value; FigureDxfZipBase64AC = null; }
         }
         private string dxfFilePathAC;
+
+        /// <summary>換気図用DXF（gzip）のBase64文字列。無ければ DxfFilePathV のファイルから作ります。</summary>
+        [DataMember]
+        public string FigureDxfZipBase64V
+        {
+            get { return figureDxfZipBase64V ?? (figureDxfZipBase64V = ToGZipBase64(dxfFilePathV)); }
+            set { figureDxfZipBase64V = value; figureGroupShapeV = null; }
+        }
+        private string figureDxfZipBase64V;
+
+        /// <summary>空調図用DXF（gzip）のBase64文字列。無ければ DxfFilePathAC のファイルから作ります。</summary>
+        [DataMember]
+        public string FigureDxfZipBase64AC
+        {
+            get { return figureDxfZipBase64AC ?? (figureDxfZipBase64AC = ToGZipBase64(dxfFilePathAC)); }
+            set { figureDxfZipBase64AC = value; figureGroupShapeAC = null; }
+        }
+        private string figureDxfZipBase64AC;
+
+        /// <summary>旧形式の案件の（V・AC 共通の）DXF（gzip）のBase64文字列。読み込み後の変換にだけ使います。</summary>
+        [DataMember]
+        public string FigureDxfZipBase64 { get; set; }
 
         /// <summary>外観画像(PNG)のBase64文字列</summary>
         [DataMember]
@@ -114,27 +135,59 @@ namespace Belnedex.Seacd.Model
             }
         }
 
-        /// <summary>立面図形（DXFが読めなければ null）</summary>
+        /// <summary>換気図用の機器図形（DXFが読めなければ null）</summary>
+        public SdoGroupShape FigureGroupShapeV
+        {
+            get { return figureGroupShapeV ?? (figureGroupShapeV = ToGroupShape(FigureDxfZipBase64V)); }
+        }
+        private SdoGroupShape figureGroupShapeV;
+
+        /// <summary>空調図用の機器図形（DXFが読めなければ null）</summary>
         public SdoGroupShape FigureGroupShapeAC
         {
-            get
+            get { return figureGroupShapeAC ?? (figureGroupShapeAC = ToGroupShape(FigureDxfZipBase64AC)); }
+        }
+
+        /// <summary>ファイルを gzip して Base64 にします（ファイルが無ければ null）。</summary>
+        private static string ToGZipBase64(string filePath)
+        {
+            if (string.IsNullOrEmpty(filePath) || !File.Exists(filePath))
             {
-                if (figureGroupShapeAC == null && File.Exists(dxfFilePathAC))
+                return null;
+            }
+            using (var memory = new MemoryStream())
+            {
+                using (var gzip = new System.IO.Compression.GZipStream(memory, System.IO.Compression.CompressionMode.Compress, true))
                 {
-                    try
-                    {
-                        SdoPage page = DxfConverter.CreateDxfShapePage(dxfFilePathAC, new SdoRoot());
-                        if (page != null)
-                        {
-                            figureGroupShapeAC = page.Shapes.AddGroup(new SdoShapeList(page.Shapes), -1);
-                        }
-                    }
-                    catch
-                    {
-                        figureGroupShapeAC = null;
-                    }
+                    var bytes = File.ReadAllBytes(filePath);
+                    gzip.Write(bytes, 0, bytes.Length);
                 }
-                return figureGroupShapeAC;
+                return Convert.ToBase64String(memory.ToArray());
+            }
+        }
+
+        /// <summary>gzip した DXF の Base64 文字列から図形を作ります。</summary>
+        private static SdoGroupShape ToGroupShape(string zipBase64)
+        {
+            if (string.IsNullOrEmpty(zipBase64))
+            {
+                return null;
+            }
+            try
+            {
+                using (var memory = new MemoryStream(Convert.FromBase64String(zipBase64)))
+                using (var gzip = new System.IO.Compression.GZipStream(memory, System.IO.Compression.CompressionMode.Decompress))
+                using (var dxf = new MemoryStream())
+                {
+                    gzip.CopyTo(dxf);
+                    dxf.Position = 0;
+                    SdoPage page = DxfConverter.CreateDxfShapePage(dxf, new SdoRoot());
+                    return page == null ? null : page.Shapes.AddGroup(new SdoShapeList(page.Shapes), -1);
+                }
+            }
+            catch
+            {
+                return null;
             }
         }
 

@@ -94,13 +94,13 @@ namespace Belnedex.Seacd.Model
                     {
                         // 黄色の三角
                         var points = new[] { new PointF(8f, 1f), new PointF(15f, 15f), new PointF(1f, 15f) };
-                        g.FillPolygon(Brushes.Gold, points);
+                        g.FillPolygon(System.Drawing.Brushes.Gold, points);
                         g.DrawPolygon(Pens.DarkGoldenrod, points);
                     }
                     else
                     {
                         // 青の丸
-                        g.FillEllipse(Brushes.RoyalBlue, 1, 1, 14, 14);
+                        g.FillEllipse(System.Drawing.Brushes.RoyalBlue, 1, 1, 14, 14);
                     }
                 }
                 levelBitmaps[(int)level] = bitmap;

@@ -70,6 +70,12 @@ namespace Belnedex.Seacd.Model
         /// </summary>
         public Belnedex.EqDataModel.EqData EqData { get; private set; }
 
+        /// <summary>機器メーカー（EqData のもの）</summary>
+        public Belnedex.EqDataModel.ApplianceMakerContainer ApplianceMakerContainer => EqData?.MakerContainer;
+
+        /// <summary>機器図形（EqData のもの）</summary>
+        public Belnedex.EqDataModel.ApplianceFigureEntityContainer ApplianceFigureEntityContainer => EqData?.FigureEntityContainer;
+
         /// <summary>
         /// 扌主薢長出機表ユーザ定義
         /// </summary>

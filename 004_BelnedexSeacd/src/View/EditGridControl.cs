@@ -27,6 +27,21 @@ namespace Belnedex.Seacd.View
             Right,
         }
 
+        /// <summary>表の編集コマンドをつなぎます。</summary>
+        public abstract void AddCommandBindings();
+
+        /// <summary>表を表示するときの設定（Enter の向き・アクティブセル）。</summary>
+        public void LoadSetting(bool isKeepPosition = false)
+        {
+            LoadSetting(EnterDirections.Down, isKeepPosition);
+        }
+
+        /// <summary>表を表示するときの設定（Enter の向き・アクティブセル）。</summary>
+        public abstract void LoadSetting(EnterDirections enterDirection, bool isKeepPosition = false);
+
+        /// <summary>表を閉じるときの後始末。</summary>
+        public abstract void UnloadSetting();
+
         /// <summary>表のすべてのセルを選択します。</summary>
         public static void selectAll_Executed(object sender, ExecutedRoutedEventArgs e)
         {
@@ -147,7 +162,7 @@ namespace Belnedex.Seacd.View
         }
 
         /// <summary>表の編集コマンド（コピー・切り取り・貼り付け・クリア・行の挿入と削除・すべて選択）をつなぎます。</summary>
-        public void AddCommandBindings()
+        public override void AddCommandBindings()
         {
             if (grid.CommandBindings.Cast<CommandBinding>().Any(binding => binding.Command == EditCommands.Copy))
             {
@@ -165,13 +180,7 @@ namespace Belnedex.Seacd.View
 
         /// <summary>表を表示するときの設定（Enter の向き・アクティブセル）。</summary>
         /// <param name="isKeepPosition">ViewModel が覚えているアクティブセルを使うか（false なら先頭のセル）</param>
-        public void LoadSetting(bool isKeepPosition = false)
-        {
-            LoadSetting(EnterDirections.Down, isKeepPosition);
-        }
-
-        /// <summary>表を表示するときの設定（Enter の向き・アクティブセル）。</summary>
-        public void LoadSetting(EnterDirections enterDirection, bool isKeepPosition = false)
+        public override void LoadSetting(EnterDirections enterDirection, bool isKeepPosition = false)
         {
             this.enterDirection = enterDirection;
             grid.PreviewKeyDown -= grid_PreviewKeyDown;
@@ -183,7 +192,7 @@ namespace Belnedex.Seacd.View
         }
 
         /// <summary>表を閉じるときにアクティブセルを ViewModel に残します。</summary>
-        public void UnloadSetting()
+        public override void UnloadSetting()
         {
             grid.PreviewKeyDown -= grid_PreviewKeyDown;
             if (!grid.ActiveCellPosition.IsEmpty)

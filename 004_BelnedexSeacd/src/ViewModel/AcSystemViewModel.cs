@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using Belnedex.EqDataModel;
+using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
 
 namespace Belnedex.Seacd.ViewModel

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
 
 namespace Belnedex.Seacd.ViewModel

@@ -31,14 +31,14 @@ namespace Belnedex.Seacd.ViewModel
             // heat-exchanger categories are listed; otherwise isOutdoor picks the three
             // outdoor-unit categories or the indoor-unit category.
             var vAppliances = !isVAppliance ? isOutdoor ?  MasterData.Current.ApplianceFigureEntityContainer.Items.Where(item =>
-                                            item.CategoryCode == ModelConstants.ApplianceCategoryCodes.パッケージエアコン_室外機 ||
-                                            item.CategoryCode == ModelConstants.ApplianceCategoryCodes.パッケージエアコン_室外機_マルチ ||
-                                            item.CategoryCode == ModelConstants.ApplianceCategoryCodes.パッケージエアコン_室外機_GHP) :
-                                        MasterData.Current.ApplianceFigureEntityContainer.Items.Where(item => item.CategoryCode == ModelConstants.ApplianceCategoryCodes.パッケージエアコン_室内機)://室内機
+                                            item.CategoryCode == EqDataConstants.ApplianceCategoryCodes.パッケージエアコン_室外機 ||
+                                            item.CategoryCode == EqDataConstants.ApplianceCategoryCodes.パッケージエアコン_室外機_マルチ ||
+                                            item.CategoryCode == EqDataConstants.ApplianceCategoryCodes.パッケージエアコン_室外機_GHP) :
+                                        MasterData.Current.ApplianceFigureEntityContainer.Items.Where(item => item.CategoryCode == EqDataConstants.ApplianceCategoryCodes.パッケージエアコン_室内機)://室内機
                                        MasterData.Current.ApplianceFigureEntityContainer.Items.Where(item =>
-                                            item.CategoryCode == ModelConstants.ApplianceCategoryCodes.送風機_給排気 ||
-                                            item.CategoryCode == ModelConstants.ApplianceCategoryCodes.外気処理機_全熱交換なし ||
-                                            item.CategoryCode == ModelConstants.ApplianceCategoryCodes.全熱交換器);
+                                            item.CategoryCode == EqDataConstants.ApplianceCategoryCodes.送風機_給排気 ||
+                                            item.CategoryCode == EqDataConstants.ApplianceCategoryCodes.外気処理機_全熱交換なし ||
+                                            item.CategoryCode == EqDataConstants.ApplianceCategoryCodes.全熱交換器);
 
             // Entries keep the order of the master container, so the first match below is the one
             // selected.

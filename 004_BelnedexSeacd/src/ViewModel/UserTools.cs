@@ -24,12 +24,12 @@ namespace Belnedex.Seacd.ViewModel
             var json = ToJson(maker);
             // パス取得
             var root = Root.Current;
-            var filePath = Path.Combine(root.UserApplianceDirPath, "UserMaster_info.json");
+            var filePath = Path.Combine(root.UserEqDataDirPath, "UserMaster_info.json");
             // This tests the file path, not the directory, so it is true whenever the file is
             // absent; CreateDirectory does nothing when the directory already exists.
             if (!Directory.Exists(filePath))
             {
-                Directory.CreateDirectory(Root.Current.UserApplianceDirPath);
+                Directory.CreateDirectory(Root.Current.UserEqDataDirPath);
             }
             
             // Overwrites any existing file. Encoding.UTF8 writes a byte order mark at the start of

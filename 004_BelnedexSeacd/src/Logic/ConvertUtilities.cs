@@ -118,7 +118,7 @@ namespace Belnedex.Seacd.Logic
         /// そのため、指定した整数に該当するenum値が
         /// あればそれを、なければenumクラスのデフォルト値が返却されます
         /// </summary>
-        public static TEnum ToEnum<TEnum>(int value) where TEnum : Enum
+        public static TEnum ToEnum<TEnum>(this int value) where TEnum : Enum
             => (TEnum)Enum.ToObject(typeof(TEnum), value);
     }
 }

@@ -624,7 +624,7 @@ namespace Belnedex.Seacd.Logic
         /// Inverse of ToSdoPointX, rounded to the nearest whole unit. Convert.ToInt32 rounds halves
         /// to even, so 2.25 / 1.5 = 1.5 becomes 2 and 3.75 / 1.5 = 2.5 also becomes 2.
         /// </summary>
-        public static int ToVAirflowPointX(double x)
+        public static int ToVAirflowPointX(this double x)
         {
             return Convert.ToInt32(x / MillimeterParAirflow);
         }

@@ -83,7 +83,7 @@ namespace Belnedex.Seacd.Logic
         }
 
         /// <summary>child が parent か、その中の要素か</summary>
-        public static bool ContaintsVisualControl(DependencyObject parent, DependencyObject child)
+        public static bool ContaintsVisualControl(this DependencyObject parent, DependencyObject child)
         {
             for (DependencyObject item = child; item != null; item = GetParent(item))
             {
@@ -163,6 +163,25 @@ namespace Belnedex.Seacd.Logic
                 image.Freeze();
                 return image;
             }
+        }
+
+        /// <summary>
+        /// 画像ファイル（pack URI も可）を指定の大きさで読み込みます。
+        /// </summary>
+        public static System.Windows.Media.Imaging.BitmapImage ToBitmapImage(this System.Uri uri, int width, int height)
+        {
+            var image = new System.Windows.Media.Imaging.BitmapImage();
+            image.BeginInit();
+            image.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
+            image.UriSource = uri;
+            image.DecodePixelWidth = width;
+            image.DecodePixelHeight = height;
+            image.EndInit();
+            if (image.CanFreeze)
+            {
+                image.Freeze();
+            }
+            return image;
         }
     }
 }

@@ -11,6 +11,18 @@ namespace Belnedex.Seacd.ViewModel
     /// </summary>
     public class BuildingInfoViewModel : ViewModelBase
     {
+        /// <summary>
+        /// 空調系統すべてに機器の選び直しを求めます（次の Project.Update で選定条件・補正値から機器を選び直します）。
+        /// </summary>
+        /// <param name="project">案件</param>
+        public static void SetIsApplianceSelection(Project project)
+        {
+            foreach (var system in project?.AcContainer?.Systems ?? Enumerable.Empty<AcSystem>())
+            {
+                system.IsApplianceSelection = true;
+            }
+        }
+
         public BuildingInfoViewModel()
         {
             OutdoorConditionGrid = new OutdoorGrid(this);

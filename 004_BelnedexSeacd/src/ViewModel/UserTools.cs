@@ -2,6 +2,7 @@ using System.Linq;
 using System.Text;
 
 using System.Runtime.Serialization.Json;
+using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
 using System.IO;
 using Belnedex.EqDataModel;

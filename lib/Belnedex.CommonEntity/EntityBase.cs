@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Runtime.Serialization;
@@ -18,6 +19,18 @@ namespace Belnedex.CommonEntity
         /// <summary>ファイル (zip 書庫) 内のデータ本体の名前</summary>
         public const string DataEntryName = "Data.json";
 
+        /// <summary>画面などが付ける任意の情報 (保存しない)</summary>
+        public object Tag { get; set; }
+
+        [DataMember(Name = "Keys", EmitDefaultValue = false)]
+        private Dictionary<string, string> keys;
+
+        /// <summary>名前付きの追加情報 (取込順など、保存する)</summary>
+        public Dictionary<string, string> Keys
+        {
+            get { return this.keys ?? (this.keys = new Dictionary<string, string>()); }
+        }
+
         /// <summary>
         /// DataContract で複製する (同じ型の新しいインスタンス)。
         /// </summary>
@@ -31,9 +44,8 @@ namespace Belnedex.CommonEntity
         /// </summary>
         public virtual void SaveFile(string filePath)
         {
-            string json = SerializeJson(this, null);
-            string tempPath = filePath + ".tmp";
-            using (var fileStream = new FileStream(tempPath, FileMode.Create, FileAccess.Write))
+            string json = this.SerializeJson();
+            using (var fileStream = new FileStream(filePath, FileMode.Create, FileAccess.Write))
             using (var archive = new ZipArchive(fileStream, ZipArchiveMode.Create))
             {
                 var entry = archive.CreateEntry(DataEntryName);
@@ -42,11 +54,6 @@ namespace Belnedex.CommonEntity
                     writer.Write(json);
                 }
             }
-            if (File.Exists(filePath))
-            {
-                File.Delete(filePath);
-            }
-            File.Move(tempPath, filePath);
         }
 
         /// <summary>
@@ -79,6 +86,12 @@ namespace Belnedex.CommonEntity
             Directory.CreateDirectory(zipArchiveDirPath);
             ZipFile.ExtractToDirectory(filePath, zipArchiveDirPath);
             return DeserializeJsonFile<T>(Path.Combine(zipArchiveDirPath, DataEntryName));
+        }
+
+        /// <summary>このエンティティを JSON 文字列にする</summary>
+        public string SerializeJson()
+        {
+            return SerializeJson(this, null);
         }
 
         /// <summary>JSON 文字列にする</summary>

@@ -7,8 +7,6 @@ using Belnedex.ExBook;
 using Belnedex.Seacd.Import;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
-using Belnedex.Seacd.Models;
-using Belnedex.Seacd.UI;
 using Belnedex.Seacd.ViewModel;
 using Belnedex.Utilities;
 using Seacd;

@@ -12,11 +12,8 @@ using Belnedex.ExBook.EC.Office;
 using Belnedex.EqDataModel;
 
 using Belnedex.Seacd;
-using Belnedex.Seacd.Extensions;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
-using Belnedex.Seacd.Office.Excel;
-using Belnedex.Seacd.Print;
 using Belnedex.Seacd.Properties;
 using static Belnedex.Seacd.Model.ModelConstants;
 

@@ -1,4 +1,5 @@
 using Belnedex.DoRecord;
+using Belnedex.Seacd.Logic;
 using System.Drawing;
 using System.Runtime.Serialization;
 

@@ -1,5 +1,6 @@
 using Belnedex.CommonEntity;
 using Belnedex.DoRecord;
+using Belnedex.Seacd.Logic;
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;

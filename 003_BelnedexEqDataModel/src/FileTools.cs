@@ -45,6 +45,16 @@ namespace Belnedex.Seacd.Logic
             return filePath == null ? null : Path.GetFileName(filePath);
         }
 
+        /// <summary>ファイルの中身を GZip で圧縮したバイト列（ファイルが無い・読めないときは null）。</summary>
+        public static byte[] GetFileGZipBytes(string filePath)
+        {
+            if (filePath == null || !File.Exists(filePath))
+            {
+                return null;
+            }
+            return GZipTools.Compress(File.ReadAllBytes(filePath));
+        }
+
         /// <summary>
         /// 既にあるファイルと重ならないパスを返します（「名前 (2).拡張子」のように番号を付ける）。
         /// </summary>

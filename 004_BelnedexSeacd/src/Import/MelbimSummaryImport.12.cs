@@ -1,8 +1,5 @@
 using Belnedex.Seacd.Model;
-using Belnedex.Seacd.BkObjects;
 using BelnedexFw.Plugin.Seacd;
-using AssemblyInfo = Belnedex.Seacd.AssemblyInfo;
-using Belnedex.Seacd.General;
 using Belnedex.Utilities;
 
 

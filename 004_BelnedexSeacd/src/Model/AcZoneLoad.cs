@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Belnedex.Seacd.Logic;
-using Belnedex.Seacd.Outdoor;
 
 namespace Belnedex.Seacd.Model
 {

@@ -2,8 +2,10 @@ using System.Linq;
 using System.Text;
 
 using System.Runtime.Serialization.Json;
+using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
 using System.IO;
+using Belnedex.EqDataModel;
 
 namespace Belnedex.Seacd.ViewModel
 {
@@ -23,12 +25,12 @@ namespace Belnedex.Seacd.ViewModel
             var json = ToJson(maker);
             // パス取得
             var root = Root.Current;
-            var filePath = Path.Combine(root.UserApplianceDirPath, "UserMaster_info.json");
+            var filePath = Path.Combine(root.UserEqDataDirPath, "UserMaster_info.json");
             // This tests the file path, not the directory, so it is true whenever the file is
             // absent; CreateDirectory does nothing when the directory already exists.
             if (!Directory.Exists(filePath))
             {
-                Directory.CreateDirectory(Root.Current.UserApplianceDirPath);
+                Directory.CreateDirectory(Root.Current.UserEqDataDirPath);
             }
             
             // Overwrites any existing file. Encoding.UTF8 writes a byte order mark at the start of
@@ -72,20 +74,20 @@ namespace Belnedex.Seacd.ViewModel
         /// </summary>
         /// <param name="powerSupplyFrequency"></param>
         /// <returns></returns>
-        public static string ConvertPowerSupplyFrequencys(ModelConstants.AppliancePowerSupplyFrequencys powerSupplyFrequency)
+        public static string ConvertPowerSupplyFrequencys(Belnedex.EqDataModel.EqDataConstants.AppliancePowerSupplyFrequencys powerSupplyFrequency)
         {
             // Any value outside the three known frequencies, including None, maps to the display
             // name of None.
             switch (powerSupplyFrequency)
             {
-                case ModelConstants.AppliancePowerSupplyFrequencys.Value50Hz:
-                    return ModelConstants.AppliancePowerSupplyFrequencys.Value50Hz.DisplayName();
-                case ModelConstants.AppliancePowerSupplyFrequencys.Value60Hz:
-                    return ModelConstants.AppliancePowerSupplyFrequencys.Value60Hz.DisplayName();
-                case ModelConstants.AppliancePowerSupplyFrequencys.Value50_60Hz:
-                    return ModelConstants.AppliancePowerSupplyFrequencys.Value50_60Hz.DisplayName();
+                case Belnedex.EqDataModel.EqDataConstants.AppliancePowerSupplyFrequencys.Value50Hz:
+                    return Belnedex.EqDataModel.EqDataConstants.AppliancePowerSupplyFrequencys.Value50Hz.DisplayName();
+                case Belnedex.EqDataModel.EqDataConstants.AppliancePowerSupplyFrequencys.Value60Hz:
+                    return Belnedex.EqDataModel.EqDataConstants.AppliancePowerSupplyFrequencys.Value60Hz.DisplayName();
+                case Belnedex.EqDataModel.EqDataConstants.AppliancePowerSupplyFrequencys.Value50_60Hz:
+                    return Belnedex.EqDataModel.EqDataConstants.AppliancePowerSupplyFrequencys.Value50_60Hz.DisplayName();
                 default:
-                    return ModelConstants.AppliancePowerSupplyFrequencys.None.DisplayName();
+                    return Belnedex.EqDataModel.EqDataConstants.AppliancePowerSupplyFrequencys.None.DisplayName();
             }
         }
 

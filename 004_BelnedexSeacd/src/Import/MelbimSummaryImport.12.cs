@@ -1,6 +1,5 @@
 using Belnedex.Seacd.Model;
 using BelnedexFw.Plugin.Seacd;
-using Belnedex.Utilities;
 
 
 namespace Belnedex.Seacd.Import

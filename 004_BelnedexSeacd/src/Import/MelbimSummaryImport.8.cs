@@ -8,7 +8,6 @@ using Belnedex.Seacd.Import;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
 using Belnedex.Seacd.ViewModel;
-using Belnedex.Utilities;
 using Seacd;
 using System;
 using System.Collections.Generic;

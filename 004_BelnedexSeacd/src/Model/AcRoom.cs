@@ -5,7 +5,6 @@ using System.Runtime.Serialization;
 using Belnedex.DoRecord;
 using Belnedex.CommonEntity;
 using DataContractAttribute = Belnedex.CommonEntity.SeacdDataContractAttribute;
-using Belnedex.CadDrawing.Common;
 
 namespace Belnedex.Seacd.Model
 {

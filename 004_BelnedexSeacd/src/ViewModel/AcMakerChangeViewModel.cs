@@ -11,7 +11,6 @@ using Belnedex.Seacd.Command;
 using System.Collections.ObjectModel;
 using Belnedex.DoRecord;
 using System.Windows;
-using Belnedex.Utilities.WPF.Windows;
 
 namespace Belnedex.Seacd.ViewModel
 {

@@ -9,7 +9,6 @@ using System.Collections;
 using System.Windows.Controls;
 using static Belnedex.Seacd.Model.ModelConstants;
 using Belnedex.Seacd.View;
-using Belnedex.Utilities;
 using static Belnedex.Seacd.Logic.VDiagramDrawing;
 using System.Windows.Threading;
 using Belnedex.EqDataModel;

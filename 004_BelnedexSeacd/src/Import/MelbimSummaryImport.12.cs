@@ -1,5 +1,4 @@
 using Belnedex.Seacd.Model;
-using BelnedexFw.Plugin.Seacd;
 
 
 namespace Belnedex.Seacd.Import

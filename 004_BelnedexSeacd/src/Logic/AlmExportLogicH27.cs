@@ -1,7 +1,6 @@
 using Belnedex.AlmFileAccess;
 using Belnedex.Seacd.Command;
 using Belnedex.Seacd.Model;
-using BelnedexFw.Common;
 using System;
 using System.IO;
 using System.Linq;

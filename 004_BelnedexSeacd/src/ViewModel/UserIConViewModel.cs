@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Input;
 
 using Belnedex.Seacd.Model;
-using BelnedexFw.Common;
 using Belnedex.EqDataModel;
 
 namespace Belnedex.Seacd.ViewModel

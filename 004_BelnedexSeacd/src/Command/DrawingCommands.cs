@@ -66,5 +66,48 @@ namespace Belnedex.Seacd.Command
         public static ICommand UnjoinZone { get; } = new RoutedCommand("UnjoinZone", typeof(DrawingCommands));
         #endregion
 
+        #region 換気機器図
+        /// <summary>
+        /// ノードにダクトを追加する
+        /// </summary>
+        public static ICommand AddNodeDuct { get; } = new RoutedCommand("AddNodeDuct", typeof(DrawingCommands));
+        /// <summary>
+        /// パスダクトを編集する
+        /// </summary>
+        public static ICommand PassDuctEdit { get; } = new RoutedCommand("PassDuctEdit", typeof(DrawingCommands));
+        /// <summary>
+        /// グループ構成（サブメニューの親）
+        /// </summary>
+        public static ICommand VGroup { get; } = new RoutedCommand("VGroup", typeof(DrawingCommands));
+        /// <summary>
+        /// グループを作成する
+        /// </summary>
+        public static ICommand VGroupCreate { get; } = new RoutedCommand("VGroupCreate", typeof(DrawingCommands));
+        /// <summary>
+        /// グループを解除する
+        /// </summary>
+        public static ICommand VGroupReleace { get; } = new RoutedCommand("VGroupReleace", typeof(DrawingCommands));
+        /// <summary>
+        /// グループを編集する
+        /// </summary>
+        public static ICommand VGroupEdit { get; } = new RoutedCommand("VGroupEdit", typeof(DrawingCommands));
+        /// <summary>
+        /// 室の高さを広げる
+        /// </summary>
+        public static ICommand UpSizeRoomHeight { get; } = new RoutedCommand("UpSizeRoomHeight", typeof(DrawingCommands));
+        /// <summary>
+        /// 室の高さを狭める
+        /// </summary>
+        public static ICommand DownSizeRoomHeight { get; } = new RoutedCommand("DownSizeRoomHeight", typeof(DrawingCommands));
+        /// <summary>
+        /// 自然給気を設定する
+        /// </summary>
+        public static ICommand NaturalSupplyConfiguration { get; } = new RoutedCommand("NaturalSupplyConfiguration", typeof(DrawingCommands));
+        /// <summary>
+        /// 自然排気を設定する
+        /// </summary>
+        public static ICommand NaturalExhaustConfiguration { get; } = new RoutedCommand("NaturalExhaustConfiguration", typeof(DrawingCommands));
+        #endregion
+
     }
 }

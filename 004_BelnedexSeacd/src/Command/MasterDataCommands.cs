@@ -6,6 +6,7 @@ using Belnedex.DrawingObjects;
 using Belnedex.EqDataModel;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
+using Belnedex.Seacd.View;
 using Belnedex.Seacd.ViewModel;
 using static Belnedex.Seacd.ViewModel.UserEqTools;
 using Microsoft.Win32;

@@ -818,6 +818,79 @@ namespace Belnedex.Seacd.Command
         #endregion 設定ダイアログ
         #endregion 空調図
 
+        #region 換気機器図のダイアログ
+
+        /// <summary>
+        /// 換気機器の機器変更ダイアログを表示
+        /// 変更するボタンを押したら、選んだ機器で機器情報を変更（記録と再計算は呼び出し元で行う）
+        /// </summary>
+        /// <param name="vAppInfoList">対象機器</param>
+        /// <returns>OKボタン押下の場合にTrueを返す</returns>
+        public static bool ShowVAppChangeDialogView(IReadOnlyList<VAppChangeViewModel.VApplianceInfo> vAppInfoList)
+        {
+            var viewModel = new VAppChangeViewModel(Project.Current, vAppInfoList);
+            var view = new VAppChangeView();
+            view.DataContext = viewModel;
+            view.Owner = MainView.Current;
+            view.ShowDialog();
+            if (view.DialogResult == true)
+            {
+                VAppChangeViewModel.UpdateVAppInfo(Project.Current, viewModel.VAppChangeDataList);
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// ダクト（風量）の編集ダイアログを表示
+        /// 編集結果は gridDatas に残り、呼び出し元が案件へ反映する
+        /// </summary>
+        /// <param name="gridDatas">編集するダクト情報</param>
+        /// <returns>OKボタン押下の場合にTrueを返す</returns>
+        public static bool ShowDuctEditDialogView(IReadOnlyList<DuctSettingViewModel.DuctGridData> gridDatas)
+        {
+            var viewModel = new DuctSettingViewModel(Project.Current, gridDatas);
+            var view = new DuctSettingView();
+            view.DataContext = viewModel;
+            view.Owner = MainView.Current;
+            view.ShowDialog();
+            return view.DialogResult == true;
+        }
+
+        /// <summary>
+        /// 室内への排気先設定ダイアログを表示
+        /// OKボタンで exhaustDuctInfo の排気先が書き換わる
+        /// </summary>
+        /// <param name="ductInfos">ダクト編集ダイアログの行</param>
+        /// <param name="exhaustDuctInfo">排気先を設定するダクト</param>
+        /// <returns>OKボタン押下の場合にTrueを返す</returns>
+        public static bool ShowVExhaustDestinationView(IList<DuctSettingViewModel.DuctInfo> ductInfos, DuctSettingViewModel.DuctInfo exhaustDuctInfo)
+        {
+            var viewModel = new VExhaustDestinationViewModel(ductInfos, exhaustDuctInfo);
+            var view = new VExhaustDestinationView();
+            view.DataContext = viewModel;
+            view.Owner = Application.Current?.Windows.OfType<Window>().FirstOrDefault(window => window.IsActive) ?? MainView.Current;
+            view.ShowDialog();
+            return view.DialogResult == true;
+        }
+
+        #endregion 換気機器図のダイアログ
+
+        /// <summary>
+        /// 換気機器の機器変更（換気機器図で選んだ機器）
+        /// </summary>
+        public static ICommand VApplianceChange { get; } = new RoutedCommand("VApplianceChange", typeof(ViewCommands));
+
+        /// <summary>
+        /// 換気機器の再選定（換気機器図）
+        /// </summary>
+        public static ICommand VApplianceReSelection { get; } = new RoutedCommand("VApplianceReSelection", typeof(ViewCommands));
+
+        /// <summary>
+        /// ダクト情報（風量）の変更（換気機器図で選んだダクト）
+        /// </summary>
+        public static ICommand DuctConfiguration { get; } = new RoutedCommand("DuctConfiguration", typeof(ViewCommands));
+
         /// <summary>
         /// 全体表示のカスタムコマンド
         /// </summary>

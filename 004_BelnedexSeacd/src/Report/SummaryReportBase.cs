@@ -140,9 +140,9 @@ namespace Belnedex.Seacd.Report
         /// Excelで使用不可能な文字を置換します。
         /// </summary>
         /// <param name="name">対象文字列。</param>
-        /// <param name="replaceValue">置換え文字。</param>
+        /// <param name="replaceValue">置換え文字（省略時は「_」）。</param>
         /// <returns>処理結果文字列。</returns>
-        public static string InvalidCharsReplaceSheetName(string name, char replaceValue)
+        public static string InvalidCharsReplaceSheetName(string name, char replaceValue = '_')
         {
             if (!string.IsNullOrEmpty(name))
             {
@@ -188,10 +188,10 @@ namespace Belnedex.Seacd.Report
         /// </summary>
         /// <param name="numberList">検索シート名リスト。</param>
         /// <param name="prefix">プレフィックス。</param>
-        /// <param name="startNumber">開始番号。</param>
-        /// <param name="endNumber">終了番号。</param>
+        /// <param name="startNumber">開始番号（省略時は 1）。</param>
+        /// <param name="endNumber">終了番号（省略時は上限なし）。</param>
         /// <returns>欠損番号。</returns>
-        public static string GetMissingNumber(IEnumerable<string> numberList, string prefix, int startNumber, int endNumber)
+        public static string GetMissingNumber(IEnumerable<string> numberList, string prefix, int startNumber = 1, int endNumber = int.MaxValue - 1)
         {
             string result = null;
             var nume = new HashSet<string>(numberList);  // 数え上げ

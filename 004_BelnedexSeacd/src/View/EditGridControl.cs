@@ -16,7 +16,7 @@ namespace Belnedex.Seacd.View
     /// <summary>
     /// 表（GcSpreadGrid）の編集操作の共通部分
     /// </summary>
-    public abstract class GridControlBase
+    public class GridControlBase
     {
         /// <summary>
         /// Enter キーで移動する向き
@@ -27,20 +27,124 @@ namespace Belnedex.Seacd.View
             Right,
         }
 
-        /// <summary>表の編集コマンドをつなぎます。</summary>
-        public abstract void AddCommandBindings();
+        /// <summary>ViewModel の無い表（表示とコピーだけ）</summary>
+        private readonly GcSpreadGrid baseGrid;
+        private readonly bool isSingleSelectionMode;
+        private EnterDirections baseEnterDirection = EnterDirections.Down;
 
-        /// <summary>表を表示するときの設定（Enter の向き・アクティブセル）。</summary>
-        public void LoadSetting(bool isKeepPosition = false)
+        protected GridControlBase()
         {
-            LoadSetting(EnterDirections.Down, isKeepPosition);
+        }
+
+        /// <param name="grid">表</param>
+        /// <param name="isSingleSelectionMode">選択をひとつのセル・範囲に限るか</param>
+        public GridControlBase(GcSpreadGrid grid, bool isSingleSelectionMode = false)
+        {
+            this.baseGrid = grid;
+            this.isSingleSelectionMode = isSingleSelectionMode;
+        }
+
+        /// <summary>表の編集コマンドをつなぎます（ViewModel の無い表ではコピーとすべて選択）。</summary>
+        public virtual void AddCommandBindings()
+        {
+            if (baseGrid == null || baseGrid.CommandBindings.Cast<CommandBinding>().Any(binding => binding.Command == EditCommands.Copy))
+            {
+                return;
+            }
+            baseGrid.CommandBindings.Add(new CommandBinding(EditCommands.Copy, baseCopy_Executed, (sender, e) =>
+            {
+                e.CanExecute = baseGrid.SelectedRanges.Any();
+                e.Handled = true;
+            }));
+            if (!isSingleSelectionMode)
+            {
+                baseGrid.CommandBindings.Add(new CommandBinding(EditCommands.SelectAll, selectAll_Executed, selectAll_CanExecute));
+            }
         }
 
         /// <summary>表を表示するときの設定（Enter の向き・アクティブセル）。</summary>
-        public abstract void LoadSetting(EnterDirections enterDirection, bool isKeepPosition = false);
+        /// <param name="force">true なら ViewModel が覚えているアクティブセルに戻す（false なら先頭のセル）</param>
+        public void LoadSetting(bool force = false)
+        {
+            LoadSetting(EnterDirections.Down, force);
+        }
+
+        /// <summary>表を表示するときの設定（Enter の向き・アクティブセル）。</summary>
+        public virtual void LoadSetting(EnterDirections enterDirection, bool isKeepPosition = false)
+        {
+            if (baseGrid == null)
+            {
+                return;
+            }
+            baseEnterDirection = enterDirection;
+            baseGrid.PreviewKeyDown -= baseGrid_PreviewKeyDown;
+            baseGrid.PreviewKeyDown += baseGrid_PreviewKeyDown;
+            baseGrid.SelectionChanged -= baseGrid_SelectionChanged;
+            baseGrid.SelectionChanged += baseGrid_SelectionChanged;
+            if (!isKeepPosition && baseGrid.RowCount > 0 && baseGrid.ColumnCount > 0)
+            {
+                baseGrid.ActiveCellPosition = new CellPosition(0, 0);
+            }
+        }
 
         /// <summary>表を閉じるときの後始末。</summary>
-        public abstract void UnloadSetting();
+        public virtual void UnloadSetting()
+        {
+            if (baseGrid == null)
+            {
+                return;
+            }
+            baseGrid.PreviewKeyDown -= baseGrid_PreviewKeyDown;
+            baseGrid.SelectionChanged -= baseGrid_SelectionChanged;
+        }
+
+        private void baseGrid_PreviewKeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.Key != Key.Enter || baseGrid.ActiveCellPosition.IsEmpty || Keyboard.Modifiers != ModifierKeys.None)
+            {
+                return;
+            }
+            int row = baseGrid.ActiveRowIndex;
+            int col = baseGrid.ActiveColumnIndex;
+            if (baseEnterDirection == EnterDirections.Right && col + 1 < baseGrid.ColumnCount)
+            {
+                col++;
+            }
+            else if (baseEnterDirection == EnterDirections.Down && row + 1 < baseGrid.RowCount)
+            {
+                row++;
+            }
+            baseGrid.ActiveCellPosition = new CellPosition(row, col);
+            e.Handled = true;
+        }
+
+        /// <summary>ひとつの選択に限る表では、最後に選んだ範囲だけを残します。</summary>
+        private void baseGrid_SelectionChanged(object sender, EventArgs e)
+        {
+            if (isSingleSelectionMode && baseGrid.SelectedRanges.Count() > 1)
+            {
+                baseGrid.Select(baseGrid.SelectedRanges.Last(), SelectionType.New);
+            }
+        }
+
+        private void baseCopy_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            var text = new StringBuilder();
+            foreach (var range in GridTools.ToCellRanges(baseGrid))
+            {
+                for (int row = range.Row; row < range.Row + range.RowCount; row++)
+                {
+                    var cells = new List<string>();
+                    for (int col = range.Column; col < range.Column + range.ColumnCount; col++)
+                    {
+                        cells.Add(baseGrid.Cells[row, col].Text);
+                    }
+                    text.Append(string.Join("\t", cells)).Append("\r\n");
+                }
+            }
+            Clipboard.SetText(text.ToString());
+            e.Handled = true;
+        }
 
         /// <summary>表のすべてのセルを選択します。</summary>
         public static void selectAll_Executed(object sender, ExecutedRoutedEventArgs e)
@@ -276,10 +380,13 @@ namespace Belnedex.Seacd.View
 
         /// <summary>列のセルを選択肢（コンボボックス）にします。</summary>
         /// <param name="isEditable">選択肢にない文字も入力できるか</param>
+        /// <param name="isDropdownSearchable">入力できない選択肢でも、打った文字で選択肢を探せるか（false なら文字を打てない）</param>
         /// <param name="includeWordBreak">選択肢の文字の改行をそのまま表示するか（false なら空白に置き換える）</param>
-        public void SetColumnCellTypeComboBox<TValue>(int column, IEnumerable<TValue> items, bool isEditable, bool includeWordBreak)
+        public void SetColumnCellTypeComboBox<TValue>(int column, IEnumerable<TValue> items, bool isEditable, bool isDropdownSearchable = false, bool includeWordBreak = false)
         {
-            grid.Columns[column].CellType = CreateComboBox(items, isEditable, includeWordBreak);
+            var comboBox = CreateComboBox(items, isEditable, includeWordBreak);
+            comboBox.IsReadOnly = !isEditable && !isDropdownSearchable;
+            grid.Columns[column].CellType = comboBox;
         }
 
         /// <summary>セルを選択肢（コンボボックス）にします。</summary>
@@ -290,6 +397,22 @@ namespace Belnedex.Seacd.View
             {
                 grid.ActiveCellPosition = new CellPosition(row, column);
             }
+        }
+
+        /// <summary>列のセルを選択肢（コンボボックス）にします。</summary>
+        /// <param name="extract">入力した文字で選択肢を絞り込むか（入力できる選択肢にする）</param>
+        /// <param name="isItemAll">選択肢をすべて表示するか（true なら入力できない選択肢にする）</param>
+        public void SetColumnCellTypeComboBox<TValue>(int column, IList<TValue> list, bool extract, bool isItemAll)
+        {
+            grid.Columns[column].CellType = CreateComboBox(list, extract && !isItemAll, false);
+        }
+
+        /// <summary>セルを選択肢（コンボボックス）にします。</summary>
+        /// <param name="extract">入力した文字で選択肢を絞り込むか（入力できる選択肢にする）</param>
+        /// <param name="isItemAll">選択肢をすべて表示するか（true なら入力できない選択肢にする）</param>
+        public void SetCellTypeComboBox<TValue>(int row, int column, IList<TValue> list, bool extract, bool isItemAll)
+        {
+            grid.Cells[row, column].CellType = CreateComboBox(list, extract && !isItemAll, false);
         }
 
         private static ComboBoxCellType CreateComboBox<TValue>(IEnumerable<TValue> items, bool isEditable, bool includeWordBreak)
@@ -355,6 +478,31 @@ namespace Belnedex.Seacd.View
                     isFirst = false;
                 }
             }
+        }
+
+        /// <summary>
+        /// ViewModel が覚えているアクティブセルに戻します。そのセルが編集できなければ、編集できる最初のセルにします。
+        /// </summary>
+        public void SetCellPosition()
+        {
+            CellPosition position = GetNewActiveCellPosition();
+            if (position.IsEmpty)
+            {
+                return;
+            }
+            if (grid.Cells[position.Row, position.Column].InheritedLocked)
+            {
+                var editable = GetCells(new CellRange(0, 0, grid.RowCount, grid.ColumnCount))
+                    .Where(cell => !grid.Cells[cell.Row, cell.Column].InheritedLocked)
+                    .Take(1).ToList();
+                if (editable.Count == 0)
+                {
+                    return;
+                }
+                position = editable[0];
+            }
+            grid.ActiveCellPosition = position;
+            ShowActiveCell(false);
         }
 
         /// <summary>アクティブセルを先頭のセルにします。</summary>
@@ -725,6 +873,15 @@ namespace Belnedex.Seacd.View
                     owner.RecordGridOperation?.StopRecord(isChanged);
                 }
                 owner.UpdateGrid(ranges);
+            }
+
+            /// <summary>
+            /// 書き込めなかったセルに ViewModel の値を表示し直します。
+            /// </summary>
+            public void ResetCellValue(GcSpreadGrid grid, int row, int col)
+            {
+                owner.UpdateCellValue(row, col);
+                owner.SetCellLockedAndBackground(row, col);
             }
         }
     }

@@ -58,8 +58,8 @@ namespace Belnedex.Seacd.View
         }
 
         /// <summary>
-        /// The start point is recorded on middle-button press, but the shown move handling never
-        /// reads it and the end point is only reset on release.
+        /// The start point is recorded on middle-button press; the move handling
+        /// (MouseMoveAutoScroll) scrolls by the distance from it, and the end point is reset on release.
         /// </summary>
         private Point autoScrollStartPoint = new Point();
         private Point autoScrollEndPoint = new Point();

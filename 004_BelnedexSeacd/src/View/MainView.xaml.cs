@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.Windows;
+using Belnedex.DoRecord;
 using Belnedex.Seacd.Command;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
@@ -25,6 +26,26 @@ namespace Belnedex.Seacd.View
         public void ClearView()
         {
             WorkArea.Content = null;
+        }
+
+        /// <summary>元に戻すの一覧で選んだ記録まで戻します。</summary>
+        private void undoRangeItem_Click(object sender, RoutedEventArgs e)
+        {
+            if (((FrameworkElement)sender).DataContext is DoRecorder doRecorder && EditCommands.CanUndoExecute())
+            {
+                EditCommands.UndoRangeExecute(doRecorder);
+            }
+            e.Handled = true;
+        }
+
+        /// <summary>やり直しの一覧で選んだ記録までやり直します。</summary>
+        private void redoRangeItem_Click(object sender, RoutedEventArgs e)
+        {
+            if (((FrameworkElement)sender).DataContext is DoRecorder doRecorder && EditCommands.CanRedoExecute())
+            {
+                EditCommands.RedoRangeExecute(doRecorder);
+            }
+            e.Handled = true;
         }
 
         private void this_Loaded(object sender, RoutedEventArgs e)

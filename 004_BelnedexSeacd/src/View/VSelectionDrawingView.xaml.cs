@@ -14,7 +14,6 @@ using static Belnedex.Seacd.Logic.VDiagramDrawing;
 using Belnedex.Seacd.Model;
 using Belnedex.Seacd.ViewModel;
 using Point = System.Windows.Point;
-using Cursor = System.Windows.Forms.Cursor;
 using Message = Belnedex.Seacd.Logic.MessengerMessage;
 
 namespace Belnedex.Seacd.View
@@ -124,6 +123,8 @@ namespace Belnedex.Seacd.View
 				CommandBindings.Add(new CommandBinding(EditCommands.MoveRight, moveRight_Executed, moveRight_CanExecute));
 
 				CommandBindings.Add(new CommandBinding(ViewCommands.VApplianceChange, vAppChange_Executed, vAppChange_CanExecute));
+				CommandBindings.Add(new CommandBinding(ViewCommands.VApplianceReSelection, vAppReSelection_Executed, vAppReSelection_CanExecute));
+				CommandBindings.Add(new CommandBinding(ViewCommands.DuctConfiguration, ductConfiguration_Executed, ductConfiguration_CanExecute));
 				CommandBindings.Add(new CommandBinding(MasterDataCommands.AddUserVAppliance, addUserVAppliance_Executed, addUserVAppliance_CanExecute));
 
 				CommandBindings.Add(new CommandBinding(DrawingCommands.AddNodeDuct, addNodeDuct_Executed, addNodeDuct_CanExecute));
@@ -365,7 +366,7 @@ namespace Belnedex.Seacd.View
 				SdoPoint current = WpfShapeTools.ConvertWorldPoint( vm.ActivePageInfo.Page, (Visual)sender, e );
 
 				// Only the first dragged item's group drives hit testing and the HEX fill rule.
-				ApplianceGroup group = ((ApplianceSelectionInfo)data.DragItems[0]).Group;
+				Belnedex.EqDataModel.ApplianceGroup group = ((ApplianceSelectionInfo)data.DragItems[0]).Group;
 				bool hittest = vm.ShapeDragSystems( current, group );
 
 				// Dragged is subscribed once per drag. Removing before adding keeps a single
@@ -436,7 +437,7 @@ namespace Belnedex.Seacd.View
 					// The cursor goes from screen to world to canvas coordinates, and is then made
 					// relative to the page view's screen origin. This puts it in the same space as
 					// the view rectangle.
-					Point org = new Point(Cursor.Position.X, (double)Cursor.Position.Y);
+					Point org = new Point(System.Windows.Forms.Cursor.Position.X, (double)System.Windows.Forms.Cursor.Position.Y);
 					SdoPoint current = WpfShapeTools.ConvertWorldPoint( vm.ActivePageInfo.Page, (Visual)sender, org );
 					Point screen = WpfShapeTools.ConvertWpfPoint( vm.ActivePageInfo.Page, drawingPageView, current );
 

@@ -151,6 +151,12 @@ namespace Belnedex.Seacd.View
         }
         #endregion
 
+        /// <summary>図面の上に重ねたガイド図形を消します。</summary>
+        public static void ClearWpfGuideShape(DrawingPage drawingPage, ref List<object> deleteWpfItems)
+        {
+            ClearWpfGuideShape(drawingPage.canvas, ref deleteWpfItems);
+        }
+
         public static void ClearWpfGuideShape(Canvas drawingPageCanvas, ref List<object> deleteWpfItems)
         {
             // A null list is replaced by an empty one, so the caller's reference is never left

@@ -4,14 +4,14 @@ using System.Linq;
 using System.Text;
 using Belnedex.CadDrawing;
 using Belnedex.DrawingObjects;
-using Belnedex.Utilities;
+using Belnedex.Seacd.Logic;
 using Xunit;
 
 namespace Seacd.Tests.Framework
 {
     /// <summary>
     /// The CAD outputs (a drawing page saved as DXF, as ReportCommands does) and the appliance
-    /// figures (DXF files read onto a page, as DxfConverter does).
+    /// figures (DXF files read onto a page through DxfConverter).
     /// </summary>
     public class CadDxfTests : IDisposable
     {
@@ -20,13 +20,6 @@ namespace Seacd.Tests.Framework
         public void Dispose()
         {
             File.Delete(path);
-        }
-
-        private static SdoPage ReadBack(DirectDXFStream dxf, out int count)
-        {
-            var page = new SdoPage(new SdoRoot());
-            count = new DirectDXFforPage().Load(page, null, "", -1, dxf, false, 0, 0);
-            return page;
         }
 
         [Fact]
@@ -47,11 +40,9 @@ namespace Seacd.Tests.Framework
                 cad.SaveFile(path, CadPageData.FileFormats.Dxf, CadPageData.FileVersions.V2000, true);
             }
 
-            var dxf = new DirectDXFStream();
-            Assert.True(dxf.LoadFile(path, null));
-            var back = ReadBack(dxf, out int count);
+            var back = DxfConverter.CreateDxfShapePage(path, new SdoRoot());
 
-            Assert.Equal(4, count);
+            Assert.Equal(4, back.Shapes.Count);
             var line = back.Shapes.OfType<SdoLineShape>().Single();
             Assert.Equal("DUCT", line.Layer.Text);
             Assert.Equal(System.Drawing.Color.FromArgb(255, 0, 0).ToArgb(), line.LineColor.ToArgb());
@@ -100,11 +91,9 @@ namespace Seacd.Tests.Framework
                 "0", "ENDSEC", "0", "EOF", "",
             });
 
-            var dxf = new DirectDXFStream();
-            Assert.True(dxf.LoadFile(new MemoryStream(Encoding.UTF8.GetBytes(text)), null));
-            var page = ReadBack(dxf, out int count);
+            var page = DxfConverter.CreateDxfShapePage(new MemoryStream(Encoding.UTF8.GetBytes(text)), new SdoRoot());
 
-            Assert.Equal(3, count);
+            Assert.Equal(3, page.Shapes.Count);
             var outline = page.Shapes.OfType<SdoPolylineShape>().Single();
             Assert.True(outline.Closed);
             Assert.Equal(System.Drawing.Color.FromArgb(255, 0, 0).ToArgb(), outline.LineColor.ToArgb());
@@ -121,12 +110,12 @@ namespace Seacd.Tests.Framework
         }
 
         [Fact]
-        public void ApplianceFigure_AFileThatIsNoDxfIsNotRead()
+        public void ApplianceFigure_AFileThatIsNoDxfGivesNoPage()
         {
-            var dxf = new DirectDXFStream();
-
-            Assert.False(dxf.LoadFile(new MemoryStream(Encoding.UTF8.GetBytes("<svg/>")), null));
-            Assert.False(dxf.LoadFile(path + ".missing", null));
+            Assert.Null(DxfConverter.CreateDxfShapePage(new MemoryStream(Encoding.UTF8.GetBytes("<svg/>")), new SdoRoot()));
+            Assert.Null(DxfConverter.CreateDxfShapePage(path + ".missing", new SdoRoot()));
+            // A DXF without entities gives no page either.
+            Assert.Null(DxfConverter.CreateDxfShapePage(new MemoryStream(Encoding.UTF8.GetBytes("0\r\nSECTION\r\n2\r\nENTITIES\r\n0\r\nENDSEC\r\n0\r\nEOF\r\n")), new SdoRoot()));
         }
     }
 }

@@ -64,6 +64,19 @@ namespace Seacd.Tests.Framework
         }
 
         [Fact]
+        public void ApplianceGridColumn_IsShownWhenAPluginShowsIt()
+        {
+            // The ventilation appliance grid asks the plug-ins, through the program's plug-in
+            // manager, whether a column is shown: here only column 1 is.
+            EmitColumnPlugin(pluginDir);
+            PluginManager.Current.LoadPluginAssemblyInDirectory(pluginDir, null);
+            var visibility = new Belnedex.Seacd.ViewModel.VSelectionApplianceGridViewModel.VSelectionApplianceGridColumnVisibility();
+
+            Assert.False(visibility.IsVisible(0));
+            Assert.True(visibility.IsVisible(1));
+        }
+
+        [Fact]
         public void NoPluginFolder_EverythingMayGoOn()
         {
             var manager = new PluginManager();
@@ -78,6 +91,38 @@ namespace Seacd.Tests.Framework
         private class RoomElementGrid
         {
             public bool SetItemValue(int row, int col, object value) => true;
+        }
+
+        /// <summary>
+        /// Writes a plug-in assembly into dir whose only hook, CanVSelectionApplianceGridColumnVisibility_IsVisible,
+        /// answers false and sets the "shown" slot (args[2]) for column 1.
+        /// </summary>
+        private static void EmitColumnPlugin(string dir)
+        {
+            Directory.CreateDirectory(dir);
+            string name = "SeacdTestColumnPlugin" + Guid.NewGuid().ToString("N");
+            var assemblyBuilder = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName(name), AssemblyBuilderAccess.Save, dir);
+            var module = assemblyBuilder.DefineDynamicModule(name, name + ".dll");
+            var type = module.DefineType("Test.ColumnPlugin", TypeAttributes.Public | TypeAttributes.Class);
+            var il = type.DefineMethod("CanVSelectionApplianceGridColumnVisibility_IsVisible", MethodAttributes.Public, typeof(bool), new[] { typeof(object[]) }).GetILGenerator();
+            var answer = il.DefineLabel();
+            il.Emit(OpCodes.Ldarg_1);
+            il.Emit(OpCodes.Ldc_I4_1);
+            il.Emit(OpCodes.Ldelem_Ref);
+            il.Emit(OpCodes.Unbox_Any, typeof(int));
+            il.Emit(OpCodes.Ldc_I4_1);
+            il.Emit(OpCodes.Bne_Un_S, answer);
+            il.Emit(OpCodes.Ldarg_1);
+            il.Emit(OpCodes.Ldc_I4_2);
+            il.Emit(OpCodes.Ldc_I4_1);
+            il.Emit(OpCodes.Box, typeof(bool));
+            il.Emit(OpCodes.Stelem_Ref);
+            il.MarkLabel(answer);
+            il.Emit(OpCodes.Ldc_I4_0);
+            il.Emit(OpCodes.Ret);
+            type.DefineDefaultConstructor(MethodAttributes.Public);
+            type.CreateType();
+            assemblyBuilder.Save(name + ".dll");
         }
 
         /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel.DataAnnotations;
 using System.Globalization;
 using System.Reflection;
 
@@ -25,7 +24,8 @@ namespace BelnedexFw.Common
 
         /// <summary>
         /// The display name of an enum value: the Name of its [Display] attribute, else the
-        /// member name.
+        /// member name. The attribute is known by its class name, DisplayAttribute, and its Name
+        /// property, so that the program's own attribute and DataAnnotations' are both read.
         /// </summary>
         public static string DisplayName(Enum value)
         {
@@ -36,12 +36,14 @@ namespace BelnedexFw.Common
                 return name;
             }
 
-            var display = (DisplayAttribute)Attribute.GetCustomAttribute(field, typeof(DisplayAttribute));
-            if (display != null && display.GetName() != null)
+            foreach (object attribute in field.GetCustomAttributes(false))
             {
-                return display.GetName();
+                Type type = attribute.GetType();
+                if (type.Name == "DisplayAttribute" && type.GetProperty("Name")?.GetValue(attribute) is string displayName)
+                {
+                    return displayName;
+                }
             }
-
             return name;
         }
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Belnedex.Seacd.Model;
 using Belnedex.Utilities;
 using BelnedexFw.Common;
 using Xunit;
@@ -45,6 +46,14 @@ namespace Seacd.Tests.Framework
             Assert.Equal("SeACD_forRevit操作マニュアル.pdf", StringUtilities.GetMessage(CommonParams.ファイル_forRevit操作マニュアル_ファイル名, "SeACD"));
             // A message built with an address can hold braces; with no argument it is not formatted.
             Assert.Equal("アドレス: http://localhost/{0}", StringUtilities.GetMessage("アドレス: http://localhost/{0}"));
+        }
+
+        [Fact]
+        public void DisplayName_IsTheDisplayAttributesNameElseTheMemberName()
+        {
+            // The ventilation diagram labels a room with its ventilation type's display name.
+            Assert.Equal("第1種", StringUtilities.DisplayName(ModelConstants.VentilationTypes.一種));
+            Assert.Equal("A3", StringUtilities.DisplayName(ModelConstants.PaperSizeTypes.A3));
         }
 
         [Fact]

@@ -54,9 +54,11 @@ namespace Belnedex.CadDrawing
                 {
                     return;
                 }
-                // The text's pin (its bottom left) is the insertion point.
+                // The bottom left of the text is the insertion point, whatever its pin.
+                SdoPoint bottomLeft = text.Pin;
+                bottomLeft.Offset(text.GetPinOffset(SdoShapePinTypes.LeftBottom));
                 Entity("TEXT", layer, text.TextColor.IsEmpty ? color : AciColors.ToIndex(text.TextColor));
-                Point(10, text.Pin.X, text.Pin.Y);
+                Point(10, bottomLeft.X, bottomLeft.Y);
                 Pair(40, Number(text.TextFontHeight));
                 Pair(1, text.Text.Replace("\r", "").Replace("\n", " "));
             }

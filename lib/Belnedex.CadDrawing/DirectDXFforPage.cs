@@ -158,6 +158,17 @@ namespace Belnedex.Utilities
                         {
                             shape.TextFontHeight = (float)height;
                         }
+                        int hAlign = entity.GetInt(72);
+                        int vAlign = entity.GetInt(73);
+                        if (entity.Type == "TEXT" && (hAlign != 0 || vAlign != 0) && entity.GetText(11) != null)
+                        {
+                            // An aligned text stands on its alignment point (11): 72 is left,
+                            // centre, right (4 middle: centre), 73 baseline, bottom, middle, top.
+                            int column = hAlign == 1 || hAlign == 4 ? 1 : hAlign == 2 ? 2 : 0;
+                            int row = hAlign == 4 || vAlign == 2 ? 1 : vAlign == 3 ? 2 : 0;
+                            shape.PinType = (SdoShapePinTypes)(row * 3 + column);
+                            shape.Pin = ToPage(transform, entity.GetDouble(11), entity.GetDouble(21));
+                        }
                         Add(shape, entity, layerName);
                         break;
                     }

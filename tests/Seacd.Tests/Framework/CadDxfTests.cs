@@ -88,12 +88,13 @@ namespace Seacd.Tests.Framework
                 "0", "SECTION", "2", "ENTITIES",
                 "0", "INSERT", "8", "0", "2", "FAN", "10", "100.0", "20", "0.0", "41", "2.0", "42", "2.0", "50", "90.0",
                 "0", "MTEXT", "8", "0", "10", "0.0", "20", "-10.0", "40", "2.5", "1", "{\\fMS Gothic;送風機}\\PFAN-1",
+                "0", "TEXT", "8", "0", "10", "0.0", "20", "0.0", "40", "2.0", "1", "φ150", "72", "1", "73", "2", "11", "50.0", "21", "-20.0",
                 "0", "ENDSEC", "0", "EOF", "",
             });
 
             var page = DxfConverter.CreateDxfShapePage(new MemoryStream(Encoding.UTF8.GetBytes(text)), new SdoRoot());
 
-            Assert.Equal(3, page.Shapes.Count);
+            Assert.Equal(4, page.Shapes.Count);
             var outline = page.Shapes.OfType<SdoPolylineShape>().Single();
             Assert.True(outline.Closed);
             Assert.Equal(System.Drawing.Color.FromArgb(255, 0, 0).ToArgb(), outline.LineColor.ToArgb());
@@ -106,7 +107,11 @@ namespace Seacd.Tests.Framework
             Assert.Equal(100, circle.Center.X, 6);
             Assert.Equal(20, circle.Center.Y, 6);
             Assert.Equal(System.Drawing.Color.FromArgb(0, 255, 0).ToArgb(), circle.LineColor.ToArgb());
-            Assert.Equal("送風機\nFAN-1", page.Shapes.OfType<SdoTextShape>().Single().Text);
+            Assert.Equal("送風機\nFAN-1", page.Shapes.OfType<SdoTextShape>().Single(t => t.Text.StartsWith("送風機")).Text);
+            // A text aligned on its middle centre stands there.
+            var size = page.Shapes.OfType<SdoTextShape>().Single(t => t.Text == "φ150");
+            Assert.Equal(50, size.RectRegion.Center.X, 6);
+            Assert.Equal(-20, size.RectRegion.Center.Y, 6);
         }
 
         [Fact]

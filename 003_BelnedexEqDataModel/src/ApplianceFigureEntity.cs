@@ -101,6 +101,12 @@ namespace Belnedex.EqDataModel
     public ApplianceTypes ApplianceType { get; private set; }
 
     /// <summary>
+    /// 機器区分
+    /// </summary>
+    [DataMember()]
+    public EqDataConstants.ApplianceCategoryCodes CategoryCode { get; private set; }
+
+    /// <summary>
     /// 画像ファイル
     /// </summary>
     [DataMember()]
@@ -298,6 +304,8 @@ namespace Belnedex.EqDataModel
           Key = ExcelDBTools.ToStringValue(reader, "figure_key"),
           Name = ExcelDBTools.ToStringValue(reader, "name"),
           ApplianceType = (ApplianceTypes)int.Parse(ExcelDBTools.ToStringValue(reader, "appliance_type")),
+          // category_code holds the number of an ApplianceCategoryCodes member (e.g. 1100 室内機).
+          CategoryCode = (EqDataConstants.ApplianceCategoryCodes)int.Parse(ExcelDBTools.ToStringValue(reader, "category_code")),
           ImageFileName = ExcelDBTools.ToStringValue(reader, "image_file_name"),
           DxfFileNameV = ExcelDBTools.ToStringValue(reader, "dxf_file_name_v"),
           DxfFileNameAC = ExcelDBTools.ToStringValue(reader, "dxf_file_name_ac"),

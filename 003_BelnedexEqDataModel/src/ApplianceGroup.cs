@@ -490,6 +490,54 @@ namespace Belnedex.EqDataModel
         }
 
         /// <summary>
+        /// 外気処理機の場合Trueを返す
+        /// </summary>
+        public bool IsOAA
+        {
+            get
+            {
+                return (CategoryCode == ApplianceCategoryCodes.外気処理機_全熱交換なし ||
+                    CategoryCode == ApplianceCategoryCodes.外気処理機_全熱交換あり);
+            }
+        }
+
+        /// <summary>
+        /// 熱交換器（顕熱、全熱）の場合Trueを返す
+        /// </summary>
+        public bool IsHEX
+        {
+            get
+            {
+                return IsTHEX || IsSHEX;
+            }
+        }
+
+        /// <summary>
+        /// 全熱交の場合Trueを返す
+        /// </summary>
+        public bool IsTHEX
+        {
+            get
+            {
+                // An outdoor-air unit with total heat exchange counts both as OAA and as THEX, so
+                // IsOAA and IsHEX can both be true.
+                return (CategoryCode == ApplianceCategoryCodes.全熱交換器 ||
+                    CategoryCode == ApplianceCategoryCodes.外気処理機_全熱交換あり);
+            }
+        }
+
+        /// <summary>
+        /// 顕熱の場合Trueを返す
+        /// </summary>
+        public bool IsSHEX
+        {
+            get
+            {
+                return (CategoryCode == ApplianceCategoryCodes.顕熱交換器);
+            }
+        }
+
+        /// <summary>
         /// 熱交換器か外気処理機（加湿あり・なし）
         /// </summary>
         public static bool IsHeatExchangerOrOutdoorAirTreatment(EqCategoryCodes eqCategoryCode)

@@ -2,6 +2,7 @@ using Belnedex.CommonEntity;
 using Belnedex.DoRecord;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.Serialization;
 
 namespace Belnedex.EqDataModel
@@ -134,6 +135,141 @@ namespace Belnedex.EqDataModel
         {
             get { return GetDecimalNValue(ApplianceSpecItemKeys.空調_暖房能力); }
             set { SetValue(ApplianceSpecItemKeys.空調_暖房能力, value); }
+        }
+
+        /// <summary>
+        /// 換気機器の風量の機能上の最大値
+        /// </summary>
+        /// <param name="airSectionType">The program's air section type (給気, 排気, 給排気); this library cannot
+        /// name that enum, so its member name is matched.</param>
+        public decimal? GetAirVolume(Enum airSectionType)
+        {
+            decimal? airVolume = null;
+            switch (airSectionType?.ToString())
+            {
+                case "給気":
+                    airVolume = GetDecimalNValue(ApplianceSpecItemKeys.換気_最大風量_給気);
+                    break;
+                case "排気":
+                    airVolume = GetDecimalNValue(ApplianceSpecItemKeys.換気_最大風量_排気);
+                    break;
+                case "給排気":
+                    // Enumerable.Max over nullable decimals skips nulls: the larger of the two, or
+                    // null when neither is set.
+                    airVolume = new decimal?[]
+                    {
+                        GetDecimalNValue(ApplianceSpecItemKeys.換気_最大風量_給気),
+                        GetDecimalNValue(ApplianceSpecItemKeys.換気_最大風量_排気),
+                    }.Max();
+                    break;
+            }
+            return airVolume;
+        }
+
+        /// <summary>
+        /// 換気機器の風量の機能上の最大値
+        /// </summary>
+        public void SetAirVolume(Enum airSectionType, decimal? airVolume)
+        {
+            switch (airSectionType?.ToString())
+            {
+                case "給気":
+                    SetValue(ApplianceSpecItemKeys.換気_最大風量_給気, airVolume);
+                    break;
+                case "排気":
+                    SetValue(ApplianceSpecItemKeys.換気_最大風量_排気, airVolume);
+                    break;
+                case "給排気":
+                    // The same volume is written to both items as two recorded changes.
+                    SetValue(ApplianceSpecItemKeys.換気_最大風量_給気, airVolume);
+                    SetValue(ApplianceSpecItemKeys.換気_最大風量_排気, airVolume);
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// 換気機器の風量の設計値
+        /// </summary>
+        public decimal? GetDesigningAirVolume(Enum airSectionType)
+        {
+            decimal? airVolume = null;
+            switch (airSectionType?.ToString())
+            {
+                case "給気":
+                    airVolume = GetDecimalNValue(ApplianceSpecItemKeys.換気_設計風量_給気);
+                    break;
+                case "排気":
+                    airVolume = GetDecimalNValue(ApplianceSpecItemKeys.換気_設計風量_排気);
+                    break;
+                case "給排気":
+                    // Unlike GetAirVolume, the combined design volume reads only the supply item.
+                    airVolume = GetDecimalNValue(ApplianceSpecItemKeys.換気_設計風量_給気);
+                    break;
+            }
+            return airVolume;
+        }
+
+        /// <summary>
+        /// 換気機器の風量の設計値
+        /// </summary>
+        public void SetDesigningAirVolume(Enum airSectionType, decimal? airVolume)
+        {
+            switch (airSectionType?.ToString())
+            {
+                case "給気":
+                    SetValue(ApplianceSpecItemKeys.換気_設計風量_給気, airVolume);
+                    break;
+                case "排気":
+                    SetValue(ApplianceSpecItemKeys.換気_設計風量_排気, airVolume);
+                    break;
+                case "給排気":
+                    // Both items receive the value, so the supply-only read above returns what was set.
+                    SetValue(ApplianceSpecItemKeys.換気_設計風量_給気, airVolume);
+                    SetValue(ApplianceSpecItemKeys.換気_設計風量_排気, airVolume);
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// 設置場所_階Uid
+        /// </summary>
+        public Guid? ApplianceLocationFloorUid
+        {
+            get
+            {
+                var uidString = GetStringValue(ApplianceSpecItemKeys.共通_設置場所_階Uid);
+                if (string.IsNullOrEmpty(uidString))
+                {
+                    return null;
+                }
+                // The stored Guid is read back through its text; text that is not a Guid throws.
+                return new Guid(uidString);
+            }
+            set
+            {
+                // Setting null removes the item through SetValue.
+                SetValue(ApplianceSpecItemKeys.共通_設置場所_階Uid, value);
+            }
+        }
+
+        /// <summary>
+        /// 設置場所_室Uid
+        /// </summary>
+        public Guid? ApplianceLocationRoomUid
+        {
+            get
+            {
+                var uidString = GetStringValue(ApplianceSpecItemKeys.共通_設置場所_室Uid);
+                if (string.IsNullOrEmpty(uidString))
+                {
+                    return null;
+                }
+                return new Guid(uidString);
+            }
+            set
+            {
+                SetValue(ApplianceSpecItemKeys.共通_設置場所_室Uid, value);
+            }
         }
 
   

@@ -27,6 +27,10 @@ namespace Belnedex.EqDataModel
       室外機,
       室内機,
       換気機器,
+      // 別名 (値は上の種別と同じ)
+      Outdoor = 室外機,
+      Indoor = 室内機,
+      VApp = 換気機器,
     }
 
     /// <summary>

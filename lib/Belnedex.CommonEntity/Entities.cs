@@ -19,6 +19,39 @@ namespace Belnedex.CommonEntity
     }
 
     /// <summary>
+    /// エンティティの追加情報 (EntityBase.Keys) の名前。
+    /// </summary>
+    public enum EntityKeys
+    {
+        /// <summary>取込順</summary>
+        ImportOrder,
+    }
+
+    /// <summary>
+    /// 室の基底: 名称・面積・天井高・容積。負荷計算ファイルの室はこれから派生し、
+    /// 室のアダプターはこの型を通してこれらを読み書きする。
+    /// </summary>
+    [DataContract]
+    public abstract class RoomEntity : EntityUidBase, IRoomEntity
+    {
+        /// <summary>室名称</summary>
+        [DataMember]
+        public string Name { get; set; }
+
+        /// <summary>床面積</summary>
+        [DataMember]
+        public decimal? Area { get; set; }
+
+        /// <summary>天井高</summary>
+        [DataMember]
+        public decimal? CeilingHeight { get; set; }
+
+        /// <summary>室容積</summary>
+        [DataMember]
+        public decimal? Volume { get; set; }
+    }
+
+    /// <summary>
     /// ファイルの情報: データの種類と書式・プログラムの版。
     /// </summary>
     [DataContract]

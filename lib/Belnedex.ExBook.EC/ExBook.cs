@@ -17,7 +17,7 @@ namespace Belnedex.ExBook.EC
     /// </para>
     /// <para>
     /// セルの値・書式は XlBook（ExcelCreator）で書き、行やシートの複写・削除・改ページはブックを直接扱います。
-    /// 両者は作業ファイルを介してブックを受け渡します。
+    /// 両者は開いたブックそのものを受け渡します（ファイルは介しません）。
     /// </para>
     /// </summary>
     public class ExBook
@@ -32,8 +32,6 @@ namespace Belnedex.ExBook.EC
         private XSSFWorkbook workbook;
 
         private bool isCreatorHolding;
-
-        private string workFilePath;
 
         /// <summary>ブックの最後にあるテンプレートの写しの数</summary>
         private int pristineCount;
@@ -57,14 +55,12 @@ namespace Belnedex.ExBook.EC
         }
 
         /// <summary>
-        /// ブックを開きます。ファイルはそのままで、作業ファイルで編集します。
+        /// ブックを開きます。ファイルはそのままで、読み込んだブックを編集します。
         /// </summary>
         public void Open(string filePath)
         {
             this.Close();
-            this.workFilePath = Path.GetTempFileName();
-            File.Copy(filePath, this.workFilePath, true);
-            this.workbook = Load(this.workFilePath);
+            this.workbook = Load(filePath);
 
             int count = this.workbook.NumberOfSheets;
             for (int i = 0; i < count; i++)
@@ -111,12 +107,12 @@ namespace Belnedex.ExBook.EC
             }
         }
 
-        /// <summary>ブックを閉じて作業ファイルを消します（保存はしません）。</summary>
+        /// <summary>ブックを閉じます（保存はしません）。</summary>
         public void Close()
         {
             if (this.isCreatorHolding)
             {
-                this.creator.CloseBook(false);
+                this.workbook = this.creator.Detach();
                 this.isCreatorHolding = false;
             }
             if (this.workbook != null)
@@ -124,11 +120,6 @@ namespace Belnedex.ExBook.EC
                 this.workbook.Close();
                 this.workbook = null;
             }
-            if (this.workFilePath != null && File.Exists(this.workFilePath))
-            {
-                File.Delete(this.workFilePath);
-            }
-            this.workFilePath = null;
             this.pristineCount = 0;
             this.sheets.Clear();
         }
@@ -140,9 +131,8 @@ namespace Belnedex.ExBook.EC
             {
                 if (this.isCreatorHolding)
                 {
-                    this.creator.CloseBook(true);
+                    this.workbook = this.creator.Detach();
                     this.isCreatorHolding = false;
-                    this.workbook = Load(this.workFilePath);
                 }
                 if (this.workbook == null)
                 {
@@ -249,21 +239,15 @@ namespace Belnedex.ExBook.EC
             get { return this.isCreatorHolding ? this.creator.SheetCount : this.Workbook.NumberOfSheets; }
         }
 
-        /// <summary>ブックを作業ファイルに書いて ExcelCreator に渡します。</summary>
+        /// <summary>ブックを ExcelCreator に渡します。</summary>
         private void HandToCreator()
         {
             if (this.isCreatorHolding)
             {
                 return;
             }
-            var book = this.Workbook;
-            using (var stream = File.Create(this.workFilePath))
-            {
-                book.Write(stream, true);
-            }
-            book.Close();
+            this.creator.Attach(this.Workbook);
             this.workbook = null;
-            this.creator.OpenBook(this.workFilePath, this.workFilePath);
             this.isCreatorHolding = true;
         }
 

@@ -1,8 +1,12 @@
 // Stand-in for ExcelCreator6.XlsxCreator: one workbook at a time, with a current sheet, over NPOI.
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
 using NPOI.SS.UserModel;
 using NPOI.XSSF.UserModel;
+
+// The report book hands its open workbook over and takes it back without a file (Attach / Detach).
+[assembly: InternalsVisibleTo("Belnedex.ExBook.EC")]
 
 namespace ExcelCreator6
 {
@@ -57,6 +61,34 @@ namespace ExcelCreator6
                 this.styles = null;
             }
         }
+
+        /// <summary>
+        /// Takes an open workbook, as OpenBook does a file; CloseBook then never writes a file. Detach
+        /// gives the workbook back.
+        /// </summary>
+        internal void Attach(XSSFWorkbook book)
+        {
+            if (this.workbook != null)
+            {
+                throw new InvalidOperationException("A book is already open.");
+            }
+            this.workbook = book;
+            this.savePath = null;
+            this.sheetNo = 0;
+            this.styles = null;
+        }
+
+        /// <summary>Gives the open workbook back, unwritten and still open; the creator then holds none.</summary>
+        internal XSSFWorkbook Detach()
+        {
+            var book = (XSSFWorkbook)this.Book;
+            this.workbook = null;
+            this.styles = null;
+            return book;
+        }
+
+        /// <summary>How Drawing positions are given (OBJECT: pixels from the anchor cell).</summary>
+        public xlScaleMode ScaleMode { get; set; }
 
         public int SheetCount
         {

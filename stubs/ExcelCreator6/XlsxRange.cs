@@ -107,6 +107,12 @@ namespace ExcelCreator6
             get { return new XlsxAttr(this); }
         }
 
+        /// <summary>Images anchored at the block's first cell.</summary>
+        public XlsxDrawing Drawing
+        {
+            get { return new XlsxDrawing(this); }
+        }
+
         internal ICell GetOrCreateCell(int row, int column)
         {
             var rowObj = this.Sheet.GetRow(row) ?? this.Sheet.CreateRow(row);

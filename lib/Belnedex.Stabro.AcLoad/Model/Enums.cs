@@ -13,6 +13,8 @@ namespace Belnedex.Stabro.AcLoad.Model
         冷暖房負荷 = 0,
         冷房負荷のみ = 1,
         暖房負荷のみ = 2,
+        /// <summary>空調機の計算法による（区分の指定なし。冷暖房負荷と同じ値）</summary>
+        空調機計算法 = 冷暖房負荷,
     }
 
     /// <summary>照明器具の形式</summary>
@@ -29,18 +31,30 @@ namespace Belnedex.Stabro.AcLoad.Model
     public enum BlindOpenType
     {
         Close = 0,
+        /// <summary>調節なし（Close と同じ値）</summary>
+        調節なし = Close,
     }
 
     /// <summary>負荷のマイナス値の扱い</summary>
     public enum LoadValueMinusType
     {
         None = 0,
+        /// <summary>設定なし（None と同じ値）</summary>
+        設定なし = None,
     }
 
     /// <summary>天井温度補正の条件</summary>
     public enum CeilingTempCorrectionConditionType
     {
         CalcByType = 0,
+        /// <summary>係数0（CalcByType と同じ値）</summary>
+        係数0 = CalcByType,
+    }
+
+    /// <summary>すきま風（サッシ）の計算区分</summary>
+    public enum SashDraftCalcType
+    {
+        風量計算法 = 0,
     }
 
 }

@@ -15,6 +15,8 @@ namespace Belnedex.Stabro.AcLoad6.Model
         暖房負荷のみ = 2,
         /// <summary>指定なし</summary>
         None = -1,
+        /// <summary>カーテン</summary>
+        カーテン = 3,
     }
 
     /// <summary>照明器具の形式</summary>
@@ -31,24 +33,32 @@ namespace Belnedex.Stabro.AcLoad6.Model
     public enum SashDraftCalcType
     {
         Automatic = 0,
+        /// <summary>換気経済型A比（Automatic と同じ値）</summary>
+        換気経済型A比 = Automatic,
     }
 
     /// <summary>ブラインドの開閉</summary>
     public enum BlindOpenType
     {
         AllDay = 0,
+        /// <summary>開放（AllDay と同じ値）</summary>
+        開放 = AllDay,
     }
 
     /// <summary>負荷のマイナス値の扱い</summary>
     public enum LoadValueMinusType
     {
         AllValue = 0,
+        /// <summary>なし（AllValue と同じ値）</summary>
+        なし = AllValue,
     }
 
     /// <summary>天井温度補正の条件</summary>
     public enum CeilingTempCorrectionConditionType
     {
         DirectInput = 0,
+        /// <summary>ユーザー（DirectInput と同じ値）</summary>
+        ユーザー = DirectInput,
     }
 
     /// <summary>人員の丸め方</summary>

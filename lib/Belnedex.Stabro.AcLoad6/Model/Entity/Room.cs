@@ -6,13 +6,10 @@ namespace Belnedex.Stabro.AcLoad6.Model.Entity
 {
     /// <summary>室（負荷計算の入力）</summary>
     [DataContract]
-    public class Room : EntityUidBase, IRoomEntity
+    public class Room : RoomEntity
     {
         [DataMember]
         public AirconCalcType AirconCalcType { get; set; }
-
-        [DataMember]
-        public decimal? Area { get; set; }
 
         [DataMember]
         public string AreaExpression { get; set; }
@@ -28,9 +25,6 @@ namespace Belnedex.Stabro.AcLoad6.Model.Entity
 
         [DataMember]
         public bool? C_IsAirCondition { get; set; }
-
-        [DataMember]
-        public decimal? CeilingHeight { get; set; }
 
         [DataMember]
         public decimal CeilingTempCorrectionCoefDirectInput { get; set; }
@@ -147,9 +141,6 @@ namespace Belnedex.Stabro.AcLoad6.Model.Entity
         public LoadValueMinusType MinusTypeWinter { get; set; }
 
         [DataMember]
-        public string Name { get; set; }
-
-        [DataMember]
         public string Number { get; set; }
 
         [DataMember]
@@ -217,9 +208,6 @@ namespace Belnedex.Stabro.AcLoad6.Model.Entity
 
         [DataMember]
         public decimal SHLoadCorrectionCoefWinterMargin { get; set; }
-
-        [DataMember]
-        public decimal? Volume { get; set; }
 
         [DataMember]
         public bool WinterInnerIsCalc { get; set; }

@@ -6,16 +6,13 @@ namespace Belnedex.Stabro.AcLoad7.Model.Entity
 {
     /// <summary>室（負荷計算の入力）</summary>
     [DataContract]
-    public class Room : EntityUidBase, IRoomEntity
+    public class Room : RoomEntity
     {
         [DataMember]
         public AirconCalcType AirconCalcType { get; set; }
 
         [DataMember]
         public bool AllTimeAirconIsCalc { get; set; }
-
-        [DataMember]
-        public decimal? Area { get; set; }
 
         [DataMember]
         public string AreaExpression { get; set; }
@@ -31,9 +28,6 @@ namespace Belnedex.Stabro.AcLoad7.Model.Entity
 
         [DataMember]
         public bool? C_IsAirCondition { get; set; }
-
-        [DataMember]
-        public decimal? CeilingHeight { get; set; }
 
         [DataMember]
         public decimal CeilingTempCorrectionCoefDirectInput { get; set; }
@@ -141,9 +135,6 @@ namespace Belnedex.Stabro.AcLoad7.Model.Entity
         public LoadValueMinusType MinusTypeWinter { get; set; }
 
         [DataMember]
-        public string Name { get; set; }
-
-        [DataMember]
         public string Number { get; set; }
 
         [DataMember]
@@ -211,9 +202,6 @@ namespace Belnedex.Stabro.AcLoad7.Model.Entity
 
         [DataMember]
         public decimal SHLoadCorrectionCoefWinterMargin { get; set; }
-
-        [DataMember]
-        public decimal? Volume { get; set; }
 
         [DataMember]
         public bool WinterInnerIsCalc { get; set; }

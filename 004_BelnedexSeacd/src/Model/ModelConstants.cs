@@ -42,6 +42,12 @@ namespace Belnedex.Seacd.Model
             /// </summary>
             [Display(Name = "暖房負荷のみ")]
             暖房負荷のみ = 3,
+
+            /// <summary>
+            /// 全空調使用時間平均（R6 負荷計算の 全空調使用時間平均最大値）
+            /// </summary>
+            [Display(Name = "全空調使用時間平均")]
+            全空調使用時間平均 = 4,
         }
 
         /// <summary>
@@ -361,6 +367,12 @@ namespace Belnedex.Seacd.Model
             /// </summary>
             [Display(Name = "自然換気")]
             自然換気 = 4,
+
+            /// <summary>
+            /// 常時居住UA値（負荷エリアに属する室では使えない）
+            /// </summary>
+            [Display(Name = "常時居住UA値")]
+            常時居住UA値 = 5,
         }
 
         /// <summary>

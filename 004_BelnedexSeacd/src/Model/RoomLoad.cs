@@ -177,6 +177,50 @@ namespace Belnedex.Seacd.Model
         }
 
         /// <summary>
+        /// 室内冷房LH（旧形式の時刻別でない値。読みは最大時刻の値、書きは全時刻に同じ値）
+        /// </summary>
+        public decimal? IndoorCoolingLH
+        {
+            get
+            {
+                return IndoorCoolingLHTime?.MaxValue;
+            }
+            set
+            {
+                foreach (ModelConstants.TimeTypes timeType in Enum.GetValues(typeof(ModelConstants.TimeTypes)))
+                {
+                    base.IndoorCoolingLHTime.SetValue(timeType, value);
+                }
+            }
+        }
+
+        /// <summary>
+        /// 外気冷房負荷（旧形式の時刻別でない値。読みは最大時刻の値、書きは全時刻に同じ値）
+        /// </summary>
+        public decimal? OutdoorAirCooling
+        {
+            get
+            {
+                return OutdoorAirCoolingTime?.MaxValue;
+            }
+            set
+            {
+                foreach (ModelConstants.TimeTypes timeType in Enum.GetValues(typeof(ModelConstants.TimeTypes)))
+                {
+                    base.OutdoorAirCoolingTime.SetValue(timeType, value);
+                }
+            }
+        }
+
+        /// <summary>
+        /// 換気量決定値（外気負荷の計算に使う室の設計換気量）
+        /// </summary>
+        public decimal? GetTotalDesigningVentilationVolume()
+        {
+            return Room?.Ventilation?.DesigningVentilationVolume;
+        }
+
+        /// <summary>
         /// 外気暖房負荷（W/㎡）
         /// </summary>
         public override decimal? OutdoorAirHeating
@@ -289,7 +333,7 @@ namespace Belnedex.Seacd.Model
             {
                 return false;
             }
-            if (room.AirConditionCalcType == ModelConstants.AirConditionCalcTypes.未設定
+            if (room.AirConditionCalcType == ModelConstants.AirConditionCalcTypes.None
                 || room.AirConditionCalcType == ModelConstants.AirConditionCalcTypes.暖房負荷のみ)
             {
                 return false;
@@ -309,7 +353,7 @@ namespace Belnedex.Seacd.Model
             {
                 return false;
             }
-            if (room.AirConditionCalcType == ModelConstants.AirConditionCalcTypes.未設定
+            if (room.AirConditionCalcType == ModelConstants.AirConditionCalcTypes.None
                 || room.AirConditionCalcType == ModelConstants.AirConditionCalcTypes.冷房負荷のみ)
             {
                 return false;

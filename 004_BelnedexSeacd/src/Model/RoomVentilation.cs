@@ -499,6 +499,18 @@ namespace Belnedex.Seacd.Model
         }
 
         /// <summary>
+        /// 【室　個別】全熱交換機能のある機器が選択されているか
+        /// </summary>
+        [Obsolete("Ver2.0.560 廃止")]
+        public bool HeatExchangerExists
+        {
+            get
+            {
+                return VRoomSelectionApplianceInfoList.Any(info => ApplianceGroup.HasTotalHeatExchangeFunction(info.SelectionInfo.Group.EqCategoryCode));
+            }
+        }
+
+        /// <summary>
         /// 【室　個別】設計冷房全熱交換効率
         /// </summary>
         [Obsolete("Ver2.0.560 廃止")]
@@ -671,6 +683,8 @@ namespace Belnedex.Seacd.Model
         /// </summary>
         private SpecialVentilationTypes specialVentilationType = SpecialVentilationTypes.火気使用室;
 
+        private SpecialVentilationFireRoomInfo fireRoomInfo;
+
         public SpecialVentilationDetail() : base()
         {
             this.Initialize(new StreamingContext());
@@ -681,6 +695,8 @@ namespace Belnedex.Seacd.Model
         /// </summary>
         private void Initialize(StreamingContext context)
         {
+            // 保存データに無い場合も空の火気使用室情報を持つ
+            this.fireRoomInfo = new SpecialVentilationFireRoomInfo();
         }
 
         /// <summary>
@@ -769,6 +785,48 @@ namespace Belnedex.Seacd.Model
             {
                 Action<SpecialVentilationElevatorMachineRoom> setter = obj => this.elevatorMachineRoom = obj;
                 DoRecordServer.SetNewValue(new DoRecordValue<SpecialVentilationElevatorMachineRoom>(value, this.elevatorMachineRoom, setter, setter));
+            }
+        }
+
+        /// <summary>
+        /// 火気使用室情報（フード・火気器具）
+        /// </summary>
+        [DataMember]
+        public SpecialVentilationFireRoomInfo FireRoomInfo
+        {
+            get { return this.fireRoomInfo; }
+            set
+            {
+                Action<SpecialVentilationFireRoomInfo> setter = obj => this.fireRoomInfo = obj;
+                DoRecordServer.SetNewValue(new DoRecordValue<SpecialVentilationFireRoomInfo>(value, this.fireRoomInfo, setter, setter));
+            }
+        }
+
+        /// <summary>
+        /// 換気量が最大の特殊換気室の種類（火気使用室・電気室・エレベーター機械室のうち換気量が正で最大のもの。
+        /// 同じ値なら先の種類。どれも無ければ None）
+        /// </summary>
+        public SpecialVentilationTypes MaxSpecialVentilationType
+        {
+            get
+            {
+                var result = SpecialVentilationTypes.None;
+                decimal max = 0;
+                var volumes = new[]
+                {
+                    new { Type = SpecialVentilationTypes.火気使用室, Volume = MathUtilities.MaxValue(this.FireRoom?.VentilationVolume, this.FireRoomInfo?.NecessaryVentilationVolume) },
+                    new { Type = SpecialVentilationTypes.電気室, Volume = this.ElectricalRoom?.VentilationVolume },
+                    new { Type = SpecialVentilationTypes.エレベーター機械室, Volume = this.ElevatorMachineRoom?.VentilationVolume },
+                };
+                foreach (var item in volumes)
+                {
+                    if (item.Volume > max)
+                    {
+                        max = item.Volume.Value;
+                        result = item.Type;
+                    }
+                }
+                return result;
             }
         }
 

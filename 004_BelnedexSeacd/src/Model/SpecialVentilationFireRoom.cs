@@ -192,7 +192,7 @@ namespace Belnedex.Seacd.Model
         public static FireRoomFuelTypes GetFireRoomFuelType(SpecialVentilationFireRoom fireRoom)
         {
             // フードの内、未選択ではないものを取得
-            var fireRoomHoodFuelTypes = fireRoom.Hoods.Where(item => item.FuelType != SpecialVentilationFireRoomHood.FuelTypes.未選択);
+            var fireRoomHoodFuelTypes = fireRoom.Hoods.Where(item => item.FuelType != SpecialVentilationFireRoomHood.FuelTypes.None);
             // フードをもっていない時点で火気使用室はフードなし状態
             if (!fireRoomHoodFuelTypes.Any())
                 return FireRoomFuelTypes.火気使用室フードなし;

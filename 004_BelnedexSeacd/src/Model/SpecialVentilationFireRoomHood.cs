@@ -23,6 +23,7 @@ namespace Belnedex.Seacd.Model
         // 共通初期化
         private void Initialize(System.Runtime.Serialization.StreamingContext context)
         {
+            this.Equipments = new DoRecordList<SpecialVentilationFireRoomEquipment>();
         }
 
         // 逆シリアル化(デシリアライズ)時の挙動
@@ -357,6 +358,92 @@ namespace Belnedex.Seacd.Model
                 };
                 DoRecordServer.SetNewValue(new DoRecordValue<decimal?>(value, hoodVentilationVolume, setter, setter));
             }
+        }
+
+        /// <summary>
+        /// フード形状（排気系統の定数 K を決める形。ExhaustSystemConstant と同じ値を持つ）
+        /// </summary>
+        public FireRoomHoodShapes Shape
+        {
+            get => (FireRoomHoodShapes)ExhaustSystemConstant;
+            set => ExhaustSystemConstant = (ExhaustSystemConstants)value;
+        }
+
+        /// <summary>
+        /// フード形状（ExhaustSystemConstants と同じ並び・同じ値）
+        /// </summary>
+        public enum FireRoomHoodShapes
+        {
+            [Display(Name = "")]
+            None,
+            [Display(Name = "なし")]
+            なし,
+            [Display(Name = "Ⅰ型")]
+            Ⅰ型,
+            [Display(Name = "Ⅱ型")]
+            Ⅱ型,
+            [Display(Name = "煙突")]
+            煙突,
+        }
+
+        /// <summary>
+        /// フード形状の定数（なし 40、Ⅰ型 30、Ⅱ型 20、煙突 2、None 0）
+        /// </summary>
+        public static int GetHoodShapeConstant(FireRoomHoodShapes shape)
+        {
+            return GetExhaustSystemConstant((ExhaustSystemConstants)shape);
+        }
+
+        /// <summary>
+        /// フード形状の表示名（例 "Ⅱ型(20)"、None は null）
+        /// </summary>
+        public static string GetHoodShapeDisplayName(FireRoomHoodShapes shape)
+        {
+            return GetExhaustSystemConstantDisplayName((ExhaustSystemConstants)shape);
+        }
+
+        /// <summary>
+        /// 面風速による有効換気量[m3/h]
+        /// </summary>
+        public decimal? VentilationVolumeBySurfaceVelocity
+        {
+            get => HoodSurfaceVelocityVentilationVolume;
+            set => HoodSurfaceVelocityVentilationVolume = value;
+        }
+
+        /// <summary>
+        /// フードの有効換気量[m3/h]
+        /// </summary>
+        public decimal? VentilationVolumeByBuildingStandard
+        {
+            get => BuildingStandardVentilationVolume;
+            set => BuildingStandardVentilationVolume = value;
+        }
+
+        /// <summary>
+        /// フードに設置された火気器具
+        /// </summary>
+        [System.Runtime.Serialization.DataMember]
+        public DoRecordList<SpecialVentilationFireRoomEquipment> Equipments { get; set; }
+
+        /// <summary>
+        /// フードの有効換気量を、設置された火気器具から求める。
+        /// 各器具の燃料による必要換気量の合計と、面風速による有効換気量の大きい方
+        /// （器具も面風速もなければ null）。
+        /// </summary>
+        public static void CalcVentilationVolumeByBuildingStandard(SpecialVentilationFireRoomHood hood)
+        {
+            decimal? fuelTotal = null;
+            foreach (var equipment in hood.Equipments)
+            {
+                if (equipment == null)
+                {
+                    continue;
+                }
+                SpecialVentilationFireRoomEquipment.CalcSpecialVentilationFireRoomEquipment(hood, equipment);
+                fuelTotal = MathUtilities.AddValue(fuelTotal, equipment.NecessaryVentilationByFuel);
+            }
+            hood.VentilationVolumeByBuildingStandard = MathUtilities.MaxValue(hood.VentilationVolumeBySurfaceVelocity, fuelTotal);
         }
 
         #endregion

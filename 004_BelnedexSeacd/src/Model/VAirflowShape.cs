@@ -736,6 +736,47 @@ namespace Belnedex.Seacd.Model
             [Display(Name = "顕熱交換器")]
             顕熱交換器 = 106,
 
+            // 旧バージョン取込で作られる機器（換気扇の用途別）
+            [Display(Name = "機械給気")]
+            機械給気 = 108,
+
+            [Display(Name = "機械排気")]
+            機械排気 = 109,
+
+            [Display(Name = "厨房給気")]
+            厨房給気 = 110,
+
+            [Display(Name = "排煙給気")]
+            排煙給気 = 111,
+
+            [Display(Name = "電気室給気")]
+            電気室給気 = 112,
+
+            [Display(Name = "特機室給気")]
+            特機室給気 = 113,
+
+            // 節点タイトルの色分け区分
+            [Display(Name = "空調機")]
+            空調機 = 114,
+
+            [Display(Name = "第一種機械換気")]
+            第一種機械換気 = 115,
+
+            [Display(Name = "第二種機械換気")]
+            第二種機械換気 = 116,
+
+            [Display(Name = "第一種機械換気(加熱除外)")]
+            第一種機械換気_加熱除外 = 117,
+
+            [Display(Name = "給気機")]
+            給気機 = 118,
+
+            [Display(Name = "排気機")]
+            排気機 = 119,
+
+            [Display(Name = "送排機")]
+            送排機 = 120,
+
             機器_End = 199,
 
             /// <summary>
@@ -743,6 +784,15 @@ namespace Belnedex.Seacd.Model
             /// </summary>
             [Display(Name = "換気口")]
             換気口 = 201,
+
+            [Display(Name = "室外気取入口")]
+            室外気取入口 = 202,
+
+            /// <summary>
+            /// テキスト（接続口なし）
+            /// </summary>
+            [Display(Name = "テキスト")]
+            TextNode = 203,
         }
     }
 

@@ -662,7 +662,7 @@ namespace Belnedex.Seacd.Model
             switch (ventilationType)
             {
                 case ModelConstants.VentilationTypes.二種:
-                    if (systems.Any(item => item.AppType != VSystem.VAppTypes.設定なし &&
+                    if (systems.Any(item => item.AppType != VSystem.VAppTypes.None &&
                                             item.AppType != VSystem.VAppTypes.給気ファン &&
                                             item.AppType != VSystem.VAppTypes.外気処理機))
                     {
@@ -671,7 +671,7 @@ namespace Belnedex.Seacd.Model
                     break;
 
                 case ModelConstants.VentilationTypes.三種:
-                    if (systems.Any(item => item.AppType != VSystem.VAppTypes.設定なし &&
+                    if (systems.Any(item => item.AppType != VSystem.VAppTypes.None &&
                                             item.AppType != VSystem.VAppTypes.排気ファン))
                     {
                         result = false;
@@ -679,7 +679,7 @@ namespace Belnedex.Seacd.Model
                     break;
 
                 case ModelConstants.VentilationTypes.自然換気:
-                    if (systems.Any(item => item.AppType != VSystem.VAppTypes.設定なし))
+                    if (systems.Any(item => item.AppType != VSystem.VAppTypes.None))
                     {
                         result = false;
                     }

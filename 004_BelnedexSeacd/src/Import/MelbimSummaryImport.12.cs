@@ -113,6 +113,10 @@ namespace Belnedex.Seacd.Import
 		{
 			室外機 = 1,
 			室内機,
+
+			// 換気へ変換した行の区分（1:給気、2:還気）
+			給気 = 1,
+			還気 = 2,
 		}
 		/// <summary>
 		/// Starts at 1, so 0 is not a named type.
@@ -121,6 +125,8 @@ namespace Belnedex.Seacd.Import
 		{
 			マルチエアコン = 1,
 			パッケージエアコン,
+			セット品,
+			室外機,
 		}
 		/// <summary>
 		/// Every value comes from its position, counting from 0. Inserting or moving a member
@@ -503,6 +509,139 @@ namespace Belnedex.Seacd.Import
 			確認,
 			注意,
 			エラー
+		}
+
+		/// <summary>
+		/// 空調の行データで、室の照合に使う項目（AcApplianceKeys と同じ番号）
+		/// </summary>
+		enum AcRegionKeys
+		{
+			室名 = AcApplianceKeys.共通_室名,
+			室ID = AcApplianceKeys.室Uid,
+			機器区分 = AcApplianceKeys.空調機区分,
+		}
+
+		/// <summary>
+		/// 換気の行データで、室の照合に使う項目（VApplianceKeys と同じ番号）
+		/// </summary>
+		enum VRegionKeys
+		{
+			室名 = VApplianceKeys.共通_室名,
+			室ID = VApplianceKeys.室Uid,
+			// 空調から変換した行か（変換した行は照合しない）
+			排気機器名称 = VApplianceKeys.空調からのコンバート有無,
+		}
+
+		/// <summary>
+		/// 取り込み後の後処理で読み書きする項目（空調は AcApplianceKeys、換気は VApplianceKeys と同じ番号）
+		/// </summary>
+		enum MelbimSummaryItems
+		{
+			階 = AcApplianceKeys.共通_階,
+			Ac室名称 = AcApplianceKeys.共通_室名,
+			Ac系統番号 = AcApplianceKeys.共通_系統名,
+			Ac室Uid = AcApplianceKeys.室Uid,
+			Ac室番号 = AcApplianceKeys.室番号,
+			Ac統合Uidリスト = AcApplianceKeys.室統合Uid一覧,
+			Ac可視化試用図面用ゾーンUid = AcApplianceKeys.空調ゾーンUid,
+			Ac設計図面風量指定対象室フラグ = AcApplianceKeys.空調ゾーンUid + 1,
+
+			V室名称 = VApplianceKeys.共通_室名,
+			V機器型式名 = VApplianceKeys.共通_型番,
+			V系統風量 = VApplianceKeys.換気_風量_給気,
+			V機器分類コード = VApplianceKeys.機器カテゴリーコード,
+			V区分 = VApplianceKeys.MELBIM給排区分,
+			V室Uid = VApplianceKeys.室Uid,
+			V連携対象室Uid = VApplianceKeys.換気対象室Uid,
+			Vダクト番号 = VApplianceKeys.共通_系統名,
+			AC統合Uidリスト = VApplianceKeys.室統合Uid一覧,
+		}
+
+		/// <summary>
+		/// ファン台帳の行データの項目（VApplianceKeys にあるものは同じ番号、無いものは 400 から）
+		/// </summary>
+		enum VApplianceColumns
+		{
+			No = VApplianceKeys.共通_機器番号,
+			ModelNameType = VApplianceKeys.共通_品名,
+			Quantity = VApplianceKeys.台数,
+			Classification = VApplianceKeys.MELBIM給排区分,
+			FanSupplyAirVolume = VApplianceKeys.換気_風量_給気,
+			FanExhaustAirVolume = VApplianceKeys.換気_風量_排気,
+			FanSupplyStaticPressure = VApplianceKeys.換気_機外静圧_給気,
+			FanExhaustStaticPressure = VApplianceKeys.換気_機外静圧_排気,
+			FanWeight = VApplianceKeys.共通_質量,
+
+			MitsubishiModel = 400,
+			FanforeignModelNumber,
+			TypeSpecificationDesignation,
+			EstimateNumber,
+			NonflammableGradeCode,
+			MotorOutput,
+			FanSupplyOrganizationPower,
+			FanExhaustOrganizationPower,
+			SupplyFanRotationSpeed,
+			ExhaustFanRotationSpeed,
+			MaxOperationQuantity,
+			MinOperationQuantity,
+			ReversibleCapacityMin,
+			RightAndLeftDegree,
+			ShaftDiameter,
+			VibrationHeight,
+			MeasuredSoundPressureLevel50Hz,
+			MeasuredSoundPressureLevel60Hz,
+			SilencerFormAuxiliaryUnitCategory,
+			SilencerFormAuxiliaryUnitType,
+			SilencerPressureLoss,
+			SilencerWeight,
+			SilencerR15,
+			SilencerR25,
+			SilencerR35,
+			SilencerR45,
+			SilencerR55,
+			SilencerR65,
+			SilencerR75,
+			SilencerR85,
+			Remarks,
+		}
+
+		/// <summary>
+		/// ファン台帳の行データで、機器マスタから引いて入れる項目（VApplianceKeys と同じ番号）
+		/// </summary>
+		enum VApplianceColumnsOther
+		{
+			ApplicableMotorCapacity = VApplianceKeys.換気_電動機出力_給気,
+			RatedPowerConsumption = VApplianceKeys.換気_消費電力_W,
+			GroupName1 = VApplianceKeys.グループ名1,
+			GroupName2 = VApplianceKeys.グループ名2,
+			GroupName3 = VApplianceKeys.グループ名3,
+			EqCategoryCode = VApplianceKeys.機器カテゴリーコード,
+			AcIndoorLocationType = VApplianceKeys.室内機設置位置種類,
+			MelbimAcIndoorType = VApplianceKeys.MELBIM室内機タイプ,
+			MelbimVType = VApplianceKeys.MELBIM換気分類,
+			DxfFilePathV = VApplianceKeys.換気DXFファイル名,
+			DxfFilePathAc = VApplianceKeys.空調DXFファイル名,
+			FigureImage = VApplianceKeys.画像ファイル名,
+		}
+
+		/// <summary>
+		/// ファン台帳の行データで、前回の取り込み結果を持つ項目（VApplianceKeys と同じ番号）
+		/// </summary>
+		enum VApplianceColumnsTem
+		{
+			ModelNameType = VApplianceKeys.共通_型番,
+			ApplianceSpec = VApplianceKeys.旧スペック,
+			ApplianceInfo = VApplianceKeys.旧機器情報,
+			ApplianceSelectionInfo = VApplianceKeys.旧選定情報,
+		}
+
+		/// <summary>
+		/// ファン台帳の行データで、機器の照合に使う電源の項目（VApplianceKeys と同じ番号）
+		/// </summary>
+		enum VApplianceColumnsCheck
+		{
+			Phase = VApplianceKeys.共通_電源_相,
+			Voltage = VApplianceKeys.共通_電源_電圧,
 		}
 	}
 }

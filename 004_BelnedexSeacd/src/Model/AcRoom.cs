@@ -217,6 +217,14 @@ namespace Belnedex.Seacd.Model
         #region メソッド
 
         /// <summary>
+        /// 室番号
+        /// </summary>
+        public string Number
+        {
+            get { return Room?.Number; }
+        }
+
+        /// <summary>
         /// 計算
         /// </summary>
         /// <param name="project"></param>

@@ -204,6 +204,22 @@ namespace Belnedex.Seacd.Model
         /// <param name="project">プロジェクト情報</param>
         /// <param name="roomUid">室のUUID</param>
         /// <returns>指定された室が含まれるゾーンのUUID</returns>
+        /// <summary>
+        /// ゾーンの（最初の）室の室番号（現在のプロジェクトが無ければ null）
+        /// </summary>
+        public string Number
+        {
+            get
+            {
+                if (!Project.IsCurrent)
+                {
+                    return null;
+                }
+                var node = AcContainer.GetAcZoneRooms(Project.Current, this.Uid).FirstOrDefault();
+                return node == null ? null : Project.Current.RoomContainer.Items.TryItem(node.Uid)?.Number;
+            }
+        }
+
         public static Guid GetZoneUid(Project project, Guid roomUid)
         {
             Guid zoneUid = Guid.Empty;

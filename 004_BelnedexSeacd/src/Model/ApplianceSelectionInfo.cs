@@ -211,11 +211,15 @@ namespace Belnedex.Seacd.Model
             }
         }
 
-        /// <summary>メーカー名</summary>
+        /// <summary>メーカー名（マスタに無いメーカーは設定された名前）</summary>
         public string MakerTitle
         {
-            get { return Maker?.Title; }
+            get { return Maker?.Title ?? makerTitle; }
+            set { makerTitle = value; }
         }
+
+        [DataMember(Name = "MakerTitle")]
+        private string makerTitle;
 
         /// <summary>メーカーデータか（ユーザーデータでないか）</summary>
         public bool IsMakerData

@@ -327,6 +327,14 @@ namespace Belnedex.Seacd.Model
         public VContainer VContainer { get; private set; }
 
         /// <summary>
+        /// 指定部屋Uidに該当する系統列挙を部屋順で取得
+        /// </summary>
+        public IEnumerable<VSystem> GetVSystems(Guid roomUid)
+        {
+            return VContainer.GetVSystems(this, roomUid);
+        }
+
+        /// <summary>
         /// 換気風量表を取得、設定する
         /// </summary>
         [DataMember()]

@@ -645,6 +645,26 @@ namespace Belnedex.Seacd.Model
         }
 
         /// <summary>
+        /// 指定部屋Uidに該当する系統のうち、指定ダクトを使う系統を部屋順で取得
+        /// </summary>
+        public static IEnumerable<VSystem> GetVSystems(Project project, Guid roomUid, VDuct duct)
+        {
+            return GetVSystems(project, roomUid).Where(system => system.DuctPositionList.Any(item => item.Duct.Uid == duct?.Uid)).ToList();
+        }
+
+        /// <summary>
+        /// 機器情報が属する系統を取得（無ければ null）
+        /// </summary>
+        public static VSystem GetVSystem(Project project, ApplianceInfo applianceInfo)
+        {
+            if (applianceInfo?.VSystemUid == null)
+            {
+                return null;
+            }
+            return project.VContainer.Systems.TryItem(applianceInfo.VSystemUid.Value);
+        }
+
+        /// <summary>
         /// 部屋の換気種別を変更できるか
         /// </summary>
         /// <param name="project"></param>

@@ -200,6 +200,50 @@ namespace Belnedex.Seacd.Model
             }
         }
 
+        private Guid? fromExDuctUid;
+
+        /// <summary>
+        /// 室内排気の給気元（排気ダクト）のUid
+        /// </summary>
+        [DataMember]
+        public Guid? FromExDuctUid
+        {
+            get { return this.fromExDuctUid; }
+            set
+            {
+                Action<Guid?> setter = obj => this.fromExDuctUid = obj;
+                DoRecordServer.SetNewValue(new DoRecordValue<Guid?>(value, this.fromExDuctUid, setter, setter));
+            }
+        }
+
+        /// <summary>
+        /// 排気先の番号（画面で振り直す表示用の番号。保存しない）
+        /// </summary>
+        public int ExDestIndex { get; set; }
+
+        /// <summary>
+        /// 排気先情報（"*番号"。室内排気の設定のある排気ダクトは自分の番号、室内排気からの給気ダクトは給気元の番号）
+        /// </summary>
+        public string ExDestComment
+        {
+            get
+            {
+                if (IsRoomExhaustSetting)
+                {
+                    return $"*{ExDestIndex}";
+                }
+                if (IsFromExhaust && Project.IsCurrent && FromExDuctUid.HasValue)
+                {
+                    var fromDuct = Project.Current.VContainer.Ducts.TryItem(FromExDuctUid.Value);
+                    if (fromDuct != null)
+                    {
+                        return $"*{fromDuct.ExDestIndex}";
+                    }
+                }
+                return null;
+            }
+        }
+
         /// <summary>
         /// 連絡ダクトの事前設定
         /// </summary>

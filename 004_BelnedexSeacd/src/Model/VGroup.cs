@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.Serialization;
 using Belnedex.CommonEntity;
 using Belnedex.DoRecord;
@@ -45,6 +47,34 @@ namespace Belnedex.Seacd.Model
         }
         private void Initialize()
         {
+        }
+
+        /// <summary>
+        /// グループ内の室の給気設計換気量の合計
+        /// </summary>
+        public decimal TotalSupplyAirVolume
+        {
+            get { return GroupRooms.Sum(room => room.CalcDesigningVentilationVolumeForSupply()); }
+        }
+
+        /// <summary>
+        /// グループ内の室の排気設計換気量の合計
+        /// </summary>
+        public decimal TotalExhaustAirVolume
+        {
+            get { return GroupRooms.Sum(room => room.CalcDesigningVentilationVolumeForExhaust()); }
+        }
+
+        private IEnumerable<VRoom> GroupRooms
+        {
+            get
+            {
+                if (!Project.IsCurrent)
+                {
+                    return Enumerable.Empty<VRoom>();
+                }
+                return Project.Current.VContainer.Rooms.Where(room => room.GroupUid == Uid).ToList();
+            }
         }
 
         /// <summary>

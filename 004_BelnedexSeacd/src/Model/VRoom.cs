@@ -277,6 +277,52 @@ namespace Belnedex.Seacd.Model
 
 
         /// <summary>
+        /// 指定の位置（高さ）で繋がっているダクトを取得します（パスダクトは除く。給気、排気の順）。
+        /// </summary>
+        public IList<VDuct> GetVDuctsForRoom(int position)
+        {
+            var result = new List<VDuct>();
+            var connected = Project.Current.VContainer.Ducts.Where(duct => (duct.IsPass == false) && duct.RoomConnections.Any(room => room.Uid == Uid && room.Position == position)).ToList();
+            // VDucts と同じく、根元ダクトか、この室が基準室でない分岐ダクトのみ
+            result.AddRange(connected.Where(duct => duct.IsSupply && (duct.IsRoot || duct.BaseRoomConnection?.Uid != Uid)));
+            result.AddRange(connected.Where(duct => duct.IsExhaust && (duct.IsRoot || duct.BaseRoomConnection?.Uid != Uid)));
+            return result;
+        }
+
+        /// <summary>
+        /// 室に繋がっているパスダクトを取得します。
+        /// </summary>
+        public static IEnumerable<VDuct> GetPassDuctCollection(Project project, VRoom room)
+        {
+            return GetConnectedDucts(project, room).Where(duct => duct.IsPass);
+        }
+
+        /// <summary>
+        /// 室に繋がっている自然換気のダクトを取得します。
+        /// </summary>
+        public static IEnumerable<VDuct> GetNaturalDuctCollection(Project project, VRoom room)
+        {
+            return GetConnectedDucts(project, room).Where(duct => duct.IsNatural);
+        }
+
+        /// <summary>
+        /// 室に繋がっている室内排気からのダクトを取得します。
+        /// </summary>
+        public static IEnumerable<VDuct> GetFromExDuctCollection(Project project, VRoom room)
+        {
+            return GetConnectedDucts(project, room).Where(duct => duct.IsFromExhaust);
+        }
+
+        private static IEnumerable<VDuct> GetConnectedDucts(Project project, VRoom room)
+        {
+            if (room == null)
+            {
+                return Enumerable.Empty<VDuct>();
+            }
+            return project.VContainer.Ducts.Where(duct => duct.RoomConnections.Any(connection => connection.Uid == room.Uid)).ToList();
+        }
+
+        /// <summary>
         /// 換気タイプを取得します。
         /// </summary>
         public ModelConstants.VentilationTypes VentilationType

@@ -582,6 +582,42 @@ namespace Belnedex.Seacd.Model
 			}
 		}
 
+		/// <summary>
+		/// 系統に紐づく（最初の）室Uid。紐づけが無ければ Guid.Empty
+		/// </summary>
+		public Guid RoomUid
+		{
+			get
+			{
+				if (!Project.IsCurrent)
+				{
+					return Guid.Empty;
+				}
+				return Project.Current.VContainer.SystemLinkRooms.Where(item => item.SystemUid == Uid).Select(item => item.RoomUid).FirstOrDefault();
+			}
+		}
+
+		/// <summary>
+		/// 系統が使うダクトと位置の一覧（給気、排気の順。ダクトの無いものは含めない）
+		/// </summary>
+		[Obsolete("Ver1.0専用")]
+		public IList<VDuctPosition> DuctPositionList
+		{
+			get
+			{
+				var list = new List<VDuctPosition>();
+				if (SupplyDuct != null)
+				{
+					list.Add(new VDuctPosition(SupplyDuct, SupplyPosition));
+				}
+				if (ExhaustDuct != null)
+				{
+					list.Add(new VDuctPosition(ExhaustDuct, ExhaustPosition));
+				}
+				return list;
+			}
+		}
+
 		[Obsolete("Ver1.0専用")]
 		public class VDuctPosition
 		{

@@ -413,6 +413,11 @@ namespace Belnedex.Seacd.Model
             /// 室内排気
             /// </summary>
             室内排気 = 3,
+
+            /// <summary>
+            /// 空調（旧バージョンの空調ダクト）
+            /// </summary>
+            空調 = 4,
         }
 
         /// <summary>
@@ -559,6 +564,18 @@ namespace Belnedex.Seacd.Model
             /// </summary>
             [Display(Name = "台数")]
             台数 = 5,
+
+            /// <summary>
+            /// 仕様の直接入力（自動選定しない）。
+            /// </summary>
+            [Display(Name = "直接入力")]
+            OnlyDirectInput = 6,
+
+            /// <summary>
+            /// 能力（パッケージ品番確定、設置場所別）。
+            /// </summary>
+            [Display(Name = "能力")]
+            能力_パッケージ品番確定_設置場所別 = 7,
         }
 
         /// <summary>
@@ -1437,6 +1454,16 @@ namespace Belnedex.Seacd.Model
         private const string AlmConstantData = "AlmConstantData.json";
 
         /// <summary>
+        /// H30版 テンプレートフォルダ
+        /// </summary>
+        private const string TemplatePathH30 = @"Template\AlmDocumentH30";
+
+        /// <summary>
+        /// H30版 テンプレートファイル名
+        /// </summary>
+        private const string AlmDocumentTemplateH30 = "AlmDocumentTemplate.issal";
+
+        /// <summary>
         /// R03版 テンプレートフォルダ
         /// </summary>
         private const string TemplatePathR03 = @"Template\AlmDocumentR03";
@@ -1455,6 +1482,26 @@ namespace Belnedex.Seacd.Model
         /// R06版 テンプレートファイル名
         /// </summary>
         private const string AlmDocumentTemplateR06 = "AlmDocumentTemplate.issal7";
+
+        /// <summary>
+        /// H30版 Alm拡張子名
+        /// </summary>
+        public static readonly string AlmExtensionNameH30 = ".issal";
+
+        /// <summary>
+        /// Almテンプレートファイルのパス
+        /// </summary>
+        public static readonly string AlmDocumentPathH30 = Path.Combine(ConstantPath, TemplatePathH30, AlmDocumentTemplateH30);
+
+        /// <summary>
+        /// Alm定数ファイルのパス
+        /// </summary>
+        public static readonly string AlmConstantPathH30 = Path.Combine(ConstantPath, TemplatePathH30, AlmConstantData);
+
+        /// <summary>
+        /// Almファイルのフィルター
+        /// </summary>
+        public static readonly string AlmFilterH30 = String.Format("STABRO 負荷計算 H30 ファイル (*{0})| *{0}", AlmExtensionNameH30);
 
         /// <summary>
         /// R03版 Alm拡張子名

@@ -1,5 +1,7 @@
 using System;
 using System.Runtime.Serialization;
+using System.Linq;
+using Belnedex.Seacd.Logic;
 using Belnedex.CommonEntity;
 using Belnedex.DoRecord;
 using Belnedex.EqDataModel;
@@ -136,6 +138,36 @@ namespace Belnedex.Seacd.Model
         /// Not a DataMember, so it is never saved and reads false after loading.
         /// </summary>
         public bool IsAcApplianceSelection { get; set; } = false;
+
+        /// <summary>
+        /// 室に換気機器があるか
+        /// </summary>
+        public static bool VApplianceExists(Project project, Guid roomUid)
+        {
+            var roomApp = project.ApplianceContainer.RoomApps.TryItem(roomUid);
+            return roomApp != null && roomApp.Infos.Any(info => info.IsVAppliance);
+        }
+
+        /// <summary>
+        /// 機器を替えたとき、前の仕様で入力済みの項目を新しい仕様の空いている項目へ引き継ぎます。
+        /// </summary>
+        /// <param name="newSpec">新しい仕様</param>
+        /// <param name="oldSpec">前の仕様</param>
+        public static void UpdateApplianceSpecItems(ApplianceSpec newSpec, ApplianceSpec oldSpec)
+        {
+            ApplianceSelectionLogic.UpdateUserInputSpecItems(newSpec, oldSpec);
+        }
+
+        /// <summary>
+        /// 内部データ更新を行います（各機器情報を更新）。
+        /// </summary>
+        public void Update()
+        {
+            foreach (var info in this.Infos)
+            {
+                info.Update();
+            }
+        }
 
         public RoomAppliance()
         {

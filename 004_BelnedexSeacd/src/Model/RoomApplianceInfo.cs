@@ -235,6 +235,11 @@ namespace Belnedex.Seacd.Model
         }
 
         /// <summary>
+        /// 換気機器を選定し直したか（保存しない）
+        /// </summary>
+        public bool IsVApplianceSelecion { get; set; } = false;
+
+        /// <summary>
         ///  内部データ更新を行います。
         /// </summary>
         public void Update()

@@ -271,7 +271,7 @@ namespace Belnedex.Seacd.Model
         /// <param name="name">設定名を指定する</param>
         /// <param name="defaultValue">指定の名前が存在しない場合に指定のデフォルト値を指定する。</param>
         /// <returns>アプリケーションの設定情報から指定の名前の値を返す</returns>
-        public IEnumerable<T> GetValues<T>(string name, IEnumerable<T> defaultValue)
+        public IEnumerable<T> GetValues<T>(string name, IEnumerable<T> defaultValue = null)
         {
             IEnumerable<T> values = defaultValue;
             if (Config.ContainsKey(name))

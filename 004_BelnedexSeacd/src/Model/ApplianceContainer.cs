@@ -532,6 +532,22 @@ namespace Belnedex.Seacd.Model
         }
 
         /// <summary>
+        /// 器具情報をリストに追加します（1件）
+        /// </summary>
+        public void AddApplianceInfos(ApplianceInfo applianceInfo)
+        {
+            AddApplianceInfos(new[] { applianceInfo });
+        }
+
+        /// <summary>
+        /// 器具情報をリストから削除します（1件）
+        /// </summary>
+        public void RemoveApplianceInfos(ApplianceInfo applianceInfo)
+        {
+            RemoveApplianceInfos(new[] { applianceInfo });
+        }
+
+        /// <summary>
         /// 器具情報をリストから削除します
         /// </summary>
         public void RemoveApplianceInfos(IEnumerable<ApplianceInfo> applianceInfoList)

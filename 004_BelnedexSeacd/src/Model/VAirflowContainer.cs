@@ -1089,6 +1089,25 @@ namespace Belnedex.Seacd.Model
         /// 指定したノードの接続点を返す
         /// </summary>
         /// <param name="node"></param>
+        /// <param name="gateType">入口/出口（None は全て）</param>
+        /// <param name="useCache">false なら、キャッシュを使わずに今の接続点から探す（画面で編集中の接続点を見る時）</param>
+        public IEnumerable<VAirflowJunction> GetNodeJunctions(VAirflowNode node, VAirflowJunction.GateTypes gateType, bool useCache)
+        {
+            if (useCache)
+            {
+                return GetNodeJunctions(node, gateType);
+            }
+            if (node == null)
+            {
+                return new List<VAirflowJunction>();
+            }
+            return this.Junctions.Where(item => item.NodeUid == node.Uid && (gateType == VAirflowJunction.GateTypes.None || item.GateType == gateType)).ToList();
+        }
+
+        /// <summary>
+        /// 指定したノードの接続点を返す
+        /// </summary>
+        /// <param name="node"></param>
         public IEnumerable<VAirflowJunction> GetNodeJunctions(VAirflowNode node, VAirflowJunction.GateTypes gateType = VAirflowJunction.GateTypes.None)
         {
             // The cache is built from all junctions on the first call and is not refreshed when

@@ -605,7 +605,7 @@ namespace Belnedex.Seacd.Logic {
                         // The vertical placement uses the raw group type. A wall-mounted unit
                         // therefore sits at floor height here, although it is matched to the top
                         // floor as a ceiling unit.
-                        double appFloorY = appInfo.SelectionInfo.Group.AcIndoorLocationType != AcIndoorLocationTypes.Ceiling ? indoorUnitFloorStartY : indoorUnitCeilingStartY;
+                        double appFloorY = appInfo.SelectionInfo.Group.AcIndoorLocationType != AcIndoorLocationTypes.天井内 ? indoorUnitFloorStartY : indoorUnitCeilingStartY;
                         //2015/1/2 描画タイミングを変更
                         if (isShapeExist) {
                             //2015/08/03 系統番号描画位置変更
@@ -689,7 +689,7 @@ namespace Belnedex.Seacd.Logic {
                         if (appInfo != null) {
                             bool isShapeExist = IsZoneFloorApplianceShape(appInfo, floor.Uid, floors);
                             //2015/08/03 系統グループ描画
-                            double appFloorY = appInfo.SelectionInfo.Group.AcIndoorLocationType != AcIndoorLocationTypes.Ceiling ? 5 : 15;
+                            double appFloorY = appInfo.SelectionInfo.Group.AcIndoorLocationType != AcIndoorLocationTypes.天井内 ? 5 : 15;
                             if (isShapeExist) {
                                 //2015/08/03 系統番号描画位置変更
                                 double startPointNumber = height + applianceNumberIndoorStartY;
@@ -820,7 +820,7 @@ namespace Belnedex.Seacd.Logic {
 
                         double pointY1 = 0;
                         double pointY2 = 0;
-                        if (application.SelectionInfo.Group.AcIndoorLocationType == AcIndoorLocationTypes.Ceiling) {
+                        if (application.SelectionInfo.Group.AcIndoorLocationType == AcIndoorLocationTypes.天井内) {
                             pointY1 = pipeLineIndoorCeilingVStartY;
                             pointY2 = pipeLineIndoorCeilingVRectY;
                         } else {
@@ -952,7 +952,7 @@ namespace Belnedex.Seacd.Logic {
                             if (isShapeExist) {
                                 double pipeLineY = 0;
                                 double pipeLineHeight = 0;
-                                if (appInfo.SelectionInfo.Group.AcIndoorLocationType == AcIndoorLocationTypes.Ceiling) {
+                                if (appInfo.SelectionInfo.Group.AcIndoorLocationType == AcIndoorLocationTypes.天井内) {
                                     pipeLineY = pipeLineIndoorCeilingVStartY;
                                     pipeLineHeight = pipeLineIndoorCeilingVRectY;
                                 } else {
@@ -1524,7 +1524,7 @@ namespace Belnedex.Seacd.Logic {
         /// <summary>
         /// 系統名称描画
         /// </summary>
-        public static void AddSystemNameShape(SdoPage page, SdoLayer layer, SdoPoint targetPoint, AcSystem system, bool isDiv) {
+        public static void AddSystemNameShape(SdoPage page, SdoLayer layer, SdoPoint targetPoint, AcSystem system, bool isDiv = false) {
             string systemName;
             if (isDiv) {
                 systemName = system.Number;
@@ -1776,9 +1776,9 @@ namespace Belnedex.Seacd.Logic {
             if (appInfo == null || floorUid == Guid.Empty) return false;
             if (zoneFloor != null) {
                 var locationType = GetApplianceShapeLocationType(appInfo?.SelectionInfo);
-                if (locationType == AcIndoorLocationTypes.Ceiling) {
+                if (locationType == AcIndoorLocationTypes.天井内) {
                     if (floorUid == zoneFloor.TopFloor.Uid) return true;
-                } else if (locationType == AcIndoorLocationTypes.FloorStand) {
+                } else if (locationType == AcIndoorLocationTypes.床) {
                     if (floorUid == zoneFloor.BottomFloor.Uid) return true;
                 }
             }
@@ -1789,13 +1789,13 @@ namespace Belnedex.Seacd.Logic {
         /// back to ceiling.
         /// </summary>
         public static AcIndoorLocationTypes GetApplianceShapeLocationType(ApplianceSelectionInfo selectionInfo) {
-            var locationType = AcIndoorLocationTypes.Ceiling;
+            var locationType = AcIndoorLocationTypes.天井内;
             if (selectionInfo != null) {
-                if (selectionInfo.Group.AcIndoorLocationType == AcIndoorLocationTypes.Ceiling
-                    || selectionInfo.Group.AcIndoorLocationType == AcIndoorLocationTypes.WallMounted) {
-                    locationType = AcIndoorLocationTypes.Ceiling;
-                } else if (selectionInfo.Group.AcIndoorLocationType == AcIndoorLocationTypes.FloorStand) {
-                    locationType = AcIndoorLocationTypes.FloorStand;
+                if (selectionInfo.Group.AcIndoorLocationType == AcIndoorLocationTypes.天井内
+                    || selectionInfo.Group.AcIndoorLocationType == AcIndoorLocationTypes.天吊_壁) {
+                    locationType = AcIndoorLocationTypes.天井内;
+                } else if (selectionInfo.Group.AcIndoorLocationType == AcIndoorLocationTypes.床) {
+                    locationType = AcIndoorLocationTypes.床;
                 }
             }
             return locationType;

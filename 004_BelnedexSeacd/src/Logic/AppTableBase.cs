@@ -314,7 +314,7 @@ namespace Belnedex.Seacd.Logic
             //設計基礎.風量仕様値より
             //1:機器仕様
             //2:設計風量＋静圧
-            var vsystem = project.VContainer.Systems.TryItem(appInfo.VSystemUid ?? 0);
+            var vsystem = project.VContainer.Systems.TryItem(appInfo.VSystemUid ?? Guid.Empty);
 
             // Only the two listed AirVolumeOutput values produce a value. Any other setting falls
             // through to null.
@@ -354,7 +354,7 @@ namespace Belnedex.Seacd.Logic
             }
             else if (project.BuildingInfo.AirVolumeOutput == AirVolumeOutput.設計風量_静圧)
             {
-                var vsystem = project.VContainer.Systems.TryItem(appInfo.VSystemUid ?? 0);
+                var vsystem = project.VContainer.Systems.TryItem(appInfo.VSystemUid ?? Guid.Empty);
                 // In design mode both airflows come from the linked V system, and a missing system
                 // gives null for either direction.
                 return isSupply ? vsystem?.SupplyAirVolume : vsystem?.ExhaustAirVolume;
@@ -379,7 +379,7 @@ namespace Belnedex.Seacd.Logic
             }
             else if (project.BuildingInfo.AirVolumeOutput == AirVolumeOutput.設計風量_静圧)
             {
-                var vsystem = project.VContainer.Systems.TryItem(appInfo.VSystemUid ?? 0);
+                var vsystem = project.VContainer.Systems.TryItem(appInfo.VSystemUid ?? Guid.Empty);
                 // Design mode has a single designed static pressure per system, so supply and
                 // exhaust both get the same value.
                 return vsystem?.DesigningStaticPressure;
@@ -408,7 +408,7 @@ namespace Belnedex.Seacd.Logic
             }
             else if (project.BuildingInfo.AirVolumeOutput == AirVolumeOutput.設計風量_静圧)
             {
-                var vsystem = project.VContainer.Systems.TryItem(appInfo.VSystemUid ?? 0);
+                var vsystem = project.VContainer.Systems.TryItem(appInfo.VSystemUid ?? Guid.Empty);
                 // isSupply makes no difference here. Supply and exhaust both return the system's
                 // DesigningStaticPressure.
                 return vsystem?.DesigningStaticPressure;

@@ -24,6 +24,37 @@ namespace Belnedex.Seacd.Logic
             return retValue;
         }
 
+        /// <summary>
+        /// 外返機器選定
+        /// </summary>
+        /// <param name="selectionInfo">機器選定情報</param>
+        /// <param name="oldApplianceSpec">既に選択している機器</param>
+        /// <param name="powerSupplyFrequency">電源周波数</param>
+        /// <returns>機器情報（1台）。候補がない場合は空の機器情報</returns>
+        public static ApplianceInfo FanApplianceInfoSelection(ApplianceSelectionInfo selectionInfo, ApplianceSpec oldApplianceSpec,
+            ModelConstants.PowerSupplyFrequencys powerSupplyFrequency)
+        {
+            var retValue = new ApplianceInfo()
+            {
+                SelectionInfo = selectionInfo,
+                Count = 1,
+            };
+
+            var applianceSpec = GetFanAppliance(GetApplianceSpecs(selectionInfo.MakerCatalog, selectionInfo.Group, powerSupplyFrequency), oldApplianceSpec);
+            if (applianceSpec != null)
+            {
+                Project.PauseRecord();
+                retValue.Spec = applianceSpec.DeepClone();
+                Project.ResumeRecord();
+            }
+            else
+            {
+                retValue.Spec = new ApplianceSpec();
+            }
+
+            return retValue;
+        }
+
         #endregion
 
         #region 空調機器情報取得
@@ -984,12 +1015,12 @@ namespace Belnedex.Seacd.Logic
         public static void SetAcAppliacneSpec(ApplianceSpec spec, ApplianceSelectionInfo selectionInfo)
         {
             //冷房機の場合は暖房能力を、暖房機の場合は冷房能力を削除
-            if (selectionInfo.Group.AcCapacityType == EqDataConstants.AcCapacityTypes.冷房機)
+            if (selectionInfo.Group.AcCapacityType == EqDataConstants.AcCapacityTypes.冷房専用)
             {
                 spec.HeatingCapacity = null;
             }
             else
-            if (selectionInfo.Group.AcCapacityType == EqDataConstants.AcCapacityTypes.暖房機)
+            if (selectionInfo.Group.AcCapacityType == EqDataConstants.AcCapacityTypes.暖房専用)
             {
                 spec.CoolingCapacity = null;
             }
@@ -998,6 +1029,21 @@ namespace Belnedex.Seacd.Logic
             if (ApplianceGroup.IsAcOutdoorAppliance(selectionInfo.Group.EqCategoryCode))
             {
                 spec.SetValue(ApplianceSpecItemKeys.AcOperationType, selectionInfo.Group.AcOperationType);
+            }
+        }
+
+        /// <summary>
+        /// 換気機器情報の設定
+        /// </summary>
+        /// <param name="spec">設定する機器情報</param>
+        /// <param name="airSectionType">系統の給排気区分</param>
+        public static void SetVAppliacneSpec(ApplianceSpec spec, ModelConstants.VSystemAirSectionTypes airSectionType)
+        {
+            //区分が未設定の場合は系統の給排気区分を保存して記録に持たせておく
+            if (string.IsNullOrWhiteSpace(spec.GetStringValue(ApplianceSpecItemKeys.Classification)) &&
+                airSectionType != ModelConstants.VSystemAirSectionTypes.None)
+            {
+                spec.SetValue(ApplianceSpecItemKeys.Classification, airSectionType.DisplayName());
             }
         }
 

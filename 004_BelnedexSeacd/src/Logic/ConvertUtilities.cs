@@ -98,7 +98,7 @@ namespace Belnedex.Seacd.Logic
         ///   enumクラスに[Flags]が指定されている場合は、複数のenumの組み合わせを表現する文字列を
         ///   カンマ区切りとして、enum同士を論理和したものを返します。
         /// </summary>
-        public static TEnum ToEnum<TEnum>(string value) where TEnum : struct, Enum
+        public static TEnum ToEnum<TEnum>(this string value) where TEnum : struct, Enum
         {
             // Enum.TryParse also accepts numeric strings and comma-separated names, so values
             // outside the defined members can be returned.

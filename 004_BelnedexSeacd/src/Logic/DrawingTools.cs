@@ -39,6 +39,10 @@ namespace Belnedex.Seacd.Logic
 
 		public static readonly Color systemSelectedFillColor = Color.FromArgb(128, SystemColors.Highlight);
 		public static readonly Color systemNotSelectedFillColor = Color.FromArgb(1, Color.White);
+
+		public static readonly Color roomSelectedFillColor = Color.FromArgb(128, SystemColors.Highlight);
+		public static readonly Color roomNotSelectedFillColor = Color.FromArgb(1, Color.White);
+		public static readonly Color roomSelectedInactiveFillColor = Color.FromArgb(128, Color.LightSteelBlue);
 		#endregion
 
 		#region 枠線の色指定

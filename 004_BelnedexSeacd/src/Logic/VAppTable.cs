@@ -76,7 +76,7 @@ namespace Belnedex.Seacd.Logic
             // The room is taken from the first room link of the system; the floor count of this
             // room later multiplies the unit count.
             var room = project.RoomContainer.Items.FirstOrDefault(
-                x => x.Uid == project.VContainer.SystemLinkRooms.FirstOrDefault(lnk => lnk.SystemUid == vSystem.Uid)?.RoomUid
+                x => x.Uid == project.VContainer.SystemLinkRooms.FirstOrDefault(lnk => lnk.SystemUid == vSystem.Uid).RoomUid
                 );
 
             ApplianceLocation applianceLocation = ApplianceLocation.GetVApplianceLocation(project, vSystem);

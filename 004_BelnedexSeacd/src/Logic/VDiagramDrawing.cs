@@ -3171,6 +3171,18 @@ namespace Belnedex.Seacd.Logic
 
             public ModelConstants.VDuctAirSectionTypes AirType { get; }
 
+            /// <summary>
+            /// システムの所属室（システムを機器として持つ室の VRoom Uid）
+            /// </summary>
+            public Guid? OwnerRoomUid
+            {
+                get
+                {
+                    return Project.Current.ApplianceContainer.RoomApps
+                        .FirstOrDefault(roomApp => roomApp.Infos.Any(info => info.VSystemUid == VSystem.Uid))?.Uid;
+                }
+            }
+
             public SystemInfoTag(VSystem vSystem, ModelConstants.VDuctAirSectionTypes airType)
             {
                 this.VSystem = vSystem;

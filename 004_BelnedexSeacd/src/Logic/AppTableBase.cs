@@ -333,6 +333,29 @@ namespace Belnedex.Seacd.Logic
         }
 
         /// <summary>
+        /// 風量（機器仕様の給排気区分から）
+        /// </summary>
+        /// <param name="project"></param>
+        /// <param name="spec">機器仕様</param>
+        /// <param name="airSectionType">系統の給排気区分</param>
+        /// <returns></returns>
+        public static decimal? GetAirVolume(Project project, ApplianceSpec spec, VSystemAirSectionTypes airSectionType)
+        {
+            //設計基礎.風量仕様値より
+            //1:機器仕様（機器の風量）
+            //2:設計風量＋静圧（機器に記録した設計風量）
+            if (project.BuildingInfo.AirVolumeOutput == AirVolumeOutput.機器仕様)
+            {
+                return spec.GetAirVolume(airSectionType);
+            }
+            else if (project.BuildingInfo.AirVolumeOutput == AirVolumeOutput.設計風量_静圧)
+            {
+                return spec.GetDesigningAirVolume(airSectionType);
+            }
+            return null;
+        }
+
+        /// <summary>
         /// 風量
         /// </summary>
         /// <param name="project"></param>

@@ -9,7 +9,7 @@ namespace Belnedex.Seacd.ViewModel
 {
     public class GridValueColInfo
     {
-        public GridValueColInfo(string propName, Type objectType, string format, decimal? minValue = null, decimal? maxValue = null)
+        public GridValueColInfo(string propName, Type objectType, string format = null, decimal? minValue = null, decimal? maxValue = null)
         {
             this.PropName = propName;
             this.Format = format;

@@ -12,6 +12,10 @@ namespace Belnedex.Seacd.ViewModel
         public AcZone SelectedObjectZone { get; }
         public bool IsDrawingAction { get; }
 
+        public DrawingObjectSelectedEventArgs(object selectedObject)
+        : this(selectedObject, null, true) { }
+        public DrawingObjectSelectedEventArgs(object selectedObject, bool isDrawingAction)
+        : this(selectedObject, null, isDrawingAction) { }
         public DrawingObjectSelectedEventArgs(object selectedObject, AcZone selectedObjectZone)
         : this(selectedObject, selectedObjectZone, true) { }
         public DrawingObjectSelectedEventArgs(object selectedObject, AcZone selectedObjectZone, bool isDrawingAction)

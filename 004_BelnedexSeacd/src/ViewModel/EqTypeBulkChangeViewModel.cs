@@ -1004,6 +1004,16 @@ namespace Belnedex.Seacd.ViewModel
                 換気系統 = 2,
             }
 
+            /// <summary>ビューが参照する変更後の列(EqTypeBulkColsの値)</summary>
+            public enum Columns
+            {
+                次パッケージ室外機 = EqTypeBulkChangeGrid.EqTypeBulkCols.変更後_メーカー,
+                記号 = EqTypeBulkChangeGrid.EqTypeBulkCols.変更後_メーカー,
+                品名_型式 = EqTypeBulkChangeGrid.EqTypeBulkCols.変更後_機器種類,
+                カタログ記号 = EqTypeBulkChangeGrid.EqTypeBulkCols.変更後_カタログ年月,
+                代表性能 = EqTypeBulkChangeGrid.EqTypeBulkCols.変更後_シリーズ,
+            }
+
             public ApplianceMakerComboBox ApplianceMakerComboBox { get; set; } = new ApplianceMakerComboBox();
             public IComboBox<NameValuePair<EqTypeInfo>> EqTypeNameComboBox { get; set; } = new EqTypeNameComboBox();
             public IComboBox<NameValuePair<ApplianceMakerCatalog>> CatalogIssuedDataComboBox { get; set; } = new CatalogIssuedDataComboBox();

@@ -20,6 +20,26 @@ namespace Belnedex.Seacd.ViewModel
         private readonly ModelConstants.LightingFormTypes[] lightingFormTypeListR03;
         private ShowedColumnTypes showedColumnType;
 
+        /// <summary>ビューが参照する列番号(RoomElementGrid.RoomColsの値)</summary>
+        public static class ColumnIndex
+        {
+            public const int ColIsEnabled = (int)RoomElementGrid.RoomCols.室情報_使用状況;
+            public const int ColFloor = (int)RoomElementGrid.RoomCols.室情報_階;
+            public const int ColMultiAcSystem = (int)RoomElementGrid.RoomCols.室情報_諸元グループ;
+            public const int ColVentilationType1 = (int)RoomElementGrid.RoomCols.換気情報_換気方式_1種;
+            public const int ColVentilationType2 = (int)RoomElementGrid.RoomCols.換気情報_換気方式_2種;
+            public const int ColVentilationType3 = (int)RoomElementGrid.RoomCols.換気情報_換気方式_3種;
+            public const int ColVentilationTypeNone = (int)RoomElementGrid.RoomCols.換気情報_換気方式_方式なし;
+            public const int ColSpecialVentilationDetail = (int)RoomElementGrid.RoomCols.換気情報_特殊換気_計算ボタン;
+            public const int ColAcCalcType = (int)RoomElementGrid.RoomCols.空調情報_空調負荷区分;
+            public const int ColAcSystemNo = (int)RoomElementGrid.RoomCols.空調情報_空調系統No;
+            public const int ColIndoorConditionMaster = (int)RoomElementGrid.RoomCols.設計用屋内条件_参照室名;
+            public const int ColRoomLightingMaster = (int)RoomElementGrid.RoomCols.照明負荷_参照室名;
+            public const int ColLightingType = (int)RoomElementGrid.RoomCols.照明負荷_形式;
+            public const int ColWorkPeoples = (int)RoomElementGrid.RoomCols.人体負荷_参照室名;
+            public const int ColOtherInnerHeatMaster = (int)RoomElementGrid.RoomCols.内部発熱負荷_参照室名;
+        }
+
         #region プロパティ
 
         /// <summary>すきま風負荷の列を表示するか。</summary>

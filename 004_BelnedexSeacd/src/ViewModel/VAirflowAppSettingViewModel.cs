@@ -18,6 +18,15 @@ namespace Belnedex.Seacd.ViewModel
     /// </remarks>
     public class VAirflowAppSettingViewModel : ViewModelBase
     {
+        /// <summary>
+        /// ビューがコンボボックスを設定する列（VAirflowAppSettingGrid.GarariCols の値）。
+        /// </summary>
+        public enum GridColumns
+        {
+            WindSpeed = VAirflowAppSettingGrid.GarariCols.有効開口風速,
+            OpeningRatio = VAirflowAppSettingGrid.GarariCols.有効開口率,
+        }
+
         public VAirflowAppSettingViewModel(
             Project project,
             VAirflowNode node)

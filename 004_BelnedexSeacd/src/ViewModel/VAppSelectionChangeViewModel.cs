@@ -502,7 +502,7 @@ namespace Belnedex.Seacd.ViewModel
 
             // In the free edition, catalogs whose maker carries maker data are dropped, leaving
             // only the others.
-            return catalogs.Where(catalog => !catalog.Maker.IsMakerData || this.Root.EditionMode != EditionManager.EditionModes.Free).Select(catalog => new ApplianceMakerCatalogEx(catalog)).ToList();
+            return catalogs.Where(catalog => !catalog.Maker.IsMakerData || Root.EditionMode != EditionManager.EditionModes.Free).Select(catalog => new ApplianceMakerCatalogEx(catalog)).ToList();
         }
 
         /// <summary>

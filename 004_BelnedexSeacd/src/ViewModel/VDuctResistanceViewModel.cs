@@ -18,6 +18,14 @@ namespace Belnedex.Seacd.ViewModel
     /////////////////////////////////////////////////
     public partial class VDuctResistanceViewModel : ViewModelBase
     {
+        /// <summary>
+        /// 列ヘッダーの行。0 行目は項目のまとまり、1 行目は列ごとの名前（換気口・部材の抵抗名を入れる行）。
+        /// </summary>
+        public enum HeaderType
+        {
+            GroupHeader = 0,
+            DataColNameHeader = 1,
+        }
 
         /// <summary>
         /// Floor currently chosen in the filter. It is reassigned when the floor list cache is

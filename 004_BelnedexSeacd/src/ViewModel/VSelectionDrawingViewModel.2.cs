@@ -210,8 +210,8 @@ namespace Belnedex.Seacd.ViewModel
 				// A right click inside the bounding box of the current selection keeps that
 				// selection, so a context action applies to it instead of reselecting.
 				if (e.Button == System.Windows.Forms.MouseButtons.Right && ActivePageInfo.SelectedShapes != null) {
-					DrawingObjects.SdoShapeList selectedShapes = new DrawingObjects.SdoShapeList(ActivePageInfo.SelectedShapes);
-					DrawingObjects.SdoRectRegion selectRect = selectedShapes.GetRangeRect();
+					DrawingObjects.SdoShapeList currentSelectedShapes = new DrawingObjects.SdoShapeList(ActivePageInfo.SelectedShapes);
+					DrawingObjects.SdoRectRegion selectRect = currentSelectedShapes.GetRangeRect();
 
 					DrawingObjects.SdoPoint mousePoint = new DrawingObjects.SdoPoint(e.WorldLocation.X, e.WorldLocation.Y);
 					if (selectRect.InPoint(mousePoint)) {

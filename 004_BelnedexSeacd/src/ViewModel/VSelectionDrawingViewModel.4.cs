@@ -148,7 +148,7 @@ namespace Belnedex.Seacd.ViewModel
                 var system = ((SystemInfoTag)shape.Tag).VSystem;
                 // Deleting a system also takes out the ducts that are left without a system, so
                 // one selection can remove more than the shapes that were picked.
-                this.DeleteVSystemAndNoneVSystemDuct(system);
+                DeleteVSystemAndNoneVSystemDuct(system);
             }
 
             Project.Current.Update();

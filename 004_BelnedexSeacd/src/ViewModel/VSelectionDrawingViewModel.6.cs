@@ -309,7 +309,7 @@ namespace Belnedex.Seacd.ViewModel {
 							foreach (var vsystem in vsystems) {
 								// Systems are deleted before the duct, because they reference it
 								// through SupplyDuctUid or ExhaustDuctUid.
-								this.DeleteVSystemAndNoneVSystemDuct(vsystem);
+								DeleteVSystemAndNoneVSystemDuct(vsystem);
 							}
 
 							vsystems.Clear();
@@ -342,7 +342,7 @@ namespace Belnedex.Seacd.ViewModel {
 					}
 					//分岐ダクトの処理
 					else if (deleteDuct.BranchIndex > 0) {
-						this.DeleteBranchDuct(deleteDuct, ductTagInfo.RoomUid);
+						DeleteBranchDuct(deleteDuct, ductTagInfo.RoomUid);
 					}
 					//通常ダクトの処理
 					//通し換気でない、または3室以上繋がれていたら、室との接続を削除する

@@ -307,7 +307,7 @@ namespace Belnedex.Seacd.ViewModel
 
                 // ApplianceInfoを登録する。
                 var appInfo = new Model.ApplianceInfo();
-                appInfo.Spec = new Model.ApplianceSpec();
+                appInfo.Spec = new EqDataModel.ApplianceSpec();
                 appInfo.AddedApplianceType = Belnedex.EqDataModel.EqDataConstants.VAcTypes.換気機器;
                 // The ApplianceInfo is registered in the container first so its Uid can be linked
                 // from the RoomApplianceInfo below.

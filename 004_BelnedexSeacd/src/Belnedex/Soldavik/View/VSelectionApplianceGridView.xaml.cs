@@ -1,8 +1,9 @@
 using GrapeCity.Windows.SpreadGrid;
-using Belnedex.Soldavik.Command;
-using Belnedex.Soldavik.Logic;
-using Belnedex.Soldavik.Model;
-using Belnedex.Soldavik.ViewModel;
+using Belnedex.EqDataModel;
+using Belnedex.Seacd.Command;
+using Belnedex.Seacd.Logic;
+using Belnedex.Seacd.View;
+using Belnedex.Seacd.ViewModel;
 using BelnedexFw.Common;
 using System.Reflection;
 using System.Windows;
@@ -435,7 +436,7 @@ namespace Belnedex.Soldavik.View
             int columnIndex = 19;
             var button = grid.Columns[columnIndex].CellType as ButtonCellType;
 
-            button.Command = Belnedex.Soldavik.Command.ViewCommands.VApplianceChange;
+            button.Command = Belnedex.Seacd.Command.ViewCommands.VApplianceChange;
 
             // UpdateProperties is called after the Command is assigned so the new value takes
             // effect in the button cells.

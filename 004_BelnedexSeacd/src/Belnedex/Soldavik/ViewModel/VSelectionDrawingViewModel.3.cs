@@ -10,13 +10,11 @@ namespace Belnedex.Seacd.ViewModel {
 	using Belnedex;
 	using Belnedex.Seacd.Model;
 	using Belnedex.Seacd.Logic;
-	using Belnedex.Seacd.Logic.VDiagramDrawing;
 	using Belnedex.Seacd.ViewModel;
 	using Belnedex.DrawingObjects;
 	using SdoPoint = System.Windows.Point;
 	using SdoRect = System.Windows.Rect;
 	using Belnedex.DoRecord;
-	using RoomMoveDirections = System.Collections.Generic.Dictionary<Belnedex.Seacd.Model.VRoom, Belnedex.Seacd.Logic.VDiagramDrawing.MoveDirection>;
 	using System.Windows.Forms;
 	using System.Drawing;
 
@@ -239,6 +237,13 @@ namespace Belnedex.Seacd.ViewModel {
 				}
 			}
 			return tmpSystems;
+		}
+
+		/// <summary>
+		/// 系統が給気側（isSupply = true）または排気側の系統かどうか
+		/// </summary>
+		private bool IsValid(VSystem vSystem, bool isSupply) {
+			return isSupply ? vSystem.IsSupply : vSystem.IsExhaust;
 		}
 
 		public List<ApplianceInfo> GetApplianceInfos() {

@@ -627,10 +627,10 @@ namespace Belnedex.Seacd.Model
         /// <returns></returns>
         public static bool ContainsPowerSupply(ApplianceSpec spec, ModelConstants.PowerSupplyFrequencys powerSupplyFrequency)
         {
-            // A null spec never matches. The first enum value accepts any requested frequency;
+            // A null spec never matches. A 50/60Hz spec accepts any requested frequency;
             // otherwise the numeric values of the two enums must be equal.
             return spec is not null
-                && (spec.PowerSupplyFrequency == EqDataConstants.AppliancePowerSupplyFrequencys.婁申添ｽｵ
+                && (spec.PowerSupplyFrequency == EqDataConstants.AppliancePowerSupplyFrequencys.Value50_60Hz
                 || (int)spec.PowerSupplyFrequency == (int)powerSupplyFrequency);
         }
 

@@ -27,6 +27,10 @@ namespace Belnedex.EqDataModel
       室外機,
       室内機,
       換気機器,
+      // 別名 (値は上の種別と同じ)
+      Outdoor = 室外機,
+      Indoor = 室内機,
+      VApp = 換気機器,
     }
 
     /// <summary>
@@ -99,6 +103,12 @@ namespace Belnedex.EqDataModel
     /// </summary>
     [DataMember()]
     public ApplianceTypes ApplianceType { get; private set; }
+
+    /// <summary>
+    /// 機器区分
+    /// </summary>
+    [DataMember()]
+    public EqDataConstants.ApplianceCategoryCodes CategoryCode { get; private set; }
 
     /// <summary>
     /// 画像ファイル
@@ -298,6 +308,8 @@ namespace Belnedex.EqDataModel
           Key = ExcelDBTools.ToStringValue(reader, "figure_key"),
           Name = ExcelDBTools.ToStringValue(reader, "name"),
           ApplianceType = (ApplianceTypes)int.Parse(ExcelDBTools.ToStringValue(reader, "appliance_type")),
+          // category_code holds the number of an ApplianceCategoryCodes member (e.g. 1100 室内機).
+          CategoryCode = (EqDataConstants.ApplianceCategoryCodes)int.Parse(ExcelDBTools.ToStringValue(reader, "category_code")),
           ImageFileName = ExcelDBTools.ToStringValue(reader, "image_file_name"),
           DxfFileNameV = ExcelDBTools.ToStringValue(reader, "dxf_file_name_v"),
           DxfFileNameAC = ExcelDBTools.ToStringValue(reader, "dxf_file_name_ac"),

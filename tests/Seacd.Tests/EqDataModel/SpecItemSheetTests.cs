@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Belnedex.DoRecord;
 using Belnedex.EqDataModel;
+using AirSection = Belnedex.Seacd.Model.ModelConstants.VSystemAirSectionTypes;
 using C1.WPF.Excel;
 using Xunit;
 
@@ -105,6 +106,39 @@ namespace Seacd.Tests.EqDataModel
             Assert.Null(spec.GetStringValue(ApplianceSpecItemKeys.空調_冷房能力));
             server.UndoExecute();
             Assert.Equal("5.6", spec.GetStringValue(ApplianceSpecItemKeys.空調_冷房能力));
+        }
+
+        [Fact]
+        public void ShippedListHoldsEveryKeyAndKeepsTheNumberedRows()
+        {
+            ApplianceSpecItemCollection.LoadDataCurrent();
+            var items = ApplianceSpecItemCollection.Current;
+
+            var missing = Enum.GetValues(typeof(ApplianceSpecItemKeys)).Cast<ApplianceSpecItemKeys>()
+                .Where(key => key != ApplianceSpecItemKeys.None && items.TryItem(key) == null);
+            Assert.Empty(missing);
+            // Rows keyed by number (10007) and by name (ModelNumber) both resolve; Uids are unique.
+            var cooling = items.TryItem(new Guid("5b9c3e42-2d3f-4a4c-9e33-7c2a8d9e0007"));
+            Assert.Equal((ApplianceSpecItemKeys.空調_冷房能力, "冷房能力"), (cooling.Key, cooling.Name));
+            Assert.Equal("ModelNumber", items[ApplianceSpecItemKeys.ModelNumber].Name);
+        }
+
+        [Fact]
+        public void AirVolumeBySectionTakesTheLargerMaximumAndTheSupplyDesign()
+        {
+            ApplianceSpecItemCollection.LoadDataCurrent();
+            var spec = new ApplianceSpec();
+
+            spec.SetAirVolume(AirSection.給気, 300m);
+            spec.SetAirVolume(AirSection.排気, 250m);
+            spec.SetDesigningAirVolume(AirSection.給排気, 120m);
+            spec.SetDesigningAirVolume(AirSection.給気, 150m);
+
+            Assert.Equal(300m, spec.GetAirVolume(AirSection.給排気));
+            Assert.Equal(250m, spec.GetAirVolume(AirSection.排気));
+            Assert.Equal(150m, spec.GetDesigningAirVolume(AirSection.給排気));
+            Assert.Equal(120m, spec.GetDesigningAirVolume(AirSection.排気));
+            Assert.Null(spec.GetAirVolume(AirSection.None));
         }
     }
 }

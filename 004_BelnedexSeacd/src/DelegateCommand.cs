@@ -11,8 +11,8 @@ namespace Belnedex.Seacd
         private readonly Func<object, bool> canExecute;
         private readonly Action<object> execute;
 
-        public DelegateCommand(Func<bool> canExecute, Action execute)
-            : this(parameter => canExecute(), parameter => execute())
+        public DelegateCommand(Func<bool> canExecuteAction, Action ExecuteAction)
+            : this(parameter => canExecuteAction(), parameter => ExecuteAction())
         {
         }
 

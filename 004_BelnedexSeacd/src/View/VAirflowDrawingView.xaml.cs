@@ -18,9 +18,48 @@ namespace Belnedex.Seacd.View
 
         private VAirflowDrawingViewModel vm;
 
+        /// <summary>配線の貼り付けでクリックした始点（null ならまだ始点が無い）</summary>
+        private VAirflowPoint? lineStartPoint;
+
         public VAirflowDrawingView()
         {
             InitializeComponent();
+            drawingPageView.panel.MouseClick += panel_MouseClick;
+        }
+
+        /// <summary>
+        /// 道具の一覧で選んだ図形を、図面でクリックした位置に置きます。配線は始点と終点の2回のクリックで置きます。
+        /// </summary>
+        private void panel_MouseClick(object sender, System.Windows.Forms.MouseEventArgs e)
+        {
+            if (vm == null || vm.ActivePageInfo == null || e.Button != System.Windows.Forms.MouseButtons.Left)
+            {
+                return;
+            }
+            if (!VAirflowDrawing.IsPasteShape)
+            {
+                lineStartPoint = null;
+                return;
+            }
+            var devicePoint = new System.Drawing.Point(e.X, e.Y);
+            var worldPoint = vm.ActivePageInfo.Page.ScreenDevice.GetWorldPoint(ref devicePoint);
+            var location = new VAirflowPoint((int)worldPoint.X, (int)worldPoint.Y);
+            if (VAirflowDrawing.IsPasteNode)
+            {
+                vm.AddNode(VAirflowDrawing.PasteNodeType, location, VAirflowDrawing.PasteRoomUid, VAirflowDrawing.PasteSystemUid, VAirflowDrawing.PasteGarariType);
+            }
+            else if (lineStartPoint == null)
+            {
+                lineStartPoint = location;
+                return;
+            }
+            else
+            {
+                vm.AddLine(new[] { lineStartPoint.Value, location });
+            }
+            lineStartPoint = null;
+            Mouse.OverrideCursor = null;
+            ShowActivePage();
         }
 
         private void this_Loaded(object sender, RoutedEventArgs e)
@@ -72,6 +111,7 @@ namespace Belnedex.Seacd.View
         /// <summary>図形の貼り付け待ちを取り消したとき、図面を描き直します。</summary>
         public void ClearPasteShape()
         {
+            lineStartPoint = null;
             ShowActivePage();
         }
 

@@ -508,32 +508,11 @@ namespace Belnedex.EqDataModel
         {
             get
             {
-                return IsTHEX || IsSHEX;
-            }
-        }
-
-        /// <summary>
-        /// 全熱交の場合Trueを返す
-        /// </summary>
-        public bool IsTHEX
-        {
-            get
-            {
-                // An outdoor-air unit with total heat exchange counts both as OAA and as THEX, so
-                // IsOAA and IsHEX can both be true.
+                // An outdoor-air unit with total heat exchange counts both as OAA and as a total
+                // heat exchanger, so IsOAA and IsHEX can both be true.
                 return (CategoryCode == ApplianceCategoryCodes.全熱交換器 ||
-                    CategoryCode == ApplianceCategoryCodes.外気処理機_全熱交換あり);
-            }
-        }
-
-        /// <summary>
-        /// 顕熱の場合Trueを返す
-        /// </summary>
-        public bool IsSHEX
-        {
-            get
-            {
-                return (CategoryCode == ApplianceCategoryCodes.顕熱交換器);
+                    CategoryCode == ApplianceCategoryCodes.外気処理機_全熱交換あり ||
+                    CategoryCode == ApplianceCategoryCodes.顕熱交換器);
             }
         }
 

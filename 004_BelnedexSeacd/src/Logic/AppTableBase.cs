@@ -314,7 +314,7 @@ namespace Belnedex.Seacd.Logic
             //設計基礎.風量仕様値より
             //1:機器仕様
             //2:設計風量＋静圧
-            var vsystem = project.VContainer.Systems.TryItem(appInfo.VSystemUid ?? 0);
+            var vsystem = project.VContainer.Systems.TryItem(appInfo.VSystemUid ?? Guid.Empty);
 
             // Only the two listed AirVolumeOutput values produce a value. Any other setting falls
             // through to null.
@@ -329,6 +329,29 @@ namespace Belnedex.Seacd.Logic
 
             // A null result means no value for this setting, and the style map prints it as the
             // column's blank text.
+            return null;
+        }
+
+        /// <summary>
+        /// 風量（機器仕様の給排気区分から）
+        /// </summary>
+        /// <param name="project"></param>
+        /// <param name="spec">機器仕様</param>
+        /// <param name="airSectionType">系統の給排気区分</param>
+        /// <returns></returns>
+        public static decimal? GetAirVolume(Project project, ApplianceSpec spec, VSystemAirSectionTypes airSectionType)
+        {
+            //設計基礎.風量仕様値より
+            //1:機器仕様（機器の風量）
+            //2:設計風量＋静圧（機器に記録した設計風量）
+            if (project.BuildingInfo.AirVolumeOutput == AirVolumeOutput.機器仕様)
+            {
+                return spec.GetAirVolume(airSectionType);
+            }
+            else if (project.BuildingInfo.AirVolumeOutput == AirVolumeOutput.設計風量_静圧)
+            {
+                return spec.GetDesigningAirVolume(airSectionType);
+            }
             return null;
         }
 
@@ -354,7 +377,7 @@ namespace Belnedex.Seacd.Logic
             }
             else if (project.BuildingInfo.AirVolumeOutput == AirVolumeOutput.設計風量_静圧)
             {
-                var vsystem = project.VContainer.Systems.TryItem(appInfo.VSystemUid ?? 0);
+                var vsystem = project.VContainer.Systems.TryItem(appInfo.VSystemUid ?? Guid.Empty);
                 // In design mode both airflows come from the linked V system, and a missing system
                 // gives null for either direction.
                 return isSupply ? vsystem?.SupplyAirVolume : vsystem?.ExhaustAirVolume;
@@ -379,7 +402,7 @@ namespace Belnedex.Seacd.Logic
             }
             else if (project.BuildingInfo.AirVolumeOutput == AirVolumeOutput.設計風量_静圧)
             {
-                var vsystem = project.VContainer.Systems.TryItem(appInfo.VSystemUid ?? 0);
+                var vsystem = project.VContainer.Systems.TryItem(appInfo.VSystemUid ?? Guid.Empty);
                 // Design mode has a single designed static pressure per system, so supply and
                 // exhaust both get the same value.
                 return vsystem?.DesigningStaticPressure;
@@ -408,7 +431,7 @@ namespace Belnedex.Seacd.Logic
             }
             else if (project.BuildingInfo.AirVolumeOutput == AirVolumeOutput.設計風量_静圧)
             {
-                var vsystem = project.VContainer.Systems.TryItem(appInfo.VSystemUid ?? 0);
+                var vsystem = project.VContainer.Systems.TryItem(appInfo.VSystemUid ?? Guid.Empty);
                 // isSupply makes no difference here. Supply and exhaust both return the system's
                 // DesigningStaticPressure.
                 return vsystem?.DesigningStaticPressure;

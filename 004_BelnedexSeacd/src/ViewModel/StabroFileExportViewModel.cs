@@ -105,6 +105,16 @@ namespace Belnedex.Seacd.ViewModel
             CancelCommand = new DelegateCommand(() => true, () => CloseView());
         }
 
+        /// <summary>
+        /// R03 files opened by the older export path (AlmExportLogicR03): the master data is the
+        /// current one and the master is read from the R03 template folder.
+        /// </summary>
+        public StabroFileExportViewModel(Project project, Belnedex.Stabro.AcLoad6.Model.AlmDocument almDocument, string stabroPath)
+            : this(project, MasterData.Current, almDocument,
+                  Belnedex.CommonEntity.EntityBase.DeserializeJsonFile<Belnedex.Stabro.AcLoad6.Model.AlmMaster>(ModelConstants.AlmConstantPathR03), stabroPath)
+        {
+        }
+
         private readonly Project project;
         private readonly Belnedex.Stabro.AcLoad6.Model.AlmDocument almDocumentR03;
         private readonly Belnedex.Stabro.AcLoad7.Model.AlmDocument almDocumentR06;

@@ -12,6 +12,7 @@ using Belnedex.Seacd.View;
 using static Belnedex.Seacd.Logic.VDiagramDrawing;
 using System.Windows.Threading;
 using Belnedex.EqDataModel;
+using static Belnedex.EqDataModel.EqDataConstants;
 
 namespace Belnedex.Seacd.ViewModel
 {

@@ -186,7 +186,7 @@ namespace Belnedex.Seacd.ViewModel {
 			var tmpSystems = new HashSet<VSystem>();
 
 			//Resolve to DATサポートページ：「Ｖ－Ｃａｄで選択した範囲を抜き出す」
-			var shapeSelectedVSystems = this.ActivePageInfo.SelectedShapes.Where(sp => sp is IDrawingOfVSystem).Select(sp => (sp as IDrawingOfVSystem).VSystem);
+			var shapeSelectedVSystems = this.ActivePageInfo.SelectedShapes.Where(sp => sp.Tag is VDiagramDrawing.SystemInfoTag).Select(sp => ((VDiagramDrawing.SystemInfoTag)sp.Tag).VSystem);
 			foreach (var vSystem in shapeSelectedVSystems) {
 				tmpSystems.Add(vSystem);
 			}

@@ -250,6 +250,13 @@ namespace Belnedex.Seacd.Model
         [DataMember]
         public DoRecordList<Guid> ConnectDuctUidList { get; private set; }
 
+        /// <summary>
+        /// プロパティの変更後に更新するメソッド
+        /// </summary>
+        public void Update()
+        {
+        }
+
         public override string ToString()
         {
             RoomConnection baseRoom = BaseRoomConnection;

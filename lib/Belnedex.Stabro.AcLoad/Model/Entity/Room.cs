@@ -165,6 +165,12 @@ namespace Belnedex.Stabro.AcLoad.Model.Entity
         public decimal? OtherLoadSH { get; set; }
 
         [DataMember]
+        public decimal? OutdoorAirDesign { get; set; }
+
+        [DataMember]
+        public bool OutdoorAirDesignIsDirect { get; set; }
+
+        [DataMember]
         public bool OutdoorAirIsCalc { get; set; }
 
         [DataMember]
@@ -174,7 +180,13 @@ namespace Belnedex.Stabro.AcLoad.Model.Entity
         public decimal? OutdoorAirPerRoom { get; set; }
 
         [DataMember]
+        public decimal? OutdoorAirPerRoomVentilation { get; set; }
+
+        [DataMember]
         public decimal? OutdoorAirSummerRate { get; set; }
+
+        [DataMember]
+        public decimal? OutdoorAirTimes { get; set; }
 
         [DataMember]
         public decimal? OutdoorAirWinterRate { get; set; }

@@ -13,7 +13,7 @@ namespace Belnedex.Seacd.Logic
             => ToNullableBool(value) ?? false;
 
         /// <summary> 文字列を整数に変換する </summary>
-        public static int ToInt(object value)
+        public static int ToInt(this object value)
             => ToNullableInt(value) ?? 0;
 
         /// <summary> 文字列を実数に変換する </summary>
@@ -31,7 +31,7 @@ namespace Belnedex.Seacd.Logic
 
 
         /// <summary> 文字列を10進数に変換する </summary>
-        public static decimal ToDecimal(object value)
+        public static decimal ToDecimal(this object value)
             => ToNullableDecimal(value) ?? 0;
 
         /// <summary> 文字列をブール値に変換する </summary>
@@ -51,7 +51,7 @@ namespace Belnedex.Seacd.Logic
         }
 
         /// <summary>文字列を整数に変換する</summary>
-        public static int? ToNullableInt(object value)
+        public static int? ToNullableInt(this object value)
         {
             // NumberStyles.Number allows thousands separators and a decimal point, so "1,234"
             // parses, while "1.5" fails for int and yields null.
@@ -66,7 +66,7 @@ namespace Belnedex.Seacd.Logic
         }
 
         /// <summary> 文字列を10進数に変換する </summary>
-        public static decimal? ToNullableDecimal(object value)
+        public static decimal? ToNullableDecimal(this object value)
         {
             if (decimal.TryParse(ConvertToString(value), NumberStyles.Number, CultureInfo.InvariantCulture, out decimal result))
             {
@@ -83,7 +83,7 @@ namespace Belnedex.Seacd.Logic
             => Guid.TryParse(value, out var result) ? result : Guid.Empty;
 
         /// <summary> 文字列に変換する </summary>
-        public static string ConvertToString(object value)
+        public static string ConvertToString(this object value)
         {
             if (value == null)
             {

@@ -8,7 +8,7 @@ namespace Belnedex.Seacd.Logic
     public static class MathUtilities
     {
         /// <summary>足し算。片方が null ならもう片方、両方 null なら null。</summary>
-        public static decimal? AddValue(decimal? value1, decimal? value2)
+        public static decimal? AddValue(this decimal? value1, decimal? value2)
         {
             if (value1 == null)
             {

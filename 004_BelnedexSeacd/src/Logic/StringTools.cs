@@ -9,7 +9,7 @@ namespace Belnedex.Seacd.Logic
     public static class StringTools
     {
         /// <summary>値が null か、文字にすると空か</summary>
-        public static bool IsNullOrEmpty(object value)
+        public static bool IsNullOrEmpty(this object value)
         {
             return string.IsNullOrEmpty(value?.ToString());
         }

@@ -100,9 +100,9 @@ namespace Belnedex.Seacd.Logic
                 ValidationValueInfo valueInfo1 = node.Tag as ValidationValueInfo;
                 if (valueInfo1 != null)
                 {
-                    // Turns "Items.[].Name" style paths into "Items[].Name" for the error text.
+                    // Turns "Items.[0].Name" style paths into "Items[0].Name" for the error text.
                     string realValueName =
-                        info.RealObjectNamePath.Replace(".[]", "[]");
+                        info.RealObjectNamePath.Replace(".[", "[");
                     // Only nodes that carry a rule are checked; walk-through nodes have no tag.
                     CheckDo(valueInfo1, node.Object, node.ObjectType, realValueName);
                 }

@@ -166,6 +166,29 @@ namespace Belnedex.Seacd.Logic
         }
 
         /// <summary>
+        /// WPF の画像を GDI+ の画像にします（PNG を通して写すので、元の画像とは切り離されます）。
+        /// </summary>
+        public static System.Drawing.Bitmap ToDrawingBitmap(this System.Windows.Media.Imaging.BitmapSource source)
+        {
+            if (source == null)
+            {
+                return null;
+            }
+            using (var stream = new System.IO.MemoryStream())
+            {
+                var encoder = new System.Windows.Media.Imaging.PngBitmapEncoder();
+                encoder.Frames.Add(System.Windows.Media.Imaging.BitmapFrame.Create(source));
+                encoder.Save(stream);
+                stream.Position = 0;
+                using (var image = new System.Drawing.Bitmap(stream))
+                {
+                    // The stream is closed on return, so the image is copied off it.
+                    return new System.Drawing.Bitmap(image);
+                }
+            }
+        }
+
+        /// <summary>
         /// 画像ファイル（pack URI も可）を指定の大きさで読み込みます。
         /// </summary>
         public static System.Windows.Media.Imaging.BitmapImage ToBitmapImage(this System.Uri uri, int width, int height)

@@ -651,9 +651,9 @@ namespace Belnedex.Seacd.Logic
             #region 空調機更新負荷・再熱負荷
             switch (room.AirConditionCalcType)
             {
-                // Unknown maps to None. Every other value is shifted down by one to line up with
+                // None maps to None. Every other value is shifted down by one to line up with
                 // AirconCalcType.
-                case ModelConstants.AirConditionCalcTypes.Unknown:
+                case ModelConstants.AirConditionCalcTypes.None:
                     almRoom.AirconCalcType = AirconCalcType.None;
                     break;
                 default:

@@ -6,15 +6,35 @@ using Xunit;
 namespace Seacd.Tests.Seacd.Report
 {
     /// <summary>
-    /// The report templates shipped beside the program (Report\*.xlsx) carry the markers that
-    /// SummaryReportBase.UpdateSheet writes into: #0 the title, #2 the first record row, #99 the last template row.
+    /// The report templates shipped beside the program (Report\*.xlsx) carry the markers that the
+    /// reports write into: for the tables of SummaryReportBase.UpdateSheet #0 the title, #2 the first
+    /// record row, #99 the last template row; for the PQ curve #11-#15 (VPqCurveReport.VPqCellKeys).
     /// </summary>
     public class ReportTemplateTests
     {
-        [Fact]
-        public void GarariListTemplate_HasTheTitleAndRecordMarkersAndTakesRecords()
+        private static string TemplatePath(string name)
         {
-            string template = Path.Combine(Path.GetDirectoryName(typeof(ReportTemplateTests).Assembly.Location), "Report", "ガラリリストTemplate.xlsx");
+            return Path.Combine(Path.GetDirectoryName(typeof(ReportTemplateTests).Assembly.Location), "Report", name);
+        }
+
+        [Fact]
+        public void TableTemplates_HaveTheTitleAndRecordMarkersAndTakeRecords()
+        {
+            foreach (var name in new[] { "換気計算書Template.xlsx", "機器集計表Template.xlsx" })
+            {
+                var table = new ExBook();
+                table.Open(TemplatePath(name));
+                Assert.True(table.Sheets[0].GetRow(0) < table.Sheets[0].GetRow(2));
+                Assert.True(table.Sheets[0].GetRow(99) > table.Sheets[0].GetRow(2));
+            }
+            var pq = new ExBook();
+            pq.Open(TemplatePath("PQ線図Template.xlsx"));
+            for (int key = 11; key <= 15; key++)
+            {
+                Assert.True(pq.Sheets[0].GetRow(key) >= 0);
+            }
+
+            string template = TemplatePath("ガラリリストTemplate.xlsx");
             string output = Path.Combine(Path.GetTempPath(), "seacd-garari-" + Guid.NewGuid().ToString("N") + ".xlsx");
             try
             {

@@ -20,7 +20,7 @@ namespace Seacd.Tests.Seacd.Report
         [Fact]
         public void TableTemplates_HaveTheTitleAndRecordMarkersAndTakeRecords()
         {
-            foreach (var name in new[] { "換気計算書Template.xlsx", "機器集計表Template.xlsx" })
+            foreach (var name in new[] { "換気計算書Template.xlsx", "機器集計表Template.xlsx", "室負荷集計表Template.xlsx" })
             {
                 var table = new ExBook();
                 table.Open(TemplatePath(name));

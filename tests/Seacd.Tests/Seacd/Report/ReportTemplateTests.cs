@@ -8,7 +8,8 @@ namespace Seacd.Tests.Seacd.Report
     /// <summary>
     /// The report templates shipped beside the program (Report\*.xlsx) carry the markers that the
     /// reports write into: for the tables of SummaryReportBase.UpdateSheet #0 the title, #2 the first
-    /// record row, #99 the last template row; for the PQ curve #11-#15 (VPqCurveReport.VPqCellKeys).
+    /// record row, #99 the last template row; for the appliance list #1 the three header rows, #2-#3
+    /// the data rows (AppListTableSummaryReport); for the PQ curve #11-#15 (VPqCurveReport.VPqCellKeys).
     /// </summary>
     public class ReportTemplateTests
     {
@@ -27,6 +28,9 @@ namespace Seacd.Tests.Seacd.Report
                 Assert.True(table.Sheets[0].GetRow(0) < table.Sheets[0].GetRow(2));
                 Assert.True(table.Sheets[0].GetRow(99) > table.Sheets[0].GetRow(2));
             }
+            var list = new ExBook();
+            list.Open(TemplatePath("機器一覧表Template.xlsx"));
+            Assert.True(list.Sheets[0].GetRow(1) + 3 <= list.Sheets[0].GetRow(2) && list.Sheets[0].GetRow(2) < list.Sheets[0].GetRow(3));
             var pq = new ExBook();
             pq.Open(TemplatePath("PQ線図Template.xlsx"));
             for (int key = 11; key <= 15; key++)

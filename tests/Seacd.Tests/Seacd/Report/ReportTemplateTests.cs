@@ -9,7 +9,8 @@ namespace Seacd.Tests.Seacd.Report
     /// The report templates shipped beside the program (Report\*.xlsx) carry the markers that the
     /// reports write into: for the tables of SummaryReportBase.UpdateSheet #0 the title, #2 the first
     /// record row, #99 the last template row; for the appliance list #1 the three header rows, #2-#3
-    /// the data rows (AppListTableSummaryReport); for the PQ curve #11-#15 (VPqCurveReport.VPqCellKeys).
+    /// the data rows (AppListTableSummaryReport); for the air-conditioning selection #11-#39 (#11-#46 by
+    /// maker) on one row (AcApparatusSelection*Report.AcApparatusCellKeys); for the PQ curve #11-#15 (VPqCurveReport.VPqCellKeys).
     /// </summary>
     public class ReportTemplateTests
     {
@@ -31,6 +32,12 @@ namespace Seacd.Tests.Seacd.Report
             var list = new ExBook();
             list.Open(TemplatePath("機器一覧表Template.xlsx"));
             Assert.True(list.Sheets[0].GetRow(1) + 3 <= list.Sheets[0].GetRow(2) && list.Sheets[0].GetRow(2) < list.Sheets[0].GetRow(3));
+            foreach (var name in new[] { "空調機器選定表Template.xlsx", "空調機器選定表MakerTemplate.xlsx" })
+            {
+                var selection = new ExBook();
+                selection.Open(TemplatePath(name));
+                Assert.Equal(selection.Sheets[0].GetRow(11), selection.Sheets[0].GetRow(39));
+            }
             var pq = new ExBook();
             pq.Open(TemplatePath("PQ線図Template.xlsx"));
             for (int key = 11; key <= 15; key++)

@@ -9,7 +9,8 @@ namespace Seacd.Tests.Seacd.Report
     /// The report templates shipped beside the program (Report\*.xlsx) carry the markers that the
     /// reports write into: for the tables of SummaryReportBase.UpdateSheet #0 the title, #2 the first
     /// record row, #99 the last template row; for the appliance list #1 the three header rows, #2-#3
-    /// the data rows (AppListTableSummaryReport); for the air-conditioning selection #11-#39 (#11-#46 by
+    /// the data rows (AppListTableSummaryReport); for the appliance table of each paper size #1 header,
+    /// #2-#3 detail rows, #4 footer, #99 page end (AppTableSummaryReport); for the air-conditioning selection #11-#39 (#11-#46 by
     /// maker) on one row (AcApparatusSelection*Report.AcApparatusCellKeys); for the PQ curve #11-#15 (VPqCurveReport.VPqCellKeys).
     /// </summary>
     public class ReportTemplateTests
@@ -37,6 +38,13 @@ namespace Seacd.Tests.Seacd.Report
                 var selection = new ExBook();
                 selection.Open(TemplatePath(name));
                 Assert.Equal(selection.Sheets[0].GetRow(11), selection.Sheets[0].GetRow(39));
+            }
+            foreach (var paper in new[] { "A1", "A2", "A3", "A4" })
+            {
+                var table = new ExBook();
+                table.Open(TemplatePath("機器表" + paper + "Template.xlsx"));
+                var sheet = table.Sheets[0];
+                Assert.True(sheet.GetRow(1) < sheet.GetRow(2) && sheet.GetRow(2) < sheet.GetRow(3) && sheet.GetRow(3) < sheet.GetRow(4) && sheet.GetRow(4) < sheet.GetRow(99));
             }
             var pq = new ExBook();
             pq.Open(TemplatePath("PQ線図Template.xlsx"));

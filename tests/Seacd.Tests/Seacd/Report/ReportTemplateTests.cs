@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Belnedex.ExBook.EC;
 using Xunit;
 
@@ -11,7 +12,8 @@ namespace Seacd.Tests.Seacd.Report
     /// record row, #99 the last template row; for the appliance list #1 the three header rows, #2-#3
     /// the data rows (AppListTableSummaryReport); for the appliance table of each paper size #1 header,
     /// #2-#3 detail rows, #4 footer, #99 page end (AppTableSummaryReport); for the air-conditioning selection #11-#39 (#11-#46 by
-    /// maker) on one row (AcApparatusSelection*Report.AcApparatusCellKeys); for the PQ curve #11-#15 (VPqCurveReport.VPqCellKeys).
+    /// maker) on one row (AcApparatusSelection*Report.AcApparatusCellKeys); for the special ventilation
+    /// the four "様式06xBase" sheets that SpecialVentilationReport.UpdateSheet picks; for the PQ curve #11-#15 (VPqCurveReport.VPqCellKeys).
     /// </summary>
     public class ReportTemplateTests
     {
@@ -46,6 +48,11 @@ namespace Seacd.Tests.Seacd.Report
                 var sheet = table.Sheets[0];
                 Assert.True(sheet.GetRow(1) < sheet.GetRow(2) && sheet.GetRow(2) < sheet.GetRow(3) && sheet.GetRow(3) < sheet.GetRow(4) && sheet.GetRow(4) < sheet.GetRow(99));
             }
+            var special = new ExBook();
+            special.Open(TemplatePath("特殊換気Template.xlsx"));
+            Assert.Equal(new[] { "様式061Base", "様式062Base", "様式063Base", "様式065Base" }, special.Sheets.Select(sheet => sheet.Text).ToArray());
+            Assert.True(special.Sheets[0].GetRow(11) < special.Sheets[0].GetRow(99));
+            Assert.True(special.Sheets[3].GetRow(121) < special.Sheets[3].GetRow(201));
             var pq = new ExBook();
             pq.Open(TemplatePath("PQ線図Template.xlsx"));
             for (int key = 11; key <= 15; key++)

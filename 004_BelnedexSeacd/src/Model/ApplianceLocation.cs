@@ -109,6 +109,17 @@ namespace Belnedex.Seacd.Model
         }
 
         /// <summary>
+        /// 換気機器の設置箇所を、その機器の系統から取得します（系統が無ければ null）。
+        /// </summary>
+        /// <param name="project">プロジェクト</param>
+        /// <param name="applianceInfo">機器情報</param>
+        /// <returns>設置箇所</returns>
+        public static ApplianceLocation GetApplianceLocation(Project project, ApplianceInfo applianceInfo)
+        {
+            return GetVApplianceLocation(project, VContainer.GetVSystem(project, applianceInfo));
+        }
+
+        /// <summary>
         /// 設置箇所情報の文字列表現を返します。
         /// </summary>
         public override string ToString()

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 using Belnedex.CommonEntity;
@@ -249,6 +250,42 @@ namespace Belnedex.Seacd.Model
         /// </summary>
         [DataMember]
         public DoRecordList<Guid> ConnectDuctUidList { get; private set; }
+
+        /// <summary>
+        /// この根元ダクトから分岐するダクト（同じ給排気区分で、同じ基準室の同じ位置を基準とする分岐ダクト）
+        /// </summary>
+        public IEnumerable<VDuct> BranchDucts
+        {
+            get
+            {
+                var baseRoom = BaseRoomConnection;
+                if (!Project.IsCurrent || baseRoom == null)
+                {
+                    return Enumerable.Empty<VDuct>();
+                }
+                return Project.Current.VContainer.Ducts.Where(duct => !duct.IsRoot && IsSameBase(duct, this)).ToList();
+            }
+        }
+
+        /// <summary>
+        /// 分岐ダクトの根元ダクトを取得します（同じ給排気区分で、同じ基準室の同じ位置を基準とする根元ダクト。根元ダクトは自身）。
+        /// </summary>
+        public static VDuct GetRootDuct(Project project, VDuct vDuct)
+        {
+            if (vDuct == null || vDuct.IsRoot)
+            {
+                return vDuct;
+            }
+            return project.VContainer.Ducts.FirstOrDefault(duct => duct.IsRoot && IsSameBase(duct, vDuct));
+        }
+
+        private static bool IsSameBase(VDuct duct1, VDuct duct2)
+        {
+            var base1 = duct1.BaseRoomConnection;
+            var base2 = duct2.BaseRoomConnection;
+            return base1 != null && base2 != null && duct1.AirSectionType == duct2.AirSectionType
+                && base1.Uid == base2.Uid && base1.Position == base2.Position;
+        }
 
         /// <summary>
         /// プロパティの変更後に更新するメソッド

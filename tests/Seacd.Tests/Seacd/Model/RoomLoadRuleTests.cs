@@ -37,6 +37,24 @@ namespace Seacd.Tests.Seacd.Model
         }
 
         [Fact]
+        public void CoolingPeakIsTheEarliestTimeWithTheLargestLoad()
+        {
+            var load = new LoadTimeValue();
+            load.SetValue(ModelConstants.TimeTypes.Time9, 5m);
+            load.SetValue(ModelConstants.TimeTypes.Time12, 8m);
+            load.SetValue(ModelConstants.TimeTypes.Time14, 8m);
+            load.SetValue(ModelConstants.TimeTypes.Time16, 3m);
+            Assert.Equal(12, load.MaxTime);
+            Assert.Equal(8m, load.MaxValue);
+
+            // Times without a value are passed over.
+            var partial = new LoadTimeValue();
+            partial.SetValue(ModelConstants.TimeTypes.Time14, 2m);
+            Assert.Equal(ModelConstants.TimeTypes.Time14, partial.MaxTimeType);
+            Assert.Equal(2m, partial.MaxValue);
+        }
+
+        [Fact]
         public void FireRoomEquipmentVolumeByFuelAndByHood()
         {
             // Ⅰ型 hood: K = 30. Gas 0.93 m3/kg × 25 kg/h × 30 = 697.5, rounded up to 698.

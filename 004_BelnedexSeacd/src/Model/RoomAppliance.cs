@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.Serialization;
 using System.Linq;
 using Belnedex.Seacd.Logic;
@@ -146,6 +147,31 @@ namespace Belnedex.Seacd.Model
         {
             var roomApp = project.ApplianceContainer.RoomApps.TryItem(roomUid);
             return roomApp != null && roomApp.Infos.Any(info => info.IsVAppliance);
+        }
+
+        /// <summary>
+        /// 室の換気機器情報を、室の系統の並び（設計室の順）で取得します（系統の無いものは最後に、元の順で）。
+        /// </summary>
+        public static IList<RoomApplianceInfo> GetOrderedVRoomApplianceInfoList(Project project, RoomAppliance roomApp)
+        {
+            var systemUids = VContainer.GetVSystems(project, roomApp.Uid).Select(system => system.Uid).ToList();
+            return roomApp.Infos.Where(info => info.IsVAppliance)
+                .OrderBy(info =>
+                {
+                    int index = info.VSystemUid.HasValue ? systemUids.IndexOf(info.VSystemUid.Value) : -1;
+                    return index < 0 ? int.MaxValue : index;
+                })
+                .ToList();
+        }
+
+        /// <summary>
+        /// 室の換気機器情報のうち、指定ダクトを使う系統のものを、室の系統の並びで取得します。
+        /// </summary>
+        public static IList<RoomApplianceInfo> GetOrderedVRoomApplianceInfoList(VDuct vDuct, RoomAppliance roomApp)
+        {
+            return GetOrderedVRoomApplianceInfoList(Project.Current, roomApp)
+                .Where(info => info.VSystem != null && info.VSystem.DuctPositionList.Any(item => item.Duct.Uid == vDuct.Uid))
+                .ToList();
         }
 
         /// <summary>

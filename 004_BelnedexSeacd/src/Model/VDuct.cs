@@ -252,6 +252,27 @@ namespace Belnedex.Seacd.Model
         public DoRecordList<Guid> ConnectDuctUidList { get; private set; }
 
         /// <summary>
+        /// 計算書（シートの切れ目）に書くダクト名を取得します。
+        /// 用紙サイズ別（A1 と、それ以外の A2）に付けた名前があればそれを、無ければ番号から A, B, …, Z, AA, AB, … の名前を返します。
+        /// </summary>
+        /// <param name="index">名前に使う番号（0 から）</param>
+        /// <param name="paperSizeType">用紙サイズ</param>
+        public string GetDuctName(int index, ModelConstants.PaperSizeTypes paperSizeType)
+        {
+            var name = paperSizeType == ModelConstants.PaperSizeTypes.A1 ? NameA1 : NameA2;
+            if (name != null)
+            {
+                return name;
+            }
+            name = string.Empty;
+            for (int number = Math.Max(index, 0) + 1; number > 0; number = (number - 1) / 26)
+            {
+                name = (char)('A' + (number - 1) % 26) + name;
+            }
+            return name;
+        }
+
+        /// <summary>
         /// この根元ダクトから分岐するダクト（同じ給排気区分で、同じ基準室の同じ位置を基準とする分岐ダクト）
         /// </summary>
         public IEnumerable<VDuct> BranchDucts

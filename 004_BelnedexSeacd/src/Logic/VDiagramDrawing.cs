@@ -3172,16 +3172,9 @@ namespace Belnedex.Seacd.Logic
             public ModelConstants.VDuctAirSectionTypes AirType { get; }
 
             /// <summary>
-            /// システムの所属室（システムを機器として持つ室の VRoom Uid）
+            /// システムの所属室
             /// </summary>
-            public Guid? OwnerRoomUid
-            {
-                get
-                {
-                    return Project.Current.ApplianceContainer.RoomApps
-                        .FirstOrDefault(roomApp => roomApp.Infos.Any(info => info.VSystemUid == VSystem.Uid))?.Uid;
-                }
-            }
+            public Guid OwnerRoomUid => VSystem.RoomUid;
 
             public SystemInfoTag(VSystem vSystem, ModelConstants.VDuctAirSectionTypes airType)
             {

@@ -115,8 +115,62 @@ namespace Belnedex.Seacd.ViewModel
         {
         }
 
+        /// <summary>
+        /// This constructor is for H30 files, using the H30 helpers and file filter.
+        /// </summary>
+        public StabroFileExportViewModel(
+            Project project
+            , MasterData masterData
+            , Belnedex.Stabro.AcLoad.Model.AlmDocument almDocument
+            , Belnedex.Stabro.AcLoad.Model.AlmMaster almMaster
+            , string stabroPath)
+        {
+            this.project = project;
+            almDocumentH30 = almDocument;
+            almMasterH30 = almMaster;
+
+            matchCondition = project.Properties.MatchCondition;
+
+            DocumentComparable = new DocumentComparableH30();
+
+            var seacdRooms = StabroAlFileExportH30.GetAlmRoomsFromProject(this.project, masterData);
+            var stabroRooms = StabroAlFileExportH30.GetAlmRoomsFromAlmDocument(almDocument);
+
+            ExportEditGrid = new ExportGrid(this, seacdRooms, stabroRooms);
+
+            StabroPath = stabroPath;
+            FileName = System.IO.Path.GetFileName(stabroPath);
+
+            if (!string.IsNullOrEmpty(almDocumentH30.BuildingInfo.Subject))
+            {
+                isUpdateBuildingInfo = false;
+            }
+
+            if (project.BuildingInfo.OutdoorCondition.Name != almDocumentH30.OutdoorCondition.Name)
+            {
+                isUpdateOutdoorCondition = true;
+            }
+
+            dialogFilter = ModelConstants.AlmFilterH30;
+
+            OkCommand = new DelegateCommand(() => true, OkExecute);
+            CancelCommand = new DelegateCommand(() => true, () => CloseView());
+        }
+
+        /// <summary>
+        /// H30 files opened by the older export path (AlmExportLogicH30): the master data is the
+        /// current one and the master is read from the H30 template folder.
+        /// </summary>
+        public StabroFileExportViewModel(Project project, Belnedex.Stabro.AcLoad.Model.AlmDocument almDocument, string stabroPath)
+            : this(project, MasterData.Current, almDocument,
+                  Belnedex.CommonEntity.EntityBase.DeserializeJsonFile<Belnedex.Stabro.AcLoad.Model.AlmMaster>(ModelConstants.AlmConstantPathH30), stabroPath)
+        {
+        }
+
         private readonly Project project;
         private readonly Belnedex.Stabro.AcLoad6.Model.AlmDocument almDocumentR03;
+        private readonly Belnedex.Stabro.AcLoad.Model.AlmDocument almDocumentH30;
+        private readonly Belnedex.Stabro.AcLoad.Model.AlmMaster almMasterH30;
         private readonly Belnedex.Stabro.AcLoad7.Model.AlmDocument almDocumentR06;
         private readonly MasterData masterData;
         private readonly Belnedex.Stabro.AcLoad6.Model.AlmMaster almMasterR03;
@@ -1015,6 +1069,76 @@ namespace Belnedex.Seacd.ViewModel
             almDocument.SaveFileForApp(OutputPath);
         }
 
+        /// <summary>
+        /// The H30 edition follows UpdateStabroR03; its outdoor-air comparison covers the values
+        /// copied by UpdateOutdoorAirLoadH30.
+        /// </summary>
+        private void UpdateStabroH30(Belnedex.Stabro.AcLoad.Model.AlmDocument almDocument)
+        {
+            if (isUpdateBuildingInfo)
+            {
+                StabroAlFileExportH30.SetDesignConditionData(almDocument, project);
+            }
+
+            if (isUpdateOutdoorCondition)
+            {
+                StabroAlFileExportH30.SetDesignDistrictData(almDocument, almMasterH30, project);
+            }
+
+            int roomId = 1;
+            if (almDocument.Rooms.Any())
+            {
+                roomId = almDocument.Rooms.Max(x => x.ID) + 1;
+            }
+            var zoneId = 0;
+            foreach (var zone in almDocument.Zones)
+            {
+                if (!almDocument.Zones.Any(item => item.ParentID == zone.ID))
+                {
+                    zoneId = zone.ID;
+                    break;
+                }
+            }
+
+            foreach (var condition in ExportEditGrid.RowItems)
+            {
+                if (!condition.IsUpdate)
+                {
+                    continue;
+                }
+
+                if (condition.IsSeacdOnly)
+                {
+                    condition.SeacdRoom.ID = roomId++;
+                    condition.SeacdRoom.ZoneID = zoneId;
+                    almDocument.Rooms.Add(((AlmRoomAdapterH30)condition.SeacdRoom).AlmRoom);
+                    continue;
+                }
+
+                UpdateRoomInfo(condition.StabroRoom, condition);
+                UpdateLoadKbn(condition.StabroRoom, condition);
+                UpdateIndoorCondition_Old(condition.StabroRoom, condition);
+                UpdateLightingLoad(condition.StabroRoom, condition);
+                UpdateHumanLoad(condition.StabroRoom, condition);
+                UpdateOtherLoad(condition.StabroRoom, condition);
+                UpdateDraftLoad(condition.StabroRoom, condition);
+                UpdateOutdoorAirLoadH30(condition.StabroRoom, condition);
+            }
+            almDocument.SaveFile(OutputPath);
+        }
+
+        private void UpdateOutdoorAirLoadH30(IAlmRoom stabroRoom, ExportCondition condition)
+        {
+            if (!condition.IsOutdoorAirLoadEqual)
+            {
+                stabroRoom.OutdoorAirPerPpeople = condition.SeacdRoom.OutdoorAirPerPpeople;
+                stabroRoom.OutdoorAirPerRoom = condition.SeacdRoom.OutdoorAirPerRoom;
+                stabroRoom.OutdoorAirIsCalc = condition.SeacdRoom.OutdoorAirIsCalc;
+                stabroRoom.OutdoorAirSummerRate = condition.SeacdRoom.OutdoorAirSummerRate;
+                stabroRoom.OutdoorAirWinterRate = condition.SeacdRoom.OutdoorAirWinterRate;
+            }
+        }
+
         private void UpdateRoomInfo(IAlmRoom stabroRoom, ExportCondition condition)
         {
             // All room-info fields are copied together. AreaExpression is copied too, though it is
@@ -1184,7 +1308,8 @@ namespace Belnedex.Seacd.ViewModel
         {
             SetOkButtonFocus();
             var captions = new Dictionary<Model.ModelConstants.StabroNumbers, string>()
-            {{ Model.ModelConstants.StabroNumbers.令和03年版, "STABRO負荷計算R3ファイルのエクスポート" },
+            {{ Model.ModelConstants.StabroNumbers.平成30年版, "STABRO負荷計算H30ファイルのエクスポート" },
+             { Model.ModelConstants.StabroNumbers.令和03年版, "STABRO負荷計算R3ファイルのエクスポート" },
              { Model.ModelConstants.StabroNumbers.令和06年版, "STABRO負荷計算R6ファイルのエクスポート" } };
             var cap = "STABRO負荷計算R6ファイルのエクスポート";
             captions.TryGetValue(project.BuildingInfo.StabroNumber, out cap);
@@ -1211,6 +1336,10 @@ namespace Belnedex.Seacd.ViewModel
                         // Only the editions listed here are written to disk.
                         switch (this.project.BuildingInfo.StabroNumber)
                         {
+                            case Model.ModelConstants.StabroNumbers.平成30年版:
+                                UpdateStabroH30(almDocumentH30);
+                                break;
+
                             case Model.ModelConstants.StabroNumbers.令和03年版:
                                 UpdateStabroR03(almDocumentR03);
                                 break;

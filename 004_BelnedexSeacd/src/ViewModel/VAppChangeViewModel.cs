@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Input;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
+using Belnedex.EqDataModel;
 using static Belnedex.Seacd.Model.ModelConstants;
 using ApplianceSpec = Belnedex.EqDataModel.ApplianceSpec;
 

@@ -1,6 +1,7 @@
 using System;
 using BelnedexFw.Common;
 using Belnedex.Seacd.Model;
+using Belnedex.EqDataModel;
 using Belnedex.Seacd.Logic;
 
 namespace Belnedex.Seacd.ViewModel

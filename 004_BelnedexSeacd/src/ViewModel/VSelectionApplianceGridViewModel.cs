@@ -143,7 +143,7 @@ namespace Belnedex.Seacd.ViewModel
                                 // the model number equal the selected appliance's values.
                                 if (appliaceSpec.PowerSupplyFrequency == applianceInfo.Spec.PowerSupplyFrequency)
                                 {
-                                    if (appliaceSpec.GetStringValue(Model.ApplianceSpecItemKeys.共通_型番) == applianceInfo.Spec.GetStringValue(Model.ApplianceSpecItemKeys.共通_型番))
+                                    if (appliaceSpec.GetStringValue(EqDataModel.ApplianceSpecItemKeys.共通_型番) == applianceInfo.Spec.GetStringValue(EqDataModel.ApplianceSpecItemKeys.共通_型番))
                                     {
                                         // Registration stops here; the confirmation prompt is
                                         // never shown for a duplicate.
@@ -649,7 +649,7 @@ namespace Belnedex.Seacd.ViewModel
                 var result = 0;
                 var appInfoList = this.GetApplianceInfoList();
                 // 対象データのリストを作る
-                var list = appInfoList.Select(info => info.Spec.GetStringValue(Model.ApplianceSpecItemKeys.共通_型名));
+                var list = appInfoList.Select(info => info.Spec.GetStringValue(EqDataModel.ApplianceSpecItemKeys.共通_型名));
                 result = SearchAndReplaceViewModel.GetReplacementCount(list, searchString, isPerfectMatch);
                 if (result == 0)
                 {

@@ -7,6 +7,7 @@ using Belnedex.DrawingObjects;
 using Belnedex.Seacd.Command;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
+using Belnedex.EqDataModel;
 using static Belnedex.Seacd.Model.ModelConstants;
 using Belnedex.Seacd.View;
 using static Belnedex.Seacd.Logic.VDiagramDrawing;

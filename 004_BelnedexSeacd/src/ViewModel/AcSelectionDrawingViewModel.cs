@@ -2000,7 +2000,7 @@ namespace Belnedex.Seacd.ViewModel
                 {
                     // 移動元ゾーンの同じフロアの室を抽出する
                     var sourceRooms = project.AcContainer.Rooms
-                                    .Where(item => item.ZoneUid == sourceAcZone.Uid && item.Room.FloorUid.HasValue && item.Room.FloorUid.Value == floor.Uid)
+                                    .Where(item => item.ZoneUid == sourceAcZone.Uid && item.Room.FloorUid == floor.Uid)
                                     .ToList();
 
                     // AcZoneの移動にあたり、Roomの順番を入れ替え

@@ -928,7 +928,7 @@ namespace Belnedex.Seacd.ViewModel
                     }
                     switch (Room.Ventilation?.VentilationType)
                     {
-                        case ModelConstants.VentilationTypes.第一種:
+                        case ModelConstants.VentilationTypes.一種:
                         case ModelConstants.VentilationTypes.二種:
                         case ModelConstants.VentilationTypes.三種:
                         case ModelConstants.VentilationTypes.自然換気:

@@ -544,7 +544,8 @@ namespace Belnedex.Seacd.Import
 			Ac室番号 = AcApplianceKeys.室番号,
 			Ac統合Uidリスト = AcApplianceKeys.室統合Uid一覧,
 			Ac可視化試用図面用ゾーンUid = AcApplianceKeys.空調ゾーンUid,
-			Ac設計図面風量指定対象室フラグ = AcApplianceKeys.空調ゾーンUid + 1,
+			// 換気の行へ統合室を渡す室か（換気機器のある室）
+			Ac設計図面風量指定対象室フラグ = AcApplianceKeys.換気機器有無,
 
 			V室名称 = VApplianceKeys.共通_室名,
 			V機器型式名 = VApplianceKeys.共通_型番,

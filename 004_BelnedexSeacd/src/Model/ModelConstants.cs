@@ -429,6 +429,27 @@ namespace Belnedex.Seacd.Model
         }
 
         /// <summary>
+        /// 室（Ver1.0 の換気系統図の室）の換気の受け方を表す列挙型です。
+        /// </summary>
+        public enum VDaipPatternTypes
+        {
+            /// <summary>
+            /// 単独ルーム（透過ダクトで他の室から換気を受けない室）
+            /// </summary>
+            単独ルーム = 0,
+
+            /// <summary>
+            /// 直下透過相対換気ルーム（下に並ぶ室から透過ダクトで換気を受ける室）
+            /// </summary>
+            直下透過相対換気ルーム = 1,
+
+            /// <summary>
+            /// 上方透過相対換気ルーム（上に並ぶ室から透過ダクトで換気を受ける室）
+            /// </summary>
+            上方透過相対換気ルーム = 2,
+        }
+
+        /// <summary>
         /// エアフロー出力順設定種類を表す列挙型です。
         /// </summary>
         public enum VFOutputOrderTypes

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 using Belnedex.CommonEntity;
@@ -238,6 +239,35 @@ namespace Belnedex.Seacd.Model
         /// 換気機器を選定し直したか（保存しない）
         /// </summary>
         public bool IsVApplianceSelecion { get; set; } = false;
+
+        /// <summary>
+        /// 換気機器の新しい機器番号（接頭辞 + 階の番号 + "-" + 使われていない連番）を返します。
+        /// 給排同時ファンを給気側または排気側だけに置くときは、その側のファンの接頭辞を使います。
+        /// </summary>
+        public static string GetVAppInfoNumber(EqDataConstants.ApplianceCategoryCodes categoryCode, ModelConstants.VSystemAirSectionTypes airSectionType, Floor floor)
+        {
+            if (categoryCode == EqDataConstants.ApplianceCategoryCodes.SupplyAndExhaustFan)
+            {
+                if (airSectionType == ModelConstants.VSystemAirSectionTypes.給気)
+                {
+                    categoryCode = EqDataConstants.ApplianceCategoryCodes.SupplyFan;
+                }
+                else if (airSectionType == ModelConstants.VSystemAirSectionTypes.排気)
+                {
+                    categoryCode = EqDataConstants.ApplianceCategoryCodes.ExhaustFan;
+                }
+            }
+            var header = ApplianceInfo.GetApplianceNumberPrefix(categoryCode) + ApplianceInfo.GetAppFloorNumber(floor?.Name) + "-";
+            var usedNumbers = new HashSet<string>(Project.Current.ApplianceContainer.AppInfos.Select(info => info.Number));
+            for (var i = 1; i < 10000; i++)
+            {
+                if (!usedNumbers.Contains(header + i))
+                {
+                    return header + i;
+                }
+            }
+            return "機器番号";
+        }
 
         /// <summary>
         ///  内部データ更新を行います。

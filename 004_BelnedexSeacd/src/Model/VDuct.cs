@@ -252,6 +252,14 @@ namespace Belnedex.Seacd.Model
         public DoRecordList<Guid> ConnectDuctUidList { get; private set; }
 
         /// <summary>
+        /// 指定の室（VRoom の Uid）の指定の位置への風量を取得します。繋がっていなければ null。
+        /// </summary>
+        public decimal? GetAirVolume(int position, Guid roomUid)
+        {
+            return RoomConnections.FirstOrDefault(room => room.Uid == roomUid && room.Position == position)?.AirVolume;
+        }
+
+        /// <summary>
         /// 計算書（シートの切れ目）に書くダクト名を取得します。
         /// 用紙サイズ別（A1 と、それ以外の A2）に付けた名前があればそれを、無ければ番号から A, B, …, Z, AA, AB, … の名前を返します。
         /// </summary>

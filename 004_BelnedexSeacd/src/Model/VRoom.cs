@@ -149,6 +149,48 @@ namespace Belnedex.Seacd.Model
         }
 
         /// <summary>
+        /// 空きスペース（室の無い欄）かどうかを返します。
+        /// </summary>
+        public bool IsEmptySpace
+        {
+            get { return this.Room == null; }
+        }
+
+        /// <summary>
+        /// 換気の受け方を返します。透過ダクトで他の室（透過ダクトの基準室）から換気を受ける室は、
+        /// その室がすぐ下に並ぶなら直下透過相対換気ルーム、上に並ぶなら上方透過相対換気ルーム、ほかは単独ルームです。
+        /// </summary>
+        public ModelConstants.VDaipPatternTypes DaipPatternType
+        {
+            get
+            {
+                if (Project.IsCurrent)
+                {
+                    var rooms = Project.Current.VContainer.Rooms;
+                    int index = rooms.IndexOf(this);
+                    foreach (var passDuct in GetPassDuctCollection(Project.Current, this))
+                    {
+                        var baseRoom = passDuct.BaseRoomConnection;
+                        if (baseRoom == null || baseRoom.Uid == Uid)
+                        {
+                            continue;
+                        }
+                        int baseIndex = rooms.IndexOf(rooms.TryItem(baseRoom.Uid));
+                        if (baseIndex == index + 1)
+                        {
+                            return ModelConstants.VDaipPatternTypes.直下透過相対換気ルーム;
+                        }
+                        if (baseIndex >= 0 && baseIndex < index)
+                        {
+                            return ModelConstants.VDaipPatternTypes.上方透過相対換気ルーム;
+                        }
+                    }
+                }
+                return ModelConstants.VDaipPatternTypes.単独ルーム;
+            }
+        }
+
+        /// <summary>
         /// 子供かどうかを返します。
         /// </summary>
         public bool IsChild

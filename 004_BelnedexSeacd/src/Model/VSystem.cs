@@ -546,6 +546,27 @@ namespace Belnedex.Seacd.Model
 
 		public bool IsExhaust => AirSectionType == ModelConstants.VSystemAirSectionTypes.排気 || AirSectionType == ModelConstants.VSystemAirSectionTypes.給排気;
 
+		/// <summary>
+		/// 開口数（管抵抗の再計算で数えた、系統に繋がる換気口の数。未算出なら 0）
+		/// </summary>
+		public int OpeningCount
+		{
+			get
+			{
+				if (!Project.IsCurrent)
+				{
+					return 0;
+				}
+				var resistance = Project.Current.VContainer.DuctResistances.FirstOrDefault(item => item.VSystemUid == Uid);
+				return resistance == null ? 0 : (int)resistance.OpeningCounts.Sum(item => item.Value ?? 0);
+			}
+		}
+
+		/// <summary>
+		/// 回収（排気）ファン側の並び順のキー。給排気区分の値で、排気だけの系統が給排気の系統より先になります。
+		/// </summary>
+		public int CollectionFanSectionSortKey => (int)AirSectionType;
+
 		#region ver1.0専用
 
 		/// <summary>

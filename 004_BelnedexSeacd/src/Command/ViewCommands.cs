@@ -858,6 +858,19 @@ namespace Belnedex.Seacd.Command
         }
 
         /// <summary>
+        /// 新しい系統を置いたとき、ダクト（風量）の編集ダイアログに続けて換気機器の機器変更ダイアログを表示
+        /// ダクトの編集結果は gridDatas のダクトに残る
+        /// </summary>
+        /// <param name="gridDatas">編集するダクト情報</param>
+        /// <param name="vApplianceInfo">置いた機器</param>
+        /// <returns>両方のダイアログでOKボタン押下の場合にTrueを返す</returns>
+        public static bool ShowDuctEditDialogAndVAppChangeDialogView(IReadOnlyList<DuctSettingViewModel.DuctGridData> gridDatas, VAppChangeViewModel.VApplianceInfo vApplianceInfo)
+        {
+            return ShowDuctEditDialogView(gridDatas)
+                && ShowVAppChangeDialogView(new VAppChangeViewModel.VApplianceInfo[] { vApplianceInfo });
+        }
+
+        /// <summary>
         /// 室内への排気先設定ダイアログを表示
         /// OKボタンで exhaustDuctInfo の排気先が書き換わる
         /// </summary>

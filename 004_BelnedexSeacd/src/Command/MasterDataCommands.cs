@@ -485,9 +485,8 @@ namespace Belnedex.Seacd.Command
             var isReadOnly = lockSet == null;
 
             var dialog = new Seacd.View.RoomGroupView(isReadOnly);
-            // The second argument is passed as null here, and the groups are marked for use in
-            // calculation.
-            var viewModel = new RoomGroupViewModel(MasterData.Current, null, container, useInCalc:true, stabroNumber);
+            // The second argument is passed as null here: the groups are the master data's.
+            var viewModel = new RoomGroupViewModel(MasterData.Current, null, container, isMasterData:true, stabroNumber);
             dialog.DataContext = viewModel;
             dialog.Owner = MainView.Current;
 

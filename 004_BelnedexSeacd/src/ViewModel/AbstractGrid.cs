@@ -161,8 +161,8 @@ namespace Belnedex.Seacd.ViewModel
             this.ActiveColumn = cell;
         }
 
-        public static readonly string UpdateGridRow = "gridRow";
-        public static readonly string UpdateGridColumn = "gridColumn";
+        public const string UpdateGridRow = "gridRow";
+        public const string UpdateGridColumn = "gridColumn";
 
         /// <summary>
         /// 表データ全体が変更されたとき、再描画を行います。

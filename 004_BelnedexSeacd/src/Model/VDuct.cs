@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 using Belnedex.CommonEntity;
@@ -249,6 +250,71 @@ namespace Belnedex.Seacd.Model
         /// </summary>
         [DataMember]
         public DoRecordList<Guid> ConnectDuctUidList { get; private set; }
+
+        /// <summary>
+        /// 指定の室（VRoom の Uid）の指定の位置への風量を取得します。繋がっていなければ null。
+        /// </summary>
+        public decimal? GetAirVolume(int position, Guid roomUid)
+        {
+            return RoomConnections.FirstOrDefault(room => room.Uid == roomUid && room.Position == position)?.AirVolume;
+        }
+
+        /// <summary>
+        /// 計算書（シートの切れ目）に書くダクト名を取得します。
+        /// 用紙サイズ別（A1 と、それ以外の A2）に付けた名前があればそれを、無ければ番号から A, B, …, Z, AA, AB, … の名前を返します。
+        /// </summary>
+        /// <param name="index">名前に使う番号（0 から）</param>
+        /// <param name="paperSizeType">用紙サイズ</param>
+        public string GetDuctName(int index, ModelConstants.PaperSizeTypes paperSizeType)
+        {
+            var name = paperSizeType == ModelConstants.PaperSizeTypes.A1 ? NameA1 : NameA2;
+            if (name != null)
+            {
+                return name;
+            }
+            name = string.Empty;
+            for (int number = Math.Max(index, 0) + 1; number > 0; number = (number - 1) / 26)
+            {
+                name = (char)('A' + (number - 1) % 26) + name;
+            }
+            return name;
+        }
+
+        /// <summary>
+        /// この根元ダクトから分岐するダクト（同じ給排気区分で、同じ基準室の同じ位置を基準とする分岐ダクト）
+        /// </summary>
+        public IEnumerable<VDuct> BranchDucts
+        {
+            get
+            {
+                var baseRoom = BaseRoomConnection;
+                if (!Project.IsCurrent || baseRoom == null)
+                {
+                    return Enumerable.Empty<VDuct>();
+                }
+                return Project.Current.VContainer.Ducts.Where(duct => !duct.IsRoot && IsSameBase(duct, this)).ToList();
+            }
+        }
+
+        /// <summary>
+        /// 分岐ダクトの根元ダクトを取得します（同じ給排気区分で、同じ基準室の同じ位置を基準とする根元ダクト。根元ダクトは自身）。
+        /// </summary>
+        public static VDuct GetRootDuct(Project project, VDuct vDuct)
+        {
+            if (vDuct == null || vDuct.IsRoot)
+            {
+                return vDuct;
+            }
+            return project.VContainer.Ducts.FirstOrDefault(duct => duct.IsRoot && IsSameBase(duct, vDuct));
+        }
+
+        private static bool IsSameBase(VDuct duct1, VDuct duct2)
+        {
+            var base1 = duct1.BaseRoomConnection;
+            var base2 = duct2.BaseRoomConnection;
+            return base1 != null && base2 != null && duct1.AirSectionType == duct2.AirSectionType
+                && base1.Uid == base2.Uid && base1.Position == base2.Position;
+        }
 
         /// <summary>
         /// プロパティの変更後に更新するメソッド

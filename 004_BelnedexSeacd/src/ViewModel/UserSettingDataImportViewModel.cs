@@ -288,7 +288,7 @@ namespace Belnedex.Seacd.ViewModel
 
             // Only the listed keys are copied from the archive's config; every other setting in
             // the current config is kept.
-            var sourceConfig = AppConfig.DeserializeJsonFile<AppConfig>(sourceFilePath);
+            var sourceConfig = Belnedex.CommonEntity.EntityBase.DeserializeJsonFile<AppConfig>(sourceFilePath);
 
             // Each option category carries its own fixed key set; a key added to the config must
             // be added here to be importable.

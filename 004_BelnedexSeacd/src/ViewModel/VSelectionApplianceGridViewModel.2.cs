@@ -442,7 +442,7 @@ namespace Belnedex.Seacd.ViewModel
                     // The flag can only be changed for maker-data appliances.
                     if (this.RoomApplianceInfo != null && this.RoomApplianceInfo.SelectionInfo.IsMakerData)
                     {
-                        this.RoomApplianceInfo.ApplianceInfo.IsDirectInput = value;
+                        this.RoomApplianceInfo.ApplianceInfo.AutoSelectionTarget = value ? ModelConstants.AutoSelectionTargets.手動 : ModelConstants.AutoSelectionTargets.None;
                         if (value == false)
                         {
                             // Unchecking direct input marks the appliance as selected again from

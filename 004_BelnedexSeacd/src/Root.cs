@@ -180,9 +180,6 @@ namespace Belnedex.Seacd
 
         /// <remarks>マスタデータのデフォルトのルートフォルダのパス</remarks>
         public static readonly string DefaultMasterDataRootDirPath = System.IO.Path.Combine( AppDataRootDirPath, MasterDataDirName );
-
-        /// <remarks>アプリケーションインストールフォルダのマスタデータのルートフォルダのパス（機器・図枠のマスタ）</remarks>
-        public static readonly string SetupMasterDataRootDirPath = System.IO.Path.Combine( AssemblyDirPath, MasterDataDirName );
         
         /// <remarks>ファイルへのアクセス先ディレクトリパス（ファイルダイアログのデフォルトに使用）</remarks>
         public static string FileAccessDirPath = null;
@@ -241,15 +238,6 @@ namespace Belnedex.Seacd
 
         /// <remarks>ユーザーEqDataフォルダのパス</remarks>
         public string UserEqDataDirPath { get; set; }
-
-        /// <remarks>機器マスタフォルダのパス（インストールフォルダ）</remarks>
-        public string ApplianceMasterDirPath { get; set; }
-
-        /// <remarks>図枠マスタフォルダのパス（インストールフォルダ）</remarks>
-        public string CadFrameMasterDirPath { get; set; }
-
-        /// <remarks>ユーザー機器マスタフォルダのパス</remarks>
-        public string UserApplianceDirPath { get; set; }
 
         /// <remarks>判定フラグ</remarks>
         public bool IsBloopModeSaveAs { get; set; } = false;

@@ -44,10 +44,10 @@ namespace Belnedex.Seacd.Logic
         private static System.Collections.Generic.IDictionary<ModelConstants.LightingFormTypes, int> dcLightFormID
             = new System.Collections.Generic.Dictionary<ModelConstants.LightingFormTypes, int>() {
                 { ModelConstants.LightingFormTypes.None, 0 },
-                { ModelConstants.LightingFormTypes.蛍光灯_下面開放型, 0 },
+                { ModelConstants.LightingFormTypes.蛍光灯_下面開放形, 0 },
                 { ModelConstants.LightingFormTypes.蛍光灯_ルーバー有, 1 },
                 { ModelConstants.LightingFormTypes.蛍光灯_アクリルカバー有, 2 },
-                { ModelConstants.LightingFormTypes.LED_下面開放型, 3 },
+                { ModelConstants.LightingFormTypes.LED_下面開放形, 3 },
             };
         private static System.Collections.Generic.IDictionary<string, int> dcOtherLoadRoom
             = new System.Collections.Generic.Dictionary<string, int>() {

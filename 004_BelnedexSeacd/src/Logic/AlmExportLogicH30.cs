@@ -527,9 +527,9 @@ namespace Belnedex.Seacd.Logic
                 // index down by one position.
                 result.LightingLoadRoomID = roomLightingMasterContainer.Items.IndexOf(master) - 1;
                 // The Seacd lighting form enum is offset by one from STABRO's LightingLoadType
-                // because of its leading 指定なし entry; for example, form value 2 maps to
-                // LightingLoadType 1, and 指定なし maps to null.
-                result.LightingLoadType = room.Lighting.LightingFormType == ModelConstants.LightingFormTypes.指定なし ? null as LightingLoadType? : ConvertUtilities.ToEnum<LightingLoadType>(((int)room.Lighting.LightingFormType - 1));
+                // because of its leading None entry; for example, form value 2 maps to
+                // LightingLoadType 1, and None maps to null.
+                result.LightingLoadType = room.Lighting.LightingFormType == ModelConstants.LightingFormTypes.None ? null as LightingLoadType? : ConvertUtilities.ToEnum<LightingLoadType>(((int)room.Lighting.LightingFormType - 1));
                 result.LightingLoadStandardIllumination = room.Lighting.StandardIllumination;
                 result.LightingLoadPowerConsumption = room.Lighting.StandardPower;
                 result.LightingLoadCorrectedIllumination = room.Lighting.Illumination;

@@ -491,8 +491,8 @@ namespace Belnedex.Seacd.Logic
                 // the master gives -1 from IndexOf, so the ID becomes -2.
                 ar.LightingLoadRoomID = rlmContainer.Items.IndexOf(rlm) - 1;
                 // The lighting form enum is shifted down by one to map onto LightingLoadType, and
-                // incandescent has no counterpart, so it maps to null.
-                ar.LightingLoadType = (room.Lighting.LightingFormType == ModelConstants.LightingFormTypes.Incandenscent) ?
+                // its leading None has no counterpart, so it maps to null.
+                ar.LightingLoadType = (room.Lighting.LightingFormType == ModelConstants.LightingFormTypes.None) ?
                     null : (LightingLoadType?)ConvertUtilities.ToEnum<LightingLoadType>((int)room.Lighting.LightingFormType - 1);
                 ar.LightingLoadStandardIllumination = room.Lighting.StandardIllumination;
                 ar.LightingLoadPowerConsumption = room.Lighting.StandardPower;

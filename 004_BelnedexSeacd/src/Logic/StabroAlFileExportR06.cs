@@ -311,10 +311,10 @@ namespace Belnedex.Seacd.Logic
 					foreach (ModelConstants.TimeTypes time in Enum.GetValues(typeof(ModelConstants.TimeTypes)))
 					{
 						var t = (int)time;
-						// Heating rows stop after the 取り込み外気 time type, so a heating season has
+						// Heating rows stop after the Time14 time type, so a heating season has
 						// fewer time rows than cooling; this break assumes that enum value's
 						// position and that the TimeTypes enum is declared in ascending order.
-						if ((season == SeasonType.Heating) && (t > (int)ModelConstants.TimeTypes.取り込み外気))
+						if ((season == SeasonType.Heating) && (t > (int)ModelConstants.TimeTypes.Time14))
 						{
 							break;
 						}
@@ -359,10 +359,10 @@ namespace Belnedex.Seacd.Logic
 					outdoorConditionByTime1.H = projectOutdoorCondition.GetValue(time).H;
 					outdoorConditionByTime1.X = projectOutdoorCondition.GetValue(time).X;
 					// The cooling row for each time is written before this check, so cooling gets
-					// every TimeTypes value, including the first one past 取り込み外気, while heating
+					// every TimeTypes value, including the first one past Time14, while heating
 					// stops before it. Moving the check above the cooling writes would drop that
 					// cooling row.
-					if ((int)time > (int)ModelConstants.TimeTypes.取り込み外気)
+					if ((int)time > (int)ModelConstants.TimeTypes.Time14)
 					{
 						break;
 					}

@@ -29,5 +29,11 @@ namespace Belnedex.DoRecord
             var comparer = EqualityComparer<TKey>.Default;
             return this.FirstOrDefault(item => item != null && comparer.Equals(item.Key, key));
         }
+
+        /// <summary>キーの要素があるか</summary>
+        public bool Contains(TKey key)
+        {
+            return this.TryItem(key) != null;
+        }
     }
 }

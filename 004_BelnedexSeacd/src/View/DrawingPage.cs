@@ -11,15 +11,32 @@ namespace Belnedex.Seacd.View
     /// <summary>
     /// 図面（SdoPage）を表示する部品。図面は WinForms のパネルに描かれ、マウス操作は図面が受け取る。
     /// canvas は図面の上に重ねる WPF の案内図形の置き場所。
+    /// The parts are made in code, not in XAML, so that the views that hold a DrawingPage can
+    /// name the elements they set on it (its context menu and items).
     /// </summary>
-    public partial class DrawingPage : UserControl
+    public class DrawingPage : UserControl
     {
         private SdoPage activePage;
         private bool isRectSelection = true;
 
+        /// <summary>横スクロールバー</summary>
+        public readonly System.Windows.Controls.Primitives.ScrollBar hScrollBar = new System.Windows.Controls.Primitives.ScrollBar { Orientation = Orientation.Horizontal, Visibility = Visibility.Collapsed };
+
+        /// <summary>図面の上に重ねる WPF の案内図形の置き場所</summary>
+        public readonly Canvas canvas = new Canvas { IsHitTestVisible = false, ClipToBounds = true };
+
+        internal readonly System.Windows.Forms.Panel panel = new System.Windows.Forms.Panel();
+
         public DrawingPage()
         {
-            InitializeComponent();
+            DockPanel.SetDock(hScrollBar, Dock.Bottom);
+            var grid = new Grid();
+            grid.Children.Add(new System.Windows.Forms.Integration.WindowsFormsHost { Child = panel });
+            grid.Children.Add(canvas);
+            var dock = new DockPanel();
+            dock.Children.Add(hScrollBar);
+            dock.Children.Add(grid);
+            Content = dock;
             panel.MouseMove += panel_MouseMove;
             panel.MouseLeave += (sender, e) => SetTagExistShapes(new List<SdoShape>());
         }

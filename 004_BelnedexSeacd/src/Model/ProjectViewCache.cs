@@ -15,7 +15,10 @@ namespace Belnedex.Seacd.Model
         public ModelConstants.WorkViewKeys ActiveWorkViewKey { get; set; }
 
         /// <summary>開いているダイアログ</summary>
-        public List<Window> DialogCaches { get; } = new List<Window>();
+        /// <remarks>Made on first use, and kept in an object field, so that the cache (and the project that
+        /// holds it) can be made where the WPF assemblies are missing, as under Mono.</remarks>
+        public List<Window> DialogCaches => (List<Window>)(dialogCaches ?? (dialogCaches = new List<Window>()));
+        private object dialogCaches;
 
         /// <summary>直前に取り込んだファイルのフォルダ</summary>
         public string ImportDirectory { get; set; }
@@ -98,7 +101,7 @@ namespace Belnedex.Seacd.Model
             DisposePages();
 
             ActiveWorkViewKey = ModelConstants.WorkViewKeys.None;
-            DialogCaches.Clear();
+            (dialogCaches as System.Collections.IList)?.Clear();
             UserAcUpdated = false;
             UserVUpdated = false;
 
@@ -157,7 +160,7 @@ namespace Belnedex.Seacd.Model
         public void Dispose()
         {
             DisposePages();
-            DialogCaches.Clear();
+            (dialogCaches as System.Collections.IList)?.Clear();
         }
     }
 }

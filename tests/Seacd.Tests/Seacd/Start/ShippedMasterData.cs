@@ -1,0 +1,59 @@
+using System;
+using System.IO;
+using System.Reflection;
+using Belnedex.Seacd.Model;
+
+namespace Seacd.Tests.Seacd.Start
+{
+    /// <summary>
+    /// MasterData.Current assembled the way MasterData.Load assembles it (cases 0 to 2, 8 and 9 of its
+    /// parallel load), through the containers' own loaders and the shipped tables, without Root
+    /// (which cannot load under Mono). The user master folder is an empty temporary one, so only
+    /// the shipped rows are read. Equipment data is not loaded.
+    /// </summary>
+    public static class ShippedMasterData
+    {
+        private static readonly object gate = new object();
+        private static MasterData loaded;
+
+        public static MasterData Use()
+        {
+            lock (gate)
+            {
+                if (loaded == null)
+                {
+                    string dir = Path.Combine(Path.GetTempPath(), "seacd-master-" + Guid.NewGuid().ToString("N"));
+                    Directory.CreateDirectory(dir);
+                    var master = new MasterData() { IsSaved = true };
+                    foreach (var edition in new[] { ModelConstants.StabroNumbers.令和06年版, ModelConstants.StabroNumbers.令和03年版 })
+                    {
+                        string suffix = edition == ModelConstants.StabroNumbers.令和06年版 ? "R06" : "R03";
+                        Set(master, "outdoorConditionMasterContainer" + suffix, OutdoorConditionMasterContainer.LoadData(dir, edition));
+                        Set(master, "indoorConditionMasterContainer" + suffix, IndoorConditionMasterContainer.LoadData(dir, edition));
+                        Set(master, "roomLightingMasterContainer" + suffix, RoomLightingMasterContainer.LoadData(edition));
+                        Set(master, "roomOtherInnerHeatMasterContainer" + suffix, RoomOtherInnerHeatMasterContainer.LoadData(edition));
+                    }
+                    Set(master, "RoomHumanMasterContainer", RoomHumanMasterContainer.LoadData());
+                    master.RoomGroupContainerR06 = RoomGroupContainer.LoadData(RoomGroupContainer.GetFilePath(dir, ModelConstants.StabroNumbers.令和06年版));
+                    master.RoomGroupContainerR03 = RoomGroupContainer.LoadData(RoomGroupContainer.GetFilePath(dir, ModelConstants.StabroNumbers.令和03年版));
+                    loaded = master;
+                }
+                MasterData.Current = loaded;
+                return loaded;
+            }
+        }
+
+        private static void Set(MasterData master, string name, object value)
+        {
+            var field = typeof(MasterData).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
+            if (field != null)
+            {
+                field.SetValue(master, value);
+            }
+            else
+            {
+                typeof(MasterData).GetProperty(name).SetValue(master, value);
+            }
+        }
+    }
+}

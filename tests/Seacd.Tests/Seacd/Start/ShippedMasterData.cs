@@ -6,10 +6,10 @@ using Belnedex.Seacd.Model;
 namespace Seacd.Tests.Seacd.Start
 {
     /// <summary>
-    /// MasterData.Current assembled the way MasterData.Load assembles it (cases 0 to 2, 8 and 9 of its
+    /// MasterData.Current assembled the way MasterData.Load assembles it (cases 0 to 2, 5, 6, 8 and 9 of its
     /// parallel load), through the containers' own loaders and the shipped tables, without Root
-    /// (which cannot load under Mono). The user master folder is an empty temporary one, so only
-    /// the shipped rows are read. Equipment data is not loaded.
+    /// (which cannot load under Mono). The user settings and user master folder are empty temporary
+    /// ones, so only the shipped rows are read. Equipment data is not loaded.
     /// </summary>
     public static class ShippedMasterData
     {
@@ -24,6 +24,8 @@ namespace Seacd.Tests.Seacd.Start
                 {
                     string dir = Path.Combine(Path.GetTempPath(), "seacd-master-" + Guid.NewGuid().ToString("N"));
                     Directory.CreateDirectory(dir);
+                    // Root.Initialize reads the user settings before the master data; a new user has none.
+                    AppConfig.Current = AppConfig.LoadFile("Belnedex.Seacd.2.Config.", 10000, Path.Combine(dir, "Config.json"));
                     var master = new MasterData() { IsSaved = true };
                     foreach (var edition in new[] { ModelConstants.StabroNumbers.令和06年版, ModelConstants.StabroNumbers.令和03年版 })
                     {
@@ -34,6 +36,10 @@ namespace Seacd.Tests.Seacd.Start
                         Set(master, "roomOtherInnerHeatMasterContainer" + suffix, RoomOtherInnerHeatMasterContainer.LoadData(edition));
                     }
                     Set(master, "RoomHumanMasterContainer", RoomHumanMasterContainer.LoadData());
+                    var tableCustoms = new ApplianceTableCustomContainer();
+                    tableCustoms.LoadData(dir);
+                    Set(master, "ApplianceTableCustomContainer", tableCustoms);
+                    master.VDuctResistanceMaster = VDuctResistanceMaster.LoadData(VDuctResistanceMaster.GetFilePath(dir));
                     master.RoomGroupContainerR06 = RoomGroupContainer.LoadData(RoomGroupContainer.GetFilePath(dir, ModelConstants.StabroNumbers.令和06年版));
                     master.RoomGroupContainerR03 = RoomGroupContainer.LoadData(RoomGroupContainer.GetFilePath(dir, ModelConstants.StabroNumbers.令和03年版));
                     loaded = master;

@@ -57,8 +57,8 @@ namespace Seacd.Tests.Seacd.Report
                 typeof(MasterData).GetProperty("ApplianceTableCustomContainer").SetValue(master, new ApplianceTableCustomContainer());
                 MasterData.Current = master;
 
-                var project = new Project();
-                Project.Current = project;
+                var project = new Belnedex.Seacd.Model.Project();
+                Belnedex.Seacd.Model.Project.Current = project;
                 project.ViewCache.ClearCache(project);
                 var floor = Floor.CreateFloor("1F", ModelConstants.FloorTypes.地上階);
                 project.FloorContainer.Items.Add(floor);
@@ -104,7 +104,7 @@ namespace Seacd.Tests.Seacd.Report
             }
             finally
             {
-                Project.Current = null;
+                Belnedex.Seacd.Model.Project.Current = null;
                 MasterData.Current = null;
                 AppConfig.Current = null;
                 Directory.Delete(dir, true);

@@ -2,16 +2,22 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
+using System.Reflection;
 using System.Runtime.Serialization;
-using System.Runtime.Serialization.Json;
 using System.Text;
 using Belnedex.DoRecord;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 
 namespace Belnedex.CommonEntity
 {
     /// <summary>
-    /// エンティティの基底: DataContract (JSON) による複製・文字列化・ファイル保存と読込。
+    /// エンティティの基底: DataContract による複製と、JSON による文字列化・ファイル保存と読込。
     /// ファイルは zip 書庫で、エンティティの JSON を <see cref="DataEntryName"/> に持つ。
+    /// JSON は Newtonsoft.Json で書く: DataContract の型 (SeacdDataContract の型は基底クラスの DataContract による) は
+    /// DataMember を付けたメンバー (非公開のフィールドも) を書き、読むときは DataContractSerializer と同じく
+    /// コンストラクタを呼ばずに作って OnDeserializing/OnDeserialized を呼ぶ。
     /// </summary>
     [DataContract]
     public abstract class EntityBase : DoRecordEntity
@@ -94,31 +100,136 @@ namespace Belnedex.CommonEntity
             return SerializeJson(this, null);
         }
 
-        /// <summary>JSON 文字列にする</summary>
+        /// <summary>JSON 文字列にする (knownTypes は型の名前を書かないので要らない)</summary>
         public static string SerializeJson(object obj, Type[] knownTypes = null)
         {
-            var serializer = new DataContractJsonSerializer(obj.GetType(), knownTypes);
-            using (var stream = new MemoryStream())
-            {
-                serializer.WriteObject(stream, obj);
-                return Encoding.UTF8.GetString(stream.ToArray());
-            }
+            return JsonConvert.SerializeObject(obj, JsonSettings);
         }
 
-        /// <summary>JSON 文字列から作る</summary>
+        /// <summary>JSON 文字列から作る (knownTypes は型の名前を書かないので要らない)</summary>
         public static T DeserializeJsonString<T>(string json, Type[] knownTypes = null)
         {
-            var serializer = new DataContractJsonSerializer(typeof(T), knownTypes);
-            using (var stream = new MemoryStream(Encoding.UTF8.GetBytes(json)))
-            {
-                return (T)serializer.ReadObject(stream);
-            }
+            return JsonConvert.DeserializeObject<T>(json, JsonSettings);
         }
 
         /// <summary>JSON ファイルから作る</summary>
         public static T DeserializeJsonFile<T>(string filePath, Type[] knownTypes = null)
         {
             return DeserializeJsonString<T>(File.ReadAllText(filePath, Encoding.UTF8), knownTypes);
+        }
+
+        private static readonly JsonSerializerSettings JsonSettings = new JsonSerializerSettings
+        {
+            ContractResolver = new DataContractResolver(),
+            ObjectCreationHandling = ObjectCreationHandling.Replace,
+            DateFormatHandling = DateFormatHandling.MicrosoftDateFormat,
+        };
+
+        /// <summary>
+        /// DataContract/SeacdDataContract の型を DataMember だけの契約にし、コンストラクタを呼ばずに作る。
+        /// メンバーとコールバックは DataContractSerializer と同じく属性で、その型の値を初めて読み書きするときに探す
+        /// (Newtonsoft.Json の既定は空の一覧の要素の型まで先に調べ、Mono では WPF の型を持つ型がそこで読めなくなる)。
+        /// </summary>
+        private sealed class DataContractResolver : DefaultContractResolver
+        {
+            protected override JsonObjectContract CreateObjectContract(Type objectType)
+            {
+                if (!IsDataContract(objectType))
+                {
+                    return base.CreateObjectContract(objectType);
+                }
+                var contract = new JsonObjectContract(objectType) { MemberSerialization = MemberSerialization.OptIn };
+                var callbacks = new Dictionary<Type, List<MethodInfo>>();
+                Action ensure = () =>
+                {
+                    lock (callbacks)
+                    {
+                        if (callbacks.Count == 0)
+                        {
+                            this.FindMembers(contract, objectType, callbacks);
+                        }
+                    }
+                };
+                contract.DefaultCreator = () =>
+                {
+                    ensure();
+                    return FormatterServices.GetUninitializedObject(objectType);
+                };
+                contract.OnSerializingCallbacks.Add((obj, context) => { ensure(); Invoke(callbacks[typeof(OnSerializingAttribute)], obj, context); });
+                contract.OnSerializedCallbacks.Add((obj, context) => Invoke(callbacks[typeof(OnSerializedAttribute)], obj, context));
+                contract.OnDeserializingCallbacks.Add((obj, context) => Invoke(callbacks[typeof(OnDeserializingAttribute)], obj, context));
+                contract.OnDeserializedCallbacks.Add((obj, context) => Invoke(callbacks[typeof(OnDeserializedAttribute)], obj, context));
+                return contract;
+            }
+
+            private void FindMembers(JsonObjectContract contract, Type objectType, Dictionary<Type, List<MethodInfo>> callbacks)
+            {
+                contract.Properties.Clear();
+                var attributeTypes = new[] { typeof(OnSerializingAttribute), typeof(OnSerializedAttribute), typeof(OnDeserializingAttribute), typeof(OnDeserializedAttribute) };
+                var found = attributeTypes.ToDictionary(t => t, t => new List<MethodInfo>());
+                var types = new Stack<Type>();
+                for (var type = objectType; type != null; type = type.BaseType)
+                {
+                    types.Push(type);
+                }
+                foreach (var type in types)
+                {
+                    const BindingFlags declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+                    foreach (var member in type.GetFields(declared).Cast<MemberInfo>().Concat(type.GetProperties(declared)))
+                    {
+                        // DataContractSerializer と同じく、上書きしたプロパティは基底の宣言で一度だけ書く
+                        var getter = (member as PropertyInfo)?.GetGetMethod(true);
+                        if (member.IsDefined(typeof(DataMemberAttribute), false) && (getter == null || getter.GetBaseDefinition() == getter))
+                        {
+                            var property = this.CreateProperty(member, MemberSerialization.OptIn);
+                            property.Readable = true;
+                            property.Writable = true;
+                            contract.Properties.AddProperty(property);
+                        }
+                    }
+                    foreach (var method in type.GetMethods(declared))
+                    {
+                        foreach (var attributeType in attributeTypes)
+                        {
+                            if (method.IsDefined(attributeType, false))
+                            {
+                                found[attributeType].Add(method);
+                            }
+                        }
+                    }
+                }
+                foreach (var pair in found)
+                {
+                    callbacks.Add(pair.Key, pair.Value);
+                }
+            }
+
+            private static void Invoke(List<MethodInfo> methods, object obj, StreamingContext context)
+            {
+                foreach (var method in methods)
+                {
+                    try
+                    {
+                        method.Invoke(obj, new object[] { context });
+                    }
+                    catch (TargetInvocationException e)
+                    {
+                        System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                    }
+                }
+            }
+
+            private static bool IsDataContract(Type type)
+            {
+                for (; type != null; type = type.BaseType)
+                {
+                    if (type.IsDefined(typeof(DataContractAttribute), false) || type.IsDefined(typeof(SeacdDataContractAttribute), false))
+                    {
+                        return true;
+                    }
+                }
+                return false;
+            }
         }
     }
 }

@@ -46,7 +46,8 @@ namespace Belnedex.CommonEntity
         [DataMember]
         public TInformation Information { get; set; }
 
-        /// <summary>建物情報 (保存は派生クラスが行う)</summary>
+        /// <summary>建物情報 (派生クラスが上書きしても、保存はここで一度だけ)</summary>
+        [DataMember]
         public virtual TBuildingInfo BuildingInfo { get; set; }
 
         /// <summary>階</summary>

@@ -3,6 +3,8 @@ using System.IO;
 using System.IO.Compression;
 using System.Text;
 using System.Linq;
+using System.Runtime.Serialization;
+using System.Text.RegularExpressions;
 using Belnedex.CommonEntity;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
@@ -13,7 +15,8 @@ namespace Seacd.Tests.Seacd.Project
 {
     /// <summary>
     /// The project file: Project.SaveFileEx (what ProjectFileLogic.SaveFile calls) and
-    /// EntityBase.LoadFile&lt;Project&gt; (what ProjectFileLogic.OpenExecute calls).
+    /// EntityBase.LoadFile&lt;Project&gt; (what ProjectFileLogic.OpenExecute calls; under Mono only its
+    /// parts that need no Root are read back).
     /// </summary>
     [Collection(ProjectCollection.Name)]
     public class ProjectFileTests : IDisposable
@@ -76,8 +79,52 @@ namespace Seacd.Tests.Seacd.Project
             Assert.Contains("\"" + Belnedex.Seacd.Model.Project.DataID + "\"", saved);
         }
 
-        [Fact(Skip = "The building information is not written: RootEntity.BuildingInfo (lib/Belnedex.CommonEntity) has no [DataMember] and the serializer passes over Project's overriding property that has it. Opening cannot run under Mono: EntityBase.LoadFile<Project> calls Project.OnDeserialized, which reads Root.EditionMode, and Root cannot load (its static field Splash is a SplashView, a WPF window). Saving a room also fails: RoomLoad/LoadValue carry Belnedex.CommonEntity.SeacdDataContractAttribute (aliased as DataContract in the first commit) while their base LoadValueBase/EntityBase is a [DataContract], so DataContractJsonSerializer throws InvalidDataContractException in Project.SaveFileEx.")]
-        public void RoomsOnTheirFloors_SavedAndReopened_AreTheSame()
+        /// <summary>
+        /// The parts of a project file that read back without Root: EntityBase.LoadFile&lt;Project&gt; calls
+        /// Project.OnDeserialized, and Room.OnDeserialized, which read Root, and Root cannot load under
+        /// Mono (its static field Splash is a SplashView, a WPF window). A room is read as its saved members.
+        /// </summary>
+        [DataContract]
+        private sealed class SavedProject
+        {
+            [DataMember]
+            public BuildingInfo BuildingInfo { get; set; }
+
+            [DataMember]
+            public FloorContainer FloorContainer { get; set; }
+
+            [DataMember]
+            public SavedRooms RoomContainer { get; set; }
+        }
+
+        [DataContract]
+        private sealed class SavedRooms
+        {
+            [DataMember]
+            public System.Collections.Generic.List<SavedRoom> Items { get; set; }
+        }
+
+        [DataContract]
+        private sealed class SavedRoom
+        {
+            [DataMember]
+            public Guid FloorUid { get; set; }
+
+            [DataMember]
+            public string Name { get; set; }
+
+            [DataMember]
+            public decimal? Area { get; set; }
+
+            [DataMember]
+            public bool IsAirCondition { get; set; }
+
+            [DataMember]
+            public RoomLoad LoadValue { get; set; }
+        }
+
+        [Fact]
+        public void RoomsOnTheirFloors_SavedAndReadBack_AreTheSame()
         {
             var project = NewProject();
             var office = Room.CreateAcRoom(project);
@@ -88,21 +135,32 @@ namespace Seacd.Tests.Seacd.Project
             var hall = Room.CreateRoom(1);
             hall.FloorUid = project.FloorContainer.Items[1].Uid;
             hall.Name = "廊下";
+            hall.IsAirCondition = false;
             project.RoomContainer.Items.Add(office);
             project.RoomContainer.Items.Add(hall);
 
             string path = Path.Combine(dir, "案件" + Belnedex.Seacd.Model.Project.ExtensionName);
             project.SaveFileEx(path);
-            var opened = EntityBase.LoadFile<Belnedex.Seacd.Model.Project>(path);
-            Assert.Equal(project.SerializeJson(), opened.SerializeJson());
-            Belnedex.Seacd.Model.Project.Current = opened;
+            string saved = ReadSavedJson(path);
+            // The building information is written once, though Project overrides RootEntity.BuildingInfo.
+            Assert.Single(Regex.Matches(saved, "\"BuildingInfo\":"));
+
+            var opened = EntityBase.LoadFile<SavedProject>(path);
+            Assert.Equal(EntityBase.SerializeJson(project.BuildingInfo), EntityBase.SerializeJson(opened.BuildingInfo));
+            Assert.Equal(EntityBase.SerializeJson(project.FloorContainer), EntityBase.SerializeJson(opened.FloorContainer));
             Assert.Equal("試験ビル", opened.BuildingInfo.Name);
             Assert.Equal("札幌", opened.BuildingInfo.OutdoorCondition.Name);
             var openedOffice = opened.RoomContainer.Items.Single(r => r.Name == "事務室");
-            Assert.Equal("1F", openedOffice.Floor.Name);
+            Assert.Equal("1F", opened.FloorContainer.Items.Single(f => f.Uid == openedOffice.FloorUid).Name);
             Assert.True(openedOffice.IsAirCondition);
             Assert.Equal(50m, openedOffice.Area);
-            Assert.Equal("2F", opened.RoomContainer.Items.Single(r => r.Name == "廊下").Floor.Name);
+            // The room's load (RoomLoad: LoadValue, a SeacdDataContract type) is saved whole and reads back
+            // (its values are read through the room it belongs to, which only Room.LoadValue sets).
+            Assert.Contains(EntityBase.SerializeJson(office.LoadValue), saved);
+            Assert.NotNull(openedOffice.LoadValue);
+            var openedHall = opened.RoomContainer.Items.Single(r => r.Name == "廊下");
+            Assert.Equal("2F", opened.FloorContainer.Items.Single(f => f.Uid == openedHall.FloorUid).Name);
+            Assert.False(openedHall.IsAirCondition);
         }
     }
 }

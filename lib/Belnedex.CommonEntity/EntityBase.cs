@@ -15,7 +15,7 @@ namespace Belnedex.CommonEntity
     /// <summary>
     /// エンティティの基底: DataContract による複製と、JSON による文字列化・ファイル保存と読込。
     /// ファイルは zip 書庫で、エンティティの JSON を <see cref="DataEntryName"/> に持つ。
-    /// JSON は Newtonsoft.Json で書く: DataContract の型 (SeacdDataContract の型は基底クラスの DataContract による) は
+    /// JSON は Newtonsoft.Json で書く: DataContract と SeacdDataContract の型 (基底クラスに付いたものも) は
     /// DataMember を付けたメンバー (非公開のフィールドも) を書き、読むときは DataContractSerializer と同じく
     /// コンストラクタを呼ばずに作って OnDeserializing/OnDeserialized を呼ぶ。
     /// </summary>

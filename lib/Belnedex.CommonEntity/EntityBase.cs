@@ -112,6 +112,12 @@ namespace Belnedex.CommonEntity
             return JsonConvert.DeserializeObject<T>(json, JsonSettings);
         }
 
+        /// <summary>JSON 文字列から指定の型で作る</summary>
+        internal static object DeserializeJsonString(string json, Type type)
+        {
+            return JsonConvert.DeserializeObject(json, type, JsonSettings);
+        }
+
         /// <summary>JSON ファイルから作る</summary>
         public static T DeserializeJsonFile<T>(string filePath, Type[] knownTypes = null)
         {

@@ -1,6 +1,3 @@
-using System.IO;
-using System.Runtime.Serialization;
-
 namespace Belnedex
 {
     /// <summary>
@@ -10,7 +7,7 @@ namespace Belnedex
     public static class EntityExtensions
     {
         /// <summary>
-        /// DataContract で複製する (実行時の型の新しいインスタンス)。
+        /// プロジェクトファイルと同じ JSON で複製する (実行時の型の新しいインスタンス)。
         /// </summary>
         public static T DeepClone<T>(this T entity) where T : class
         {
@@ -18,13 +15,7 @@ namespace Belnedex
             {
                 return null;
             }
-            var serializer = new DataContractSerializer(entity.GetType());
-            using (var stream = new MemoryStream())
-            {
-                serializer.WriteObject(stream, entity);
-                stream.Position = 0;
-                return (T)serializer.ReadObject(stream);
-            }
+            return (T)CommonEntity.EntityBase.DeserializeJsonString(CommonEntity.EntityBase.SerializeJson(entity), entity.GetType());
         }
 
         /// <summary>JSON 文字列にする</summary>

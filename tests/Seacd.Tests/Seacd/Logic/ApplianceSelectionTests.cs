@@ -15,16 +15,14 @@ namespace Seacd.Tests.Seacd.Logic
     {
         private static ApplianceSpec Spec(string key, decimal cooling, decimal? heating)
         {
-            if (ApplianceSpecItemCollection.Current == null)
-            {
-                ApplianceSpecItemCollection.LoadDataCurrent();
-            }
             return new ApplianceSpec { Key = key, CoolingCapacity = cooling, HeatingCapacity = heating };
         }
 
         [Fact]
         public void SmallestModelMeetingTheNeed_IsChosen_LargestWhenNoneMeetsIt()
         {
+            // The shipped spec items (another test may have left its own sheet as Current).
+            ApplianceSpecItemCollection.LoadDataCurrent();
             var specs = new List<ApplianceSpec>
             {
                 Spec("L", 20m, 22m),

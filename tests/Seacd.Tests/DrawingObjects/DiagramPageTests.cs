@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Belnedex.DrawingObjects;
-using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
 using Belnedex.Seacd.ViewModel;
 using Seacd.Tests.Seacd.Project;

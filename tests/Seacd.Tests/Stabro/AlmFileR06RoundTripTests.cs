@@ -48,6 +48,7 @@ namespace Seacd.Tests.Stabro
         {
             var masterData = ShippedMasterData.Use();
             WriteTemplateAndMaster();
+            var previous = global::Belnedex.Seacd.Model.Project.Current;
             var project = new global::Belnedex.Seacd.Model.Project();
             global::Belnedex.Seacd.Model.Project.Current = project;
             string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ModelConstants.AlmExtensionNameR06);
@@ -167,7 +168,7 @@ namespace Seacd.Tests.Stabro
             finally
             {
                 File.Delete(path);
-                global::Belnedex.Seacd.Model.Project.Current = null;
+                global::Belnedex.Seacd.Model.Project.Current = previous;
             }
         }
     }

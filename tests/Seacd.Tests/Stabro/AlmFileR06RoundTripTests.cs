@@ -47,13 +47,6 @@ namespace Seacd.Tests.Stabro
         public void RoomsExportedToAnR6File_ReadBackByTheImport_KeepTheirValuesAndLoads()
         {
             var masterData = ShippedMasterData.Use();
-            // ShippedMasterData sets the user settings only on its first use, and a test that runs
-            // in between may have cleared them (the Project constructor reads them); a new user's
-            // empty settings are put back, as that first use does.
-            if (AppConfig.Current == null)
-            {
-                AppConfig.Current = AppConfig.LoadFile("Belnedex.Seacd.2.Config.", 10000, Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".json"));
-            }
             WriteTemplateAndMaster();
             var previous = global::Belnedex.Seacd.Model.Project.Current;
             var project = new global::Belnedex.Seacd.Model.Project();

@@ -26,8 +26,6 @@ namespace Seacd.Tests.Seacd.Start
                 {
                     string dir = Path.Combine(Path.GetTempPath(), "seacd-master-" + Guid.NewGuid().ToString("N"));
                     Directory.CreateDirectory(dir);
-                    // Root.Initialize reads the user settings before the master data; a new user has none.
-                    AppConfig.Current = AppConfig.LoadFile("Belnedex.Seacd.2.Config.", 10000, Path.Combine(dir, "Config.json"));
                     var master = new MasterData() { IsSaved = true };
                     foreach (var edition in new[] { ModelConstants.StabroNumbers.令和06年版, ModelConstants.StabroNumbers.令和03年版 })
                     {
@@ -46,6 +44,9 @@ namespace Seacd.Tests.Seacd.Start
                     master.RoomGroupContainerR03 = RoomGroupContainer.LoadData(RoomGroupContainer.GetFilePath(dir, ModelConstants.StabroNumbers.令和03年版));
                     loaded = master;
                 }
+                // Root.Initialize reads the user settings before the master data; a new user has none.
+                // Set on every use: a test may have cleared them.
+                AppConfig.Current = AppConfig.LoadFile("Belnedex.Seacd.2.Config.", 10000, Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".json"));
                 MasterData.Current = loaded;
                 return loaded;
             }

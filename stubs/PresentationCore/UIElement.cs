@@ -15,7 +15,7 @@ namespace System.Windows
         Collapsed
     }
 
-    public class UIElement : Media.Visual
+    public class UIElement : Media.Visual, IInputElement
     {
         public Visibility Visibility { get; set; }
 

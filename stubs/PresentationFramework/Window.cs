@@ -19,6 +19,8 @@ namespace System.Windows
         public DependencyObject Parent { get; internal set; }
 
         public object FindName(string name) => null;
+
+        public Data.BindingExpression GetBindingExpression(DependencyProperty dp) => null;
     }
 
     public class Window : Controls.ContentControl
@@ -30,6 +32,10 @@ namespace System.Windows
         public bool? DialogResult { get; set; }
 
         public WindowStartupLocation WindowStartupLocation { get; set; }
+
+        public double Left { get; set; }
+
+        public double Top { get; set; }
 
         public void Show()
         {

@@ -9,6 +9,7 @@ using Belnedex.CommonEntity;
 using Belnedex.Seacd;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
+using Belnedex.Seacd.ViewModel;
 using Seacd.Tests.Seacd.Start;
 using Xunit;
 
@@ -25,17 +26,8 @@ namespace Seacd.Tests.Seacd.Project
         private readonly string dir = Path.Combine(Path.GetTempPath(), "seacd-project-" + Guid.NewGuid().ToString("N"));
         private readonly Root root = Root.Current;
         private readonly AppConfig config = AppConfig.Current;
-        private readonly Messages messages = new Messages();
+        private readonly TraceMessages messages = new TraceMessages();
         private readonly bool historyExisted = File.Exists(Root.FileAccessHistoryFilePath);
-
-        internal sealed class Messages : TraceListener
-        {
-            public string Text = "";
-
-            public override void Write(string message) => Text += message;
-
-            public override void WriteLine(string message) => Text += message + "\n";
-        }
 
         public ProjectFileTests()
         {
@@ -63,10 +55,15 @@ namespace Seacd.Tests.Seacd.Project
             Directory.Delete(dir, true);
         }
 
-        /// <summary>What New makes once the design standard is accepted (ProjectFileLogic.NewExecute).</summary>
+        /// <summary>
+        /// What New makes (ProjectFileLogic.NewExecute): the project of the design standard dialog, once its OK is
+        /// pressed (the dialog itself is not shown), made the current one.
+        /// </summary>
         internal static Belnedex.Seacd.Model.Project NewProject()
         {
-            var project = Belnedex.Seacd.Model.Project.CreateProject(Root.Current, MasterData.Current);
+            var standard = new DesignStandardViewModel(null, false) { IsStabroNumberR06 = true, IsSelectionMode3 = true };
+            standard.OkCommand.Execute(null);
+            var project = standard.Project;
             project.IsNew = true;
             // A new project starts on the first outdoor condition of the master; New gives it its own copy.
             var sapporo = project.BuildingInfo.OutdoorConditionMasterContainer.Items[0];
@@ -180,6 +177,28 @@ namespace Seacd.Tests.Seacd.Project
 
             File.WriteAllText(path, "not a project");
             refused(ProjectFileLogic.InvalidFormatMessage);
+        }
+
+        [Fact]
+        public void UnsavedChanges_AreAskedAbout_AndCancellingKeepsTheProject()
+        {
+            var project = NewProject();
+            project.IsSaved = true;
+            Assert.True(ProjectFileLogic.QuerySave());
+            Assert.Equal("", messages.Text);
+
+            // The user cancels: Open goes no further and the project stays.
+            project.IsSaved = false;
+            Assert.False(ProjectFileLogic.OpenExecute(Path.Combine(dir, "別" + Belnedex.Seacd.Model.Project.ExtensionName)));
+            Assert.Equal(Root.Title + ": '" + project.FileTitle + "' の変更内容を保存しますか?\n", messages.Text);
+            Assert.Same(project, Belnedex.Seacd.Model.Project.Current);
+
+            // Started linked to another program, the program always asks, saved or not.
+            messages.Text = "";
+            project.IsSaved = true;
+            Root.Current.StartParam.IsDataLinkMode = true;
+            Assert.False(ProjectFileLogic.QuerySave());
+            Assert.Equal(Root.Title + ": 編集内容をサーバーへ反映してよろしいですか?\n", messages.Text);
         }
     }
 }

@@ -19,7 +19,7 @@ namespace Seacd.Tests.Seacd.Project
     {
         private readonly Root root = Root.Current;
         private readonly AppConfig config = AppConfig.Current;
-        private readonly ProjectFileTests.Messages messages = new ProjectFileTests.Messages();
+        private readonly TraceMessages messages = new TraceMessages();
         private readonly bool recoveryDirExisted = Directory.Exists(Root.RecoveryDirPath);
         private readonly string[] recoveryFiles = Directory.Exists(Root.RecoveryDirPath) ? Directory.GetFiles(Root.RecoveryDirPath) : new string[0];
         private readonly string logPath = Path.Combine(Root.LogsDirPath, "Exp" + DateTime.Now.ToString("yyyyMMdd") + ".log");

@@ -13,20 +13,11 @@ namespace Seacd.Tests.Seacd.Start
     [Collection(global::Seacd.Tests.Seacd.Project.ProjectCollection.Name)]
     public class StartUpTests
     {
-        private sealed class Messages : TraceListener
-        {
-            public string Text = "";
-
-            public override void Write(string message) => Text += message;
-
-            public override void WriteLine(string message) => Text += message + "\n";
-        }
-
         [Fact]
         public void OnStartUp_StopsAtTheLicenceRefusal()
         {
             var master = MasterData.Current;
-            var messages = new Messages();
+            var messages = new TraceMessages();
             Trace.Listeners.Add(messages);
             try
             {

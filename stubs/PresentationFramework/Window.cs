@@ -31,6 +31,8 @@ namespace System.Windows
 
         public WindowStartupLocation WindowStartupLocation { get; set; }
 
+        public bool IsActive => false;
+
         public void Show()
         {
         }
@@ -56,6 +58,8 @@ namespace System.Windows
         public static Application Current { get; private set; }
 
         public Window MainWindow { get; set; }
+
+        public WindowCollection Windows { get; } = new WindowCollection();
 
         public Application()
         {

@@ -1,15 +1,20 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Threading;
 using System.Xml.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using BelnedexFw.Revit.Model;
 using Belnedex.Seacd.Revit;
 using Belnedex.Seacd.Revit.Addon.Core.Command;
 using Belnedex.Seacd.Revit.Addon.Core.ViewModel;
 using Belnedex.Seacd.Revit.Plugin.Core;
 using Belnedex.Seacd.Revit.Plugin.Core.Logic;
+using log4net.Appender;
+using log4net.Repository.Hierarchy;
 using Xunit;
 using Application = Belnedex.Seacd.Revit.Plugin.Core.Application;
 
@@ -151,6 +156,143 @@ namespace Seacd.Tests.Revit
                     File.WriteAllText(path, saved);
                 }
             }
+        }
+
+        [Fact]
+        public void SeacdOpen_RefusesAFamilyFolderOutsideTheEquipmentFolder_AndOpensTheOptions()
+        {
+            // tests/run sets MONO_IOMAP=all: the backslashes are folder separators, as on Windows
+            // (without it they are part of one folder's name, and the path ends in the same text).
+            string root = NewFolder();
+            string rug = Path.Combine(root, "RUG");
+            Directory.CreateDirectory(rug + @"\4_機械設備\機械設備");
+            Directory.CreateDirectory(rug + @"\4_機械設備");
+            string before = Application.SefrAppConfig.RugGenericFamilyDirectoryPath;
+            var hierarchy = (Hierarchy)log4net.LogManager.GetRepository(typeof(OptionCommand).Assembly);
+            var optionLog = new MemoryAppender();
+            var optionLogger = (Logger)hierarchy.GetLogger(typeof(OptionCommand).FullName);
+            bool configured = hierarchy.Configured;
+            optionLogger.AddAppender(optionLog);
+            hierarchy.Configured = true;
+            try
+            {
+                // Not the equipment subfolder; the right ending but no such folder; shorter than the ending.
+                foreach (string folder in new[] { rug + @"\4_機械設備", rug + @"\none\4_機械設備\機械設備", Path.GetTempPath() })
+                {
+                    optionLog.Clear();
+                    Assert.Equal(Result.Failed, SeacdOpen(folder, out _, out string shown));
+                    Assert.Contains(Application.Title + ": " + RevitMessage.RUGフォルダ_エラー, shown);
+                    Assert.Single(optionLog.GetEvents(), e => e.RenderedMessage.StartsWith("Start OptionCommand.Execute"));
+                }
+            }
+            finally
+            {
+                optionLogger.RemoveAppender(optionLog);
+                hierarchy.Configured = configured;
+                Application.SefrAppConfig.RugGenericFamilyDirectoryPath = before;
+                Directory.Delete(root, true);
+            }
+        }
+
+        [Fact]
+        public void SeacdOpen_HandsTheEquipmentFolderOnToOpeningTheProgram()
+        {
+            string root = NewFolder();
+            string equipment = Path.Combine(root, "RUG") + @"\4_機械設備\機械設備";
+            Directory.CreateDirectory(equipment);
+            string before = Application.SefrAppConfig.RugGenericFamilyDirectoryPath;
+            try
+            {
+                // Opening the program stops at the licence, which is not confirmed here.
+                Assert.Equal(Result.Failed, SeacdOpen(equipment, out string message, out string shown));
+                Assert.Equal("ライセンスが認証されていないため、" + Application.Title + "を起動できません。", message);
+                Assert.DoesNotContain(RevitMessage.RUGフォルダ_エラー, shown);
+            }
+            finally
+            {
+                Application.SefrAppConfig.RugGenericFamilyDirectoryPath = before;
+                Directory.Delete(root, true);
+            }
+        }
+
+        [Fact]
+        public void UpdateHistory_OpensTheAddressBuiltFromTheFormatAndVersion_AndWarnsWithoutOne()
+        {
+            string config = Application.SefrWebConfigFilePath;
+            string saved = File.ReadAllText(config);
+            string dir = NewFolder();
+            Version version = Application.ProgramVersion;
+            // The "page" is an executable named after the version, so that opening it leaves a mark.
+            string page = Path.Combine(dir, version.Major + "." + version.Minor + "." + version.Build);
+            string marker = page + ".opened";
+            File.WriteAllText(page, "#!/bin/sh\ntouch \"" + marker + "\"\n");
+            Chmod(page);
+            try
+            {
+                Assert.Equal(Result.Succeeded, UpdateHistory(Path.Combine(dir, "{0}.{1}.{2}"), out string shown));
+                Assert.True(WaitFor(marker), "the update history was not opened");
+                Assert.Equal("", shown);
+
+                // A format the version cannot fill: the warning shows the address as it stood.
+                Assert.Equal(Result.Succeeded, UpdateHistory(Path.Combine(dir, "{3}"), out shown));
+                Assert.Contains("更新履歴: 更新履歴を開くことができません。" + Environment.NewLine + "アドレス: " + Path.Combine(dir, "{3}"), shown);
+
+                // No address in the settings.
+                Assert.Equal(Result.Succeeded, UpdateHistory("", out shown));
+                Assert.Contains("更新履歴: 更新履歴を開くことができません。" + Environment.NewLine + "アドレスを取得できませんでした。", shown);
+            }
+            finally
+            {
+                File.WriteAllText(config, saved);
+                Directory.Delete(dir, true);
+            }
+        }
+
+        private static Result SeacdOpen(string familyFolder, out string message, out string shown)
+        {
+            Application.SefrAppConfig.RugGenericFamilyDirectoryPath = familyFolder;
+            string text = "";
+            shown = WithShownMessages(() => new SeacdOpenCommand().Execute(new ExternalCommandData(RevitWith(new Document("building.rvt"))), ref text, new ElementSet()), out Result result);
+            message = text;
+            return result;
+        }
+
+        private static Result UpdateHistory(string urlFormat, out string shown)
+        {
+            new XElement("SefrWebConfig", new XElement("UpdateHistoryUrlFormat", urlFormat)).Save(Application.SefrWebConfigFilePath);
+            string message = "";
+            shown = WithShownMessages(() => new UpdateHistoryCommand().Execute(new ExternalCommandData(RevitWith(new Document("building.rvt"))), ref message, new ElementSet()), out Result result);
+            return result;
+        }
+
+        /// <summary>Runs the command; returns the message boxes it showed ("caption: text" lines).</summary>
+        private static string WithShownMessages(Func<Result> command, out Result result)
+        {
+            var shown = new Shown();
+            Trace.Listeners.Add(shown);
+            try
+            {
+                result = command();
+            }
+            finally
+            {
+                Trace.Listeners.Remove(shown);
+            }
+            return shown.Text.ToString();
+        }
+
+        private sealed class Shown : TraceListener
+        {
+            public readonly StringBuilder Text = new StringBuilder();
+
+            public override void Write(string message) => Text.Append(message);
+
+            public override void WriteLine(string message) => Text.AppendLine(message);
+        }
+
+        private static string NewFolder()
+        {
+            return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "seacd-revit-" + Guid.NewGuid().ToString("N"))).FullName;
         }
 
         private static void Chmod(string path)

@@ -29,16 +29,6 @@ namespace Seacd.Tests.Revit
             typeof(UserGuideCommand), typeof(UpdateHistoryCommand), typeof(VersionInfoCommand),
         };
 
-        /// <summary>
-        /// The commands that can be created under Mono: OptionCommand keeps its WPF window in a
-        /// field, and Mono has no WPF to lay that field out.
-        /// </summary>
-        private static readonly Type[] CommandTypesWithoutWpf =
-        {
-            typeof(SeacdOpenCommand), typeof(OnlineSupportCommand), typeof(OperationManualCommand),
-            typeof(UserGuideCommand), typeof(UpdateHistoryCommand), typeof(VersionInfoCommand),
-        };
-
         private static UIApplication RevitWith(Document document)
         {
             return new UIApplication(document == null ? null : new UIDocument(document));
@@ -65,7 +55,7 @@ namespace Seacd.Tests.Revit
         [Fact]
         public void IsCommandAvailable_IsFalseWithoutAnActiveDocument()
         {
-            foreach (Type type in CommandTypesWithoutWpf)
+            foreach (Type type in CommandTypes)
             {
                 var command = (IExternalCommandAvailability)Activator.CreateInstance(type);
                 Assert.False(command.IsCommandAvailable(RevitWith(null), new CategorySet()), type.Name);
@@ -81,7 +71,7 @@ namespace Seacd.Tests.Revit
 
             // The document alone would do: it is a saved project.
             Assert.True(ProjectFileLogic.CanSeacdOpen(revit));
-            foreach (Type type in CommandTypesWithoutWpf.Skip(1))
+            foreach (Type type in CommandTypes.Skip(1))
             {
                 Assert.True(((IExternalCommandAvailability)Activator.CreateInstance(type)).IsCommandAvailable(revit, new CategorySet()), type.Name);
             }

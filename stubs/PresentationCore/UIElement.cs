@@ -15,8 +15,17 @@ namespace System.Windows
         Collapsed
     }
 
-    public class UIElement : Media.Visual
+    public class UIElement : Media.Visual, IInputElement
     {
+        private Input.CommandBindingCollection commandBindings;
+
+        public event Input.KeyEventHandler PreviewKeyDown;
+
+        public Input.CommandBindingCollection CommandBindings => commandBindings ?? (commandBindings = new Input.CommandBindingCollection());
+
+        /// <summary>The element a routed command goes on to (a framework element's logical parent).</summary>
+        protected internal virtual DependencyObject GetUIParentCore() => null;
+
         public Visibility Visibility { get; set; }
 
         public bool IsEnabled { get; set; } = true;

@@ -19,6 +19,8 @@ namespace System.Windows
         public DependencyObject Parent { get; internal set; }
 
         public object FindName(string name) => null;
+
+        protected override DependencyObject GetUIParentCore() => Parent;
     }
 
     public class Window : Controls.ContentControl

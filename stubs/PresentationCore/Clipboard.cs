@@ -1,0 +1,14 @@
+// Stand-in for WPF's Clipboard (PresentationCore) under Mono: text is held in this process only.
+namespace System.Windows
+{
+    public static class Clipboard
+    {
+        private static string text;
+
+        public static void SetText(string text) => Clipboard.text = text ?? throw new ArgumentNullException(nameof(text));
+
+        public static bool ContainsText() => !string.IsNullOrEmpty(text);
+
+        public static void Clear() => text = null;
+    }
+}

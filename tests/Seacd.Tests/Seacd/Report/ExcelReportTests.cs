@@ -16,7 +16,8 @@ namespace Seacd.Tests.Seacd.Report
     /// GenerateSummaryReportBase → LoadSummaryReport → OutputExcel): the shipped template filled through
     /// ExBook and saved where the save dialog puts it (the stand-in answers as a user who saves under
     /// the offered name, in Root's file folder), then read back with NPOI. The cells are found by the
-    /// template's markers: #0 title, #2 first room row, #11 the outdoor design conditions.
+    /// template's markers: #0 title, #2 first room row, #11 the outdoor design conditions. The tests start
+    /// behind the licence check (no edition), so the command is run as the ribbon would once it is offered.
     /// </summary>
     [Collection(Project.ProjectCollection.Name)]
     public class ExcelReportTests
@@ -60,6 +61,8 @@ namespace Seacd.Tests.Seacd.Report
                 project.Update();
                 Root.FileAccessDirPath = dir;
 
+                // Excel output is offered to the Personal and Professional editions only: not without a licence.
+                Assert.False(ReportCommands.LoadSummaryExcel.CanExecute(null));
                 ReportCommands.LoadSummaryExcel.Execute(null);
 
                 var template = new ExBook();

@@ -21,6 +21,8 @@ namespace System.Windows
 
         public object FindName(string name) => null;
 
+        protected override DependencyObject GetUIParentCore() => Parent;
+
         public Data.BindingExpression GetBindingExpression(DependencyProperty dp) => null;
     }
 
@@ -37,6 +39,8 @@ namespace System.Windows
         public double Left { get; set; }
 
         public double Top { get; set; }
+
+        public bool IsActive => false;
 
         public void Show()
         {
@@ -63,6 +67,8 @@ namespace System.Windows
         public static Application Current { get; private set; }
 
         public Window MainWindow { get; set; }
+
+        public WindowCollection Windows { get; } = new WindowCollection();
 
         public Application()
         {

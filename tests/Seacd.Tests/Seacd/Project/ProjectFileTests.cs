@@ -28,12 +28,15 @@ namespace Seacd.Tests.Seacd.Project
         private readonly AppConfig config = AppConfig.Current;
         private readonly TraceMessages messages = new TraceMessages();
         private readonly bool historyExisted = File.Exists(Root.FileAccessHistoryFilePath);
+        private readonly string accessDir = Root.FileAccessDirPath;
 
         public ProjectFileTests()
         {
             Directory.CreateDirectory(dir);
             Root.Current = new Root();
             Root.Current.GeneralMasterDirPath = dir;
+            // The folder the save dialog offers first.
+            Root.FileAccessDirPath = dir;
             ShippedMasterData.Use();
             Trace.Listeners.Add(messages);
         }
@@ -51,6 +54,7 @@ namespace Seacd.Tests.Seacd.Project
             }
             Belnedex.Seacd.Model.Project.Current = null;
             Root.Current = root;
+            Root.FileAccessDirPath = accessDir;
             AppConfig.Current = config;
             Directory.Delete(dir, true);
         }
@@ -99,25 +103,20 @@ namespace Seacd.Tests.Seacd.Project
             }
         }
 
-        private string Save(Belnedex.Seacd.Model.Project project)
-        {
-            string path = Path.Combine(dir, "案件" + Belnedex.Seacd.Model.Project.ExtensionName);
-            Assert.Equal(path, ProjectFileLogic.SaveFile(path, false));
-            return path;
-        }
-
         [Fact]
         public void NewProject_IsSavedAsItIs()
         {
             var project = NewProject();
             project.IsSaved = false;
 
-            // A new project is saved under a name the user gives; one who declines the dialog saves nothing.
-            Assert.False(ProjectFileLogic.SaveExecute());
-            Assert.True(project.IsNew);
-            Assert.False(project.IsSaved);
-
-            string path = Save(project);
+            // A new project is saved under a name (Save As): the dialog offers its title ("案件" and its number)
+            // in the last used folder.
+            string title = project.FileTitle;
+            Assert.StartsWith("案件", title);
+            Assert.True(ProjectFileLogic.SaveExecute());
+            string path = project.FilePath;
+            Assert.Equal(Path.Combine(dir, title + Belnedex.Seacd.Model.Project.ExtensionName), path);
+            Assert.False(project.IsNew);
             Assert.True(project.IsSaved);
             Assert.Equal(Root.ProgramVersion, project.Information.ProgramVersion);
             string saved = ReadSavedJson(path);
@@ -125,13 +124,21 @@ namespace Seacd.Tests.Seacd.Project
             // The building information is written once, though Project overrides RootEntity.BuildingInfo.
             Assert.Single(Regex.Matches(saved, "\"BuildingInfo\":"));
             Assert.Equal(path, FileAccessInfo.GetItems()[0].FilePath);
+
+            // Saved again, it goes to its file without asking.
+            project.BuildingInfo.Name = "改めた名前";
+            Root.FileAccessDirPath = null;
+            Assert.True(ProjectFileLogic.SaveExecute());
+            Assert.Equal(path, project.FilePath);
+            Assert.Contains("改めた名前", ReadSavedJson(path));
         }
 
         [Fact(Skip = "Open stops at Room.ToString (Project.Current is null while the file is read), which DoRecordList.InsertItem calls for its undo text: see the report")]
         public void SavedProject_ClosedAndOpened_IsTheSame()
         {
             var project = NewProject();
-            string path = Save(project);
+            Assert.True(ProjectFileLogic.SaveExecute());
+            string path = project.FilePath;
 
             // Closed (as at start, no project is current), then opened from the file.
             Belnedex.Seacd.Model.Project.Current = null;

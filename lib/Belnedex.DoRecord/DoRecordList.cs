@@ -19,7 +19,7 @@ namespace Belnedex.DoRecord
         protected override void InsertItem(int index, T item)
         {
             base.InsertItem(index, item);
-            DoRecordServer.Record(new DoRecordAction("Insert " + item,
+            DoRecordServer.Record(new DoRecordAction(() => "Insert " + item,
                 () => base.InsertItem(index, item),
                 () => base.RemoveItem(index)));
         }
@@ -28,7 +28,7 @@ namespace Belnedex.DoRecord
         {
             T item = this[index];
             base.RemoveItem(index);
-            DoRecordServer.Record(new DoRecordAction("Remove " + item,
+            DoRecordServer.Record(new DoRecordAction(() => "Remove " + item,
                 () => base.RemoveItem(index),
                 () => base.InsertItem(index, item)));
         }
@@ -37,7 +37,7 @@ namespace Belnedex.DoRecord
         {
             T oldItem = this[index];
             base.SetItem(index, item);
-            DoRecordServer.Record(new DoRecordAction("Set " + item,
+            DoRecordServer.Record(new DoRecordAction(() => "Set " + item,
                 () => base.SetItem(index, item),
                 () => base.SetItem(index, oldItem)));
         }
@@ -46,7 +46,7 @@ namespace Belnedex.DoRecord
         {
             var oldItems = new List<T>(this);
             base.ClearItems();
-            DoRecordServer.Record(new DoRecordAction("Clear",
+            DoRecordServer.Record(new DoRecordAction(() => "Clear",
                 () => base.ClearItems(),
                 () =>
                 {

@@ -78,19 +78,21 @@ namespace Belnedex.DoRecord
     /// </summary>
     internal class DoRecordAction : IDoRecordValue
     {
+        private readonly Func<string> text;
         private readonly Action redoAction;
         private readonly Action undoAction;
 
-        public DoRecordAction(string text, Action redoAction, Action undoAction)
+        /// <param name="text">The change's text, made only when asked (an item's text may need the whole project).</param>
+        public DoRecordAction(Func<string> text, Action redoAction, Action undoAction)
         {
-            this.NewValueString = text;
+            this.text = text;
             this.redoAction = redoAction;
             this.undoAction = undoAction;
         }
 
         public string OldValueString { get { return null; } }
 
-        public string NewValueString { get; private set; }
+        public string NewValueString { get { return this.text(); } }
 
         public void Undo()
         {

@@ -133,7 +133,7 @@ namespace Seacd.Tests.Seacd.Project
             Assert.Contains("改めた名前", ReadSavedJson(path));
         }
 
-        [Fact(Skip = "Open stops at Room.ToString (Project.Current is null while the file is read), which DoRecordList.InsertItem calls for its undo text: see the report")]
+        [Fact]
         public void SavedProject_ClosedAndOpened_IsTheSame()
         {
             var project = NewProject();

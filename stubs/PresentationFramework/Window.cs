@@ -19,6 +19,8 @@ namespace System.Windows
         public DependencyObject Parent { get; internal set; }
 
         public object FindName(string name) => null;
+
+        public Data.BindingExpression GetBindingExpression(DependencyProperty dp) => null;
     }
 
     public class Window : Controls.ContentControl

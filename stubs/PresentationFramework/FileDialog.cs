@@ -1,5 +1,5 @@
-// Stand-in for WPF's CommonDialog, FileDialog and SaveFileDialog (Microsoft.Win32, PresentationFramework) under
-// Mono: nothing is shown; a save dialog answers as a user who presses Save on the name it offers (FileName in
+// Stand-in for WPF's CommonDialog, FileDialog and SaveFileDialog (Microsoft.Win32, PresentationFramework) under Mono:
+// nothing is shown; a save dialog answers as a user who presses Save on the name it offers (FileName in
 // InitialDirectory, with the chosen filter's extension added when the name has none), or cancels when it offers none.
 using System;
 using System.IO;
@@ -8,8 +8,6 @@ namespace Microsoft.Win32
 {
     public abstract class CommonDialog
     {
-        public object Tag { get; set; }
-
         public virtual bool? ShowDialog() => RunDialog(IntPtr.Zero);
 
         protected abstract bool RunDialog(IntPtr hwndOwner);
@@ -19,6 +17,7 @@ namespace Microsoft.Win32
     {
         public string FileName { get; set; } = string.Empty;
 
+        /// <summary>"Name|*.ext|Name|*.ext..."; FilterIndex counts its pairs from 1.</summary>
         public string Filter { get; set; } = string.Empty;
 
         public int FilterIndex { get; set; } = 1;
@@ -29,22 +28,13 @@ namespace Microsoft.Win32
 
         public string DefaultExt { get; set; } = string.Empty;
 
-        public bool AddExtension { get; set; } = true;
-
-        /// <summary>The extension the dialog adds: the first pattern's of the chosen filter ("Name|*.ext|..."), else DefaultExt.</summary>
-        private protected string ExtensionToAdd()
+        /// <summary>The extension of the chosen filter's first pattern ("" for none or a wildcard one).</summary>
+        private protected string FilterExtension()
         {
             var parts = (Filter ?? string.Empty).Split('|');
-            int pattern = (FilterIndex < 1 ? 1 : FilterIndex) * 2 - 1;
-            if (pattern < parts.Length)
-            {
-                var extension = Path.GetExtension(parts[pattern].Split(';')[0].Trim());
-                if (!string.IsNullOrEmpty(extension) && extension.IndexOf('*') < 0)
-                {
-                    return extension;
-                }
-            }
-            return string.IsNullOrEmpty(DefaultExt) ? string.Empty : "." + DefaultExt.TrimStart('.');
+            int pattern = Math.Max(FilterIndex, 1) * 2 - 1;
+            var extension = pattern < parts.Length ? Path.GetExtension(parts[pattern].Split(';')[0].Trim()) : string.Empty;
+            return extension.IndexOf('*') < 0 ? extension : string.Empty;
         }
     }
 
@@ -57,9 +47,9 @@ namespace Microsoft.Win32
                 return false;
             }
             var path = Path.Combine(InitialDirectory ?? string.Empty, FileName);
-            if (AddExtension && !Path.HasExtension(path))
+            if (!Path.HasExtension(path))
             {
-                path += ExtensionToAdd();
+                path += FilterExtension();
             }
             FileName = Path.GetFullPath(path);
             return true;

@@ -35,7 +35,7 @@ namespace Seacd.Tests.Stabro
         }
 
         [Fact]
-        public void AHeaderOutOfPlaceOrAnEmptyFile_ImportsNothingAndSaysWhy()
+        public void AHeaderMissingItsFirstColumnOrAnEmptyFile_ImportsNothingAndSaysWhy()
         {
             ShippedMasterData.Use();
             var previous = global::Belnedex.Seacd.Model.Project.Current;

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Threading;
 using System.Xml.Linq;
 using Autodesk.Revit.DB;
@@ -15,6 +14,7 @@ using Belnedex.Seacd.Revit.Plugin.Core;
 using Belnedex.Seacd.Revit.Plugin.Core.Logic;
 using log4net.Appender;
 using log4net.Repository.Hierarchy;
+using Seacd.Tests.Seacd.Start;
 using Xunit;
 using Application = Belnedex.Seacd.Revit.Plugin.Core.Application;
 
@@ -258,7 +258,7 @@ namespace Seacd.Tests.Revit
         /// <summary>Runs the command; returns the message boxes it showed ("caption: text" lines).</summary>
         private static string WithShownMessages(Func<Result> command, out Result result)
         {
-            var shown = new Shown();
+            var shown = new TraceMessages();
             Trace.Listeners.Add(shown);
             try
             {
@@ -268,17 +268,9 @@ namespace Seacd.Tests.Revit
             {
                 Trace.Listeners.Remove(shown);
             }
-            return shown.Text.ToString();
+            return shown.Text;
         }
 
-        private sealed class Shown : TraceListener
-        {
-            public readonly StringBuilder Text = new StringBuilder();
-
-            public override void Write(string message) => Text.Append(message);
-
-            public override void WriteLine(string message) => Text.AppendLine(message);
-        }
 
         private static string NewFolder()
         {

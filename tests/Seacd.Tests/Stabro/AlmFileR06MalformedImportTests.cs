@@ -1,7 +1,4 @@
-// Pending: rename to .cs once the run-time stand-in for System.Windows.Controls.Ribbon is copied next to the tests
-// (the import names MainView.Current, and MainView's menu is a ribbon menu); it passes then (checked with h-p9's stubs/PresentationRibbon).
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using Belnedex.CommonEntity;
@@ -27,14 +24,6 @@ namespace Seacd.Tests.Stabro
     [Collection(ProjectCollection.Name)]
     public class AlmFileR06MalformedImportTests
     {
-        private sealed class Messages : TraceListener
-        {
-            public readonly List<string> Lines = new List<string>();
-
-            public override void Write(string message) => Lines.Add(message);
-
-            public override void WriteLine(string message) => Lines.Add(message);
-        }
 
         [Fact]
         public void AFileOfAnotherVersionOrNoAlmFileAtAll_IsRefusedWithTheFormatWarning()
@@ -66,20 +55,19 @@ namespace Seacd.Tests.Stabro
             room.Area = 30m;
             project.RoomContainer.Items.Add(room);
             string rooms = project.RoomContainer.SerializeJson();
-            var messages = new Messages();
+            var messages = new TraceMessages();
             Trace.Listeners.Add(messages);
             try
             {
                 foreach (var path in new[] { olderPath, garbagePath })
                 {
-                    messages.Lines.Clear();
+                    messages.Text = "";
                     Root.FileAccessDirPath = Path.GetDirectoryName(path);
 
                     Assert.False(StaborAlFileImportR06.Import(project, false));
 
-                    string message = Assert.Single(messages.Lines);
-                    Assert.StartsWith($"{Root.Title}: ファイル '{Path.GetFileName(path)}' は開けませんでした。", message);
-                    Assert.EndsWith("STABRO負荷計算のファイル形式と異なります。", message);
+                    Assert.StartsWith($"{Root.Title}: ファイル '{Path.GetFileName(path)}' は開けませんでした。", messages.Text);
+                    Assert.EndsWith("STABRO負荷計算のファイル形式と異なります。\n", messages.Text);
                     Assert.Equal(rooms, project.RoomContainer.SerializeJson());
                 }
             }

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
@@ -25,14 +24,6 @@ namespace Seacd.Tests.Stabro
     {
         private const string Caption = "STABRO負荷計算TSVファイルのインポート";
 
-        private sealed class Messages : TraceListener
-        {
-            public readonly List<string> Lines = new List<string>();
-
-            public override void Write(string message) => Lines.Add(message);
-
-            public override void WriteLine(string message) => Lines.Add(message);
-        }
 
         [Fact]
         public void AHeaderMissingItsFirstColumnOrAnEmptyFile_ImportsNothingAndSaysWhy()
@@ -62,19 +53,19 @@ namespace Seacd.Tests.Stabro
                 + "\t1F\t101\t事務室\t1\t50\t135\t10\t300\t4000\n", sjis);
             File.WriteAllText(Path.Combine(empty, "負荷計算.tsv"), "", sjis);
 
-            var messages = new Messages();
+            var messages = new TraceMessages();
             Trace.Listeners.Add(messages);
             try
             {
                 project.ViewCache.ImportDirectory = noFirstColumn;
                 StaborAlTsvImportR03.Import();
-                Assert.Equal(new[] { Caption + ": ファイル形式が異なるため、インポートできません。" }, messages.Lines);
+                Assert.Equal(Caption + ": ファイル形式が異なるため、インポートできません。\n", messages.Text);
                 Assert.Equal(rooms, project.RoomContainer.SerializeJson());
 
-                messages.Lines.Clear();
+                messages.Text = "";
                 project.ViewCache.ImportDirectory = empty;
                 StaborAlTsvImportR03.Import();
-                Assert.StartsWith(Root.Title + ": ", Assert.Single(messages.Lines));
+                Assert.StartsWith(Root.Title + ": ", messages.Text);
                 Assert.Equal(rooms, project.RoomContainer.SerializeJson());
                 Assert.True(project.Properties.IsOutdoorAirLoadManualInput);
             }

@@ -1,6 +1,3 @@
-// Pending: rename to .cs once the run-time stand-in for System.Windows.Controls.Ribbon is copied next to the tests
-// (the import names MainView.Current, and MainView's menu is a ribbon menu); it passes then (checked with h-p9's stubs/PresentationRibbon).
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using Belnedex.Seacd;
@@ -24,14 +21,6 @@ namespace Seacd.Tests.Stabro
     [Collection(ProjectCollection.Name)]
     public class OldVersionMalformedImportTests
     {
-        private sealed class Messages : TraceListener
-        {
-            public readonly List<string> Lines = new List<string>();
-
-            public override void Write(string message) => Lines.Add(message);
-
-            public override void WriteLine(string message) => Lines.Add(message);
-        }
 
         [Fact]
         public void NoProjectFileOrACurrentOne_IsRefusedWithTheFormatWarning()
@@ -45,7 +34,7 @@ namespace Seacd.Tests.Stabro
             string currentDir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Directory.CreateDirectory(garbageDir);
             Directory.CreateDirectory(currentDir);
-            var messages = new Messages();
+            var messages = new TraceMessages();
             try
             {
                 var project = new global::Belnedex.Seacd.Model.Project();
@@ -67,14 +56,13 @@ namespace Seacd.Tests.Stabro
                 Trace.Listeners.Add(messages);
                 foreach (var path in new[] { garbagePath, currentPath })
                 {
-                    messages.Lines.Clear();
+                    messages.Text = "";
                     Root.FileAccessDirPath = Path.GetDirectoryName(path);
 
                     Assert.False(OldVersionImportLogic.ImportExecute());
 
-                    string message = Assert.Single(messages.Lines);
-                    Assert.StartsWith($"{Root.Title}: ファイル '{Path.GetFileName(path)}' は開けませんでした。", message);
-                    Assert.EndsWith(ProjectFileLogic.InvalidFormatMessage, message);
+                    Assert.StartsWith($"{Root.Title}: ファイル '{Path.GetFileName(path)}' は開けませんでした。", messages.Text);
+                    Assert.EndsWith(ProjectFileLogic.InvalidFormatMessage + "\n", messages.Text);
                     Assert.Same(project, global::Belnedex.Seacd.Model.Project.Current);
                     Assert.Equal(saved, project.SerializeJson());
                 }

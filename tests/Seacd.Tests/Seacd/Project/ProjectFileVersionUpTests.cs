@@ -1,7 +1,12 @@
 using System;
+using System.IO;
+using System.Linq;
 using Belnedex.CommonEntity;
+using Belnedex.DoRecord;
+using Belnedex.EqDataModel;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
+using Seacd.Tests.Seacd.Logic;
 using Seacd.Tests.Seacd.Start;
 using Xunit;
 
@@ -10,6 +15,8 @@ namespace Seacd.Tests.Seacd.Project
     /// <summary>
     /// An old-format project brought to the current format (ProjectFileVersionUp.ConvertV2, which
     /// opening a file runs after reading it): every step above the file's version runs once, in order.
+    /// A first-generation file (ConvertV1, which the import of old-version files runs after reading it)
+    /// is brought up against the maker catalogue.
     /// </summary>
     [Collection(ProjectCollection.Name)]
     public class ProjectFileVersionUpTests
@@ -49,6 +56,72 @@ namespace Seacd.Tests.Seacd.Project
             project.BuildingInfo.AcUnitSelectionCriteria = ModelConstants.AcUnitSelectionCriterias.None;
             Assert.False(ProjectFileVersionUp.ConvertV2(project));
             Assert.Equal(ModelConstants.AcUnitSelectionCriterias.None, project.BuildingInfo.AcUnitSelectionCriteria);
+        }
+
+        [Fact]
+        public void ConvertV1_PutsA1000FileOnTheShippedCatalogue()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + Belnedex.Seacd.Model.Project.ExtensionName);
+            using (ShippedEqData.Use())
+            {
+                try
+                {
+                    var maker = MasterData.Current.ApplianceMakerContainer.Items.Single();
+                    var catalog = maker.Catalogs.Single();
+                    // A 1.0.0.0 file: its selections name the maker and the group but no catalogue, and
+                    // its package outdoor unit is of a group that the catalogue does not combine with the indoor group.
+                    var old = new Belnedex.Seacd.Model.Project();
+                    old.Information.DataID = Belnedex.Seacd.Model.Project.DataID;
+                    old.Information.FormatVersion = Belnedex.Seacd.Model.Project.Version1_0_0_0;
+                    Belnedex.Seacd.Model.Project.Current = old;
+                    old.FloorContainer.Items.Add(Floor.CreateFloor("1F", ModelConstants.FloorTypes.地上階));
+                    var indoor = new ApplianceSelectionInfo { MakerUid = maker.Uid, Group = new ApplianceGroup { Key = "PAC-IN", CategoryCode = EqDataConstants.ApplianceCategoryCodes.パッケージエアコン_室内機 } };
+                    var outdoor = new ApplianceSelectionInfo { MakerUid = maker.Uid, Group = new ApplianceGroup { Key = "PAC-OUT-OLD", CategoryCode = EqDataConstants.ApplianceCategoryCodes.パッケージエアコン_室外機 } };
+                    var outdoorUnit = new ApplianceInfo { SelectionInfoUid = outdoor.Uid, Spec = new ApplianceSpec { Key = "PO-80" }, Count = 1m };
+                    var system = new AcSystem { OutdoorSelectionInfoUid = outdoor.Uid };
+                    system.OutdoorApplianceInfoUids.Add(outdoorUnit.Uid);
+                    var roomApp = new RoomAppliance { AcSystemUid = system.Uid };
+                    roomApp.Infos.Add(new RoomApplianceInfo { SelectionInfoUid = indoor.Uid });
+                    old.ApplianceContainer.SelectionInfos.Add(indoor);
+                    old.ApplianceContainer.SelectionInfos.Add(outdoor);
+                    old.ApplianceContainer.AppInfos.Add(outdoorUnit);
+                    // 1.x files keep the room appliances and the ventilation groups, rooms and ducts in lists later versions no longer make.
+                    foreach (var list in new[] { "Groups", "Rooms", "Ducts" }.Select(typeof(VContainer).GetProperty))
+                    {
+                        list.SetValue(old.VContainer, Activator.CreateInstance(list.PropertyType));
+                    }
+                    typeof(ApplianceContainer).GetProperty("RoomApps").SetValue(old.ApplianceContainer, new DoRecordUidList<RoomAppliance> { roomApp });
+                    old.AcContainer.Systems.Add(system);
+                    old.SaveFile(path);
+                    Belnedex.Seacd.Model.Project.Current = null;
+
+                    var project = EntityBase.LoadFile<Belnedex.Seacd.Model.Project>(path);
+                    Assert.True(ProjectFileVersionUp.ConvertV1(project));
+
+                    Assert.Equal(Belnedex.Seacd.Model.Project.Version1_0_14_0, project.Information.FormatVersion);
+                    // 1.0.1.0 finds the indoor group in the latest catalogue; 1.0.3.0 takes the catalogue's names.
+                    var selections = project.ApplianceContainer.SelectionInfos;
+                    var indoorGroup = selections[indoor.Uid];
+                    Assert.Equal(catalog.Uid, indoorGroup.Group.CatalogUid);
+                    Assert.Same(catalog, indoorGroup.MakerCatalog);
+                    Assert.Equal(("PAC", "パッケージエアコン", "2024年4月"), (indoorGroup.CatalogEqTypeKey, indoorGroup.CatalogEqTypeName, indoorGroup.CatalogIssuedDate));
+                    // 1.0.4.0: the outdoor unit is dropped, and the system takes the outdoor group the catalogue combines.
+                    var converted = project.AcContainer.Systems[system.Uid];
+                    Assert.Empty(converted.OutdoorApplianceInfoUids);
+                    Assert.False(project.ApplianceContainer.AppInfos.Contains(outdoorUnit.Uid));
+                    Assert.Equal("PAC-OUT", selections[converted.OutdoorSelectionInfoUid].Group.Key);
+                    Assert.Equal(EqDataConstants.EqCategoryCodes.パッケージエアコン_室外機, selections[converted.OutdoorSelectionInfoUid].Group.EqCategoryCode);
+                    Assert.True(converted.IsApplianceSelection);
+#pragma warning disable CS0618 // RoomApps: read by the 1.x steps only
+                    Assert.True(project.ApplianceContainer.RoomApps[roomApp.Uid].IsAcApplianceSelection);
+#pragma warning restore CS0618
+                }
+                finally
+                {
+                    Belnedex.Seacd.Model.Project.Current = null;
+                    File.Delete(path);
+                }
+            }
         }
     }
 }

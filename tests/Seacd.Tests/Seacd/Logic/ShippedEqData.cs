@@ -30,9 +30,7 @@ namespace Seacd.Tests.Seacd.Logic
                 if (loaded == null)
                 {
                     string error;
-                    loaded = EqData.Load(MasterData.SupportEqDataFormatVersion, Root.InstallEqDataDirPath, DataDirPath,
-                        new Uri(Root.WebConfig.EqDataReleaseUrl), new Uri(Root.WebConfig.EqDataReleaseInfosFileUrl),
-                        new Uri(Root.WebConfig.EqDataReleaseNoteUrl), Point.Empty, null, out error);
+                    loaded = Load(DataDirPath, out error);
                     if (error != null)
                     {
                         throw new InvalidDataException(error);
@@ -41,6 +39,14 @@ namespace Seacd.Tests.Seacd.Logic
                 SetEqData(ShippedMasterData.Use(), loaded);
                 return new ShippedEqData { Data = loaded };
             }
+        }
+
+        /// <summary>EqData.Load as MasterData.Load calls it, into the given data folder.</summary>
+        public static EqData Load(string dataDirPath, out string error)
+        {
+            return EqData.Load(MasterData.SupportEqDataFormatVersion, Root.InstallEqDataDirPath, dataDirPath,
+                new Uri(Root.WebConfig.EqDataReleaseUrl), new Uri(Root.WebConfig.EqDataReleaseInfosFileUrl),
+                new Uri(Root.WebConfig.EqDataReleaseNoteUrl), Point.Empty, null, out error);
         }
 
         public void Dispose()

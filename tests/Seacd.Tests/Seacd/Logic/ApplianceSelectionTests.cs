@@ -38,7 +38,7 @@ namespace Seacd.Tests.Seacd.Logic
 
                 // The indoor group's candidates are the set models (the 60 Hz-only one only at 60 Hz).
                 var specs = ApplianceSelectionLogic.GetApplianceSpecs(indoor.MakerCatalog, indoor.Group, Hz.Value50Hz);
-                Assert.Equal(new[] { "PO-45", "PO-56", "PO-80", "PO-140" }, specs.Select(s => s.Key).OrderBy(k => k.Length).ThenBy(k => k));
+                Assert.Equal(new[] { "PO-45", "PO-56", "PO-80", "PO-140" }, specs.Select(s => s.Key));
 
                 // 5.6/6.3 meets the cooling need but not the heating one: 8.0/9.0.
                 Assert.Equal("PO-80", Choose(indoor, Hz.Value50Hz, 5.0m, 7.0m).Key);

@@ -19,7 +19,7 @@ namespace Seacd.Tests.Seacd.Logic
         private static readonly object gate = new object();
         private static EqData loaded;
 
-        public static string DataDirPath { get; } = Path.Combine(Path.GetTempPath(), "seacd-eqdata-" + Guid.NewGuid().ToString("N"));
+        private static readonly string DataDirPath = Path.Combine(Path.GetTempPath(), "seacd-eqdata-" + Guid.NewGuid().ToString("N"));
 
         public EqData Data { get; private set; }
 

@@ -1,19 +1,37 @@
+using System;
+using System.IO;
 using System.Linq;
+using Belnedex.Seacd;
 using Belnedex.Seacd.Model;
 using Xunit;
 
 namespace Seacd.Tests.Seacd.Start
 {
     /// <summary>
-    /// The master data read at start from the shipped tables (embedded Excel resources), looked up
-    /// through MasterData's own getters by edition.
+    /// The master data read at start (MasterData.Load, as Root.LoadMasterData calls it, for a new user
+    /// whose master folder is empty) from the shipped tables (embedded Excel resources) and the shipped
+    /// equipment data, looked up through MasterData's own getters by edition.
     /// </summary>
     public class MasterDataLoadTests
     {
         [Fact]
         public void ShippedTablesGiveOutdoorConditionsAndLightingByEdition()
         {
-            var master = ShippedMasterData.Use();
+            var previous = Root.Current;
+            string dir = Path.Combine(Path.GetTempPath(), "seacd-master-" + Guid.NewGuid().ToString("N"));
+            MasterData master;
+            try
+            {
+                Root.Current = new Root();
+                Root.Current.GeneralMasterDirPath = Path.Combine(dir, Root.GeneralMasterDirName);
+                Root.Current.UserEqDataDirPath = Path.Combine(dir, Root.UserEqDataDirName);
+                master = MasterData.Load(System.Drawing.Point.Empty, null);
+            }
+            finally
+            {
+                Root.Current = previous;
+            }
+            Assert.Equal(new[] { "見本空調" }, master.EqData.MakerContainer.Items.Select(m => m.Title).ToArray());
 
             // The R06 table is the workbook's second sheet, read from its fourth row on.
             var outdoor = MasterData.GetOutdoorConditionMasterContainer(master, ModelConstants.StabroNumbers.令和06年版);

@@ -7,11 +7,11 @@ namespace Seacd.Tests.Seacd.Start
 {
     /// <summary>
     /// MasterData.Current assembled the way MasterData.Load assembles it (cases 0 to 2, 5, 6, 8 and 9 of its
-    /// parallel load), through the containers' own loaders and the shipped tables, without Root
-    /// (which cannot load under Mono). The user settings and user master folder are empty temporary
-    /// ones, so only the shipped rows are read. Equipment data (and case 7, its user-master
-    /// upgrade) is left out: EqData.Load runs EqDataUpdater.CurrentUpdate, which calls a WPF
-    /// MessageBox; cases 3 and 4 (the sol-air temperature tables) are not needed here.
+    /// parallel load), through the containers' own loaders and the shipped tables, for the tests that
+    /// need master data (MasterDataLoadTests runs MasterData.Load itself). The user settings and user
+    /// master folder are empty temporary ones, so only the shipped rows are read. Equipment data is
+    /// added by ShippedEqData where a test needs it; cases 3 and 4 (the sol-air temperature tables)
+    /// are not needed here.
     /// </summary>
     public static class ShippedMasterData
     {

@@ -1,8 +1,17 @@
+// One source for the R03 and R06 models: linked into Belnedex.Stabro.AcLoad7, whose namespace it takes.
 using System.Collections.Generic;
 using System.Runtime.Serialization;
+#if ACLOAD7
+using Belnedex.Stabro.AcLoad7.Model.Entity;
+#else
 using Belnedex.Stabro.AcLoad6.Model.Entity;
+#endif
 
+#if ACLOAD7
+namespace Belnedex.Stabro.AcLoad7.Model
+#else
 namespace Belnedex.Stabro.AcLoad6.Model
+#endif
 {
     /// <summary>
     /// 負荷計算の定数マスター（AlmConstantData.json）。

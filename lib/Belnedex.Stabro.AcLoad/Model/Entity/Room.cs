@@ -1,8 +1,15 @@
+// One source for the H30, R03 and R06 models: linked into Belnedex.Stabro.AcLoad6 and .AcLoad7, whose namespace it takes.
 using System;
 using System.Runtime.Serialization;
 using Belnedex.CommonEntity;
 
+#if ACLOAD7
+namespace Belnedex.Stabro.AcLoad7.Model.Entity
+#elif ACLOAD6
+namespace Belnedex.Stabro.AcLoad6.Model.Entity
+#else
 namespace Belnedex.Stabro.AcLoad.Model.Entity
+#endif
 {
     /// <summary>室（負荷計算の入力）</summary>
     [DataContract]
@@ -10,6 +17,11 @@ namespace Belnedex.Stabro.AcLoad.Model.Entity
     {
         [DataMember]
         public AirconCalcType AirconCalcType { get; set; }
+#if ACLOAD7
+
+        [DataMember]
+        public bool AllTimeAirconIsCalc { get; set; }
+#endif
 
         [DataMember]
         public string AreaExpression { get; set; }
@@ -44,6 +56,7 @@ namespace Belnedex.Stabro.AcLoad.Model.Entity
         [DataMember]
         public string FloorName { get; set; }
 
+#if !ACLOAD7
         [DataMember]
         public decimal? DraftLoadDoorSummerVentilationCount { get; set; }
 
@@ -56,6 +69,7 @@ namespace Belnedex.Stabro.AcLoad.Model.Entity
         [DataMember]
         public decimal? DraftLoadDoorWinterAirVolume { get; set; }
 
+#endif
         [DataMember]
         public Guid FloorUid { get; set; }
 
@@ -73,6 +87,11 @@ namespace Belnedex.Stabro.AcLoad.Model.Entity
 
         [DataMember]
         public decimal? HumanLoadSH { get; set; }
+#if ACLOAD7
+
+        [DataMember]
+        public bool HumidificationIsCalc { get; set; }
+#endif
 
         [DataMember]
         public int ID { get; set; }

@@ -1,10 +1,15 @@
+// One source for the R03 and R06 models: linked into Belnedex.Stabro.AcLoad7, whose namespace it takes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 using Belnedex.CommonEntity;
 
+#if ACLOAD7
+namespace Belnedex.Stabro.AcLoad7.Model.Entity
+#else
 namespace Belnedex.Stabro.AcLoad6.Model.Entity
+#endif
 {
     /// <summary>設計用屋外条件（地区）</summary>
     [DataContract]

@@ -1,3 +1,4 @@
+// One source for the R03 and R06 models: linked into Belnedex.Stabro.AcLoad7, whose namespace it takes.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -5,18 +6,31 @@ using System.IO.Compression;
 using System.Linq;
 using System.Runtime.Serialization;
 using Belnedex.CommonEntity;
+#if ACLOAD7
+using Belnedex.Stabro.AcLoad7.Model.Entity;
+#else
 using Belnedex.Stabro.AcLoad6.Model.Entity;
+#endif
 
+#if ACLOAD7
+namespace Belnedex.Stabro.AcLoad7.Model
+#else
 namespace Belnedex.Stabro.AcLoad6.Model
+#endif
 {
     /// <summary>
-    /// 負荷計算ドキュメント（.issal6）。zip 書庫の Data.json と RoomLoads フォルダに保存します。
+    /// 負荷計算ドキュメント（.issal6、R06 は .issal7）。zip 書庫の Data.json と RoomLoads フォルダに保存します。
     /// </summary>
     [DataContract]
     public class AlmDocument : EntityBase
     {
         [DataMember]
         public InformationEntity Information { get; set; } = new InformationEntity();
+#if ACLOAD7
+
+        /// <summary>負荷計算ファイルとしての情報（Information と同じもの）</summary>
+        public InformationEntity AlmInformation => Information;
+#endif
 
         [DataMember]
         public BuildingInfo BuildingInfo { get; set; } = new BuildingInfo();
@@ -70,12 +84,21 @@ namespace Belnedex.Stabro.AcLoad6.Model
         public List<GlassSurfaceSolarHeat> GlassSurfaceSolarHeats { get; set; } = new List<GlassSurfaceSolarHeat>();
 
         /// <summary>
-        /// 季節・時刻の設計用屋外条件を返します。無い場合は追加して返します。
+        /// 季節・時刻の設計用屋外条件を返します。無い場合は追加して返します（R06 では isNullIfNotFound が
+        /// true なら null を返します）。
         /// </summary>
+#if ACLOAD7
+        public OutdoorConditionByTime ReadOutdoorConditionByTime(SeasonType season, int time, bool isNullIfNotFound)
+#else
         public OutdoorConditionByTime ReadOutdoorConditionByTime(SeasonType season, int time)
+#endif
         {
             var item = OutdoorConditionByTimes.FirstOrDefault(x => x.Season == season && x.Time == time);
+#if ACLOAD7
+            if (item == null && !isNullIfNotFound)
+#else
             if (item == null)
+#endif
             {
                 item = new OutdoorConditionByTime { Season = season, Time = time };
                 OutdoorConditionByTimes.Add(item);

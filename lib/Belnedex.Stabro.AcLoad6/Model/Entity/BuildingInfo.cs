@@ -1,8 +1,13 @@
+// One source for the R03 and R06 models: linked into Belnedex.Stabro.AcLoad7, whose namespace it takes.
 using System;
 using System.Runtime.Serialization;
 using Belnedex.CommonEntity;
 
+#if ACLOAD7
+namespace Belnedex.Stabro.AcLoad7.Model.Entity
+#else
 namespace Belnedex.Stabro.AcLoad6.Model.Entity
+#endif
 {
     /// <summary>建物情報</summary>
     [DataContract]
@@ -19,6 +24,14 @@ namespace Belnedex.Stabro.AcLoad6.Model.Entity
 
         [DataMember]
         public string Model { get; set; }
+#if ACLOAD7
+
+        [DataMember]
+        public BuildingStructureTypes BuildingStructureType { get; set; }
+
+        [DataMember]
+        public string BuildingStructureOther { get; set; }
+#endif
 
         [DataMember]
         public string Construction { get; set; }
@@ -43,8 +56,10 @@ namespace Belnedex.Stabro.AcLoad6.Model.Entity
 
         [DataMember]
         public decimal DesignOutdoorAir { get; set; }
+#if !ACLOAD7
 
         [DataMember]
         public HumanRoundType HumanRound { get; set; }
+#endif
     }
 }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Belnedex.EqDataModel;
 using Belnedex.Seacd;
+using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
 using Belnedex.Seacd.ViewModel;
 using Seacd.Tests.Seacd.Logic;
@@ -12,15 +13,54 @@ using Cols = Belnedex.Seacd.ViewModel.UserVApplianceViewModel.UserApplianceGrid.
 namespace Seacd.Tests.Seacd.Support
 {
     /// <summary>
-    /// A user ventilation appliance, added in the view that MasterDataCommands.UserVApplianceView opens
-    /// (UserVApplianceViewModel): a catalogue and a type are added to the tree, a model typed into the grid, and
-    /// OK writes the user maker to UserMaster_info.json in the user equipment folder (Root.UserEqDataDirPath).
-    /// Read back as the master-data load reads it (MasterData.LoadUserData), it is the user maker of the equipment data.
+    /// User appliances, added in the views that MasterDataCommands opens (the view models below): OK writes the
+    /// user maker to UserMaster_info.json in the user equipment folder (Root.UserEqDataDirPath); read back as the
+    /// master-data load reads it (MasterData.LoadUserData), it is the equipment data's user maker. The equipment
+    /// data is the shipped sample catalogue (ShippedEqData); the user folder is a fresh one.
     /// </summary>
     [Collection(Project.ProjectCollection.Name)]
-    public class UserApplianceTests
+    public class UserApplianceTests : IDisposable
     {
-        /// <summary>The catalogue's figure of a ventilation fan, the default figure of a new type.</summary>
+        private readonly Root root = Root.Current;
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "seacd-user-" + Guid.NewGuid().ToString("N"));
+        private readonly ShippedEqData eqData = ShippedEqData.Use();
+
+        public UserApplianceTests()
+        {
+            Root.Current = new Root { UserEqDataDirPath = dir };
+        }
+
+        public void Dispose()
+        {
+            foreach (var maker in UserMakers().ToList())
+            {
+                eqData.Data.MakerContainer.Items.Remove(maker);
+            }
+            eqData.Dispose();
+            Belnedex.Seacd.Model.Project.Current = null;
+            Root.Current = root;
+            if (Directory.Exists(dir))
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        private System.Collections.Generic.IEnumerable<ApplianceMaker> UserMakers() =>
+            eqData.Data.MakerContainer.Items.Where(item => item.ViewOrder == 10000);
+
+        /// <summary>Checks that OK wrote the file, and reads it as the master-data load does.</summary>
+        private ApplianceMaker SavedAndLoaded()
+        {
+            Assert.True(File.Exists(Path.Combine(dir, ModelConstants.UserEqDataFileName)));
+            var added = Assert.Single(UserMakers());
+            MasterData.LoadUserData(eqData.Data);
+            var loaded = Assert.Single(UserMakers());
+            Assert.NotSame(added, loaded);
+            Assert.Equal("ユーザー機器", loaded.Title);
+            return loaded;
+        }
+
+        /// <summary>The catalogue's figure of a ventilation fan, the default figure of a new ventilation type.</summary>
         private sealed class FanFigure : ApplianceFigureEntity
         {
             public FanFigure(string figureDirPath) : base(figureDirPath)
@@ -34,67 +74,94 @@ namespace Seacd.Tests.Seacd.Support
         [Fact]
         public void AddedVentilationAppliance_IsSavedToTheUserFolderAndLoadedBack()
         {
-            var root = Root.Current;
-            string dir = Path.Combine(Path.GetTempPath(), "seacd-user-" + Guid.NewGuid().ToString("N"));
-            using (var eqData = ShippedEqData.Use())
+            var figures = eqData.Data.FigureEntityContainer.Items;
+            var figure = new FanFigure(eqData.Data.MakerContainer.FigureDirPath);
+            figures.Add(figure);
+            try
             {
-                var figures = eqData.Data.FigureEntityContainer.Items;
-                var figure = new FanFigure(eqData.Data.MakerContainer.FigureDirPath);
-                figures.Add(figure);
-                try
-                {
-                    Root.Current = new Root { UserEqDataDirPath = dir };
-                    var view = new UserVApplianceViewModel();
-                    Assert.Equal("ユーザー機器", view.SelectedItem.Name);
-                    view.AddExecuted();
-                    Assert.Equal("換気機器", view.SelectedItem.Name);
-                    view.AddExecuted();
-                    view.SelectedItem.Name = "天井扇";
-                    view.SelectedEqCategoryCode = EqDataConstants.EqCategoryCodes.VAPP_00201_0020;
-                    view.ApplianceGrid.SetItemValue(0, (int)Cols.電源周波数, ApplianceSpec.GetPowerSupplyFrequencyKey(EqDataConstants.AppliancePowerSupplyFrequencys.Dual));
-                    view.ApplianceGrid.SetItemValue(0, (int)Cols.品名, "試験用天井扇");
-                    view.ApplianceGrid.SetItemValue(0, (int)Cols.風量_排気, 120m);
+                // From the menu: a catalogue and a type are added to the tree and a model typed into the grid.
+                var view = new UserVApplianceViewModel();
+                Assert.Equal("ユーザー機器", view.SelectedItem.Name);
+                view.AddExecuted();
+                Assert.Equal("換気機器", view.SelectedItem.Name);
+                view.AddExecuted();
+                view.SelectedItem.Name = "天井扇";
+                view.SelectedEqCategoryCode = EqDataConstants.EqCategoryCodes.VAPP_00201_0020;
+                view.ApplianceGrid.SetItemValue(0, (int)Cols.電源周波数, ApplianceSpec.GetPowerSupplyFrequencyKey(EqDataConstants.AppliancePowerSupplyFrequencys.Dual));
+                view.ApplianceGrid.SetItemValue(0, (int)Cols.品名, "試験用天井扇");
+                view.ApplianceGrid.SetItemValue(0, (int)Cols.風量_排気, 120m);
 
-                    view.OkCommand.Execute(null);
+                view.OkCommand.Execute(null);
 
-                    Assert.True(File.Exists(Path.Combine(dir, ModelConstants.UserEqDataFileName)));
-                    var added = MasterData.Current.EqData.MakerContainer.Items.Single(item => item.ViewOrder == 10000);
-                    MasterData.LoadUserData(MasterData.Current.EqData);
-                    var loaded = MasterData.Current.EqData.MakerContainer.Items.Single(item => item.ViewOrder == 10000);
-                    Assert.NotSame(added, loaded);
-                    Assert.Equal("ユーザー機器", loaded.Title);
-
-                    // One catalogue with one type, its model and its figure.
-                    var catalog = Assert.Single(loaded.Catalogs);
-                    Assert.Equal("換気機器", catalog.EqTypeName);
-                    Assert.Same(loaded, catalog.Maker);
-                    var entity = Assert.Single(loaded.Entities);
-                    Assert.Equal(catalog.EntityUid, entity.Uid);
-                    var group = Assert.Single(entity.ApplianceGroups);
-                    Assert.Equal(new object[] { "天井扇", EqDataConstants.EqCategoryCodes.VAPP_00201_0020, catalog.Uid }, new object[] { group.GroupName1, group.EqCategoryCode, group.CatalogUid });
-                    var spec = entity.ApplianceSpecs.Single(item => item.Key == Assert.Single(entity.ApplianceSpecGroups, link => link.GroupKey == group.Key).SpecKey);
-                    Assert.Equal("試験用天井扇", spec.GetStringValue(ApplianceSpecItemKeys.Model));
-                    Assert.Equal(120m, spec.GetDecimalNValue(ApplianceSpecItemKeys.ExhaustAirVolume));
-                    Assert.Equal(EqDataConstants.AppliancePowerSupplyFrequencys.Dual, spec.PowerSupplyFrequency);
-                    // A new exhaust type's models are classed by its category.
-                    Assert.Equal(ApplianceGroup.GetClassification(group.EqCategoryCode), spec.GetStringValue(ApplianceSpecItemKeys.Classification));
-                    var savedFigure = Assert.Single(entity.ApplianceFigures);
-                    Assert.Equal(new[] { group.Key, "換気扇.png", "換気扇.dxf" }, new[] { savedFigure.Key, savedFigure.ImageFileName, savedFigure.DxfFileNameV });
-                }
-                finally
-                {
-                    foreach (var maker in MasterData.Current.EqData.MakerContainer.Items.Where(item => item.ViewOrder == 10000).ToList())
-                    {
-                        MasterData.Current.EqData.MakerContainer.Items.Remove(maker);
-                    }
-                    figures.Remove(figure);
-                    Root.Current = root;
-                    if (Directory.Exists(dir))
-                    {
-                        Directory.Delete(dir, true);
-                    }
-                }
+                var loaded = SavedAndLoaded();
+                var catalog = Assert.Single(loaded.Catalogs);
+                Assert.Equal("換気機器", catalog.EqTypeName);
+                Assert.Same(loaded, catalog.Maker);
+                var entity = Assert.Single(loaded.Entities);
+                Assert.Equal(catalog.EntityUid, entity.Uid);
+                var group = Assert.Single(entity.ApplianceGroups);
+                Assert.Equal(new object[] { "天井扇", EqDataConstants.EqCategoryCodes.VAPP_00201_0020, catalog.Uid }, new object[] { group.GroupName1, group.EqCategoryCode, group.CatalogUid });
+                var spec = entity.ApplianceSpecs.Single(item => item.Key == Assert.Single(entity.ApplianceSpecGroups, link => link.GroupKey == group.Key).SpecKey);
+                Assert.Equal("試験用天井扇", spec.GetStringValue(ApplianceSpecItemKeys.Model));
+                Assert.Equal(120m, spec.GetDecimalNValue(ApplianceSpecItemKeys.ExhaustAirVolume));
+                Assert.Equal(EqDataConstants.AppliancePowerSupplyFrequencys.Dual, spec.PowerSupplyFrequency);
+                // A new exhaust type's models are classed by its category.
+                Assert.Equal(ApplianceGroup.GetClassification(group.EqCategoryCode), spec.GetStringValue(ApplianceSpecItemKeys.Classification));
+                var savedFigure = Assert.Single(entity.ApplianceFigures);
+                Assert.Equal(new[] { group.Key, "換気扇.png", "換気扇.dxf" }, new[] { savedFigure.Key, savedFigure.ImageFileName, savedFigure.DxfFileNameV });
             }
+            finally
+            {
+                figures.Remove(figure);
+            }
+        }
+
+        [Fact]
+        public void SelectedPackagePair_IsSavedAsUserAppliance_AndThenCountsAsRegistered()
+        {
+            // A chosen package pair, as the air-conditioning selection hands it on: the 8.0 kW outdoor unit
+            // and its indoor unit from the set combination.
+            // An appliance finds its selection information in the current project.
+            var project = new Belnedex.Seacd.Model.Project();
+            Belnedex.Seacd.Model.Project.Current = project;
+            var catalog = Assert.Single(Assert.Single(eqData.Data.MakerContainer.Items).Catalogs);
+            var outdoorInfo = ApplianceSelectionInfo.CreateItem(catalog, "PAC-OUT");
+            var indoorInfo = ApplianceSelectionInfo.CreateItem(catalog, "PAC-IN");
+            project.ApplianceContainer.SelectionInfos.Add(outdoorInfo);
+            project.ApplianceContainer.SelectionInfos.Add(indoorInfo);
+            var outdoor = new ApplianceInfo
+            {
+                SelectionInfo = outdoorInfo,
+                Spec = catalog.Entity.ApplianceSpecs.Single(item => item.Key == "PO-80").DeepClone<ApplianceSpec>(),
+                Count = 1,
+            };
+            var indoor = ApplianceSelectionLogic.GetPackageIndoorApplianceInfo(indoorInfo, outdoor.Spec, ModelConstants.PowerSupplyFrequencys.Value50Hz);
+            Assert.True(UserEqTools.CheckAcPackageDuplication(eqData.Data, outdoor));
+            // The sets to register: each indoor model of the type with its outdoor model (50/60 Hz ones).
+            var sets = UserEqTools.GetAcPackageApplianceSpecs(eqData.Data, outdoor, indoor);
+            Assert.Equal(new[] { "PO-45/PI-45", "PO-56/PI-56", "PO-80/PI-80" }, sets.Select(set => set.OutdoorSpec.Key + "/" + set.IndoorSpec.Key));
+
+            var view = new UserAcPackageApplianceViewModel(outdoor, indoor, sets);
+            view.OkCommand.Execute(null);
+
+            var loaded = SavedAndLoaded();
+            var userCatalog = Assert.Single(loaded.Catalogs);
+            Assert.Equal(catalog.EqTypeName, userCatalog.EqTypeName);
+            var entity = Assert.Single(loaded.Entities);
+            Assert.Equal(new[] { "パッケージエアコン 室外機", "パッケージエアコン 天井4方向カセット形" }, entity.ApplianceGroups.Select(group => group.GetCombineGroupName(" ").Trim()));
+            Assert.Equal(catalog.Entity.ApplianceGroups.Select(group => group.EqCategoryCode), entity.ApplianceGroups.Select(group => group.EqCategoryCode));
+            // Each set: a copy of the outdoor and the indoor model under new keys, joined with the count.
+            Assert.Equal(3, entity.AcSetCombinations.Count);
+            var last = entity.AcSetCombinations.Last();
+            var outdoorCopy = entity.ApplianceSpecs.Single(item => item.Key == last.SetSpecKey);
+            var indoorCopy = entity.ApplianceSpecs.Single(item => item.Key == last.SpecKey);
+            Assert.NotEqual("PO-80", outdoorCopy.Key);
+            Assert.Equal(catalog.Entity.ApplianceSpecs.Single(item => item.Key == "PO-80").CoolingCapacity, outdoorCopy.CoolingCapacity);
+            Assert.Equal(catalog.Entity.ApplianceSpecs.Single(item => item.Key == "PI-80").AcConfigurationType, indoorCopy.AcConfigurationType);
+            Assert.Equal(1, last.Count);
+
+            // The same outdoor unit is now refused as already registered.
+            Assert.False(UserEqTools.CheckAcPackageDuplication(eqData.Data, outdoor));
         }
     }
 }

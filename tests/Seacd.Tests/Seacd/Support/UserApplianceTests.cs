@@ -9,6 +9,7 @@ using Belnedex.Seacd.ViewModel;
 using Seacd.Tests.Seacd.Logic;
 using Xunit;
 using Cols = Belnedex.Seacd.ViewModel.UserVApplianceViewModel.UserApplianceGrid.UserCols;
+using MultiCols = Belnedex.Seacd.ViewModel.UserAcMultiApplianceViewModel.UserApplianceGrid.UserCols;
 
 namespace Seacd.Tests.Seacd.Support
 {
@@ -162,6 +163,42 @@ namespace Seacd.Tests.Seacd.Support
 
             // The same outdoor unit is now refused as already registered.
             Assert.False(UserEqTools.CheckAcPackageDuplication(eqData.Data, outdoor));
+        }
+        [Fact]
+        public void AddedMultiTypeOutdoorAndIndoorUnits_AreSavedInOneCatalogueAndLoadedBack()
+        {
+            // The two tabs of the view, as MasterDataCommands.ShowUserAcMultiApplianceDialogView sets them up.
+            var view = new UserAcMultiViewModel();
+            view.OutdoorVM = new UserAcMultiApplianceViewModel(view, true, null, null);
+            view.IndoorVM = new UserAcMultiApplianceViewModel(view, false, null, null);
+            Func<UserAcMultiApplianceViewModel, string, decimal, bool> addType = (tab, model, cooling) =>
+            {
+                tab.AddExecuted();
+                string frequency = ApplianceSpec.GetPowerSupplyFrequencyKey(EqDataConstants.AppliancePowerSupplyFrequencys.Dual);
+                return tab.ApplianceGrid.SetItemValue(0, (int)MultiCols.電源周波数, frequency)
+                    && tab.ApplianceGrid.SetItemValue(0, (int)MultiCols.品名, model)
+                    && tab.ApplianceGrid.SetItemValue(0, (int)MultiCols.能力_冷房, cooling);
+            };
+            // A catalogue added on the outdoor tab is there on the indoor tab too.
+            view.OutdoorVM.AddExecuted();
+            Assert.True(addType(view.OutdoorVM, "試験室外機", 22.4m));
+            var indoorCatalogNode = Assert.Single(view.IndoorVM.UserTreeNodes[0].Children.Cast<UserTreeNode<UserAcMultiViewModel.UserApplianceSpec>>());
+            Assert.Equal("マルチ型空調機器", indoorCatalogNode.Name);
+            view.IndoorVM.SelectedItem = indoorCatalogNode;
+            Assert.True(addType(view.IndoorVM, "試験室内機", 2.8m));
+
+            view.OkCommand.Execute(null);
+
+            var loaded = SavedAndLoaded();
+            var catalog = Assert.Single(loaded.Catalogs);
+            Assert.Equal("マルチ型空調機器", catalog.EqTypeName);
+            var entity = Assert.Single(loaded.Entities);
+            Assert.Equal(new[] { EqDataConstants.EqCategoryCodes.マルチエアコン_EHP室外機, EqDataConstants.EqCategoryCodes.天井4方向カセット形 },
+                entity.ApplianceGroups.Select(group => group.EqCategoryCode).ToArray());
+            Assert.All(entity.ApplianceGroups, group => Assert.Equal(catalog.Uid, group.CatalogUid));
+            var models = entity.ApplianceGroups.Select(group => entity.ApplianceSpecs.Single(spec => spec.Key == entity.ApplianceSpecGroups.Single(link => link.GroupKey == group.Key).SpecKey));
+            Assert.Equal(new[] { "試験室外機/22.4", "試験室内機/2.8" },
+                models.Select(spec => spec.GetStringValue(ApplianceSpecItemKeys.Model) + "/" + spec.GetStringValue(ApplianceSpecItemKeys.PerformanceCoolingHeatCapacity)));
         }
     }
 }

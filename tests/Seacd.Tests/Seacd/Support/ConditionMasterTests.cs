@@ -10,11 +10,12 @@ using Xunit;
 namespace Seacd.Tests.Seacd.Support
 {
     /// <summary>
-    /// The user's own rows of the master tables (MasterDataCommands.ShowOutdoorConditionView): the view's OK
-    /// puts a new row after the shipped ones into the master container (the view model is internal to the
-    /// program), the command saves the container's user rows into the general master folder (SaveUserJson),
-    /// and the next load (LoadData, as MasterData.Load reads it, or RecreateMastarData when the view opens
-    /// again) has it again. The master room groups (ShowMasterDataRoomGroupView) likewise, through their view model.
+    /// The user's own rows of the master tables that MasterDataCommands edits. Outdoor and indoor conditions
+    /// (ShowOutdoorConditionView, ShowIndoorConditionView; their view models are internal to the program): the
+    /// view's OK puts a new row after the shipped ones into the master container, the command saves the
+    /// container's user rows into the general master folder (SaveUserJson), and the next load (LoadData, as
+    /// MasterData.Load reads it, or RecreateMastarData when the view opens again) has it again. Master room groups
+    /// (ShowMasterDataRoomGroupView) through their view model, saved with SaveData.
     /// </summary>
     [Collection(Project.ProjectCollection.Name)]
     public class ConditionMasterTests : IDisposable
@@ -56,6 +57,31 @@ namespace Seacd.Tests.Seacd.Support
                 Assert.False(added.IsReadOnly);
                 Assert.Equal("試験地点", added.Name);
                 Assert.Equal(31.5m, added.Cooling9.DB);
+            }
+        }
+
+        [Fact]
+        public void UserIndoorCondition_IsSavedAndLoadedAfterTheShippedOnes_TheDirectInputRowOnce()
+        {
+            var edition = ModelConstants.StabroNumbers.令和03年版;
+            string path = IndoorConditionMasterContainer.GetFilePath(Root.Current.GeneralMasterDirPath, edition);
+            var container = IndoorConditionMasterContainer.LoadData(dir, edition);
+            int shipped = container.Items.Count;
+            // The view's OK: the user's row after the shipped ones (the first is the direct-input row).
+            Assert.True(container.Items[0].IsDirectInput);
+            var row = new IndoorConditionMaster { Name = "試験室" };
+            row.Summer.DB = 24.5m;
+            container.Items.Add(row);
+            container.SaveUserJson(path);
+
+            var reopened = new IndoorConditionMasterContainer();
+            reopened.RecreateMastarData(path, edition);
+            foreach (var loaded in new[] { IndoorConditionMasterContainer.LoadData(dir, edition), reopened })
+            {
+                Assert.Equal(shipped + 1, loaded.Items.Count);
+                Assert.Single(loaded.Items, item => item.IsDirectInput);
+                var added = loaded.Items.Last();
+                Assert.Equal(new object[] { row.Uid, "試験室", 24.5m, false }, new object[] { added.Uid, added.Name, added.Summer.DB, added.IsReadOnly });
             }
         }
 

@@ -1,0 +1,75 @@
+using System.Linq;
+using Belnedex.Seacd.Model;
+using Belnedex.Seacd.ViewModel;
+using Xunit;
+
+namespace Seacd.Tests.Seacd.Ventilation
+{
+    /// <summary>
+    /// The garari (louvre) list of the airflow drawing (VAirflowGarariListGridViewModel): the openings that the
+    /// airflow auto-creation makes (VAirflowContainer.CreateDefaultData, as VentilationCommands.VAirflowAutoCreate
+    /// runs it once confirmed) carry the volume that Project.Update lets flow through the drawing, and each row
+    /// sizes its louvre from that volume, the face velocity and the free-area ratio the user edits.
+    /// </summary>
+    [Collection(Project.ProjectCollection.Name)]
+    public class GarariListTests
+    {
+        private static string Row(VAirflowAppSettingViewModel.VAirflowGarariInfo row)
+        {
+            return $"{row.AppNumber} {row.AirVolume} {row.AirVolumePerUnit} {row.WindSpeed} {row.OpeningRatio} {row.OpeningArea}";
+        }
+
+        [Fact]
+        public void GarariList_SizesEachLouvreFromTheVolumeThatFlowsThroughIt()
+        {
+            try
+            {
+                var project = VentilationDesignTests.NewProject();
+                var design = new VDesignViewModel();
+                design.ItemGrid.RowItems[0].AppType = "給気ファン";
+                design.ItemGrid.RowItems[1].AppType = "排気ファン";
+                project.Update();
+                VAirflowContainer.CreateDefaultData(project);
+                project.Update();
+
+                var vm = new VAirflowGarariListGridViewModel();
+                // Supply louvres (3.0 m/s) before exhaust ones (4.0 m/s), numbered per floor; 事務室 (500) has a
+                // supply fan and an exhaust opening, 倉庫 (300) an exhaust fan and a supply opening.
+                // Free area = volume / (3600 × velocity × 0.70): 500/7560 = 0.066 → 0.07, 300/7560 → 0.04,
+                // 500/10080 → 0.05, 300/10080 → 0.03.
+                Assert.Equal(new[]
+                {
+                    "OAG-1-1 500 500 3.0 0.70 0.07",
+                    "OAG-1-2 300 300 3.0 0.70 0.04",
+                    "EAG-1-1 500 500 4.0 0.70 0.05",
+                    "EAG-1-2 300 300 4.0 0.70 0.03",
+                }, vm.VAirflowGarariListsGrid.RowItems.Select(Row));
+
+                // Two louvres of 250; 2.55 m/s is cut to 2.5 and a ratio of 0.355 to 0.35: 250 / 3150 = 0.079 → 0.08 m².
+                var row = vm.VAirflowGarariListsGrid.RowItems[0];
+                row.UnitCount = 2m;
+                row.WindSpeed = 2.55m;
+                row.OpeningRatio = 0.355m;
+                Assert.Equal("OAG-1-1 500 250 2.5 0.35 0.08", Row(row));
+                // A width proposes the height for that area: 80000 mm² / 300 = 266.7 → 270; actual area 0.081 → 0.08.
+                row.Width = 300m;
+                Assert.Equal(new decimal?[] { 270m, 0.08m }, new[] { row.Height, row.Garari.Area });
+
+                // A typed volume outlives the recalculation; the drawn volume follows the room (500 → 600).
+                row.IsAirVolumeInput = true;
+                row.AirVolume = 900m;
+                project.RoomContainer.Items[0].Ventilation.DesigningVentilationVolume = 600m;
+                project.Update();
+                Assert.Equal(new decimal?[] { 900m, 600m }, new[] { row.AirVolume, row.Garari.AirVolumeByFlowing });
+                Assert.Equal(600m, vm.VAirflowGarariListsGrid.RowItems[2].AirVolume);
+                // Back to the drawn volume when the direct input is turned off.
+                row.IsAirVolumeInput = false;
+                Assert.Equal(600m, row.AirVolume);
+            }
+            finally
+            {
+                Belnedex.Seacd.Model.Project.Current = null;
+            }
+        }
+    }
+}

@@ -351,10 +351,8 @@ namespace Belnedex.Seacd.ViewModel
                 {
                     if (this.rowItemList == null)
                     {
-                        // This reads the exhaustRooms field directly, not the lazy property, so
-                        // ExhaustRooms must already have been read before the grid asks for rows.
                         // Child rooms are never listed.
-                        this.rowItemList = this.vm.exhaustRooms
+                        this.rowItemList = this.vm.ExhaustRooms
                             .Where(room => !room.VRoom.IsChild && (room.FloorUid == this.vm.SelectedFloorUid))
                             .ToList();
                     }

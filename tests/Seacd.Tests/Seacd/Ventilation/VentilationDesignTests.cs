@@ -1,4 +1,9 @@
+using System;
+using System.IO;
 using System.Linq;
+using System.Windows;
+using Belnedex.Seacd;
+using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
 using Belnedex.Seacd.ViewModel;
 using Seacd.Tests.Seacd.Start;
@@ -11,7 +16,7 @@ namespace Seacd.Tests.Seacd.Ventilation
     /// design row makes a system, Project.Update (VContainer.Calculation) shares the room's design volume
     /// among its systems and makes each system's duct-resistance row; the simple duct-resistance sheet
     /// (VDuctResistanceViewModel) then works out the system's design static pressure from the shared
-    /// resistances and the row's inputs.
+    /// resistances and the row's inputs, and saves the shared resistances as the defaults of new projects.
     /// </summary>
     [Collection(Project.ProjectCollection.Name)]
     public class VentilationDesignTests
@@ -42,6 +47,16 @@ namespace Seacd.Tests.Seacd.Ventilation
             AddRoom(project, floor, "倉庫", 300m);
             project.Update();
             return project;
+        }
+
+        /// <summary>The first element's resistance as the duct element dialog sets it on OK, then the command's Project.Update.</summary>
+        private static void SetGrilleResistance(Belnedex.Seacd.Model.Project project, decimal resistance)
+        {
+            var dialog = new VDuctElementEditViewModel(project);
+            Assert.Equal("吸込口・吹出口", dialog.ElementGrid.RowItems[0].Name);
+            dialog.ElementGrid.RowItems[0].Resistance = resistance;
+            dialog.OkCommand.Execute(null);
+            project.Update();
         }
 
         [Fact]
@@ -109,12 +124,13 @@ namespace Seacd.Tests.Seacd.Ventilation
                 project.Update();
                 var system = project.VContainer.Systems.Single();
 
+                // 15 Pa a grille (吸込口・吹出口), typed in the duct element dialog (ViewCommands.VDuctElementEdit).
+                SetGrilleResistance(project, 15m);
                 var vm = new VDuctResistanceViewModel();
                 vm.Update();
                 var define = vm.ResistanceDefineGrid.RowItems.Single();
-                // 2 Pa/m of straight duct; 15 Pa a grille (吸込口・吹出口); the correction factor is 1.1 by default.
+                // 2 Pa/m of straight duct; the correction factor is 1.1 by default.
                 define.Straight = 2m;
-                define.ElementResistance01 = 15m;
                 var row = vm.ResistanceGrid.RowItems.Single();
                 Assert.Same(system, row.VSystem);
 
@@ -138,8 +154,8 @@ namespace Seacd.Tests.Seacd.Ventilation
                 Assert.Equal(35m, row.SubTotal);
                 Assert.Equal(40m, system.DesigningStaticPressure);
 
-                // A changed shared resistance recalculates every system: 2 × 20 + 5 = 45 × 1.1 = 49.5 → 50.
-                define.ElementResistance01 = 20m;
+                // A changed element resistance recalculates every system: 2 × 20 + 5 = 45 × 1.1 = 49.5 → 50.
+                SetGrilleResistance(project, 20m);
                 Assert.Equal(50m, system.DesigningStaticPressure);
 
                 // A pressure typed by the user is kept.
@@ -151,6 +167,49 @@ namespace Seacd.Tests.Seacd.Ventilation
             finally
             {
                 Belnedex.Seacd.Model.Project.Current = null;
+            }
+        }
+        [Fact]
+        public void DuctResistanceDefaults_AreSavedForNewProjects()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "seacd-vduct-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            var root = Root.Current;
+            var master = ShippedMasterData.Use();
+            var shippedDefaults = master.VDuctResistanceMaster;
+            try
+            {
+                Root.Current = new Root { GeneralMasterDirPath = dir };
+                NewProject();
+                var vm = new VDuctResistanceViewModel();
+                var define = vm.ResistanceDefineGrid.RowItems.Single();
+                define.Straight = 2m;
+                define.DefaultLocalRate = 25m;
+                define.CorrectCoefficient = 1.2m;
+                // The user's answer to "save as the defaults for new projects?", as the view's message box gives it.
+                var answer = MessageBoxResult.Cancel;
+                vm.Messenger.ShowMessage += (sender, e) => e.Result = answer;
+                string filePath = VDuctResistanceMaster.GetFilePath(dir);
+
+                vm.SetDefaultCommand.Execute(null);
+                Assert.False(File.Exists(filePath));
+
+                answer = MessageBoxResult.OK;
+                vm.SetDefaultCommand.Execute(null);
+                Assert.True(File.Exists(filePath));
+
+                // A new project starts from the saved values, in a copy of its own.
+                var created = Belnedex.Seacd.Model.Project.CreateProject(Root.Current, master);
+                var defaults = created.VContainer.DuctResistanceDefine;
+                Assert.Equal(new decimal?[] { 2m, 25m, 1.2m }, new[] { defaults.Straight, defaults.DefaultLocalRate, defaults.CorrectCoefficient });
+                Assert.NotSame(master.VDuctResistanceMaster.Define, defaults);
+            }
+            finally
+            {
+                master.VDuctResistanceMaster = shippedDefaults;
+                Root.Current = root;
+                Belnedex.Seacd.Model.Project.Current = null;
+                Directory.Delete(dir, true);
             }
         }
     }

@@ -1,6 +1,12 @@
+using System;
+using System.IO;
 using System.Linq;
+using Belnedex.ExBook.EC;
+using Belnedex.Seacd;
+using Belnedex.Seacd.Command;
 using Belnedex.Seacd.Model;
 using Belnedex.Seacd.ViewModel;
+using NPOI.XSSF.UserModel;
 using Xunit;
 
 namespace Seacd.Tests.Seacd.Ventilation
@@ -9,7 +15,8 @@ namespace Seacd.Tests.Seacd.Ventilation
     /// The garari (louvre) list of the airflow drawing (VAirflowGarariListGridViewModel): the openings that the
     /// airflow auto-creation makes (VAirflowContainer.CreateDefaultData, as VentilationCommands.VAirflowAutoCreate
     /// runs it once confirmed) carry the volume that Project.Update lets flow through the drawing, and each row
-    /// sizes its louvre from that volume, the face velocity and the free-area ratio the user edits.
+    /// sizes its louvre from that volume, the face velocity and the free-area ratio the user edits. The Excel
+    /// garari list (ReportCommands.GarariListExcel) writes them room by room, as ExcelReportTests reads a report.
     /// </summary>
     [Collection(Project.ProjectCollection.Name)]
     public class GarariListTests
@@ -19,19 +26,72 @@ namespace Seacd.Tests.Seacd.Ventilation
             return $"{row.AppNumber} {row.AirVolume} {row.AirVolumePerUnit} {row.WindSpeed} {row.OpeningRatio} {row.OpeningArea}";
         }
 
+        /// <summary>
+        /// 事務室 (500 m³/h) with a supply fan, 倉庫 (300 m³/h) with an exhaust fan, and the airflow drawing the
+        /// auto-creation makes for them.
+        /// </summary>
+        private static Belnedex.Seacd.Model.Project NewDrawing()
+        {
+            var project = VentilationDesignTests.NewProject();
+            var design = new VDesignViewModel();
+            design.ItemGrid.RowItems[0].AppType = "給気ファン";
+            design.ItemGrid.RowItems[1].AppType = "排気ファン";
+            project.Update();
+            VAirflowContainer.CreateDefaultData(project);
+            project.Update();
+            return project;
+        }
+
+        [Fact]
+        public void GarariListExcel_WritesEachRoomsLouvres()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "seacd-garari-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string oldDir = Root.FileAccessDirPath;
+            try
+            {
+                var project = NewDrawing();
+                project.BuildingInfo.Subject = "試験ビル";
+                Root.FileAccessDirPath = dir;
+                new VAirflowGarariListGridViewModel().VAirflowGarariListsGrid.RowItems[0].Width = 300m;
+                ReportCommands.GarariListExcel.Execute(null);
+
+                var template = new ExBook();
+                template.Open(Path.Combine(ReportCommands.reportTemplateDirPath, "ガラリリストTemplate.xlsx"));
+                var marks = template.Sheets[0];
+                XSSFWorkbook book;
+                using (var stream = File.OpenRead(Path.Combine(dir, "試験ビル ガラリリスト.xlsx")))
+                {
+                    book = new XSSFWorkbook(stream);
+                }
+                var sheet = book.GetSheetAt(0);
+                Func<int, string> row = i => string.Join("|", Enumerable.Range(0, 12).Select(col => sheet.GetRow(marks.GetRow(2) + i)?.GetCell(marks.GetCol(2) + col)?.ToString()));
+                // Room by room, supply louvres before exhaust ones, the floor and room on the room's first row:
+                // number, volume, width, height, actual area, count, volume a louvre, velocity, ratio, free area.
+                // 事務室's supply louvre 300 mm wide: 70000 mm² / 300 = 233.3 → 240 high, 0.072 → 0.07 m².
+                Assert.Equal(new[]
+                {
+                    "1F|事務室|OAG-1-1|500|300|240|0.07|1|500|3|0.7|0.07",
+                    "||EAG-1-1|500||||1|500|4|0.7|0.05",
+                    "1F|倉庫|OAG-1-2|300||||1|300|3|0.7|0.04",
+                    "||EAG-1-2|300||||1|300|4|0.7|0.03",
+                    "|||||||||||",
+                }, Enumerable.Range(0, 5).Select(row));
+            }
+            finally
+            {
+                Root.FileAccessDirPath = oldDir;
+                Belnedex.Seacd.Model.Project.Current = null;
+                Directory.Delete(dir, true);
+            }
+        }
+
         [Fact]
         public void GarariList_SizesEachLouvreFromTheVolumeThatFlowsThroughIt()
         {
             try
             {
-                var project = VentilationDesignTests.NewProject();
-                var design = new VDesignViewModel();
-                design.ItemGrid.RowItems[0].AppType = "給気ファン";
-                design.ItemGrid.RowItems[1].AppType = "排気ファン";
-                project.Update();
-                VAirflowContainer.CreateDefaultData(project);
-                project.Update();
-
+                var project = NewDrawing();
                 var vm = new VAirflowGarariListGridViewModel();
                 // Supply louvres (3.0 m/s) before exhaust ones (4.0 m/s), numbered per floor; 事務室 (500) has a
                 // supply fan and an exhaust opening, 倉庫 (300) an exhaust fan and a supply opening.

@@ -114,6 +114,42 @@ namespace Seacd.Tests.Seacd.Ventilation
         }
 
         [Fact]
+        public void DesignSheet_SharedUnitCarriesTheVolumesOfAllItsRooms()
+        {
+            try
+            {
+                var project = NewProject();
+                var vm = new VDesignViewModel();
+                var rows = vm.ItemGrid.RowItems;
+                // 事務室's supply fan marked as one unit for several rooms; 倉庫's row takes the same number.
+                rows[0].AppType = "給気ファン";
+                rows[0].IsSameApp = true;
+                rows[1].AppType = "給気ファン";
+                rows[1].AppNumber = "FS-1-1";
+                project.Update();
+                vm.Update();
+                rows = vm.ItemGrid.RowItems;
+
+                // One unit, shown on its first room's row, carrying 500 + 300; the fan made for 倉庫 first is gone.
+                var system = project.VContainer.Systems.Single();
+                Assert.Equal("FS-1-1", system.AppNumber);
+                Assert.Same(system, rows[1].System);
+                Assert.Equal(new decimal?[] { 800m, null }, rows.Select(row => row.SupplyAirVolume));
+                Assert.Equal(800m, vm.TotalGrid.RowItems.Single().SupplyAirVolume);
+
+                // Two units of it: 400 each.
+                rows[0].Count = 2m;
+                project.Update();
+                Assert.Equal(400m, system.SupplyAirVolume);
+                Assert.Equal(800m, system.TotalSupplyAirVolume);
+            }
+            finally
+            {
+                Belnedex.Seacd.Model.Project.Current = null;
+            }
+        }
+
+        [Fact]
         public void DuctResistanceSheet_WorksOutTheDesignStaticPressure()
         {
             try

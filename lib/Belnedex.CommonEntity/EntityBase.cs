@@ -25,8 +25,15 @@ namespace Belnedex.CommonEntity
         /// <summary>ファイル (zip 書庫) 内のデータ本体の名前</summary>
         public const string DataEntryName = "Data.json";
 
-        /// <summary>画面などが付ける任意の情報 (保存しない)</summary>
+        /// <summary>画面などが付ける任意の情報 (文字列の目印だけを保存する: 利用者の機器マスターの種別など)</summary>
         public object Tag { get; set; }
+
+        [DataMember(Name = "Tag", EmitDefaultValue = false)]
+        private string TagText
+        {
+            get { return this.Tag as string; }
+            set { this.Tag = value; }
+        }
 
         [DataMember(Name = "Keys", EmitDefaultValue = false)]
         private Dictionary<string, string> keys;

@@ -552,8 +552,6 @@ namespace Belnedex.EqDataModel
         RatedCoolingPowerConsumption,
         ExchangeHotWaterFlowKg,
         ExchangeHotWaterFlowL,
-        CoolingCapacity,
-        HeatingCapacity,
         CoolingSHCapacity,
         DeltaPT,
         CalcCapacity,
@@ -710,8 +708,6 @@ namespace Belnedex.EqDataModel
         排気ファン_静圧,
         換気送風機_風量,
         換気送風機_静圧,
-        冷房能力,
-        暖房能力,
         機器名,
         Kind,
         Modelsignatures,
@@ -795,6 +791,12 @@ namespace Belnedex.EqDataModel
         VibrationIsolation,
         Filter,
         Linkage,
+
+        // The callers name the air conditioners' capacities so too: the same items as 空調_冷房能力 and 空調_暖房能力.
+        CoolingCapacity = 空調_冷房能力,
+        HeatingCapacity = 空調_暖房能力,
+        冷房能力 = 空調_冷房能力,
+        暖房能力 = 空調_暖房能力,
    }
 
     #endregion 

@@ -1007,7 +1007,7 @@ namespace Belnedex.Seacd.ViewModel
             /// </summary>
             public IList<string> GetSpecItemList(ApplianceSpecItemKeys specItemKey, int row)
             {
-                var itemList = ApplianceSpecItemCollection.Current[specItemKey].InputTextList.ToList();
+                var itemList = ApplianceSpecItemCollection.Current[specItemKey].InputTextList?.ToList() ?? new List<string>();
 
                 var item = this.GetRowItem(row);
                 if (item != null)

@@ -1124,7 +1124,7 @@ namespace Belnedex.Seacd.ViewModel
             {
                 // The result starts from the predefined input list of the spec item; it is copied
                 // with ToList so the inserts below do not touch the shared collection.
-                var items = ApplianceSpecItemCollection.Current[specItemKey].InputTextList.ToList();
+                var items = ApplianceSpecItemCollection.Current[specItemKey].InputTextList?.ToList() ?? new List<string>();
                 var items2 = new List<string>();
                 // Values found in the catalog specs of these units and missing from the predefined
                 // list are collected in first-seen order without duplicates, and are then placed

@@ -48,7 +48,7 @@ namespace Seacd.Tests.Seacd.AirConditioning
             Project.Update();
         }
 
-        private Room AddRoom(Floor floor, string name, decimal area)
+        public Room AddRoom(Floor floor, string name, decimal area)
         {
             var room = Room.CreateRoom(Project.RoomContainer.Items.Count);
             room.Name = name;

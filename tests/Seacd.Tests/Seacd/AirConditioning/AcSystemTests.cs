@@ -2,6 +2,7 @@ using System.Linq;
 using System.Windows.Input;
 using Belnedex.Seacd.Command;
 using Belnedex.Seacd.Model;
+using Belnedex.Seacd.ViewModel;
 using Xunit;
 
 namespace Seacd.Tests.Seacd.AirConditioning
@@ -59,6 +60,78 @@ namespace Seacd.Tests.Seacd.AirConditioning
                 // A second system takes the next free number of the category.
                 Assert.Equal("AC-2", ac.CreateSystem().Number);
                 Assert.Equal(2, project.AcContainer.Systems.Count);
+            }
+        }
+
+        [Fact]
+        public void SystemEdit_WritesTheDialogsValuesToTheSystemAndTheIndoorUnitFollowsTheNewNumber()
+        {
+            using (var ac = new AcProject().WithSystem())
+            {
+                var project = ac.Project;
+                // As ViewCommands.ShowAcSystemView edits a system: a copy in the dialog.
+                Belnedex.Seacd.Model.Project.PauseRecord();
+                var copy = ac.Sys.DeepClone<AcSystem>();
+                Belnedex.Seacd.Model.Project.ResumeRecord();
+                var vm = new AcSystemViewModel(project, copy, false);
+                vm.AcSystemCatalogViewModel = new AcSystemCatalogViewModel(project, copy, false);
+                Assert.False(vm.SetSystemNumberAndDefaultPineLength());
+                string warned = null;
+                vm.Messenger.ShowMessage += (sender, e) => warned = e.Message.MessageText;
+                bool ok = false;
+                vm.EnterCloseViewHandler = () => ok = true;
+
+                copy.Number = "AC-9";
+                copy.Name = "事務所系統";
+                copy.OutdoorCalcCondition.OutdoorApplianceCapacityRatioMin = 1.2m;
+                copy.OutdoorCalcCondition.OutdoorApplianceCapacityRatioMax = 0.8m;
+                vm.OkCommand.Execute(null);
+                Assert.Equal("接続容量比の最小が最大を超えています。変更してください。", warned);
+                Assert.False(ok);
+
+                copy.OutdoorCalcCondition.OutdoorApplianceCapacityRatioMin = 0.5m;
+                vm.OkCommand.Execute(null);
+                Assert.True(ok);
+                Assert.Equal("AC-1", ac.Sys.Number);
+                var record = project.DoRecordServer.BeginRecord("空調機器選定: 系統の編集");
+                vm.SetValueToProject();
+                project.Update();
+                project.DoRecordServer.EndRecord(record);
+
+                Assert.Same(ac.Sys, Assert.Single(project.AcContainer.Systems));
+                Assert.Equal(new object[] { "AC-9", "事務所系統", 0.5m, 0.8m }, new object[] { ac.Sys.Number, ac.Sys.Name,
+                    ac.Sys.OutdoorCalcCondition.OutdoorApplianceCapacityRatioMin, ac.Sys.OutdoorCalcCondition.OutdoorApplianceCapacityRatioMax });
+                Assert.Equal("PAC-OUT", ac.Sys.OutdoorSelectionInfo.Group.Key);
+                // The zone's indoor unit takes the new system number in place of the old prefix.
+                Assert.Equal("AC-9-1", ac.Indoor.Number);
+            }
+        }
+
+        [Fact]
+        public void RoomGrid_NewSystemForARoomPutsItInAZoneOfItsOwn()
+        {
+            using (var ac = new AcProject().WithSystem())
+            {
+                var project = ac.Project;
+                var store = ac.AddRoom(project.FloorContainer.Items[0], "倉庫", 10m);
+                var vm = new RoomElementViewModel();
+                int row = vm.RoomElementsGrid.RowItems.IndexOf(vm.RoomElementsGrid.RowItems.Single(item => item.Room == store));
+                Assert.True(vm.RoomElementsGrid.CanClearAcIndoorAppliance(store.Uid));
+
+                // As the command 新規系統に選定 runs it on the room's row.
+                var record = project.DoRecordServer.BeginRecord("諸元入力: 空調系統の新規作成");
+                vm.RoomElementsGrid.CreateAcSystem(row);
+                project.Update();
+                project.DoRecordServer.EndRecord(record);
+
+                Assert.Equal(2, project.AcContainer.Systems.Count);
+                var system = project.AcContainer.Systems[1];
+                Assert.Null(system.OutdoorSelectionInfo);
+                var zone = Assert.Single(project.AcContainer.Zones, item => item.SystemUid == system.Uid);
+                Assert.Equal(zone.Uid, Assert.Single(project.AcContainer.Rooms, item => item.Uid == store.Uid).ZoneUid);
+                Assert.Equal(system.Uid, project.ApplianceContainer.ZoneApps[zone.Uid].SystemUid);
+                // The rooms already in the first system stay where they are.
+                Assert.Equal(2, project.AcContainer.Zones.Count(item => item.SystemUid == ac.Sys.Uid));
             }
         }
 

@@ -91,6 +91,13 @@ namespace Seacd.Tests.Seacd.AirConditioning
         public AcProject WithSystem()
         {
             Sys = CreateSystem();
+            return WithRoomsAndIndoorUnit();
+        }
+
+        /// <summary>The rooms and the indoor unit group dropped on the active system.</summary>
+        public AcProject WithRoomsAndIndoorUnit()
+        {
+            Sys = Project.AcContainer.ActiveSystem;
             var record = Project.DoRecordServer.BeginRecord("空調機器選定: 室ドロップ");
             new AcSelectionDrawingViewModel().AddDroppedRoom(new List<object> { Office, Meeting });
             Project.Update();

@@ -1,0 +1,88 @@
+using System.Collections.Generic;
+using System.Linq;
+using Belnedex.EqDataModel;
+using Belnedex.Seacd.View;
+using Belnedex.Seacd.ViewModel;
+using Xunit;
+using DataTypes = Belnedex.Seacd.ViewModel.AcSelectionApplianceGridViewModel.AcSelectionAppliance.DataTypes;
+
+namespace Seacd.Tests.Seacd.AirConditioning
+{
+    /// <summary>
+    /// The appliance panes of the air-conditioning selection screen: the grid (EditCommands.AddZoneAppliance
+    /// and DeleteZoneAppliance, bound by AcSelectionView to the grid view, which records
+    /// AcSelectionApplianceGrid.AddZoneAppliance / RemoveZoneAppliance as one grid operation each) and the
+    /// list of indoor unit groups that can be dragged onto a zone (AcSelectionApplianceListViewModel).
+    /// </summary>
+    [Collection(Project.ProjectCollection.Name)]
+    public class AcApplianceGridTests
+    {
+        [Fact]
+        public void ZoneAppliance_IsAddedByHandOnTheSelectedRowAndOnlySuchOneIsDeleted()
+        {
+            using (var ac = new AcProject().WithSystem())
+            {
+                var project = ac.Project;
+                var grid = new AcSelectionApplianceGridViewModel().AcApplianceGrid;
+                var types = grid.RowItems.Select(row => row.DataType).ToList();
+                // The package system: its outdoor unit, the office zone's indoor unit, the meeting room's zone without one.
+                Assert.Equal(new List<DataTypes> { DataTypes.室外機, DataTypes.室内機, DataTypes.ゾーン }, types);
+                int indoor = types.IndexOf(DataTypes.室内機);
+                grid.ActiveRow = indoor;
+                grid.SelectedRows = new List<int> { indoor };
+                Assert.True(grid.CanAddZoneAppliance());
+                Assert.False(grid.CanRemoveZoneAppliance());
+
+                var operation = new RecordGridOperation();
+                operation.StartRecord("空調機器選定: 機器追加");
+                operation.StopRecord(grid.AddZoneAppliance());
+                grid.Update();
+                var zoneApp = project.ApplianceContainer.ZoneApps[project.AcContainer.Rooms[ac.Office.Uid].ZoneUid];
+                Assert.Equal(2, zoneApp.Infos.Count);
+                var added = zoneApp.Infos[1].ApplianceInfo;
+                Assert.Equal(EqDataConstants.VAcTypes.VRF, added.AddedApplianceType);
+                int addedRow = grid.RowItems.IndexOf(grid.RowItems.Single(row => row.ApplianceInfo == added));
+                Assert.Equal(new[] { addedRow, (int)AcSelectionApplianceGridViewModel.AcSelectionApplianceGrid.AcSelectionAppCols.機器番号 }, new[] { grid.ActiveRow, grid.ActiveColumn });
+                Assert.Equal(DataTypes.手入力機器, grid.RowItems[addedRow].DataType);
+
+                grid.SelectedRows = new List<int> { addedRow, indoor };
+                Assert.False(grid.CanRemoveZoneAppliance());
+                grid.SelectedRows = new List<int> { addedRow };
+                Assert.True(grid.CanRemoveZoneAppliance());
+                operation.StartRecord("空調機器選定: 機器削除");
+                operation.StopRecord(grid.RemoveZoneAppliance());
+                Assert.Single(zoneApp.Infos);
+                Assert.DoesNotContain(added, project.ApplianceContainer.AppInfos);
+                Assert.Equal(new[] { "PI-80", "PO-140" }, project.ApplianceContainer.AppInfos.Select(info => info.Spec.Key).OrderBy(key => key));
+            }
+        }
+    
+        [Fact]
+        public void ApplianceList_OffersTheIndoorGroupsOfTheSystemsSeriesUntilThePackageHasItsIndoorUnit()
+        {
+            using (var ac = new AcProject())
+            {
+                ac.CreateSystem();
+                IList<object> Nodes(object list) => ((System.Collections.IEnumerable)AcProject.Get(list, "ApplianceTreeNodes")).Cast<object>().ToList();
+                var vm = AcProject.Create("AcSelectionApplianceListViewModel");
+                var node = (ApplianceInfoTreeNode)Assert.Single(Nodes(vm));
+                Assert.Equal("PAC-IN", node.SelectionInfo.Group.Key);
+                Assert.Equal(true, AcProject.Get(vm, "CanAddIndoorAppliance"));
+
+                // A model number that no model has: nothing is found, the search area stays and the
+                // number goes into the history; clearing shows the list again.
+                AcProject.Set(vm, "ModelNumber", "ZZ-9");
+                ((System.Windows.Input.ICommand)AcProject.Get(vm, "SearchModelNumberCommand")).Execute(null);
+                Assert.Empty(Nodes(vm));
+                Assert.Equal(new object[] { true, true }, new[] { AcProject.Get(vm, "IsNotFoundMachine"), AcProject.Get(vm, "IsVisibleSearchArea") });
+                Assert.Equal(new[] { "ZZ-9" }, (IEnumerable<string>)AcProject.Get(vm, "ModelNumberSearchHistories"));
+                ((System.Windows.Input.ICommand)AcProject.Get(vm, "ClearModelNumberCommand")).Execute(null);
+                Assert.Single(Nodes(vm));
+
+                // A package system takes one indoor unit.
+                ac.WithRoomsAndIndoorUnit();
+                Assert.Equal(false, AcProject.Get(AcProject.Create("AcSelectionApplianceListViewModel"), "CanAddIndoorAppliance"));
+            }
+        }
+    }
+}

@@ -1,18 +1,22 @@
 using System.Collections.Generic;
 using System.Linq;
 using Belnedex.DrawingObjects;
+using Belnedex.EqDataModel;
+using Belnedex.Seacd.Command;
 using Belnedex.Seacd.Model;
 using Belnedex.Seacd.ViewModel;
 using Xunit;
+using AcOutdoorShapeTag = Belnedex.Seacd.Logic.AcDiagramDrawing.AcOutdoorShapeTag;
 using AcShapeTag = Belnedex.Seacd.Logic.AcDiagramDrawing.AcShapeTag;
 
 namespace Seacd.Tests.Seacd.AirConditioning
 {
     /// <summary>
-    /// The zone commands of the air-conditioning system drawing (AcSelectionDrawingView binds them to
-    /// AcSelectionDrawingViewModel): join, unjoin, ceiling shown / hidden, on the zones selected in the
-    /// system's page. The zone rectangles are put on the page as AcDiagramDrawing tags them (drawing the
-    /// whole diagram needs WPF imaging for the appliance figures, which the run-time stand-ins lack).
+    /// The commands of the air-conditioning system drawing (AcSelectionDrawingView binds them to
+    /// AcSelectionDrawingViewModel): zone join and unjoin, ceiling shown / hidden, the indoor unit's
+    /// place, delete, on the zones and units selected in the system's page. Their shapes are put on the
+    /// page as AcDiagramDrawing tags them (drawing the whole diagram needs WPF imaging for the
+    /// appliance figures, which the run-time stand-ins lack).
     /// </summary>
     [Collection(Project.ProjectCollection.Name)]
     public class AcDrawingTests
@@ -80,6 +84,56 @@ namespace Seacd.Tests.Seacd.AirConditioning
                 Assert.Equal(ac.Sys.Uid, newZone.SystemUid);
                 Assert.Equal(ac.Sys.Uid, project.ApplianceContainer.ZoneApps[newZone.Uid].SystemUid);
                 Assert.Equal(new decimal?[] { 4500m, 3000m }, new[] { officeZone.LoadValue.MaxLoadCooling, newZone.LoadValue.MaxLoadCooling });
+            }
+        }
+    
+        [Fact]
+        public void Drawing_ChangesTheIndoorUnitsPlaceAndDeletesUnitsAndZones()
+        {
+            using (var ac = new AcProject().WithSystem())
+            {
+                var project = ac.Project;
+                var floor = project.FloorContainer.Items[0];
+                var officeZone = project.AcContainer.Zones[project.AcContainer.Rooms[ac.Office.Uid].ZoneUid];
+                var meetingZone = project.AcContainer.Zones[project.AcContainer.Rooms[ac.Meeting.Uid].ZoneUid];
+                var vm = new AcSelectionDrawingViewModel();
+                var shapes = vm.ActivePageInfo.Page.Shapes;
+                var meeting = ZoneShape(vm, meetingZone, floor, 100);
+                var indoor = shapes.AddRectangle(10, 10, 40, 30, -1);
+                indoor.Tag = new AcShapeTag { Floor = floor, Zone = officeZone, ApplianceInfo = ac.Indoor, IsZone = false };
+                var outdoor = shapes.AddRectangle(0, 100, 40, 130, -1);
+                outdoor.Tag = new AcOutdoorShapeTag { ApplianceInfo = ac.Outdoor };
+                void Select(params SdoShape[] selected) => vm.ActivePageInfo.SelectedShapes = new HashSet<SdoShape>(selected);
+
+                // The outdoor unit is neither moved to another place nor deleted on the drawing.
+                Select(outdoor);
+                Assert.Equal(new[] { false, false }, new[] { vm.IndoorLocationTypeCanExecute(), vm.DeleteCanExecute() });
+
+                // The cassette hangs from the ceiling; put on the wall.
+                Select(indoor);
+                Assert.True(vm.IndoorLocationTypeCanExecute());
+                Assert.Equal(new[] { true, false }, new[] { vm.IsIndoorLocationTypeCeiling, vm.IsIndoorLocationTypeWall });
+                vm.IndoorLocationTypeWallExecuted();
+                Assert.Equal(EqDataConstants.AcIndoorLocationTypes.Wall, ac.Indoor.SelectionInfo.Group.AcIndoorLocationType);
+
+                // The package's only indoor unit deleted: its outdoor unit goes with it.
+                Select(indoor);
+                Assert.True(vm.DeleteCanExecute());
+                vm.DeleteExecuted();
+                Assert.Empty(project.ApplianceContainer.ZoneApps[officeZone.Uid].Infos);
+                Assert.Empty(project.ApplianceContainer.AppInfos);
+                Assert.Empty(ac.Sys.OutdoorApplianceInfoUids);
+
+                // A zone deleted: its room leaves the system.
+                Select(meeting);
+                vm.DeleteExecuted();
+                Assert.Same(officeZone, Assert.Single(project.AcContainer.Zones));
+                Assert.False(project.AcContainer.Rooms.Contains(ac.Meeting.Uid));
+                Assert.False(project.ApplianceContainer.ZoneApps.Contains(meetingZone.Uid));
+
+                EditCommands.Undo.Execute(null);
+                Assert.Equal(2, project.AcContainer.Zones.Count);
+                Assert.Equal(meetingZone.Uid, project.AcContainer.Rooms[ac.Meeting.Uid].ZoneUid);
             }
         }
     }

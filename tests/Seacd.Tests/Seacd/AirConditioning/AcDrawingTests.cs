@@ -14,7 +14,7 @@ namespace Seacd.Tests.Seacd.AirConditioning
     /// <summary>
     /// The commands of the air-conditioning system drawing (AcSelectionDrawingView binds them to
     /// AcSelectionDrawingViewModel): zone join and unjoin, ceiling shown / hidden, the indoor unit's
-    /// place, delete, on the zones and units selected in the system's page. Their shapes are put on the
+    /// place, move left / right, delete, on the zones and units selected in the system's page. Their shapes are put on the
     /// page as AcDiagramDrawing tags them (drawing the whole diagram needs WPF imaging for the
     /// appliance figures, which the run-time stand-ins lack).
     /// </summary>
@@ -134,6 +134,38 @@ namespace Seacd.Tests.Seacd.AirConditioning
                 EditCommands.Undo.Execute(null);
                 Assert.Equal(2, project.AcContainer.Zones.Count);
                 Assert.Equal(meetingZone.Uid, project.AcContainer.Rooms[ac.Meeting.Uid].ZoneUid);
+            }
+        }
+    
+        [Fact]
+        public void Drawing_MovesAZoneAndAnIndoorUnitOneStepSideways()
+        {
+            using (var ac = new AcProject().WithSystem())
+            {
+                var project = ac.Project;
+                var floor = project.FloorContainer.Items[0];
+                var officeZone = project.AcContainer.Zones[project.AcContainer.Rooms[ac.Office.Uid].ZoneUid];
+                var meetingZone = project.AcContainer.Zones[project.AcContainer.Rooms[ac.Meeting.Uid].ZoneUid];
+                var vm = new AcSelectionDrawingViewModel();
+                var meeting = ZoneShape(vm, meetingZone, floor, 100);
+                var indoor = vm.ActivePageInfo.Page.Shapes.AddRectangle(10, 10, 40, 30, -1);
+                indoor.Tag = new AcShapeTag { Floor = floor, Zone = officeZone, ApplianceInfo = ac.Indoor, IsZone = false };
+                void Select(params SdoShape[] selected) => vm.ActivePageInfo.SelectedShapes = new HashSet<SdoShape>(selected);
+                AcZone[] Zones() => AcContainer.GetFloorZones(project, floor.Uid).ToArray();
+                Assert.Equal(new[] { officeZone, meetingZone }, Zones());
+
+                // The last zone of the floor moves left, not right.
+                Select(meeting);
+                Assert.Equal(new[] { true, false }, new[] { vm.MoveToLeftCanExecute(), vm.MoveToRightCanExecute() });
+                vm.MoveToLeftExecuted();
+                Assert.Equal(new[] { meetingZone, officeZone }, Zones());
+
+                // The office's only indoor unit, now in the right-hand zone, moves left into the meeting room's zone.
+                Select(indoor);
+                Assert.Equal(new[] { true, false }, new[] { vm.MoveToLeftCanExecute(), vm.MoveToRightCanExecute() });
+                vm.MoveToLeftExecuted();
+                Assert.Empty(project.ApplianceContainer.ZoneApps[officeZone.Uid].Infos);
+                Assert.Equal(ac.Indoor.Uid, Assert.Single(project.ApplianceContainer.ZoneApps[meetingZone.Uid].Infos).ApplianceInfoUid);
             }
         }
     }

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using Belnedex.EqDataModel;
+using Belnedex.Seacd.Model;
+using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.View;
 using Belnedex.Seacd.ViewModel;
 using Xunit;
@@ -11,7 +13,7 @@ namespace Seacd.Tests.Seacd.AirConditioning
     /// <summary>
     /// The appliance panes of the air-conditioning selection screen: the grid (EditCommands.AddZoneAppliance
     /// and DeleteZoneAppliance, bound by AcSelectionView to the grid view, which records
-    /// AcSelectionApplianceGrid.AddZoneAppliance / RemoveZoneAppliance as one grid operation each) and the
+    /// AcSelectionApplianceGrid.AddZoneAppliance / RemoveZoneAppliance as one grid operation each; its cells, as SetItemValue) and the
     /// list of indoor unit groups that can be dragged onto a zone (AcSelectionApplianceListViewModel).
     /// </summary>
     [Collection(Project.ProjectCollection.Name)]
@@ -82,6 +84,38 @@ namespace Seacd.Tests.Seacd.AirConditioning
                 // A package system takes one indoor unit.
                 ac.WithRoomsAndIndoorUnit();
                 Assert.Equal(false, AcProject.Get(AcProject.Create("AcSelectionApplianceListViewModel"), "CanAddIndoorAppliance"));
+            }
+        }
+    
+        [Fact]
+        public void SelectionTarget_SetOnThePackageOutdoorRowGoesToItsIndoorUnitAndReselects()
+        {
+            using (var ac = new AcProject().WithSystem())
+            {
+                var project = ac.Project;
+                // The units changed by hand to PO-56 with one PI-56 (the appliance change dialog's OK).
+                var change = AcProject.Create("AcAppChangeViewModel", ac.Indoor, ac.Outdoor, "PO-140");
+                AcProject.Set(change, "SelectedItem", ((System.Collections.IEnumerable)AcProject.Get(change, "AcApplianceItems")).Cast<object>().ElementAt(1));
+                ((System.Windows.Input.ICommand)AcProject.Get(change, "OkCommand")).Execute(null);
+                project.Update();
+                Assert.Equal(new object[] { "PO-56", ModelConstants.AutoSelectionTargets.手動 }, new object[] { ac.Outdoor.Spec.Key, ac.Indoor.AutoSelectionTarget });
+
+                var grid = new AcSelectionApplianceGridViewModel().AcApplianceGrid;
+                const int col = (int)AcSelectionApplianceGridViewModel.AcSelectionApplianceGrid.AcSelectionAppCols.選定対象;
+                int outdoorRow = grid.RowItems.IndexOf(grid.RowItems.Single(row => row.DataType == DataTypes.室外機));
+                // A package offers by hand or by capacity with one unit; another target is not taken.
+                Assert.Equal(new[] { ModelConstants.AutoSelectionTargets.手動, ModelConstants.AutoSelectionTargets.能力_1台固定 }, grid.RowItems[outdoorRow].AutoSelectionTargets);
+                grid.SetItemValue(outdoorRow, col, ModelConstants.AutoSelectionTargets.最小台数.DisplayName());
+                Assert.Equal(ModelConstants.AutoSelectionTargets.手動, ac.Outdoor.AutoSelectionTarget);
+
+                var operation = new RecordGridOperation();
+                operation.StartRecord("空調機器選定: セル編集");
+                bool set = grid.SetItemValue(outdoorRow, col, ModelConstants.AutoSelectionTargets.能力_1台固定.DisplayName());
+                project.Update();
+                operation.StopRecord(set);
+                Assert.Equal(new[] { ModelConstants.AutoSelectionTargets.能力_1台固定, ModelConstants.AutoSelectionTargets.能力_1台固定 },
+                    new[] { ac.Outdoor.AutoSelectionTarget, ac.Indoor.AutoSelectionTarget });
+                Assert.Equal(new object[] { "PO-140", "PI-80", 2m }, new object[] { ac.Outdoor.Spec.Key, ac.Indoor.Spec.Key, ac.Indoor.Count });
             }
         }
     }

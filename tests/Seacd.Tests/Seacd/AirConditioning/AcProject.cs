@@ -94,12 +94,12 @@ namespace Seacd.Tests.Seacd.AirConditioning
             return WithRoomsAndIndoorUnit();
         }
 
-        /// <summary>The rooms and the indoor unit group dropped on the active system.</summary>
-        public AcProject WithRoomsAndIndoorUnit()
+        /// <summary>The rooms (the office and the meeting room unless given) and the indoor unit group dropped on the active system.</summary>
+        public AcProject WithRoomsAndIndoorUnit(params Room[] rooms)
         {
             Sys = Project.AcContainer.ActiveSystem;
             var record = Project.DoRecordServer.BeginRecord("空調機器選定: 室ドロップ");
-            new AcSelectionDrawingViewModel().AddDroppedRoom(new List<object> { Office, Meeting });
+            new AcSelectionDrawingViewModel().AddDroppedRoom(rooms.Any() ? rooms.Cast<object>().ToList() : new List<object> { Office, Meeting });
             Project.Update();
             Project.DoRecordServer.EndRecord(record);
 

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
@@ -122,6 +123,41 @@ namespace Seacd.Tests.Seacd.AirConditioning
                 Assert.Equal(new object[] { "PO-140", "PI-80", 2m }, new object[] { ac.Outdoor.Spec.Key, ac.Indoor.Spec.Key, ac.Indoor.Count });
                 EditCommands.Undo.Execute(null);
                 Assert.Same(oldSpec, ac.Outdoor.Spec);
+            }
+        }
+
+        [Fact]
+        public void TypeBulkCopy_IsOfferedForSystemsOfTheSameSeriesAndIndoorUnits()
+        {
+            using (var ac = new AcProject().WithSystem())
+            {
+                var project = ac.Project;
+                // A second system for a store room, with its indoor unit: PO-45 with one PI-45 for 1.5 kW.
+                ac.CreateSystem();
+                ac.AddRoom(project.FloorContainer.Items[0], "倉庫", 10m);
+                ac.WithRoomsAndIndoorUnit(project.RoomContainer.Items.Last());
+                Assert.Equal(new[] { "PI-45", "PI-80", "PO-140", "PO-45" }, project.ApplianceContainer.AppInfos.Select(info => info.Spec.Key).OrderBy(key => key));
+
+                var vm = new EqTypeBulkChangeViewModel(project, MasterData.Current.EqData);
+                var grid = vm.EqTypeBulkChangeViewModelGrid;
+                Assert.Equal(new[] { "AC-1", "  AC-1-1", "AC-2", "  AC-2-1" }, grid.RowItems.Select(row => row.MachineNumber));
+                // Nothing chosen yet: nothing to copy.
+                Assert.False(grid.CopyToOtherSystemCanExecute(0));
+
+                var source = grid.RowItems[0];
+                source.NewMakerTitle = source.ApplianceMakerComboBox.List[1].Name;
+                grid.SetIndoorRowItem(0);
+                // From the outdoor row or its indoor row: to the other system, whose series and indoor groups match.
+                Assert.True(grid.CopyToOtherSystemCanExecute(0));
+                Assert.True(grid.CopyToOtherSystemCanExecute(1));
+                // The other system has chosen nothing: it is no source.
+                Assert.False(grid.CopyToOtherSystemCanExecute(2));
+
+                // The copy dialog's summary of what goes to how many systems.
+                var copy = new EqTypeBulkCopyViewModel(source, new List<EqTypeBulkChangeViewModel.EqTypeBulkChangeItem> { grid.RowItems[1] }, 1);
+                Assert.Equal("↓ (系統数: 1)", copy.CopyString);
+                Assert.Equal(copy.CurrentString, copy.NewString);
+                Assert.StartsWith("メーカー: " + source.ApplianceInfo.SelectionInfo.MakerTitle + "\n機器種類: パッケージエアコン\nカタログ年月: 2024年4月\n室外機: ", copy.NewString);
             }
         }
 

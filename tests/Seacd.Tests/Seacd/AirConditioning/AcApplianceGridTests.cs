@@ -94,10 +94,7 @@ namespace Seacd.Tests.Seacd.AirConditioning
             {
                 var project = ac.Project;
                 // The units changed by hand to PO-56 with one PI-56 (the appliance change dialog's OK).
-                var change = AcProject.Create("AcAppChangeViewModel", ac.Indoor, ac.Outdoor, "PO-140");
-                AcProject.Set(change, "SelectedItem", ((System.Collections.IEnumerable)AcProject.Get(change, "AcApplianceItems")).Cast<object>().ElementAt(1));
-                ((System.Windows.Input.ICommand)AcProject.Get(change, "OkCommand")).Execute(null);
-                project.Update();
+                ac.ChangeOutdoorByHand(1);
                 Assert.Equal(new object[] { "PO-56", ModelConstants.AutoSelectionTargets.手動 }, new object[] { ac.Outdoor.Spec.Key, ac.Indoor.AutoSelectionTarget });
 
                 var grid = new AcSelectionApplianceGridViewModel().AcApplianceGrid;

@@ -112,6 +112,20 @@ namespace Seacd.Tests.Seacd.AirConditioning
             return this;
         }
 
+        /// <summary>
+        /// The package outdoor unit changed by hand to the given place in the change dialog's list
+        /// (as AcAppChangeExecuted opens it), OK, in its record with Project.Update.
+        /// </summary>
+        public void ChangeOutdoorByHand(int item)
+        {
+            var change = Create("AcAppChangeViewModel", Indoor, Outdoor, Outdoor.Spec.Key);
+            Set(change, "SelectedItem", ((System.Collections.IEnumerable)Get(change, "AcApplianceItems")).Cast<object>().ElementAt(item));
+            var record = Project.DoRecordServer.BeginRecord("空調機器選定: 機器変更");
+            ((System.Windows.Input.ICommand)Get(change, "OkCommand")).Execute(null);
+            Project.Update();
+            Project.DoRecordServer.EndRecord(record);
+        }
+
         public ApplianceInfo Outdoor => Sys.OutdoorApplianceInfoList.Single();
 
         public ApplianceInfo Indoor => Project.ApplianceContainer.ZoneApps.SelectMany(app => app.Infos).Single(info => info.ApplianceInfo != null).ApplianceInfo;

@@ -53,6 +53,9 @@ namespace Seacd.Tests.Seacd.Logic
                 Assert.Equal("PI-56", indoorUnit.Spec.Key);
                 Assert.Equal(2m, indoorUnit.Count);
                 Assert.Equal(EqDataConstants.AcConfigurationTypes.室内機, indoorUnit.Spec.AcConfigurationType);
+                // The set's capacities stay with the outdoor unit.
+                Assert.Null(indoorUnit.Spec.CoolingCapacity);
+                Assert.Null(indoorUnit.Spec.HeatingCapacity);
             }
         }
 

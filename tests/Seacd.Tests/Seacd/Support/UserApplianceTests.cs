@@ -97,6 +97,8 @@ namespace Seacd.Tests.Seacd.Support
                 var loaded = SavedAndLoaded();
                 var catalog = Assert.Single(loaded.Catalogs);
                 Assert.Equal("換気機器", catalog.EqTypeName);
+                // The mark by which the view finds its own catalogues again after a restart.
+                Assert.Equal("換気機器", catalog.Tag);
                 Assert.Same(loaded, catalog.Maker);
                 var entity = Assert.Single(loaded.Entities);
                 Assert.Equal(catalog.EntityUid, entity.Uid);

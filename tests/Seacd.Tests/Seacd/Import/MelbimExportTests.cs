@@ -1,0 +1,128 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Belnedex.Seacd;
+using Belnedex.Seacd.Command;
+using Belnedex.Seacd.Logic;
+using Belnedex.Seacd.Model;
+using NPOI.XSSF.UserModel;
+using Seacd.Tests.Seacd.Project;
+using Seacd.Tests.Seacd.Start;
+using Xunit;
+
+namespace Seacd.Tests.Seacd.Import
+{
+    /// <summary>
+    /// The summary export for the equipment-layout tool as its command runs it (ExportCommands.MelbimExport:
+    /// MelbimSummaryExport gathers the building, room and system rows, OutputExcel fills a copy of the
+    /// template and saves it under the name the save dialog offers, in the last used folder), read back
+    /// with NPOI. The template is not shipped; the test writes one with the five sheets the export fills
+    /// by name. Rows start at B5 (C2 for the building sheet), one column per item; a room number used twice
+    /// is written the second time with "01" added.
+    /// </summary>
+    [Collection(ProjectCollection.Name)]
+    public class MelbimExportTests
+    {
+        private static Room AddRoom(Belnedex.Seacd.Model.Project project, Floor floor, string number, string name, decimal area, bool isAirCondition)
+        {
+            var room = Room.CreateRoom(project.RoomContainer.Items.Count);
+            room.FloorUid = floor.Uid;
+            room.Number = number;
+            room.Name = name;
+            room.Area = area;
+            room.CeilingHeight = 2.5m;
+            room.IsAirCondition = isAirCondition;
+            room.IndoorCondition.Summer.DB = 26m;
+            room.IndoorCondition.Summer.RH = 50m;
+            room.IndoorCondition.Winter.DB = 22m;
+            room.LoadValue.SimpleUnitCooling = 150m;
+            room.LoadValue.SimpleUnitHeating = 45.2m;
+            project.RoomContainer.Items.Add(room);
+            return room;
+        }
+
+        [Fact]
+        public void MelbimExport_WritesTheBuildingAndItsRoomsIntoTheTemplatesSheets()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+            string template = Path.Combine(ExportCommands.exportTemplateDirPath, "MEL-BIMExportTemplate.xlsm");
+            Directory.CreateDirectory(ExportCommands.exportTemplateDirPath);
+            var book = new XSSFWorkbook();
+            foreach (var name in new[] { "建物情報", "空調-室情報", "空調-系統情報", "換気-室情報", "換気-系統情報" })
+            {
+                book.CreateSheet(name);
+            }
+            using (var stream = File.Create(template))
+            {
+                book.Write(stream, false);
+            }
+            var previousRoot = Root.Current;
+            var previousDir = Root.FileAccessDirPath;
+            var messages = new TraceMessages();
+            try
+            {
+                Root.Current = new Root { GeneralMasterDirPath = dir };
+                ShippedMasterData.Use();
+                var project = new Belnedex.Seacd.Model.Project();
+                Belnedex.Seacd.Model.Project.Current = project;
+                project.BuildingInfo.Subject = "試験ビル";
+                project.BuildingInfo.GroundFloorCount = 3;
+                project.BuildingInfo.SelectionMode = ModelConstants.SelectionModes.簡易選定モード;
+                ProjectFileLogic.conditionUpdating(project);
+                var floor = Floor.CreateFloor("1F", ModelConstants.FloorTypes.地上階);
+                project.FloorContainer.Items.Add(floor);
+                var office = AddRoom(project, floor, "101", "事務室", 20m, true);
+                var store = AddRoom(project, floor, "101", "倉庫", 10m, false);
+                project.Update();
+                Root.FileAccessDirPath = dir;
+
+                Trace.Listeners.Add(messages);
+                Assert.True(ExportCommands.MelbimExport.CanExecute(null));
+                ExportCommands.MelbimExport.Execute(null);
+                Assert.Equal("エクスポート: 出力したファイルを開きますか?\n", messages.Text);
+
+                XSSFWorkbook written;
+                using (var stream = File.OpenRead(Path.Combine(dir, "試験ビル MEL-BIM入力データ.xlsm")))
+                {
+                    written = new XSSFWorkbook(stream);
+                }
+                Func<string, string, string> cell = (sheet, name) =>
+                {
+                    var reference = new NPOI.SS.Util.CellReference(name);
+                    return written.GetSheet(sheet).GetRow(reference.Row)?.GetCell(reference.Col)?.ToString() ?? "";
+                };
+
+                // Building: name (blank: "未入力"), floors above ground, the region and its warmest hour's dry bulb,
+                // the capacity ratio from the options' defaults (50 and 130: 90).
+                var outdoor = project.BuildingInfo.OutdoorCondition;
+                Assert.Equal("未入力", cell("建物情報", "C2"));
+                Assert.Equal("3", cell("建物情報", "C7"));
+                Assert.Equal(outdoor.Name, cell("建物情報", "C13"));
+                Assert.Equal("90", cell("建物情報", "C26"));
+
+                // Air conditioning: the air-conditioned room only, with its unit loads, indoor condition and GUID.
+                Assert.Equal("SeACD", cell("空調-室情報", "T1"));
+                Assert.Equal(new[] { "1F", "101", "事務室", "20", "150", "45.2", "26", "50", "22", office.Uid.ToString() },
+                    new[] { cell("空調-室情報", "B5"), cell("空調-室情報", "C5"), cell("空調-室情報", "E5"), cell("空調-室情報", "F5"),
+                            cell("空調-室情報", "G5"), cell("空調-室情報", "H5"), cell("空調-室情報", "M5"), cell("空調-室情報", "N5"),
+                            cell("空調-室情報", "P5"), cell("空調-室情報", "T5") });
+                Assert.Equal("", cell("空調-室情報", "E6"));
+
+                // Ventilation: every room; the second room numbered 101 is written as 10101.
+                Assert.Equal(new[] { "101", "事務室", "10101", "倉庫", "10", store.Uid.ToString() },
+                    new[] { cell("換気-室情報", "C5"), cell("換気-室情報", "D5"), cell("換気-室情報", "C6"), cell("換気-室情報", "D6"),
+                            cell("換気-室情報", "E6"), cell("換気-室情報", "T6") });
+            }
+            finally
+            {
+                Trace.Listeners.Remove(messages);
+                Belnedex.Seacd.Model.Project.Current = null;
+                Root.Current = previousRoot;
+                Root.FileAccessDirPath = previousDir;
+                File.Delete(template);
+                Directory.Delete(dir, true);
+            }
+        }
+    }
+}

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -62,7 +63,7 @@ namespace Seacd.Tests.Seacd.Import
                 File.WriteAllText(file,
                     "階,室番号,室名,面積,人員,冷房室温\r\n"
                     + "1F,101,事務室,45.5,9,25\r\n"
-                    + $"1F,102,ホール,40,20,{hall.IndoorCondition.Summer.DB}\r\n"
+                    + $"1F,102,ホール,40,20,{hall.IndoorCondition.Summer.DB?.ToString(CultureInfo.InvariantCulture)}\r\n"
                     + "2F,201,\"会議室\",20,6,\r\n", Encoding.GetEncoding("Shift_JIS"));
 
                 var columns = new RoomTextDataImportViewModel(project, file, file);

@@ -58,6 +58,8 @@ namespace Seacd.Tests.Seacd.Import
             try
             {
                 Root.Current = new Root { GeneralMasterDirPath = Path.Combine(dir, "General"), UserEqDataDirPath = Path.Combine(dir, "UserEq") };
+                // The logic takes its file list from Root when first used: the folder of that list is the one read here.
+                Root.Current.GeneralMasterDirPath = UserSettingDataLogic.GetUserSettingFileInfo(FileTypes.諸元プリセット).FileDirectory;
                 ShippedMasterData.Use();
                 // The settings as Root.Initialize reads them.
                 AppConfig.Current = AppConfig.LoadFile("Belnedex.Seacd.2.Config.", 10000, Root.AppConfigFilePath);

@@ -29,9 +29,8 @@ namespace Seacd.Tests.Stabro
         public void AFileOfAnotherVersionOrNoAlmFileAtAll_IsRefusedWithTheFormatWarning()
         {
             ShippedMasterData.Use();
-            // The master is readable, so only the file itself can make the import refuse it.
-            Directory.CreateDirectory(Path.GetDirectoryName(ModelConstants.AlmConstantPathR06));
-            File.WriteAllText(ModelConstants.AlmConstantPathR06, EntityBase.SerializeJson(new AlmMaster()));
+            // The shipped master is readable, so only the file itself can make the import refuse it.
+            Assert.True(File.Exists(ModelConstants.AlmConstantPathR06));
 
             // Each file alone in its folder, where the import's file dialog opens: the user opens it.
             string olderDir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());

@@ -8,10 +8,6 @@ using Belnedex.Stabro.AcLoad7.Model;
 using Seacd.Tests.Seacd.Project;
 using Seacd.Tests.Seacd.Start;
 using Xunit;
-using AlmIndoorCondition = Belnedex.Stabro.AcLoad7.Model.Entity.IndoorCondition;
-using AlmOfficeMachine = Belnedex.Stabro.AcLoad7.Model.Entity.OfficeMachinePowerConsumption;
-using DesignDistrict = Belnedex.Stabro.AcLoad7.Model.Entity.DesignDistrict;
-using OutdoorCondition = Belnedex.Stabro.AcLoad7.Model.Entity.OutdoorCondition;
 
 namespace Seacd.Tests.Stabro
 {
@@ -20,34 +16,17 @@ namespace Seacd.Tests.Stabro
     /// (StabroAlFileExportR06.GetAlmDocument: template + master + the project's data, then the
     /// document's save, as NewExport does below its dialog) and read back into project rooms by
     /// the import (StaborAlFileImportR06.CreateImportRoomInfoList, which the import dialog's view
-    /// model is given). The template and master the export reads at the ModelConstants paths are
-    /// not shipped; the test writes a minimal pair from the file model's own types: the template
-    /// carries the file's DataID and format 3, the master one district for user-registered
-    /// outdoor data (ID 0) and one office-machine row.
+    /// model is given). The template and master are the shipped ones at the ModelConstants paths
+    /// (Template/AlmDocumentR06 beside the program): the template carries the file's DataID and
+    /// format 3, the master the user-registered outdoor data (ID 0) and the office-machine rows.
     /// </summary>
     [Collection(ProjectCollection.Name)]
     public class AlmFileR06RoundTripTests
     {
-        private static void WriteTemplateAndMaster()
-        {
-            Directory.CreateDirectory(Path.GetDirectoryName(ModelConstants.AlmDocumentPathR06));
-            var template = new AlmDocument();
-            template.Information.DataID = "Belnedex.Stabro.AcLoad7";
-            template.Information.FormatVersion = new Version(3, 0, 0, 0);
-            template.SaveFileForApp(ModelConstants.AlmDocumentPathR06);
-
-            var master = new AlmMaster();
-            master.DesignDistricts.Add(new DesignDistrict { ID = 1, OutdoorConditionID = (int)OutdoorConditionNumber.ユーザー登録データ });
-            master.OutdoorConditions.Add(new OutdoorCondition { ID = (int)OutdoorConditionNumber.ユーザー登録データ });
-            master.OfficeMachinePowerConsumptions.Add(new AlmOfficeMachine { ID = 3, Name = "一般事務室", PowerConsumption = 15m });
-            File.WriteAllText(ModelConstants.AlmConstantPathR06, EntityBase.SerializeJson(master));
-        }
-
         [Fact]
         public void RoomsExportedToAnR6File_ReadBackByTheImport_KeepTheirValuesAndLoads()
         {
             var masterData = ShippedMasterData.Use();
-            WriteTemplateAndMaster();
             var previous = global::Belnedex.Seacd.Model.Project.Current;
             var project = new global::Belnedex.Seacd.Model.Project();
             global::Belnedex.Seacd.Model.Project.Current = project;
@@ -81,7 +60,7 @@ namespace Seacd.Tests.Stabro
                 office.Ventilation.DesigningHeatingEnthalpyExchangeEfficiency = 65m;
                 office.Human.ValueSH = 640m;
                 office.Human.ValueLH = 680m;
-                office.OtherInnerHeat.Name = "一般事務室";
+                office.OtherInnerHeat.Name = "OA機器(一般)";
                 office.OtherInnerHeat.AppLoadRate = 0.5m;
                 office.OtherInnerHeat.ValueSH = 375m;
                 office.OtherInnerHeat.ValueLH = 0m;
@@ -147,7 +126,7 @@ namespace Seacd.Tests.Stabro
                 Assert.Equal(640m, o.Room.Human.ValueSH);
                 Assert.Equal(680m, o.Room.Human.ValueLH);
                 // The office machines were found in the master by name: the import takes its power from there.
-                Assert.Equal("一般事務室", o.Room.OtherInnerHeat.Name);
+                Assert.Equal("OA機器(一般)", o.Room.OtherInnerHeat.Name);
                 Assert.Equal(15m, o.Room.OtherInnerHeat.AppPower);
                 Assert.Equal(0.5m, o.Room.OtherInnerHeat.AppLoadRate);
                 Assert.Equal(375m, o.Room.OtherInnerHeat.ValueSH);

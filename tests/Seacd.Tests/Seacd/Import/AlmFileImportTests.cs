@@ -20,8 +20,8 @@ namespace Seacd.Tests.Seacd.Import
     /// StaborAlFileImportR03/R06.Import opens the file and gives it to its dialog's view model,
     /// StabroFileImportViewModel/StabroFileImportViewModelR06, which matches the file's rooms to the
     /// project's by floor, number and name and, on OK confirmed, writes the marked ones into the project).
-    /// The file is one the export wrote from this project (GetAlmDocument, with a minimal template and master
-    /// of the file model's own types, as in the round trip tests); after it the project's office shrinks and
+    /// The file is one the export wrote from this project (GetAlmDocument, with the shipped template and master,
+    /// as in the round trip tests); after it the project's office shrinks and
     /// its meeting room is removed: the import puts the office's area back and adds the meeting room again,
     /// as a new room on its floor.
     /// </summary>
@@ -105,15 +105,6 @@ namespace Seacd.Tests.Seacd.Import
         [Fact]
         public void AnR6File_ImportedIntoTheProject_UpdatesTheMatchedRoomAndAddsTheMissingOne()
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(ModelConstants.AlmDocumentPathR06));
-            var template = new R6.AlmDocument();
-            template.Information.DataID = "Belnedex.Stabro.AcLoad7";
-            template.Information.FormatVersion = new Version(3, 0, 0, 0);
-            template.SaveFileForApp(ModelConstants.AlmDocumentPathR06);
-            var master = new R6.AlmMaster();
-            master.DesignDistricts.Add(new R6.Entity.DesignDistrict { ID = 1, OutdoorConditionID = (int)R6.OutdoorConditionNumber.ユーザー登録データ });
-            master.OutdoorConditions.Add(new R6.Entity.OutdoorCondition { ID = (int)R6.OutdoorConditionNumber.ユーザー登録データ });
-            File.WriteAllText(ModelConstants.AlmConstantPathR06, EntityBase.SerializeJson(master));
             string path = Path.Combine(dir, "負荷計算" + ModelConstants.AlmExtensionNameR06);
             NewProject(true);
             StabroAlFileExportR06.GetAlmDocument(project, masterData).SaveFileForApp(path);
@@ -127,15 +118,6 @@ namespace Seacd.Tests.Seacd.Import
         [Fact]
         public void AnR3File_ImportedIntoTheProject_UpdatesTheMatchedRoomAndAddsTheMissingOne()
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(ModelConstants.AlmDocumentPathR03));
-            var template = new R3.AlmDocument();
-            template.Information.DataID = "Belnedex.Stabro.AcLoad";
-            template.Information.FormatVersion = new Version(2, 0, 0, 0);
-            template.SaveFileForApp(ModelConstants.AlmDocumentPathR03);
-            var master = new R3.AlmMaster();
-            master.DesignDistricts.Add(new R3.Entity.DesignDistrict { ID = 25, OutdoorConditionID = 25 });
-            master.OutdoorConditions.Add(new R3.Entity.OutdoorCondition { ID = 25 });
-            File.WriteAllText(ModelConstants.AlmConstantPathR03, EntityBase.SerializeJson(master));
             string path = Path.Combine(dir, "負荷計算" + ModelConstants.AlmExtensionNameR03);
             NewProject(false);
             StabroAlFileExportR03.GetAlmDocument(project, masterData).SaveFileForApp(path);

@@ -8,9 +8,6 @@ using Belnedex.Stabro.AcLoad6.Model;
 using Seacd.Tests.Seacd.Project;
 using Seacd.Tests.Seacd.Start;
 using Xunit;
-using AlmOfficeMachine = Belnedex.Stabro.AcLoad6.Model.Entity.OfficeMachinePowerConsumption;
-using DesignDistrict = Belnedex.Stabro.AcLoad6.Model.Entity.DesignDistrict;
-using OutdoorCondition = Belnedex.Stabro.AcLoad6.Model.Entity.OutdoorCondition;
 
 namespace Seacd.Tests.Seacd.Import
 {
@@ -19,10 +16,10 @@ namespace Seacd.Tests.Seacd.Import
     /// StabroAlFileExportR03.GetAlmDocument, template + master + the project's data, then the
     /// document's save as NewExport does below its dialog) read back by the R3 import
     /// (StaborAlFileImportR03.CreateImportRoomInfoList, which the import dialog's view model is
-    /// given). The template and master the export reads at the ModelConstants paths are not shipped;
-    /// the test writes a minimal pair from the file model's own types: the template carries the
-    /// DataID and format 2 that the import checks, the master the district (25) that a user's own
-    /// outdoor condition is written over, and one office-machine row.
+    /// given). The template and master are the shipped ones at the ModelConstants paths
+    /// (Template/AlmDocumentR03 beside the program): the template carries the DataID and format 2
+    /// that the import checks, the master the district (25) that a user's own outdoor condition is
+    /// written over, and the office-machine rows.
     /// </summary>
     [Collection(ProjectCollection.Name)]
     public class AlmFileR03RoundTripTests
@@ -31,18 +28,6 @@ namespace Seacd.Tests.Seacd.Import
         public void RoomsExportedToAnR3File_ReadBackByTheImport_KeepTheirValues()
         {
             var masterData = ShippedMasterData.Use();
-            Directory.CreateDirectory(Path.GetDirectoryName(ModelConstants.AlmDocumentPathR03));
-            var template = new AlmDocument();
-            template.Information.DataID = "Belnedex.Stabro.AcLoad";
-            template.Information.FormatVersion = new Version(2, 0, 0, 0);
-            template.SaveFileForApp(ModelConstants.AlmDocumentPathR03);
-            var master = new AlmMaster();
-            // The project's outdoor condition is the user's own: the export writes it over the master's district 25.
-            master.DesignDistricts.Add(new DesignDistrict { ID = 25, OutdoorConditionID = 25 });
-            master.OutdoorConditions.Add(new OutdoorCondition { ID = 25 });
-            master.OfficeMachinePowerConsumptions.Add(new AlmOfficeMachine { ID = 3, Name = "一般事務室", PowerConsumption = 15m });
-            File.WriteAllText(ModelConstants.AlmConstantPathR03, EntityBase.SerializeJson(master));
-
             var previous = global::Belnedex.Seacd.Model.Project.Current;
             var project = new global::Belnedex.Seacd.Model.Project();
             global::Belnedex.Seacd.Model.Project.Current = project;
@@ -76,7 +61,7 @@ namespace Seacd.Tests.Seacd.Import
                 office.Ventilation.DesigningHeatingEnthalpyExchangeEfficiency = 65m;
                 office.Human.ValueSH = 700m;
                 office.Human.ValueLH = 760m;
-                office.OtherInnerHeat.Name = "一般事務室";
+                office.OtherInnerHeat.Name = "OA機器(一般)";
                 office.OtherInnerHeat.AppLoadRate = 0.6m;
                 office.OtherInnerHeat.ValueSH = 540m;
                 office.AirConditionCalcType = ModelConstants.AirConditionCalcTypes.冷房負荷のみ;
@@ -112,6 +97,7 @@ namespace Seacd.Tests.Seacd.Import
                 var document = AlmDocument.LoadFileForApp(path);
                 Assert.Equal("Belnedex.Stabro.AcLoad", document.Information.DataID);
                 Assert.Equal(2, document.Information.FormatVersion.Major);
+                // The project's outdoor condition is the user's own: the export writes it over the master's district 25.
                 Assert.Equal(-1, document.DesignDistrict.OutdoorConditionID);
                 var almMaster = EntityBase.DeserializeJsonFile<AlmMaster>(ModelConstants.AlmConstantPathR03);
                 var imported = StaborAlFileImportR03.CreateImportRoomInfoList(document, almMaster);
@@ -142,7 +128,7 @@ namespace Seacd.Tests.Seacd.Import
                 Assert.Equal(700m, o.Room.Human.ValueSH);
                 Assert.Equal(760m, o.Room.Human.ValueLH);
                 // Found in the master by name on export, by ID on import: the power is the master's.
-                Assert.Equal("一般事務室", o.Room.OtherInnerHeat.Name);
+                Assert.Equal("OA機器(一般)", o.Room.OtherInnerHeat.Name);
                 Assert.Equal(15m, o.Room.OtherInnerHeat.AppPower);
                 Assert.Equal(0.6m, o.Room.OtherInnerHeat.AppLoadRate);
                 Assert.Equal(540m, o.Room.OtherInnerHeat.ValueSH);

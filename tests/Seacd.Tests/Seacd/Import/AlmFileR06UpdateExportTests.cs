@@ -11,9 +11,6 @@ using Belnedex.Stabro.AcLoad7.Model;
 using Seacd.Tests.Seacd.Project;
 using Seacd.Tests.Seacd.Start;
 using Xunit;
-using AlmOfficeMachine = Belnedex.Stabro.AcLoad7.Model.Entity.OfficeMachinePowerConsumption;
-using DesignDistrict = Belnedex.Stabro.AcLoad7.Model.Entity.DesignDistrict;
-using OutdoorCondition = Belnedex.Stabro.AcLoad7.Model.Entity.OutdoorCondition;
 
 namespace Seacd.Tests.Seacd.Import
 {
@@ -23,7 +20,7 @@ namespace Seacd.Tests.Seacd.Import
     /// StabroFileExportViewModel, matches the project's air-conditioned rooms to the file's by floor, number
     /// and name, marks the changed and the new ones, and on OK saves the updated file under the name the save
     /// dialog offers). The file updated is one the new export wrote (GetAlmDocument, as the R6 round trip
-    /// test); the template and master are written as there. After the export the project's office grows and
+    /// test); the template and master are the shipped ones, as there. After the export the project's office grows and
     /// a meeting room is added: the file's office takes the new area under its ID, the new room is appended
     /// with the next ID, and the file's other room stays.
     /// </summary>
@@ -34,17 +31,6 @@ namespace Seacd.Tests.Seacd.Import
         public void AnExportedFile_UpdatedFromTheChangedProject_TakesTheChangedAndNewRooms()
         {
             var masterData = ShippedMasterData.Use();
-            Directory.CreateDirectory(Path.GetDirectoryName(ModelConstants.AlmDocumentPathR06));
-            var template = new AlmDocument();
-            template.Information.DataID = "Belnedex.Stabro.AcLoad7";
-            template.Information.FormatVersion = new Version(3, 0, 0, 0);
-            template.SaveFileForApp(ModelConstants.AlmDocumentPathR06);
-            var master = new AlmMaster();
-            master.DesignDistricts.Add(new DesignDistrict { ID = 1, OutdoorConditionID = (int)OutdoorConditionNumber.ユーザー登録データ });
-            master.OutdoorConditions.Add(new OutdoorCondition { ID = (int)OutdoorConditionNumber.ユーザー登録データ });
-            master.OfficeMachinePowerConsumptions.Add(new AlmOfficeMachine { ID = 3, Name = "一般事務室", PowerConsumption = 15m });
-            File.WriteAllText(ModelConstants.AlmConstantPathR06, EntityBase.SerializeJson(master));
-
             var previous = global::Belnedex.Seacd.Model.Project.Current;
             var previousDir = Root.FileAccessDirPath;
             string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());

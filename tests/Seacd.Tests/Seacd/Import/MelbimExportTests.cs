@@ -16,8 +16,8 @@ namespace Seacd.Tests.Seacd.Import
     /// The summary export for the equipment-layout tool as its command runs it (ExportCommands.MelbimExport:
     /// MelbimSummaryExport gathers the building, room and system rows, OutputExcel fills a copy of the
     /// template and saves it under the name the save dialog offers, in the last used folder), read back
-    /// with NPOI. The template is not shipped; the test writes one with the five sheets the export fills
-    /// by name. Rows start at B5 (C2 for the building sheet), one column per item; a room number used twice
+    /// with NPOI. The template is the shipped one (Export/MEL-BIMExportTemplate.xlsm beside the program), with
+    /// the five sheets the export fills by name. Rows start at B5 (C2 for the building sheet), one column per item; a room number used twice
     /// is written the second time with "01" added.
     /// </summary>
     [Collection(ProjectCollection.Name)]
@@ -46,17 +46,6 @@ namespace Seacd.Tests.Seacd.Import
         {
             string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Directory.CreateDirectory(dir);
-            string template = Path.Combine(ExportCommands.exportTemplateDirPath, "MEL-BIMExportTemplate.xlsm");
-            Directory.CreateDirectory(ExportCommands.exportTemplateDirPath);
-            var book = new XSSFWorkbook();
-            foreach (var name in new[] { "建物情報", "空調-室情報", "空調-系統情報", "換気-室情報", "換気-系統情報" })
-            {
-                book.CreateSheet(name);
-            }
-            using (var stream = File.Create(template))
-            {
-                book.Write(stream, false);
-            }
             var previousRoot = Root.Current;
             var previousDir = Root.FileAccessDirPath;
             var messages = new TraceMessages();
@@ -120,7 +109,6 @@ namespace Seacd.Tests.Seacd.Import
                 Belnedex.Seacd.Model.Project.Current = null;
                 Root.Current = previousRoot;
                 Root.FileAccessDirPath = previousDir;
-                File.Delete(template);
                 Directory.Delete(dir, true);
             }
         }

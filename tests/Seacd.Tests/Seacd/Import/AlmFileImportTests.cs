@@ -113,6 +113,12 @@ namespace Seacd.Tests.Seacd.Import
             var viewModel = new StabroFileImportViewModelR06(project, R6.AlmDocument.LoadFileForApp(path),
                 EntityBase.DeserializeJsonFile<R6.AlmMaster>(ModelConstants.AlmConstantPathR06), path);
             ImportAndCheck(viewModel, viewModel.OkCommand, viewModel.ImportEditGrid.RowItems.Select(r => r.IsUpdate).ToArray());
+            // The rooms' indoor condition, the project's first built-in one (ID 1 in the file), is found again
+            // through the shipped master's row of that ID, by its name.
+            var added = project.RoomContainer.Items[1];
+            Assert.False(added.IndoorCondition.IsDirectInput);
+            Assert.Equal("一般事務室", added.IndoorCondition.Name);
+            Assert.Equal(office.IndoorCondition.Uid, added.IndoorCondition.Uid);
         }
 
         [Fact]

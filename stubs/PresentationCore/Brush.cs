@@ -17,6 +17,10 @@ namespace System.Windows.Media
         public static Color White => new Color { A = 0xFF, R = 0xFF, G = 0xFF, B = 0xFF };
 
         public static Color WhiteSmoke => new Color { A = 0xFF, R = 0xF5, G = 0xF5, B = 0xF5 };
+
+        public static Color Red => new Color { A = 0xFF, R = 0xFF };
+
+        public static Color Transparent => new Color { R = 0xFF, G = 0xFF, B = 0xFF };
     }
 
     public abstract class Brush : DependencyObject

@@ -9,6 +9,9 @@ namespace System.Windows
 
         public static bool ContainsText() => !string.IsNullOrEmpty(text);
 
+        /// <summary>Only text is held: there is never an image.</summary>
+        public static bool ContainsImage() => false;
+
         public static void Clear() => text = null;
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for WPF's ImageSource (PresentationCore) under Mono: the type of the model's image properties; it holds no image.
 namespace System.Windows.Media
 {
-    public abstract class ImageSource : DependencyObject
+    public abstract class ImageSource : Freezable
     {
     }
 }

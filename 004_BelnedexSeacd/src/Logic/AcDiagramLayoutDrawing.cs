@@ -46,14 +46,6 @@ namespace Belnedex.Seacd.Logic
             // 没使用のページを削除（ページが存在しても、系統が存在しない場合は削除）
             DeleteEmptyPage(project);
 
-            // ページ情報用オブジェクトを消す
-            foreach (var item in project.ViewCache.AcDrawLayoutPageInfos)
-            {
-                // This runs only after grids are drawn and empty pages are dropped, so those steps
-                // still see the shapes. The pages are returned with their shape lists emptied.
-                item.Page.Shapes.RemoveAll();
-            }
-
             // 描画系統初期選択系統を戻す
             project.AcContainer.ActiveSystem = acSystem;
 

@@ -18,8 +18,6 @@ namespace System.Windows.Media
 
         public static Color WhiteSmoke => new Color { A = 0xFF, R = 0xF5, G = 0xF5, B = 0xF5 };
 
-        public static Color Red => new Color { A = 0xFF, R = 0xFF };
-
         public static Color Transparent => new Color { R = 0xFF, G = 0xFF, B = 0xFF };
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for WPF's imaging (System.Windows.Media.Imaging: BitmapSource, BitmapImage, WriteableBitmap, RenderTargetBitmap, BitmapFrame, BitmapEncoder, PngBitmapEncoder, BitmapPalette, BitmapCacheOption; System.Windows.Media: PixelFormat, PixelFormats; PresentationCore) under Mono: an image holds only its pixel size and resolution (read from a given stream or file through System.Drawing, or the decode size asked for); nothing is rendered; it is never frozen (CanFreeze is false: Mono's Freezable.Freeze is not implemented); an encoder writes a real, blank PNG of the frame's size.
+// Stand-in for WPF's imaging (System.Windows.Media.Imaging: BitmapSource, BitmapImage, WriteableBitmap, BitmapFrame, BitmapEncoder, PngBitmapEncoder, BitmapPalette, BitmapCacheOption; System.Windows.Media: PixelFormat, PixelFormats; PresentationCore) under Mono: an image holds only its pixel size and resolution (read from a given stream or file through System.Drawing, or the decode size asked for); nothing is rendered; it is never frozen (CanFreeze is false: Mono's Freezable.Freeze is not implemented); an encoder writes a real, blank PNG of the frame's size.
 using System.Collections.Generic;
 using System.IO;
 
@@ -19,8 +19,6 @@ namespace System.Windows.Media
     public static class PixelFormats
     {
         public static PixelFormat Bgra32 => new PixelFormat("Bgra32");
-
-        public static PixelFormat Pbgra32 => new PixelFormat("Pbgra32");
     }
 }
 
@@ -128,22 +126,6 @@ namespace System.Windows.Media.Imaging
             {
                 throw new ArgumentOutOfRangeException(nameof(sourceRect));
             }
-        }
-    }
-
-    public sealed class RenderTargetBitmap : BitmapSource
-    {
-        public RenderTargetBitmap(int pixelWidth, int pixelHeight, double dpiX, double dpiY, PixelFormat pixelFormat)
-        {
-            PixelWidth = pixelWidth;
-            PixelHeight = pixelHeight;
-            DpiX = dpiX;
-            DpiY = dpiY;
-        }
-
-        /// <summary>Nothing is rendered.</summary>
-        public void Render(Visual visual)
-        {
         }
     }
 

@@ -15,8 +15,8 @@ namespace Seacd.Tests.Seacd.AirConditioning
     /// The commands of the air-conditioning system drawing (AcSelectionDrawingView binds them to
     /// AcSelectionDrawingViewModel): zone join and unjoin, ceiling shown / hidden, the indoor unit's
     /// place, move left / right, delete, on the zones and units selected in the system's page. Their shapes are put on the
-    /// page as AcDiagramDrawing tags them (drawing the whole diagram needs WPF imaging for the
-    /// appliance figures, which the run-time stand-ins lack).
+    /// page as AcDiagramDrawing tags them, so that each case places just the shapes it needs
+    /// (AcDiagramTests draws the whole diagram).
     /// </summary>
     [Collection(Project.ProjectCollection.Name)]
     public class AcDrawingTests

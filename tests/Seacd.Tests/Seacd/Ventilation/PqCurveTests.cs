@@ -9,8 +9,8 @@ namespace Seacd.Tests.Seacd.Ventilation
     /// The operating point on a fan curve (PQ curve): the user frames the catalogue picture's axes with corner
     /// markers (ratios from the lower left) and types the axis ranges; the system's design volume and design static
     /// pressure are placed by VPqCurve.GetDesignRatioX/Y and GetDrawX/Y, as VPqCurveReport draws the cross on the
-    /// picture (the selection dialog's VPqCurveViewModel places it with the same two ratios). The dialog itself
-    /// needs WPF imaging, which does not run here.
+    /// picture (the selection dialog's VPqCurveViewModel places it with the same two ratios). The dialog is tested in
+    /// PqCurveDialogTests; the report's picture stops under Mono, whose WindowsBase has no Freezable.Freeze.
     /// </summary>
     [Collection(Project.ProjectCollection.Name)]
     public class PqCurveTests

@@ -35,7 +35,7 @@ namespace Seacd.Tests.Seacd.AirConditioning
             AcCoefficientLogicR06.InitData();
             AcCoefficientLogicR03.InitData();
             eqData = ShippedEqData.Use();
-            Catalog = MasterData.Current.ApplianceMakerContainer.Items.Single().Catalogs.Single();
+            Catalog = MasterData.Current.ApplianceMakerContainer.Items.Single().Catalogs.Single(c => c.AcApplianceExists);
 
             Project = new Belnedex.Seacd.Model.Project();
             Belnedex.Seacd.Model.Project.Current = Project;

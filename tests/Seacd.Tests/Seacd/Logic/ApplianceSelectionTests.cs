@@ -31,7 +31,7 @@ namespace Seacd.Tests.Seacd.Logic
             {
                 Assert.Equal(MasterData.SupportEqDataFormatVersion, eqData.Data.EqDataInfo.ToFormatVersion());
                 var maker = Assert.Single(MasterData.Current.ApplianceMakerContainer.Items);
-                var catalog = Assert.Single(maker.Catalogs);
+                var catalog = Assert.Single(maker.Catalogs, c => c.AcApplianceExists);
                 var indoor = ApplianceSelectionInfo.CreateItem(catalog, "PAC-IN");
                 Assert.Same(catalog, indoor.MakerCatalog);
                 Assert.Equal(EqDataConstants.EqCategoryCodes.天井4方向カセット形, indoor.Group.EqCategoryCode);

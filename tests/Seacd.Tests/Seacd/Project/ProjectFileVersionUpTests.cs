@@ -67,7 +67,7 @@ namespace Seacd.Tests.Seacd.Project
                 try
                 {
                     var maker = MasterData.Current.ApplianceMakerContainer.Items.Single();
-                    var catalog = maker.Catalogs.Single();
+                    var catalog = maker.Catalogs.Single(c => c.AcApplianceExists);
                     // A 1.0.0.0 file: its selections name the maker and the group but no catalogue, and
                     // its package outdoor unit is of a group that the catalogue does not combine with the indoor group.
                     var old = new Belnedex.Seacd.Model.Project();

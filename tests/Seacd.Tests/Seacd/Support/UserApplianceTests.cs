@@ -127,7 +127,7 @@ namespace Seacd.Tests.Seacd.Support
             // An appliance finds its selection information in the current project.
             var project = new Belnedex.Seacd.Model.Project();
             Belnedex.Seacd.Model.Project.Current = project;
-            var catalog = Assert.Single(Assert.Single(eqData.Data.MakerContainer.Items).Catalogs);
+            var catalog = Assert.Single(Assert.Single(eqData.Data.MakerContainer.Items).Catalogs, c => c.AcApplianceExists);
             var outdoorInfo = ApplianceSelectionInfo.CreateItem(catalog, "PAC-OUT");
             var indoorInfo = ApplianceSelectionInfo.CreateItem(catalog, "PAC-IN");
             project.ApplianceContainer.SelectionInfos.Add(outdoorInfo);

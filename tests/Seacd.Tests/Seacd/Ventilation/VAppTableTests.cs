@@ -1,0 +1,66 @@
+using System;
+using System.IO;
+using System.Linq;
+using Belnedex.Seacd;
+using Belnedex.Seacd.Command;
+using Belnedex.Seacd.Model;
+using NPOI.XSSF.UserModel;
+using Seacd.Tests.Seacd.Logic;
+using Xunit;
+
+namespace Seacd.Tests.Seacd.Ventilation
+{
+    /// <summary>
+    /// The ventilation appliance table as its command writes it (ReportCommands.VAppTableExcel →
+    /// GenerateSummaryReportBase → VAppTable over the project's default columns → OutputExcel): the unit
+    /// chosen from the shipped sample catalogue for 倉庫's exhaust fan, saved where the save dialog puts it
+    /// (Root's file folder) and read back with NPOI.
+    /// </summary>
+    [Collection(Project.ProjectCollection.Name)]
+    public class VAppTableTests
+    {
+        [Fact]
+        public void VAppTableExcel_WritesTheSelectedUnitWithItsDesignVolume()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "seacd-vapptable-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string oldDir = Root.FileAccessDirPath;
+            using (ShippedEqData.Use())
+            {
+                try
+                {
+                    var system = VApplianceSelectionTests.NewExhaustFan(90m);
+                    var project = Belnedex.Seacd.Model.Project.Current;
+                    project.BuildingInfo.Subject = "試験ビル";
+                    // The volumes written are the systems' design volumes.
+                    project.BuildingInfo.AirVolumeOutput = ModelConstants.AirVolumeOutput.設計風量_静圧;
+                    VApplianceSelectionTests.Select(system, "EF-40", true, "EF-40", "EF-60");
+                    Root.FileAccessDirPath = dir;
+
+                    ReportCommands.VAppTableExcel.Execute(null);
+
+                    XSSFWorkbook book;
+                    using (var stream = File.OpenRead(Path.Combine(dir, "試験ビル 換気機器表.xlsx")))
+                    {
+                        book = new XSSFWorkbook(stream);
+                    }
+                    var sheet = book.GetSheetAt(0);
+                    Func<int, string[]> row = r => Enumerable.Range(0, 5).Select(c => sheet.GetRow(r)?.GetCell(c)?.ToString() ?? "").ToArray();
+                    var rows = Enumerable.Range(0, sheet.LastRowNum + 1).ToList();
+                    Assert.Equal("換気機器表", row(0)[0]);
+                    int header = rows.Single(r => row(r)[0] == "機器番号");
+                    Assert.Equal(new[] { "機器番号", "形式", "給気風量", "排気風量", "台数" }, row(header));
+                    // One unit: its number, the chosen model, no supply volume for an exhaust fan, the design 300 m³/h, one unit on one floor.
+                    var units = rows.Where(r => r > header && row(r)[0].Length > 0).ToList();
+                    Assert.Equal(new[] { "FE-1-1", "EF-40", "", "300", "1" }, row(Assert.Single(units)));
+                }
+                finally
+                {
+                    Root.FileAccessDirPath = oldDir;
+                    Belnedex.Seacd.Model.Project.Current = null;
+                    Directory.Delete(dir, true);
+                }
+            }
+        }
+    }
+}

@@ -75,6 +75,14 @@ namespace Seacd.Tests.Seacd.Ventilation
             return project.ApplianceContainer.AppInfos.Single(app => app.VSystemUid == system.Uid);
         }
 
+        /// <summary>The selection sheet's error list for the system (as its error pane and header icon read it).</summary>
+        private static string[] Errors(VSystem system)
+        {
+            var errors = Belnedex.Seacd.Model.Project.Current.ErrorInfoContainer;
+            errors.ClearCache();
+            return errors.GetVSelectionErrorInfos().Where(error => error.Source == system).Select(error => error.Description).ToArray();
+        }
+
         [Fact]
         public void SelectionDialog_PutsTheChosenModelOnTheUnit()
         {
@@ -85,12 +93,15 @@ namespace Seacd.Tests.Seacd.Ventilation
                     var system = NewExhaustFan(90m);
                     Assert.Equal(300m, system.ExhaustAirVolume);
                     Assert.Equal(90m, system.DesigningStaticPressure);
+                    Assert.Equal(new[] { "換気機器が選定されていません。" }, Errors(system));
 
                     // The models meeting 300 m³/h and 90 Pa, smallest first.
                     var unit = Select(system, "EF-40", true, "EF-40", "EF-60");
                     Assert.Equal("EF-40", unit.Spec.Key);
                     Assert.Equal(("見本空調", "VENT", "EF-C"), (unit.SelectionInfo.MakerTitle, unit.SelectionInfo.CatalogEqTypeKey, unit.SelectionInfo.Group.Key));
                     Assert.Equal("排気", unit.Spec.GetStringValue(ApplianceSpecItemKeys.Classification));
+                    // Its rated 400 m³/h and 100 Pa meet the design: the sheet shows no error for it.
+                    Assert.Empty(Errors(system));
                 }
                 finally
                 {
@@ -114,6 +125,7 @@ namespace Seacd.Tests.Seacd.Ventilation
                     var vm = new VAppChangeViewModel(project, new[] { info });
                     var data = vm.VAppChangeDataList.Single();
                     Assert.Equal("EF-10", vm.SelectedApplianceSpec.Key);
+                    Assert.Equal(new[] { "機器風量×台数が設計風量を下回っています。", "機器静圧が設計静圧を下回っています。" }, Errors(system));
 
                     // 300 m³/h and 90 Pa typed as the unit's design values: EF-10 (100 m³/h) falls short.
                     vm.AirVolume = "300";
@@ -134,6 +146,7 @@ namespace Seacd.Tests.Seacd.Ventilation
                     Assert.Equal("EF-40", changed.Spec.Key);
                     Assert.Equal(400m, changed.Spec.GetAirVolume(system.AirSectionType));
                     Assert.Equal("排気", changed.Spec.GetStringValue(ApplianceSpecItemKeys.Classification));
+                    Assert.Empty(Errors(system));
                 }
                 finally
                 {

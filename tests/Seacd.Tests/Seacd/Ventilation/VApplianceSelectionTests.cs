@@ -1,6 +1,6 @@
 using System.Linq;
 using Belnedex.EqDataModel;
-using Belnedex.Seacd.Logic;
+using Belnedex.Seacd.Command;
 using Belnedex.Seacd.Model;
 using Belnedex.Seacd.ViewModel;
 using Seacd.Tests.Seacd.Logic;
@@ -62,6 +62,7 @@ namespace Seacd.Tests.Seacd.Ventilation
             list.ResetSpecItem();
             if (filterByDesign)
             {
+                Assert.True(list.Filter1Command.CanExecute(null));
                 list.Filter1Command.Execute(null);
             }
             var specs = list.VAppSpecData.List.Select(item => item.ApplianceSpec).ToList();
@@ -165,8 +166,9 @@ namespace Seacd.Tests.Seacd.Ventilation
                     var system = NewExhaustFan(90m);
                     var project = Belnedex.Seacd.Model.Project.Current;
                     Select(system, "EF-25", false, "EF-10", "EF-25", "EF-40", "EF-60");
-                    // 300 m³/h is more than EF-25's 250: the unit is offered for auto selection (the command's gate).
+                    // 300 m³/h is more than EF-25's 250: the unit is offered for auto selection, and the command with it.
                     Assert.Same(system, Assert.Single(ApplianceContainer.GetVAutoSelections(project)));
+                    Assert.True(VentilationCommands.VApplianceAutoSelection.CanExecute(null));
 
                     var vm = new VAppAutoSelectionViewModel(project);
                     var row = vm.VAppAutoSelectionViewModelGrid.RowItems.Single();
@@ -177,7 +179,7 @@ namespace Seacd.Tests.Seacd.Ventilation
                     Assert.Equal("風量 400m³/h\r\n静圧 100Pa", row.NewApplianceSpecStr);
                     vm.OkCommand.Execute(null);
                     Assert.Equal("EF-40", project.ApplianceContainer.AppInfos.Single(app => app.VSystemUid == system.Uid).Spec.Key);
-                    Assert.Empty(ApplianceContainer.GetVAutoSelections(project));
+                    Assert.False(VentilationCommands.VApplianceAutoSelection.CanExecute(null));
 
                     // 110 Pa: EF-40 reaches the volume but not the pressure; EF-60 meets both.
                     SetStaticPressure(110m);

@@ -42,8 +42,7 @@ namespace Seacd.Tests.Seacd.Ventilation
         /// <summary>
         /// The selection dialog as ShowVSelectionDialogView opens it for the sheet's row, the catalogue's
         /// group chosen in its tree, the list narrowed by the design volume and pressure when asked, the
-        /// model of that key taken, and OK. (The dialog's PQ curve pane, saved with it, is left out: its view
-        /// model holds a WPF bitmap.)
+        /// model of that key taken, and OK.
         /// </summary>
         internal static ApplianceInfo Select(VSystem system, string specKey, bool filterByDesign, params string[] listed)
         {
@@ -53,6 +52,7 @@ namespace Seacd.Tests.Seacd.Ventilation
             var info = new VSelectionViewModel.VApplianceInfo(row.VSystem, row.VSystemLinkRoomName, row.ApplianceInfo, selection);
             var vm = new VSelectionViewModel(project, info);
             vm.VSelectionResultListViewModel = new VSelectionResultListViewModel(project, info);
+            vm.VPqCurveViewModel = new VPqCurveViewModel(info.VSystem);
             var list = vm.VSelectionResultListViewModel;
             list.InitializeSpecItem();
 
@@ -68,9 +68,11 @@ namespace Seacd.Tests.Seacd.Ventilation
             var specs = list.VAppSpecData.List.Select(item => item.ApplianceSpec).ToList();
             Assert.Equal(listed, specs.Select(spec => spec.Key));
             list.SelectedSpecItem = specs.Single(spec => spec.Key == specKey);
+            Assert.True(vm.OkCommand.CanExecute(null));
 
             var record = project.DoRecordServer.BeginRecord("換気機器選定: 機器変更");
             VSelectionViewModel.UpdateVAppInfo(project, info, catalogs.SelectedTreeNode, list.SelectedSpecItem);
+            vm.VPqCurveViewModel.Save();
             project.Update();
             project.DoRecordServer.EndRecord(record);
             return project.ApplianceContainer.AppInfos.Single(app => app.VSystemUid == system.Uid);

@@ -549,12 +549,14 @@ namespace Belnedex.Seacd.Import
 
 			V室名称 = VApplianceKeys.共通_室名,
 			V機器型式名 = VApplianceKeys.共通_型番,
-			V系統風量 = VApplianceKeys.換気_風量_給気,
+			// VImport が VSystem.Count（台数）に入れる値：どちらの行も台数を 201 に持ち、CheckImportData が 0 でないことを確かめる
+			V系統風量 = VApplianceKeys.台数,
 			V機器分類コード = VApplianceKeys.機器カテゴリーコード,
 			V区分 = VApplianceKeys.MELBIM給排区分,
 			V室Uid = VApplianceKeys.室Uid,
 			V連携対象室Uid = VApplianceKeys.換気対象室Uid,
-			Vダクト番号 = VApplianceKeys.共通_系統名,
+			// 換気シートの行も空調から変換した行も機器番号（VSystem.AppNumber）を 0 に持つ（307 は変換行の空調系統番号）
+			Vダクト番号 = VApplianceKeys.共通_機器番号,
 			AC統合Uidリスト = VApplianceKeys.室統合Uid一覧,
 		}
 

@@ -1,6 +1,8 @@
-// The entities that stand unchanged in the H30, R03 and R06 models: one source, linked into
+// The entities the H30, R03 and R06 models share (the later versions' few extra members under ACLOAD6/ACLOAD7): one source, linked into
 // Belnedex.Stabro.AcLoad6 and .AcLoad7, whose namespace it takes.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.Serialization;
 using Belnedex.CommonEntity;
 
@@ -203,5 +205,50 @@ namespace Belnedex.Stabro.AcLoad.Model.Entity
 
         [DataMember]
         public int ParentID { get; set; }
+    }
+
+    /// <summary>設計用屋外条件（地区）</summary>
+    [DataContract]
+    public class OutdoorCondition : EntityUidBase
+    {
+        [DataMember]
+        public int ID { get; set; }
+
+        [DataMember]
+        public string Name { get; set; }
+
+        [DataMember]
+        public decimal? SummerDBMaxOfDay { get; set; }
+
+        [DataMember]
+        public decimal? WinterDBMaxOfDay { get; set; }
+
+#if ACLOAD6 || ACLOAD7
+        [DataMember]
+        public decimal? WinterRH { get; set; }
+
+        [DataMember]
+        public decimal? WinterH { get; set; }
+
+        [DataMember]
+        public decimal? WinterX { get; set; }
+
+#endif
+        /// <summary>季節・時刻ごとの値</summary>
+        [DataMember]
+        public List<OutdoorConditionByTime> Times { get; set; } = new List<OutdoorConditionByTime>();
+
+        public decimal? DB(SeasonType season, int time) => Find(season, time)?.DB;
+
+        public decimal? RH(SeasonType season, int time) => Find(season, time)?.RH;
+
+        public decimal? H(SeasonType season, int time) => Find(season, time)?.H;
+
+        public decimal? X(SeasonType season, int time) => Find(season, time)?.X;
+
+        private OutdoorConditionByTime Find(SeasonType season, int time)
+        {
+            return Times.FirstOrDefault(item => item.Season == season && item.Time == time);
+        }
     }
 }

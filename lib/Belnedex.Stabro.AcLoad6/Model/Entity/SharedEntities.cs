@@ -1,8 +1,6 @@
 // The entities that stand unchanged in the R03 and R06 models: one source, linked into
 // Belnedex.Stabro.AcLoad7, whose namespace it takes.
 using System;
-using System.Collections.Generic;
-using System.Linq;
 using System.Runtime.Serialization;
 using Belnedex.CommonEntity;
 
@@ -67,49 +65,6 @@ namespace Belnedex.Stabro.AcLoad6.Model.Entity
 
         [DataMember]
         public decimal? PowerConsumption { get; set; }
-    }
-
-    /// <summary>設計用屋外条件（地区）</summary>
-    [DataContract]
-    public class OutdoorCondition : EntityUidBase
-    {
-        [DataMember]
-        public int ID { get; set; }
-
-        [DataMember]
-        public string Name { get; set; }
-
-        [DataMember]
-        public decimal? SummerDBMaxOfDay { get; set; }
-
-        [DataMember]
-        public decimal? WinterDBMaxOfDay { get; set; }
-
-        [DataMember]
-        public decimal? WinterRH { get; set; }
-
-        [DataMember]
-        public decimal? WinterH { get; set; }
-
-        [DataMember]
-        public decimal? WinterX { get; set; }
-
-        /// <summary>季節・時刻ごとの値</summary>
-        [DataMember]
-        public List<OutdoorConditionByTime> Times { get; set; } = new List<OutdoorConditionByTime>();
-
-        public decimal? DB(SeasonType season, int time) => Find(season, time)?.DB;
-
-        public decimal? RH(SeasonType season, int time) => Find(season, time)?.RH;
-
-        public decimal? H(SeasonType season, int time) => Find(season, time)?.H;
-
-        public decimal? X(SeasonType season, int time) => Find(season, time)?.X;
-
-        private OutdoorConditionByTime Find(SeasonType season, int time)
-        {
-            return Times.FirstOrDefault(item => item.Season == season && item.Time == time);
-        }
     }
 
     /// <summary>室の負荷計算結果</summary>

@@ -171,20 +171,7 @@ namespace Belnedex.EqDataModel
         /// </summary>
         public void SetAirVolume(Enum airSectionType, decimal? airVolume)
         {
-            switch (airSectionType?.ToString())
-            {
-                case "給気":
-                    SetValue(ApplianceSpecItemKeys.換気_最大風量_給気, airVolume);
-                    break;
-                case "排気":
-                    SetValue(ApplianceSpecItemKeys.換気_最大風量_排気, airVolume);
-                    break;
-                case "給排気":
-                    // The same volume is written to both items as two recorded changes.
-                    SetValue(ApplianceSpecItemKeys.換気_最大風量_給気, airVolume);
-                    SetValue(ApplianceSpecItemKeys.換気_最大風量_排気, airVolume);
-                    break;
-            }
+            SetBySection(airSectionType, ApplianceSpecItemKeys.換気_最大風量_給気, ApplianceSpecItemKeys.換気_最大風量_排気, airVolume);
         }
 
         /// <summary>
@@ -214,18 +201,26 @@ namespace Belnedex.EqDataModel
         /// </summary>
         public void SetDesigningAirVolume(Enum airSectionType, decimal? airVolume)
         {
+            // 給排気 writes both items, so the supply-only read above returns what was set.
+            SetBySection(airSectionType, ApplianceSpecItemKeys.換気_設計風量_給気, ApplianceSpecItemKeys.換気_設計風量_排気, airVolume);
+        }
+
+        /// <summary>
+        /// 給気・排気の項目に値を設定する (給排気は両方に、二つの記録された変更として)
+        /// </summary>
+        private void SetBySection(Enum airSectionType, ApplianceSpecItemKeys supplyKey, ApplianceSpecItemKeys exhaustKey, decimal? value)
+        {
             switch (airSectionType?.ToString())
             {
                 case "給気":
-                    SetValue(ApplianceSpecItemKeys.換気_設計風量_給気, airVolume);
+                    SetValue(supplyKey, value);
                     break;
                 case "排気":
-                    SetValue(ApplianceSpecItemKeys.換気_設計風量_排気, airVolume);
+                    SetValue(exhaustKey, value);
                     break;
                 case "給排気":
-                    // Both items receive the value, so the supply-only read above returns what was set.
-                    SetValue(ApplianceSpecItemKeys.換気_設計風量_給気, airVolume);
-                    SetValue(ApplianceSpecItemKeys.換気_設計風量_排気, airVolume);
+                    SetValue(supplyKey, value);
+                    SetValue(exhaustKey, value);
                     break;
             }
         }

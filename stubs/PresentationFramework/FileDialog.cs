@@ -3,6 +3,7 @@
 // InitialDirectory, with the chosen filter's extension added when the name has none), or cancels when it offers none.
 using System;
 using System.IO;
+using System.Linq;
 
 namespace Microsoft.Win32
 {
@@ -28,12 +29,18 @@ namespace Microsoft.Win32
 
         public string Title { get; set; } = string.Empty;
 
-        /// <summary>The extension of the chosen filter's first pattern ("" for none or a wildcard one).</summary>
-        private protected string FilterExtension()
+        /// <summary>The chosen filter's patterns (none when the filter has no such pair).</summary>
+        private protected string[] FilterPatterns()
         {
             var parts = (Filter ?? string.Empty).Split('|');
             int pattern = Math.Max(FilterIndex, 1) * 2 - 1;
-            var extension = pattern < parts.Length ? Path.GetExtension(parts[pattern].Split(';')[0].Trim()) : string.Empty;
+            return pattern < parts.Length ? parts[pattern].Split(';').Select(p => p.Trim()).ToArray() : new string[0];
+        }
+
+        /// <summary>The extension of the chosen filter's first pattern ("" for none or a wildcard one).</summary>
+        private protected string FilterExtension()
+        {
+            var extension = FilterPatterns().Select(Path.GetExtension).FirstOrDefault() ?? string.Empty;
             return extension.IndexOf('*') < 0 ? extension : string.Empty;
         }
     }

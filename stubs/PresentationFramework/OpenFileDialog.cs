@@ -11,13 +11,12 @@ namespace Microsoft.Win32
     {
         protected override bool RunDialog(IntPtr hwndOwner)
         {
-            var parts = (Filter ?? string.Empty).Split('|');
-            int pattern = (FilterIndex < 1 ? 1 : FilterIndex) * 2 - 1;
-            if (pattern >= parts.Length || !Directory.Exists(InitialDirectory))
+            var patterns = FilterPatterns();
+            if (patterns.Length == 0 || !Directory.Exists(InitialDirectory))
             {
                 return false;
             }
-            var files = parts[pattern].Split(';').SelectMany(p => Directory.GetFiles(InitialDirectory, p.Trim())).Distinct().ToList();
+            var files = patterns.SelectMany(p => Directory.GetFiles(InitialDirectory, p)).Distinct().ToList();
             if (files.Count != 1)
             {
                 return false;

@@ -814,7 +814,7 @@ namespace Belnedex.Seacd.ViewModel
 
             public IList<string> GetStartingMethodList(int row)
             {
-                var list = ApplianceSpecItemCollection.Current[ApplianceSpecItemKeys.StartingMethod].InputTextList.ToList();
+                var list = ApplianceSpecItemCollection.Current[ApplianceSpecItemKeys.StartingMethod].InputTextList?.ToList() ?? new List<string>();
 
                 var rowItem = this.GetRowItem(row);
                 if (rowItem != null)
@@ -833,7 +833,7 @@ namespace Belnedex.Seacd.ViewModel
 
             public IList<string> GetSpecItemList(ApplianceSpecItemKeys specItemKey, int row)
             {
-                var itemList = ApplianceSpecItemCollection.Current[specItemKey].InputTextList.ToList();
+                var itemList = ApplianceSpecItemCollection.Current[specItemKey].InputTextList?.ToList() ?? new List<string>();
 
                 var rowItem = this.GetRowItem(row);
                 if (rowItem != null)

@@ -15,6 +15,12 @@ using System.Runtime.Versioning;
 
 //—————————————————————————————————————
 /// <summary>
+// 著作権に関する情報（バージョン情報とスプラッシュに表示）。
+/// </summary>
+[assembly: AssemblyCopyright( "Copyright © Belnedex System Planning" )]
+
+//—————————————————————————————————————
+/// <summary>
 // COM ライブラリからこのアセンブリ内の型を参照する必要がある場合に、
 // それらの型に対して ComVisible=false を設定します。
 /// </summary>

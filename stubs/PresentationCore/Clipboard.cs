@@ -9,6 +9,9 @@ namespace System.Windows
 
         public static bool ContainsText() => !string.IsNullOrEmpty(text);
 
+        /// <summary>As WPF: the held text, or an empty string when there is none.</summary>
+        public static string GetText() => text ?? string.Empty;
+
         /// <summary>Only text is held: there is never an image.</summary>
         public static bool ContainsImage() => false;
 

@@ -51,6 +51,18 @@ namespace Belnedex.Seacd.Model
             {
                 DuctResistanceDefine = new VDuctResistanceDefine();
             }
+            if (Ducts == null)
+            {
+                Ducts = new DoRecordUidList<VDuct>();
+            }
+            if (Groups == null)
+            {
+                Groups = new DoRecordUidList<VGroup>();
+            }
+            if (Rooms == null)
+            {
+                Rooms = new DoRecordUidList<VRoom>();
+            }
         }
 
         [OnDeserializing]

@@ -12,8 +12,8 @@ namespace Seacd.Tests.DrawingObjects
     /// <summary>
     /// The ventilation diagram (VDiagramDrawing.DrawDiagram) of a small project, made the way its
     /// CAD preview makes it (VDiagramOutputLayoutViewModel.Update). The diagram reads the Ver1.0
-    /// ventilation lists (VContainer.Groups / Rooms / Ducts), which only an old project file brings
-    /// (a new project leaves them null); they are set here as the file reader sets them, holding a
+    /// ventilation lists (VContainer.Groups / Rooms / Ducts), which only an old project file fills
+    /// (a new project holds them empty); they are set here as the file reader sets them, holding a
     /// floor group (Uid = the floor's) and one row per room.
     /// </summary>
     [Collection(ProjectCollection.Name)]

@@ -23,14 +23,19 @@ namespace Belnedex.Seacd.Report
         {
             // Rows are built once here, so the report reflects the rooms as they stand when it is
             // constructed; later room edits need a new instance.
-            GenerateTableRecortList();
+            this.tableRecordList = GenerateTableRecortList();
         }
         #endregion
 
         /// <summary>
-        /// 表レコードリストを生成します。
+        /// 列名（HeaderCols の名前、列番号の順）。必要換気量集計表の列見出しにも使います。
         /// </summary>
-        private void GenerateTableRecortList()
+        public static string[] ColumnNames => Enum.GetNames(typeof(HeaderCols));
+
+        /// <summary>
+        /// 表レコードリストを生成します。必要換気量集計表も同じ行を表示します。
+        /// </summary>
+        public static List<IDictionary<int, object>> GenerateTableRecortList()
         {
             // One dictionary per room, in room container order; keys are HeaderCols values, so the
             // enum order fixes the column index.
@@ -44,7 +49,7 @@ namespace Belnedex.Seacd.Report
                 tableRecordList.Add(rowItem.ColValueDic);
             }
 
-            this.tableRecordList = tableRecordList;
+            return tableRecordList;
         }
 
         #region 表レコードアイテムクラス

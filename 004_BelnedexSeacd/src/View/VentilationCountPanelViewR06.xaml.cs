@@ -26,6 +26,13 @@ namespace Belnedex.Seacd.View
         /// <param name="e"> ロードのイベント情報です。 </param>
         private void this_Loaded(object sender, RoutedEventArgs e)
         {
+            // The rows are made again on every load, from the rooms as they stand.
+            if (DataContext is VentilationCountViewModel vm)
+            {
+                vm.Update();
+                VentilationCountView.ShowRows(dataGrid, vm);
+            }
+
             // Settings and command bindings are applied on every load, because unloading undoes
             // the settings.
             gridControl.LoadSetting();

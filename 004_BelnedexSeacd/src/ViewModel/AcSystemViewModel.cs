@@ -193,7 +193,12 @@ namespace Belnedex.Seacd.ViewModel
             {
                 return;
             }
-            target.Number = System.Number;
+            if (target.Number != System.Number)
+            {
+                // 選定結果の室外機の番号も系統の番号にする（室内機は計算で系統の番号に付け替わる）
+                target.Number = System.Number;
+                target.SetAppInfoNumber(target.OutdoorApplianceInfoList);
+            }
             target.Name = System.Name;
             target.OutdoorSelectionInfo = outdoorSelectionInfo;
             target.Correction.OutdoorPipeLength = System.Correction.OutdoorPipeLength;

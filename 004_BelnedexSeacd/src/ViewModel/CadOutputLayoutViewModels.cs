@@ -86,12 +86,20 @@ namespace Belnedex.Seacd.ViewModel
     }
 
     /// <summary>
-    /// 空調系統図のCAD出力プレビュー
+    /// 空調系統図のCAD出力プレビュー。図面で系統名を選ぶとその系統を選び、「位置を移動」で
+    /// 図面で最後にクリックしたブロックへその系統を動かす。
     /// </summary>
     public class AcDiagramOutputLayoutViewModel : CadOutputLayoutViewModelBase
     {
         /// <summary>移動する系統（図面で選んだ系統、選んでいなければ null）</summary>
         private System.Guid? selectedSystemUid;
+
+        /// <summary>移動先：図面で最後にクリックしたシートの番号（1から、なければ 0）と位置</summary>
+        private int targetPageIndex;
+        private SdoPoint targetLocation;
+
+        /// <summary>図面でマウスを押した位置</summary>
+        private SdoPoint mouseDownPoint;
 
         protected override IList<DrawingPageInfo> PageInfos => Project.Current.ViewCache.AcLayoutPageInfos;
 
@@ -99,7 +107,13 @@ namespace Belnedex.Seacd.ViewModel
 
         protected override IEnumerable<DrawingPageInfo> CreatePages(Project project)
         {
-            return AcDiagramLayoutDrawing.DrawDiagram(project);
+            var pages = AcDiagramLayoutDrawing.DrawDiagram(project);
+            foreach (var pageInfo in pages)
+            {
+                pageInfo.Page.MouseDown += (sender, e) => mouseDownPoint = e.WorldLocation;
+                pageInfo.Page.MouseUp += SdoPageMouseUp;
+            }
+            return pages;
         }
 
         /// <summary>全体表示（ZoomAllExecute と同じ）</summary>
@@ -108,17 +122,90 @@ namespace Belnedex.Seacd.ViewModel
             ZoomAllExecute();
         }
 
-        /// <summary>系統の選択をやめます。</summary>
+        /// <summary>系統の選択をやめます（選択の表示と移動先も消す）。</summary>
         public void ClearSelectedSystemArea()
         {
             selectedSystemUid = null;
+            targetPageIndex = 0;
+            if (!Project.IsCurrent)
+            {
+                return;
+            }
+            foreach (var page in PageInfos.Select(info => info.Page))
+            {
+                foreach (var shape in page.ViewFrontShapes.Where(item => item.Tag is AcDiagramDrawing.LayoutShapeTag tag && tag.LayoutShapeType == AcDiagramDrawing.LayoutShapeTypes.SystemArea).ToList())
+                {
+                    page.ViewFrontShapes.Remove(shape);
+                }
+            }
         }
 
-        /// <summary>選んだ系統の位置を動かせるか（系統を選んでいるとき）</summary>
-        public bool MoveAcSystemLocationCanExecute() => selectedSystemUid != null && ActivePageInfo != null;
+        /// <summary>
+        /// 図面のマウスを離したとき：クリックした位置を移動先とし、押してから離すまでに選んだ図形（系統名）に
+        /// 系統があればその系統を選んで、その系統のブロックを表示します。
+        /// </summary>
+        private void SdoPageMouseUp(object sender, SdoMouseEventArgs e)
+        {
+            if (e.Button != System.Windows.Forms.MouseButtons.Left && e.Button != System.Windows.Forms.MouseButtons.Right)
+            {
+                return;
+            }
+            var page = (SdoPage)sender;
+            var pageInfo = PageInfos.First(info => info.Page == page);
+            int pageIndex = PageInfos.IndexOf(pageInfo) + 1;
+            pageInfo.SelectedShapes?.Clear();
+            var systemUid = DrawingTools.CreateSelectedShapes(pageInfo, new SdoRectRegion(mouseDownPoint, e.WorldLocation), null,
+                shape => shape.Tag is AcDiagramDrawing.LayoutShapeTag tag && tag.SystemUid != System.Guid.Empty)
+                .Select(shape => (System.Guid?)((AcDiagramDrawing.LayoutShapeTag)shape.Tag).SystemUid).FirstOrDefault();
+            if (systemUid != null)
+            {
+                ClearSelectedSystemArea();
+                selectedSystemUid = systemUid;
+                var origin = GetFrameOrigin(out _, out int yDefaultCount);
+                // 系統の入るブロック（シートより高い系統は、このシートに分けて置いたブロック）
+                foreach (var block in Project.Current.AcContainer.LayoutBlockInfos.Where(item => item.SystemUid == systemUid && item.PageIndex == pageIndex && item.BlockYCount <= yDefaultCount))
+                {
+                    AcDiagramDrawing.AddSystemAreaShape(page, new SdoRectRegion(
+                        origin.X + AcDiagramDrawing.blockWidth * block.BlockXIndex, origin.Y + AcDiagramDrawing.blockHeight * (block.BlockYIndex - block.BlockYCount + 1),
+                        origin.X + AcDiagramDrawing.blockWidth * (block.BlockXIndex + block.BlockXCount), origin.Y + AcDiagramDrawing.blockHeight * (block.BlockYIndex + 1)), block.SystemUid);
+                }
+                page.Draw();
+            }
+            targetPageIndex = pageIndex;
+            targetLocation = e.WorldLocation;
+            CommandManager.InvalidateRequerySuggested();
+        }
+
+        /// <summary>シートの図面枠の左下（ブロックの原点）と、シートの横・縦のブロック数（A1：4×4、ほかは3×3）</summary>
+        private static SdoPoint GetFrameOrigin(out int xMaxCount, out int yDefaultCount)
+        {
+            bool isA1 = Project.Current.BuildingInfo.PaperSizeType == ModelConstants.PaperSizeTypes.A1;
+            xMaxCount = isA1 ? AcDiagramDrawing.xBlockCountA1 : AcDiagramDrawing.xBlockCountA2;
+            yDefaultCount = isA1 ? AcDiagramDrawing.yBlockCountA1 : AcDiagramDrawing.yBlockCountA2;
+            return isA1 ? new SdoPoint(AcDiagramDrawing.outerFrameLeftMarginA1, AcDiagramDrawing.outerFrameBottomMarginA1)
+                : new SdoPoint(AcDiagramDrawing.outerFrameLeftMarginA2, AcDiagramDrawing.outerFrameBottomMarginA2);
+        }
 
         /// <summary>
-        /// いまの配置を利用者の配置として残し、選んだ系統を動かせるようにします。
+        /// 選んだ系統の配置ブロック（シートより高い系統は系統全体のブロック）と、移動先のブロック（系統の左上）。
+        /// 系統がシートに収まり、移動先のブロックに系統がないときだけ true。
+        /// </summary>
+        private bool GetMoveTarget(out AcSystemLayoutBlockInfo block, out int xIndex, out int yIndex)
+        {
+            var origin = GetFrameOrigin(out int xMaxCount, out int yDefaultCount);
+            xIndex = (int)System.Math.Floor((targetLocation.X - origin.X) / AcDiagramDrawing.blockWidth);
+            yIndex = (int)System.Math.Floor((targetLocation.Y - origin.Y) / AcDiagramDrawing.blockHeight);
+            block = Project.Current.AcContainer.LayoutBlockInfos.Where(item => item.SystemUid == selectedSystemUid).OrderByDescending(item => item.BlockYCount).FirstOrDefault();
+            return block != null && targetPageIndex > 0 && xIndex >= 0 && xIndex + block.BlockXCount <= xMaxCount
+                && yIndex < yDefaultCount && yIndex - System.Math.Min(block.BlockYCount, yDefaultCount) + 1 >= 0
+                && !AcDiagramLayoutDrawing.IsExistSystem(Project.Current, targetPageIndex, xIndex, yIndex);
+        }
+
+        /// <summary>選んだ系統の位置を動かせるか（系統を選び、空いたブロックをクリックしたとき）</summary>
+        public bool MoveAcSystemLocationCanExecute() => ActivePageInfo != null && GetMoveTarget(out _, out _, out _);
+
+        /// <summary>
+        /// いまの配置を利用者の配置として残し、選んだ系統を移動中（IsMoving）として移動先のブロックに置きます。
         /// </summary>
         public void MoveAcSystemLocationExecute()
         {
@@ -126,10 +213,17 @@ namespace Belnedex.Seacd.ViewModel
             {
                 return;
             }
+            GetMoveTarget(out var block, out int xIndex, out int yIndex);
             var server = Project.Current.DoRecordServer;
             var recorder = server.BeginRecord("空調系統図: 系統の位置を移動");
             AcDiagramLayoutDrawing.SetAllUserLayoutBlockInfos(Project.Current);
+            var userBlock = Project.Current.AcContainer.UserLayoutBlockInfos.First(item => item.SystemUid == block.SystemUid && item.BlockYCount == block.BlockYCount);
+            userBlock.PageIndex = targetPageIndex;
+            userBlock.BlockXIndex = xIndex;
+            userBlock.BlockYIndex = yIndex;
+            userBlock.IsMoving = true;
             server.EndRecord(recorder);
+            ClearSelectedSystemArea();
             Update();
             OnBindReset();
         }

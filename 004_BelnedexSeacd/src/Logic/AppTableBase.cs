@@ -208,6 +208,15 @@ namespace Belnedex.Seacd.Logic
                             {ApplianceSpecItemKeys.Remark, new ColumnStyle()}, //136,
                             {ApplianceSpecItemKeys.ExchangeHotWaterFlowKg, new ColumnStyle()}, //137,
                             {ApplianceSpecItemKeys.ExchangeHotWaterFlowL, new ColumnStyle()}, //138,
+                            // 空調機器表・換気機器表の列マスタの列（番号、形式、能力、風量、台数）
+                            {ApplianceSpecItemKeys.Number, new ColumnStyle()},
+                            {ApplianceSpecItemKeys.整理番号, new ColumnStyle()},
+                            {ApplianceSpecItemKeys.共通_型番, new ColumnStyle()},
+                            {ApplianceSpecItemKeys.空調_冷房能力, new ColumnStyle(formatSeparator1to3, replaceNullText)},
+                            {ApplianceSpecItemKeys.給気風量, new ColumnStyle(formatSeparator, replaceNullText)},
+                            {ApplianceSpecItemKeys.排気風量, new ColumnStyle(formatSeparator, replaceNullText)},
+                            {ApplianceSpecItemKeys.Count, new ColumnStyle(formatSeparator, replaceNullText)},
+                            {ApplianceSpecItemKeys.機器台数, new ColumnStyle(formatSeparator, replaceNullText)},
                         };
                 }
 

@@ -53,6 +53,69 @@ namespace Seacd.Tests.Seacd.Report
                 .Where(row => row.Any(text => text.Length > 0)).ToList();
         }
 
+        /// <summary>One package system (PO-140 with its set's two PI-80) on the office and the meeting room.</summary>
+        private static AcProject PackageProject()
+        {
+            var ac = new AcProject().WithSystem();
+            ac.Project.BuildingInfo.Subject = "試験ビル";
+            Assert.Equal(new object[] { "PO-140", "PI-80", 2m }, new object[] { ac.Outdoor.Spec.Key, ac.Indoor.Spec.Key, ac.Indoor.Count });
+            return ac;
+        }
+
+        [Fact]
+        public void AcAppTableExcel_WritesEachUnitsNumberModelAndCount()
+        {
+            using (PackageProject())
+            {
+                ReportCommands.AcAppTableExcel.Execute(null);
+
+                var rows = ReadRows("試験ビル 空調機器表.xlsx", 4);
+                Assert.Equal("空調機器表", rows[0][0]);
+                int header = rows.FindIndex(row => row[0] == "機器番号");
+                Assert.Equal(new[] { "機器番号", "形式", "冷房能力", "台数" }, rows[header]);
+                Assert.Equal(new[] { "", "", "kW", "台" }, rows[header + 1]);
+                // The outdoor unit, then the indoor units of its zone: number, model, cooling capacity (a package
+                // set's is its outdoor unit's), units.
+                Assert.Equal(new[] { "AC-1", "PO-140", "14", "1" }, rows[header + 2]);
+                Assert.Equal(new[] { "AC-1-1", "PI-80", "", "2" }, rows[header + 3]);
+            }
+        }
+
+        [Fact]
+        public void AcAppTableCad_WritesThePreviewsPageWithNumberModelAndCount()
+        {
+            using (var ac = PackageProject())
+            {
+                var project = ac.Project;
+                int oldFilter = Root.ReportOutputedCadExtensionFilterIndex;
+                try
+                {
+                    // The CAD preview's 空調機器表 tab, as CadOutputPreView.RefreshViewModel makes its pages.
+                    var layout = typeof(AppTableBase).Assembly.GetType("Belnedex.Seacd.Logic.AcAppTableCadLayout", true);
+                    var made = (IList<DrawingPageInfo>)layout.GetMethod("CreatePage").Invoke(null, new object[] { project.BuildingInfo.PaperSizeType, project.ViewCache.AcLayoutPageRoot });
+                    foreach (var info in made)
+                    {
+                        project.ViewCache.AcAppTableCadLayoutPageInfos.Add(info);
+                    }
+                    var page = Assert.Single(project.ViewCache.AcAppTableCadLayoutPageInfos).Page;
+
+                    // Its command writes the page as DXF (chosen last time).
+                    Root.ReportOutputedCadExtensionFilterIndex = 2;
+                    ReportCommands.AcAppTableCad.Execute(null);
+                    var read = DxfConverter.CreateDxfShapePage(Assert.Single(Directory.GetFiles(dir, "*.dxf")), new SdoRoot());
+                    var texts = read.Shapes.Cast<SdoShape>().OfType<SdoTextShape>().Select(text => text.Text).ToList();
+                    Assert.Equal(page.Shapes.Cast<SdoShape>().OfType<SdoTextShape>().Select(text => text.Text), texts);
+                    // The two unit rows: number, model, cooling capacity (kW, to three places; "-" for none), units.
+                    int row = texts.IndexOf("AC-1");
+                    Assert.Equal(new[] { "AC-1", "PO-140", "14.0", "1", "AC-1-1", "PI-80", "-", "2" }, texts.Skip(row).Take(8));
+                }
+                finally
+                {
+                    Root.ReportOutputedCadExtensionFilterIndex = oldFilter;
+                }
+            }
+        }
+
         [Fact]
         public void AppSummaryTableExcel_KeepsTwoPackageModelsApart()
         {

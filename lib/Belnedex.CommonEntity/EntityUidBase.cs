@@ -5,6 +5,7 @@ namespace Belnedex.CommonEntity
 {
     /// <summary>
     /// Uid を持つエンティティの基底。Uid は作成時に新しく振られ、読込時はファイルの値になる。
+    /// 有効フラグは作成時に Seacd で有効、読込時はファイルの値になる。
     /// </summary>
     [DataContract]
     public abstract class EntityUidBase : EntityBase, IEntityUid
@@ -17,7 +18,7 @@ namespace Belnedex.CommonEntity
 
         private void Initialize(StreamingContext context)
         {
-            this.C_IsEnabled = new EnabledFlags();
+            this.C_IsEnabled = new EnabledFlags { IsBySeacd = true };
         }
 
         [OnDeserializing]
@@ -29,7 +30,7 @@ namespace Belnedex.CommonEntity
         [DataMember]
         public Guid Uid { get; set; }
 
-        /// <summary>このデータが有効かどうか (ファイルに無ければ未設定)</summary>
+        /// <summary>このデータが有効かどうか (ファイルに無ければ作成時と同じく有効)</summary>
         [DataMember]
         public EnabledFlags C_IsEnabled { get; set; }
     }

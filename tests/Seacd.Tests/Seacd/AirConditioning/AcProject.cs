@@ -53,7 +53,6 @@ namespace Seacd.Tests.Seacd.AirConditioning
             var room = Room.CreateRoom(Project.RoomContainer.Items.Count);
             room.Name = name;
             room.FloorUid = floor.Uid;
-            room.IsEnabled = true;
             room.IsAirCondition = true;
             room.Area = area;
             room.IndoorCondition.Summer.DB = 26m;

@@ -27,7 +27,6 @@ namespace Seacd.Tests.Seacd.Report
             var room = Room.CreateRoom(project.RoomContainer.Items.Count);
             room.Name = name;
             room.FloorUid = floor.Uid;
-            room.IsEnabled = true;
             room.IsAirCondition = isAirCondition;
             room.Area = area;
             room.IndoorCondition.Summer.DB = 26m;

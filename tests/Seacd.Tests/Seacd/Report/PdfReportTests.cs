@@ -51,7 +51,6 @@ namespace Seacd.Tests.Seacd.Report
                 var room = Room.CreateRoom(0);
                 room.Name = "応接室";
                 room.FloorUid = floor.Uid;
-                room.IsEnabled = true;
                 room.IsAirCondition = true;
                 room.Area = 16m;
                 room.LoadValue.SimpleUnitCooling = 200m;

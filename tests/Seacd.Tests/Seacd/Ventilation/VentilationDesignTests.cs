@@ -26,7 +26,6 @@ namespace Seacd.Tests.Seacd.Ventilation
             var room = Room.CreateRoom(project.RoomContainer.Items.Count);
             room.Name = name;
             room.FloorUid = floor.Uid;
-            room.IsEnabled = true;
             room.IsAirCondition = false;
             room.Ventilation.VentilationType = ModelConstants.VentilationTypes.一種;
             room.Ventilation.IsDesigningVolumeDirectInput = true;

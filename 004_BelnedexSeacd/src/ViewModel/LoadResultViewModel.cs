@@ -67,7 +67,8 @@ namespace Belnedex.Seacd.ViewModel
 
             public Room Room { get; }
 
-            private RoomLoad Load => Room.LoadValue;
+            /// <summary>選定モードの負荷 (簡易選定モード_熱負荷ではローカル空調用室熱負荷計算結果)</summary>
+            private ILoadValue Load => Room.GetLoadValue();
 
             public string FloorName => Room.Floor?.Name;
             public string RoomName => Room.Name;
@@ -111,8 +112,8 @@ namespace Belnedex.Seacd.ViewModel
             public decimal? TotalCooling16 => Load?.TotalCoolingTime?.Value16;
             public decimal? TotalHeating => Load?.TotalHeating;
 
-            public decimal? SimpleUnitCooling => Load?.SimpleUnitCooling;
-            public decimal? SimpleUnitHeating => Load?.SimpleUnitHeating;
+            public decimal? SimpleUnitCooling => (Load as RoomLoad)?.SimpleUnitCooling;
+            public decimal? SimpleUnitHeating => (Load as RoomLoad)?.SimpleUnitHeating;
         }
 
         private class SHLoadCorrectionCoefGrid : AbstractGrid<SHLoadCorrectionCoef>
@@ -210,9 +211,10 @@ namespace Belnedex.Seacd.ViewModel
             /// <summary>
             /// 時刻別の値のうち最大の時刻の列（値がなければ null）
             /// </summary>
-            private int? MaxTimeCol(int row, int firstCol, System.Func<RoomLoad, LoadTimeValue> selector)
+            private int? MaxTimeCol(int row, int firstCol, System.Func<ILoadValue, LoadTimeValue> selector)
             {
-                LoadTimeValue values = GetRowItem(row)?.Room.LoadValue == null ? null : selector(GetRowItem(row).Room.LoadValue);
+                ILoadValue load = GetRowItem(row)?.Room.GetLoadValue();
+                LoadTimeValue values = load == null ? null : selector(load);
                 if (values?.MaxValue == null)
                 {
                     return null;

@@ -19,7 +19,8 @@ namespace Seacd.Tests.Seacd.ViewModel
     /// Rooms typed into the room grid (RoomElementViewModel: typing into an empty row makes the room
     /// through CreateRoomElement → Room.CreateRoom and fills it from the presets) in the simple
     /// heat-load mode (簡易選定モード_熱負荷), where Project.Update works out each room's LocalLoad:
-    /// the room is enabled as made, so the load summary lists it.
+    /// the room is enabled as made, so the load summary lists it, and the load result screen
+    /// (LoadResultViewModel) reads the mode's load set (Room.GetLoadValue).
     /// </summary>
     [Collection(Project.ProjectCollection.Name)]
     public class TypedRoomLoadTests
@@ -98,6 +99,27 @@ namespace Seacd.Tests.Seacd.ViewModel
             finally
             {
                 Root.Current = root;
+            }
+        }
+
+        [Fact]
+        public void LoadResultRows_ShowTheIndoorLoadAndTotalOfModeTwo()
+        {
+            try
+            {
+                var load = TypeRoom().LocalLoad;
+                var vm = new LoadResultViewModel();
+                vm.Update();
+                var row = Assert.Single(vm.LoadGrid.RowItems);
+                var expected = new[] { load.IndoorCoolingSHTime.Value14, load.IndoorCoolingLHTime.Value14, load.IndoorHeating, load.TotalCoolingTime.Value14, load.TotalHeating };
+                Assert.DoesNotContain(null, expected);
+                Assert.Equal(expected, new[] { row.IndoorCoolingSH14, row.IndoorCoolingLH14, row.IndoorHeating, row.TotalCooling14, row.TotalHeating });
+                // Lighting and people give the same indoor sensible load at every hour: the peak is the first, 9 o'clock (column 3).
+                Assert.Equal(3, vm.LoadGrid.GetIndoorMaxSHLoadTimeValueCol(0));
+            }
+            finally
+            {
+                Belnedex.Seacd.Model.Project.Current = null;
             }
         }
     }

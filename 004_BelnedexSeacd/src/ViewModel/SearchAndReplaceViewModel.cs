@@ -81,7 +81,7 @@ namespace Belnedex.Seacd.ViewModel
         {
             bool isMatch = false;
 
-            var eqId = ApplianceSpecItemKeys.機器名;
+            var eqId = ApplianceSpecItemKeys.Name;
 
             if (appInfo != null)
             {
@@ -101,7 +101,7 @@ namespace Belnedex.Seacd.ViewModel
         {
             bool isMatch = false;
 
-            var eqId = ApplianceSpecItemKeys.機器名;
+            var eqId = ApplianceSpecItemKeys.Name;
 
             if (appInfo != null)
             {

@@ -14,7 +14,8 @@ namespace Seacd.Tests.Seacd.AirConditioning
     /// The appliance panes of the air-conditioning selection screen: the grid (EditCommands.AddZoneAppliance
     /// and DeleteZoneAppliance, bound by AcSelectionView to the grid view, which records
     /// AcSelectionApplianceGrid.AddZoneAppliance / RemoveZoneAppliance as one grid operation each; its cells, as SetItemValue) and the
-    /// list of indoor unit groups that can be dragged onto a zone (AcSelectionApplianceListViewModel).
+    /// list of indoor unit groups that can be dragged onto a zone (AcSelectionApplianceListViewModel); the grid's
+    /// search and replace, as AcSelectionView's search-and-replace dialog buttons call it.
     /// </summary>
     [Collection(Project.ProjectCollection.Name)]
     public class AcApplianceGridTests
@@ -113,6 +114,45 @@ namespace Seacd.Tests.Seacd.AirConditioning
                 Assert.Equal(new[] { ModelConstants.AutoSelectionTargets.能力_1台固定, ModelConstants.AutoSelectionTargets.能力_1台固定 },
                     new[] { ac.Outdoor.AutoSelectionTarget, ac.Indoor.AutoSelectionTarget });
                 Assert.Equal(new object[] { "PO-140", "PI-80", 2m }, new object[] { ac.Outdoor.Spec.Key, ac.Indoor.Spec.Key, ac.Indoor.Count });
+            }
+        }
+
+        [Fact]
+        public void SearchAndReplace_ActOnTheNamesThe品名ColumnShows()
+        {
+            using (var ac = new AcProject().WithSystem())
+            {
+                var vm = new AcSelectionApplianceGridViewModel();
+                var grid = vm.AcApplianceGrid;
+                string message = null;
+                vm.Messenger.ShowMessage += (sender, e) => message = e.Message.MessageText;
+                const int nameCol = (int)AcSelectionApplianceGridViewModel.AcSelectionApplianceGrid.AcSelectionAppCols.品名;
+                int outdoorRow = grid.RowItems.IndexOf(grid.RowItems.Single(row => row.DataType == DataTypes.室外機));
+                int indoorRow = grid.RowItems.IndexOf(grid.RowItems.Single(row => row.DataType == DataTypes.室内機));
+                string outdoorName = grid.RowItems[outdoorRow].Model;
+                Assert.Contains("室外機", outdoorName);
+
+                // 次を検索 from the top-left cell moves to the outdoor unit's 品名 cell.
+                grid.ActiveRow = 0;
+                grid.ActiveColumn = 0;
+                Assert.True(grid.SearchNext("室外機", false));
+                Assert.Equal(new[] { outdoorRow, nameCol }, new[] { grid.ActiveRow, grid.ActiveColumn });
+
+                // 置換 on the indoor unit's 品名 cell, then すべて置換 as the view runs it: the count, then the replace.
+                grid.ActiveRow = indoorRow;
+                Assert.True(grid.Replace("室内機", "屋内ユニット", false));
+                Assert.EndsWith("屋内ユニット", ac.Indoor.Spec.GetStringValue(ApplianceSpecItemKeys.Name));
+                int count = grid.GetReplacementCount("室外機", false);
+                Assert.Equal(1, count);
+                var record = ac.Project.DoRecordServer.BeginRecord("品名の検索と置換: 置換");
+                grid.ReplaceAll("室外機", "屋外ユニット", false);
+                ac.Project.Update();
+                ac.Project.DoRecordServer.EndRecord(record);
+                Assert.Equal(outdoorName.Replace("室外機", "屋外ユニット"), ac.Outdoor.Spec.GetStringValue(ApplianceSpecItemKeys.Name));
+                Assert.Equal(ac.Outdoor.Spec.GetStringValue(ApplianceSpecItemKeys.Name), new AcSelectionApplianceGridViewModel().AcApplianceGrid.RowItems[outdoorRow].Model);
+
+                Assert.False(grid.SearchNext("室外機", false));
+                Assert.Equal("検索対象が見つかりません。", message);
             }
         }
     }

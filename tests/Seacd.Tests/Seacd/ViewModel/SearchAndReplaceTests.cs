@@ -26,7 +26,7 @@ namespace Seacd.Tests.Seacd.ViewModel
         {
             ApplianceSpecItemCollection.LoadDataCurrent();
             var info = new ApplianceInfo { Spec = new ApplianceSpec() };
-            info.Spec.SetValue(ApplianceSpecItemKeys.機器名, name);
+            info.Spec.SetValue(ApplianceSpecItemKeys.Name, name);
             return info;
         }
 
@@ -38,10 +38,10 @@ namespace Seacd.Tests.Seacd.ViewModel
             Assert.False((bool)Call("SearchModelName", info, "A1", true));
 
             Assert.True((bool)Call("ReplaceModelName", info, "A1", "B2", false));
-            Assert.Equal("FAN-B2/B2", info.Spec.GetStringValue(ApplianceSpecItemKeys.機器名));
+            Assert.Equal("FAN-B2/B2", info.Spec.GetStringValue(ApplianceSpecItemKeys.Name));
 
             Assert.False((bool)Call("ReplaceModelName", info, "A1", "C3", false));
-            Assert.Equal("FAN-B2/B2", info.Spec.GetStringValue(ApplianceSpecItemKeys.機器名));
+            Assert.Equal("FAN-B2/B2", info.Spec.GetStringValue(ApplianceSpecItemKeys.Name));
             Assert.False((bool)Call("SearchModelName", null, "B2", false));
         }
 

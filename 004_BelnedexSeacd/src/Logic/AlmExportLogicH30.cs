@@ -599,7 +599,7 @@ namespace Belnedex.Seacd.Logic
 
 
             // 計算方法
-            result.AirconCalcType = room.AirConditionCalcType == ModelConstants.AirConditionCalcTypes.指定なし ? AirconCalcType.空調機計算法 : ConvertUtilities.ToEnum<AirconCalcType>((int)room.AirConditionCalcType - 1);
+            result.AirconCalcType = room.AirConditionCalcType == ModelConstants.AirConditionCalcTypes.None ? AirconCalcType.空調機計算法 : ConvertUtilities.ToEnum<AirconCalcType>((int)room.AirConditionCalcType - 1);
             // The ceiling temperature correction is fixed at coefficient 0 and its direct-input
             // value at 1.00, whatever the Seacd room says.
             result.CeilingTempCorrectionCondition = CeilingTempCorrectionConditionType.係数0;

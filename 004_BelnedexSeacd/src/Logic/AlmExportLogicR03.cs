@@ -538,7 +538,7 @@ namespace Belnedex.Seacd.Logic
             }
 
             // STABRO推定
-            ar.AirconCalcType = (room.AirConditionCalcType == ModelConstants.AirConditionCalcTypes.Curtain )
+            ar.AirconCalcType = (room.AirConditionCalcType == ModelConstants.AirConditionCalcTypes.全空調使用時間平均 )
                 ? AirconCalcType.カーテン
                 : ConvertUtilities.ToEnum<AirconCalcType>((int)room.AirConditionCalcType - 1);
 

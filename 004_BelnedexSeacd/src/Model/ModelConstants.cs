@@ -48,14 +48,6 @@ namespace Belnedex.Seacd.Model
             /// </summary>
             [Display(Name = "全空調使用時間平均")]
             全空調使用時間平均 = 4,
-
-            // 負荷計算ファイルの出力で使う別名（値も表示名も上と同じ。一覧には使わない）
-            [Display(Name = "")]
-            Unknown = None,
-            [Display(Name = "")]
-            指定なし = None,
-            [Display(Name = "全空調使用時間平均")]
-            Curtain = 全空調使用時間平均,
         }
 
         /// <summary>

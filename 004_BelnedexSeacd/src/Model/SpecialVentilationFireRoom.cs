@@ -181,9 +181,6 @@ namespace Belnedex.Seacd.Model
             ガスのみ = 1,
             電気のみ = 2,
             ガス電気混在 = 3,
-
-            // 別名（該当なし）
-            None = 火気使用室フードなし,
         }
 
         /// <summary>

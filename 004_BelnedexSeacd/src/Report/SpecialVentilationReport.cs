@@ -184,7 +184,7 @@ namespace Belnedex.Seacd.Report
                 // None entries are dropped before Distinct, so None never turns a system into a
                 // mixed one. One remaining fuel type is used as it is, and two or more give the
                 // gas-electric mixed value.
-                var fuels = fireRooms.Select(froom => SpecialVentilationFireRoom.GetFireRoomFuelType(froom.Ventilation.SpecialVentilationDetail.FireRoom)).Where(item => item != FireRoomFuelTypes.None).Distinct();
+                var fuels = fireRooms.Select(froom => SpecialVentilationFireRoom.GetFireRoomFuelType(froom.Ventilation.SpecialVentilationDetail.FireRoom)).Where(item => item != FireRoomFuelTypes.火気使用室フードなし).Distinct();
                 if (fuels.Any())
                 {
                     result = fuels.Count() == 1 ? fuels.FirstOrDefault() : FireRoomFuelTypes.ガス電気混在;
@@ -535,7 +535,7 @@ namespace Belnedex.Seacd.Report
                         var fireRoomFuelType = GetFireRoomFuelType(room.Ventilation.SpecialVentilationDetail.FireRoom);
 
                         // 様式063は"None"(「該当なし」)の以外の時
-                        if (fireRoomFuelType != FireRoomFuelTypes.None)
+                        if (fireRoomFuelType != FireRoomFuelTypes.火気使用室フードなし)
                         {
                             // 様式063は各器具やフードごとにも出力するため、専用の処理が必要。
                             foreach (var hood in room.Ventilation.SpecialVentilationDetail.FireRoom.Hoods)

@@ -209,11 +209,10 @@ namespace Belnedex.Seacd.ViewModel
         /// </summary>
         public void MoveAcSystemLocationExecute()
         {
-            if (!MoveAcSystemLocationCanExecute())
+            if (ActivePageInfo == null || !GetMoveTarget(out var block, out int xIndex, out int yIndex))
             {
                 return;
             }
-            GetMoveTarget(out var block, out int xIndex, out int yIndex);
             var server = Project.Current.DoRecordServer;
             var recorder = server.BeginRecord("空調系統図: 系統の位置を移動");
             AcDiagramLayoutDrawing.SetAllUserLayoutBlockInfos(Project.Current);

@@ -84,21 +84,13 @@ namespace Belnedex.Stabro.AcLoad6.Model
         public List<GlassSurfaceSolarHeat> GlassSurfaceSolarHeats { get; set; } = new List<GlassSurfaceSolarHeat>();
 
         /// <summary>
-        /// 季節・時刻の設計用屋外条件を返します。無い場合は追加して返します（R06 では isNullIfNotFound が
-        /// true なら null を返します）。
+        /// 季節・時刻の設計用屋外条件を返します。無い場合は追加して返します（isNullIfNotFound が true なら
+        /// null を返します）。
         /// </summary>
-#if ACLOAD7
-        public OutdoorConditionByTime ReadOutdoorConditionByTime(SeasonType season, int time, bool isNullIfNotFound)
-#else
-        public OutdoorConditionByTime ReadOutdoorConditionByTime(SeasonType season, int time)
-#endif
+        public OutdoorConditionByTime ReadOutdoorConditionByTime(SeasonType season, int time, bool isNullIfNotFound = false)
         {
             var item = OutdoorConditionByTimes.FirstOrDefault(x => x.Season == season && x.Time == time);
-#if ACLOAD7
             if (item == null && !isNullIfNotFound)
-#else
-            if (item == null)
-#endif
             {
                 item = new OutdoorConditionByTime { Season = season, Time = time };
                 OutdoorConditionByTimes.Add(item);

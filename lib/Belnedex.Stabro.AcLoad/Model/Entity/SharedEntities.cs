@@ -147,11 +147,6 @@ namespace Belnedex.Stabro.AcLoad.Model.Entity
 
         [DataMember]
         public string Note { get; set; }
-#if !ACLOAD7
-
-        /// <summary>呼び出し側の目印（ファイルには書きません）</summary>
-        public object Tag { get; set; }
-#endif
     }
 
     /// <summary>季節・時刻ごとの設計用屋外条件</summary>

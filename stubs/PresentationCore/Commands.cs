@@ -1,6 +1,6 @@
 // Stand-in for WPF's routed commands and keyboard focus (System.Windows.Input, PresentationCore) under Mono: a command
-// asks the CommandBindings of its target and of the target's parents, nearest first, as WPF routes it; without a
-// target, of the element with keyboard focus (Keyboard.Focus only records it). No key is pressed, nothing is drawn.
+// asks the CommandBindings of its target (no element here has a parent to route on to); without a target, of the
+// element with keyboard focus (Keyboard.Focus only records it). No key is pressed, nothing is drawn.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -129,10 +129,10 @@ namespace System.Windows.Input
 
         public event EventHandler CanExecuteChanged;
 
-        /// <summary>The bindings of the target and its parents that are for this command, nearest first, with their element.</summary>
+        /// <summary>The bindings of the target that are for this command, with their element.</summary>
         private IEnumerable<KeyValuePair<UIElement, CommandBinding>> Route(IInputElement target)
         {
-            for (var element = target as UIElement; element != null; element = element.GetUIParentCore() as UIElement)
+            if (target is UIElement element)
             {
                 foreach (CommandBinding binding in element.CommandBindings)
                 {

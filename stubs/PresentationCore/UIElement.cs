@@ -23,9 +23,6 @@ namespace System.Windows
 
         public Input.CommandBindingCollection CommandBindings => commandBindings ?? (commandBindings = new Input.CommandBindingCollection());
 
-        /// <summary>The element a routed command goes on to (a framework element's logical parent).</summary>
-        protected internal virtual DependencyObject GetUIParentCore() => null;
-
         public Visibility Visibility { get; set; }
 
         public bool IsEnabled { get; set; } = true;

@@ -21,8 +21,6 @@ namespace System.Windows
 
         public object FindName(string name) => null;
 
-        protected override DependencyObject GetUIParentCore() => Parent;
-
         public Data.BindingExpression GetBindingExpression(DependencyProperty dp) => null;
     }
 
@@ -79,7 +77,7 @@ namespace System.Windows
         {
         }
 
-        private int? shutdownCode;
+        private int shutdownCode;
 
         /// <summary>There is no dispatcher, so no unhandled exception is ever reported through it.</summary>
         public event Threading.DispatcherUnhandledExceptionEventHandler DispatcherUnhandledException
@@ -97,7 +95,7 @@ namespace System.Windows
         public int Run()
         {
             OnStartup(new StartupEventArgs());
-            var e = new ExitEventArgs(shutdownCode ?? 0);
+            var e = new ExitEventArgs(shutdownCode);
             OnExit(e);
             return e.ApplicationExitCode;
         }

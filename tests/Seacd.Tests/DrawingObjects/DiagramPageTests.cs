@@ -13,7 +13,7 @@ namespace Seacd.Tests.DrawingObjects
     /// The ventilation diagram (VDiagramDrawing.DrawDiagram) of a small project, made the way its
     /// CAD preview makes it (VDiagramOutputLayoutViewModel.Update). The diagram reads the Ver1.0
     /// ventilation lists (VContainer.Groups / Rooms / Ducts), which only an old project file fills
-    /// (a new project holds them empty); they are set here as the file reader sets them, holding a
+    /// (a new project holds them empty); they are filled here as such a file fills them, with a
     /// floor group (Uid = the floor's) and one row per room.
     /// </summary>
     [Collection(ProjectCollection.Name)]
@@ -31,11 +31,6 @@ namespace Seacd.Tests.DrawingObjects
                 project.ViewCache.ClearCache(project);
                 var floor = Floor.CreateFloor("2F", ModelConstants.FloorTypes.地上階);
                 project.FloorContainer.Items.Add(floor);
-                foreach (var list in new[] { "Groups", "Rooms", "Ducts" })
-                {
-                    var property = typeof(VContainer).GetProperty(list);
-                    property.SetValue(project.VContainer, Activator.CreateInstance(property.PropertyType));
-                }
                 project.VContainer.Groups.Add(new VGroup { Uid = floor.Uid, Name = floor.Name });
                 foreach (var (name, volume) in new[] { ("事務室", 300m), ("倉庫", 60m) })
                 {

@@ -38,10 +38,6 @@ namespace Seacd.Tests.Seacd.Import
             room.Area = 40m;
             room.IsAirCondition = true;
             old.RoomContainer.Items.Add(room);
-            foreach (var list in new[] { "Groups", "Rooms", "Ducts" }.Select(typeof(VContainer).GetProperty))
-            {
-                list.SetValue(old.VContainer, Activator.CreateInstance(list.PropertyType));
-            }
             var roomApps = typeof(ApplianceContainer).GetProperty("RoomApps");
             roomApps.SetValue(old.ApplianceContainer, Activator.CreateInstance(roomApps.PropertyType));
             // 1.x project files end in .isscd, the files of this version in .isscd2.

@@ -85,11 +85,7 @@ namespace Seacd.Tests.Seacd.Project
                     old.ApplianceContainer.SelectionInfos.Add(indoor);
                     old.ApplianceContainer.SelectionInfos.Add(outdoor);
                     old.ApplianceContainer.AppInfos.Add(outdoorUnit);
-                    // 1.x files keep the room appliances and the ventilation groups, rooms and ducts in lists later versions no longer make.
-                    foreach (var list in new[] { "Groups", "Rooms", "Ducts" }.Select(typeof(VContainer).GetProperty))
-                    {
-                        list.SetValue(old.VContainer, Activator.CreateInstance(list.PropertyType));
-                    }
+                    // 1.x files keep the room appliances in a list later versions no longer make.
                     typeof(ApplianceContainer).GetProperty("RoomApps").SetValue(old.ApplianceContainer, new DoRecordUidList<RoomAppliance> { roomApp });
                     old.AcContainer.Systems.Add(system);
                     old.SaveFile(path);

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Belnedex.CadDrawing;
 using Belnedex.CadRuntime;
 using Belnedex.DrawingObjects;
@@ -9,23 +8,18 @@ using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
 using Belnedex.Seacd.Report;
 using Belnedex.Seacd.ViewModel;
+using Seacd.Tests.Seacd.Start;
 using Xunit;
 
 namespace Seacd.Tests.Seacd.Report
 {
-    [CollectionDefinition(nameof(CadReportTests), DisableParallelization = true)]
-    public class CadReportTestsCollection
-    {
-    }
-
     /// <summary>
     /// The CAD (DXF) output of the airflow drawing: the pages the CAD preview makes for each sheet
     /// (VAirflowOutputLayoutViewModel.Update), handed over by VAirflowCadReport as GenerateCadReportBase
     /// makes it, written the way OutputCad writes a page once the file dialog has given its path,
     /// and read back by the program's DXF reader.
     /// </summary>
-    /// <remarks>It sets Project.Current and the masters (static), so it runs alone, after the parallel tests.</remarks>
-    [Collection(nameof(CadReportTests))]
+    [Collection(Project.ProjectCollection.Name)]
     public class CadReportTests
     {
         private static string[] TextsOf(SdoPage page)
@@ -45,17 +39,8 @@ namespace Seacd.Tests.Seacd.Report
             Directory.CreateDirectory(dir);
             try
             {
-                // A project needs the settings and the condition and table masters; MasterData.Load
-                // cannot run here (it reads Root), so empty masters are made through their containers.
-                AppConfig.Current = new AppConfig("SeacdTests", 1000, Path.Combine(dir, "AppConfig.json"));
-                var master = new MasterData();
-                foreach (var edition in new[] { "R03", "R06" })
-                {
-                    typeof(MasterData).GetField("outdoorConditionMasterContainer" + edition, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(master, new OutdoorConditionMasterContainer());
-                    typeof(MasterData).GetField("indoorConditionMasterContainer" + edition, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(master, new IndoorConditionMasterContainer());
-                }
-                typeof(MasterData).GetProperty("ApplianceTableCustomContainer").SetValue(master, new ApplianceTableCustomContainer());
-                MasterData.Current = master;
+                // A project needs the settings and the condition and table masters.
+                ShippedMasterData.Use();
 
                 var project = new Belnedex.Seacd.Model.Project();
                 Belnedex.Seacd.Model.Project.Current = project;

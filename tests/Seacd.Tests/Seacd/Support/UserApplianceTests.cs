@@ -61,62 +61,41 @@ namespace Seacd.Tests.Seacd.Support
             return loaded;
         }
 
-        /// <summary>The catalogue's figure of a ventilation fan, the default figure of a new ventilation type.</summary>
-        private sealed class FanFigure : ApplianceFigureEntity
-        {
-            public FanFigure(string figureDirPath) : base(figureDirPath)
-            {
-                Key = "FAN";
-                ImageFileName = "換気扇.png";
-                DxfFileNameV = "換気扇.dxf";
-            }
-        }
-
         [Fact]
         public void AddedVentilationAppliance_IsSavedToTheUserFolderAndLoadedBack()
         {
-            var figures = eqData.Data.FigureEntityContainer.Items;
-            var figure = new FanFigure(eqData.Data.MakerContainer.FigureDirPath);
-            figures.Add(figure);
-            try
-            {
-                // From the menu: a catalogue and a type are added to the tree and a model typed into the grid.
-                var view = new UserVApplianceViewModel();
-                Assert.Equal("ユーザー機器", view.SelectedItem.Name);
-                view.AddExecuted();
-                Assert.Equal("換気機器", view.SelectedItem.Name);
-                view.AddExecuted();
-                view.SelectedItem.Name = "天井扇";
-                view.SelectedEqCategoryCode = EqDataConstants.EqCategoryCodes.VAPP_00201_0020;
-                view.ApplianceGrid.SetItemValue(0, (int)Cols.電源周波数, ApplianceSpec.GetPowerSupplyFrequencyKey(EqDataConstants.AppliancePowerSupplyFrequencys.Dual));
-                view.ApplianceGrid.SetItemValue(0, (int)Cols.品名, "試験用天井扇");
-                view.ApplianceGrid.SetItemValue(0, (int)Cols.風量_排気, 120m);
+            // From the menu: a catalogue and a type are added to the tree and a model typed into the grid.
+            var view = new UserVApplianceViewModel();
+            Assert.Equal("ユーザー機器", view.SelectedItem.Name);
+            view.AddExecuted();
+            Assert.Equal("換気機器", view.SelectedItem.Name);
+            view.AddExecuted();
+            view.SelectedItem.Name = "天井扇";
+            view.SelectedEqCategoryCode = EqDataConstants.EqCategoryCodes.VAPP_00201_0020;
+            view.ApplianceGrid.SetItemValue(0, (int)Cols.電源周波数, ApplianceSpec.GetPowerSupplyFrequencyKey(EqDataConstants.AppliancePowerSupplyFrequencys.Dual));
+            view.ApplianceGrid.SetItemValue(0, (int)Cols.品名, "試験用天井扇");
+            view.ApplianceGrid.SetItemValue(0, (int)Cols.風量_排気, 120m);
 
-                view.OkCommand.Execute(null);
+            view.OkCommand.Execute(null);
 
-                var loaded = SavedAndLoaded();
-                var catalog = Assert.Single(loaded.Catalogs);
-                Assert.Equal("換気機器", catalog.EqTypeName);
-                // The mark by which the view finds its own catalogues again after a restart.
-                Assert.Equal("換気機器", catalog.Tag);
-                Assert.Same(loaded, catalog.Maker);
-                var entity = Assert.Single(loaded.Entities);
-                Assert.Equal(catalog.EntityUid, entity.Uid);
-                var group = Assert.Single(entity.ApplianceGroups);
-                Assert.Equal(new object[] { "天井扇", EqDataConstants.EqCategoryCodes.VAPP_00201_0020, catalog.Uid }, new object[] { group.GroupName1, group.EqCategoryCode, group.CatalogUid });
-                var spec = entity.ApplianceSpecs.Single(item => item.Key == Assert.Single(entity.ApplianceSpecGroups, link => link.GroupKey == group.Key).SpecKey);
-                Assert.Equal("試験用天井扇", spec.GetStringValue(ApplianceSpecItemKeys.Model));
-                Assert.Equal(120m, spec.GetDecimalNValue(ApplianceSpecItemKeys.ExhaustAirVolume));
-                Assert.Equal(EqDataConstants.AppliancePowerSupplyFrequencys.Dual, spec.PowerSupplyFrequency);
-                // A new exhaust type's models are classed by its category.
-                Assert.Equal(ApplianceGroup.GetClassification(group.EqCategoryCode), spec.GetStringValue(ApplianceSpecItemKeys.Classification));
-                var savedFigure = Assert.Single(entity.ApplianceFigures);
-                Assert.Equal(new[] { group.Key, "換気扇.png", "換気扇.dxf" }, new[] { savedFigure.Key, savedFigure.ImageFileName, savedFigure.DxfFileNameV });
-            }
-            finally
-            {
-                figures.Remove(figure);
-            }
+            var loaded = SavedAndLoaded();
+            var catalog = Assert.Single(loaded.Catalogs);
+            Assert.Equal("換気機器", catalog.EqTypeName);
+            // The mark by which the view finds its own catalogues again after a restart.
+            Assert.Equal("換気機器", catalog.Tag);
+            Assert.Same(loaded, catalog.Maker);
+            var entity = Assert.Single(loaded.Entities);
+            Assert.Equal(catalog.EntityUid, entity.Uid);
+            var group = Assert.Single(entity.ApplianceGroups);
+            Assert.Equal(new object[] { "天井扇", EqDataConstants.EqCategoryCodes.VAPP_00201_0020, catalog.Uid }, new object[] { group.GroupName1, group.EqCategoryCode, group.CatalogUid });
+            var spec = entity.ApplianceSpecs.Single(item => item.Key == Assert.Single(entity.ApplianceSpecGroups, link => link.GroupKey == group.Key).SpecKey);
+            Assert.Equal("試験用天井扇", spec.GetStringValue(ApplianceSpecItemKeys.Model));
+            Assert.Equal(120m, spec.GetDecimalNValue(ApplianceSpecItemKeys.ExhaustAirVolume));
+            Assert.Equal(EqDataConstants.AppliancePowerSupplyFrequencys.Dual, spec.PowerSupplyFrequency);
+            // A new exhaust type's models are classed by its category.
+            Assert.Equal(ApplianceGroup.GetClassification(group.EqCategoryCode), spec.GetStringValue(ApplianceSpecItemKeys.Classification));
+            var savedFigure = Assert.Single(entity.ApplianceFigures);
+            Assert.Equal(new[] { group.Key, "換気扇.png", "換気扇.dxf" }, new[] { savedFigure.Key, savedFigure.ImageFileName, savedFigure.DxfFileNameV });
         }
 
         [Fact]

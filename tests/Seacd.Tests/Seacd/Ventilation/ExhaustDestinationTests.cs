@@ -25,12 +25,7 @@ namespace Seacd.Tests.Seacd.Ventilation
                 var project = VentilationDesignTests.NewProject();
                 var floor = project.FloorContainer.Items.Single();
                 VentilationDesignTests.AddRoom(project, floor, "会議室", 200m);
-                // The diagram's lists, as a project file of that version brings them.
-                foreach (var name in new[] { "Groups", "Rooms", "Ducts" })
-                {
-                    var list = typeof(VContainer).GetProperty(name);
-                    list.SetValue(project.VContainer, Activator.CreateInstance(list.PropertyType));
-                }
+                // The diagram's lists, filled as a project file of that version fills them.
                 var group = new VGroup { Name = "1F" };
                 project.VContainer.Groups.Add(group);
                 var vRooms = project.RoomContainer.Items.Select(room => new VRoom { RoomUid = room.Uid, GroupUid = group.Uid }).ToList();

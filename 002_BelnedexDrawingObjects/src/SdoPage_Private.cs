@@ -245,9 +245,9 @@ namespace Belnedex.DrawingObjects
 								if ((ps.NonSnapFlags & SdoShapeNonSnapFlags.端点) == 0)
 									{
 									// Steps by Count - 1 so only the first and last points are
-									// visited. With one point the step is 0 and the loop never
-									// advances; with zero points it does not run.
-									for (int i = 0; i <= ps.WorkDatas.Count - 1; i += ps.WorkDatas.Count - 1)
+									// visited. With one point the step is 1 and that point is
+									// visited once; with zero points it does not run.
+									for (int i = 0; i <= ps.WorkDatas.Count - 1; i += Math.Max(1, ps.WorkDatas.Count - 1))
 										{
 										spd2.SearchPoint = ps.WorkDatas[i];
 										spd2.SearchPoint.Offset(dx, dy);

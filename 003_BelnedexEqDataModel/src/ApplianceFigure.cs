@@ -135,8 +135,10 @@ namespace Belnedex.EqDataModel
     /// <returns></returns>
     public string GetImageFilePath()
     {
-      // Unlike the DXF getters there is no blank check here; Path.Combine throws if ImageFileName
-      // is null.
+      // Returns null when ImageFileName is null, so callers must check for null.
+      if(this.ImageFileName == null) {
+        return null;
+      }
       return System.IO.Path.Combine(this.GetDirPath(), this.ImageFileName);
     }
 

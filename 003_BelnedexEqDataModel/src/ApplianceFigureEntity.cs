@@ -261,6 +261,7 @@ namespace Belnedex.EqDataModel
             memStream.Close();
           }
         }
+        bmp.Dispose();
       }
       return base64;
     }

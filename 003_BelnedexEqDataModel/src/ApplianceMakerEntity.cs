@@ -221,6 +221,7 @@ namespace Belnedex.EqDataModel
                 {
                     string err = System.IO.Path.GetFileName(filePath) + " のロード失敗";
                     resultEx = new Exception(err + "\n\n" + ex.Message);
+                    res = null;
                 }
             }
 

@@ -24,9 +24,13 @@ namespace Belnedex.Seacd.ViewModel
         /// </summary>
         public void AddUserVApplianceViewExecute()
         {
-            // Only the first appliance info is registered; an empty list makes indexing throw
-            // here.
-            var appliancInfo = GetApplianceInfos()[0];
+            // Only the first appliance info is registered; with none (a system without an
+            // appliance, or one of a transparent room) nothing is registered.
+            var appliancInfo = GetApplianceInfos().FirstOrDefault();
+            if (appliancInfo == null)
+            {
+                return;
+            }
             var selectionInfo = appliancInfo.SelectionInfo;
             // Blank catalog type key and name become "－", and the name is then used in the
             // duplicate search below, so a blank name is matched as "－".

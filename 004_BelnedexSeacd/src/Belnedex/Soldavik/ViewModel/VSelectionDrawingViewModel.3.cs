@@ -48,6 +48,9 @@ namespace Belnedex.Seacd.ViewModel {
 			foreach (var selectedVRoom in selectOrderdVRoomUids) {
 				int selectVRoomIndex = rooms.IndexOf(selectedVRoom);
 				var upIndex = 1;
+				if (selectVRoomIndex - upIndex < 0) {
+					continue;
+				}
 
 				//上ルームがある場合は隣接ルームの最後まで
 				var nextVRoom = rooms[selectVRoomIndex - upIndex];
@@ -86,6 +89,9 @@ namespace Belnedex.Seacd.ViewModel {
 			foreach (var selectedVRoom in selectOrderdVRoomUids) {
 				int selectVRoomIndex = rooms.IndexOf(selectedVRoom);
 				var downIndex = 1;
+				if (selectVRoomIndex + downIndex >= rooms.Count) {
+					continue;
+				}
 
 				//下ルームがある場合は隣接ルームの最後まで
 				var nextVRoom = rooms[selectVRoomIndex + downIndex];
@@ -224,12 +230,12 @@ namespace Belnedex.Seacd.ViewModel {
 					foreach (var duct in vDuctsForRoom) {
 						if (duct.IsSupply == true) {
 							//先頭の系統取得して、反対のやつも取得したいので降順にしておく 　 給気開口数の大きい順
-							foreach (var vSystem in candidateSystems.Where(system => this.IsValid(system, true)).OrderByDescending(sortKey => sortKey.OpeningCount)) {
+							foreach (var vSystem in currentSystems.Where(system => this.IsValid(system, true)).OrderByDescending(sortKey => sortKey.OpeningCount)) {
 								tmpSystems.Add(vSystem);
 							}
 						} else if (duct.IsExhaust) {
 							//反対のやつも取りたいので、回収ファン用系統の昇順にしておく
-							foreach (var vSystem in candidateSystems.Where(system => this.IsValid(system, false)).OrderBy(sortKey => sortKey.CollectionFanSectionSortKey)) {
+							foreach (var vSystem in currentSystems.Where(system => this.IsValid(system, false)).OrderBy(sortKey => sortKey.CollectionFanSectionSortKey)) {
 								tmpSystems.Add(vSystem);
 							}
 						}

@@ -125,12 +125,16 @@ namespace Belnedex.Seacd.ViewModel
                     }
                 }
 
-                // rootRoom and rootDuct are dereferenced without null checks, so a non-pass duct
-                // reaching here needs a base room connection and a duct matching it in the
-                // container.
+                // A non-pass duct without a base room connection stops here; rootDuct is
+                // dereferenced without a null check, so one with a base room needs a duct matching
+                // it in the container.
                 if (!vDuct.IsPass)
                 {
                     var rootRoom = vDuct.RoomConnections.FirstOrDefault(room => room.IsBase);
+                    if (rootRoom == null)
+                    {
+                        return;
+                    }
                     //基準の部屋に繋がっているダクト
                     var rootDuct = vContainer.Ducts.FirstOrDefault(
                         duct =>

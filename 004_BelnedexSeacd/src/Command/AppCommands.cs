@@ -80,7 +80,7 @@ namespace Belnedex.Seacd.Command
     public static bool CanOpenFileExecute(object param)
     {
       var ret = true;
-      if (param is string == false || Root.Current.StartParam.IsDataLinkMode)
+      if (param is string == false || Root.Current == null || Root.Current.StartParam.IsDataLinkMode)
       {
         ret = false;
       }
@@ -118,7 +118,7 @@ namespace Belnedex.Seacd.Command
       Project.Current.ViewCache.ActiveWorkViewKey = ModelConstants.WorkViewKeys.None;
 
       WorkViewLogic.WorkViewLoadCaches.Clear();
-      WorkViewLogic.ExchangeWorkViewExecute(MainView.Current.WorkArea, ModelConstants.WorkViewKeys.建物概要, false);
+      WorkViewLogic.ExchangeWorkViewExecute(MainView.Current.WorkArea, x, false);
     }
     #endregion
 

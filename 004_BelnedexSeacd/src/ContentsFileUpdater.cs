@@ -131,13 +131,6 @@ namespace Belnedex.Seacd
                         {
                             break;
                         }
-
-                        // ドキュメントフォルダ最新情報テキストファイルを編集する
-                        using ( StreamWriter sw = new StreamWriter( docsRecentTxtPath, false ) )
-                        {
-                            sw.Write( newTopDate );
-                        }
-                        isNew = true;
                     }
                     else
                     {
@@ -158,6 +151,16 @@ namespace Belnedex.Seacd
                     {
                         break;
                     }
+                }
+
+                if ( newTopDate.Length > 0 && !this.Cancel && FileUpdaterBase.CompareDateTime( newTopDate, oldDate ) < 0 )
+                {
+                    // ドキュメントフォルダ最新情報テキストファイルを編集する
+                    using ( StreamWriter sw = new StreamWriter( docsRecentTxtPath, false ) )
+                    {
+                        sw.Write( newTopDate );
+                    }
+                    isNew = true;
                 }
                 //-------------
             }

@@ -839,7 +839,7 @@ namespace Belnedex.Seacd.Export
                             systemInfo.Add((int)AcSystemInfoKeys.系統, zoneApp.System.Number);
                             // Type and series are written only for the target manufacturer; the
                             // hidden formula column is still written for every system.
-                            if (zoneApp.System.OutdoorSelectionInfo.MakerUid == this.MasterMitsubishiUid)
+                            if (zoneApp.System.OutdoorSelectionInfo?.MakerUid == this.MasterMitsubishiUid)
                             {
                                 systemInfo.Add((int)AcSystemInfoKeys.室外機タイプ, zoneApp.System.OutdoorSelectionInfo.Group.MelbimAcOutdoorType);
                                 systemInfo.Add((int)AcSystemInfoKeys.室外機シリーズ, zoneApp.System.OutdoorSelectionInfo.Group.MelbimAcOutdoorSeries);

@@ -74,7 +74,7 @@ namespace Belnedex.Seacd
 
         public static string DownloadText( string uri, System.Text.Encoding enc = null )
         {
-            // UTF-8 by default. The StreamReader below is created without this encoding.
+            // UTF-8 by default. The StreamReader below reads with this encoding.
             if ( enc == null ) enc = System.Text.Encoding.UTF8;
 
             string downloadText = "";
@@ -87,7 +87,7 @@ namespace Belnedex.Seacd
                     {
                         if ( st.CanRead )
                         {
-                            using ( System.IO.StreamReader stRead = new StreamReader( st ) )
+                            using ( System.IO.StreamReader stRead = new StreamReader( st, enc ) )
                             {
                                 downloadText = stRead.ReadToEnd();
                             }

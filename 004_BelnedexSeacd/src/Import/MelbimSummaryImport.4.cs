@@ -139,9 +139,8 @@ namespace Belnedex.Seacd.Import
                         // 設備データを特定する
                         roomEquData = sameSys.FirstOrDefault(
                                     list => list.Any(item => item.Key == 200 && this.IsMatch(item.Value ,equUid))
-                                    ) ?? sameSys.FirstOrDefault();
-                        // roomEquData already falls back to the first row of the system, so the
-                        // loop stops at the first room as long as the system has any indoor rows.
+                                    );
+                        // The loop stops at the first room that has a matching indoor row.
                         if (roomEquData != null)
                         {
                             break;
@@ -320,6 +319,7 @@ namespace Belnedex.Seacd.Import
                                 // 室UID
                                 var zoneUid = ObjectToGuid(pairInfo[200]);
                                 var applyNumber = pairInfo[0].ConvertToString();
+                                var roomHit = false;
                                 if (zoneUid != Guid.Empty)
                                 {
                                     var roomdata = project.AcContainer.Rooms.TryItem(zoneUid);
@@ -332,6 +332,7 @@ namespace Belnedex.Seacd.Import
                                                 FirstOrDefault(item => item.ApplianceInfo.Number == applyNumber);
                                             if (hitzoneapp != null)
                                             {
+                                                roomHit = true;
                                                 pairInfo[302] = true;
                                                 Project.PauseRecord();
                                                 var QTY = hitzoneapp.ApplianceInfo.Spec.DeepClone<ApplianceSpec>();
@@ -341,9 +342,10 @@ namespace Belnedex.Seacd.Import
                                         }
                                     }
                                 }
-                                // This runs even after the room lookup above, so a later match in
-                                // any zone overwrites key 304. When several zones hold the same
+                                // This runs only when the room lookup above found nothing, so a
+                                // match in any zone sets key 304. When several zones hold the same
                                 // number, the last one wins.
+                                if (!roomHit)
                                 foreach (var appInfo in project.ApplianceContainer.ZoneApps)
                                 {
                                     var hitzoneapp = appInfo.Infos.

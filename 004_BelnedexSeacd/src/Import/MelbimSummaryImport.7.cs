@@ -426,17 +426,16 @@ namespace Belnedex.Seacd.Import
                             if (targetImportInfo != null)
                             {
                                 targetRoomUid = this.ObjectToGuid(targetImportInfo[(int)MelbimSummaryItems.V室Uid]);
-                                // The lookup uses the room Uid from the first row for this duct
-                                // number, while a new system is created with this room's Uid, so
-                                // it may not be found again for the next room and another system
-                                // can be created.
+                                // The lookup and a newly created system both use the room Uid from
+                                // the first row for this duct number, so later rooms sharing the
+                                // duct number find the same system.
                                 var outputVSystem = this.project.VContainer.Systems.FirstOrDefault(item => item.TargetRoomUid == targetRoomUid && item.AppNumber == appName);
                                 if (outputVSystem == null)
                                 {
                                     outputVSystem = new VSystem()
                                     {
                                         AppNumber = appName,
-                                        TargetRoomUid = room.Uid,
+                                        TargetRoomUid = targetRoomUid,
                                         Count = count,
                                     };
 

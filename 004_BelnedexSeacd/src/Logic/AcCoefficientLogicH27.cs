@@ -55,9 +55,9 @@ namespace Belnedex.Seacd.Logic
                 returnValue = CalcCapacity(distance, point);
                 // The bound is applied to the value returned by CalcCapacity, which has already
                 // been divided by 100.
-                if (returnValue > MaxPercent)
+                if (returnValue > MaxPercent / 100m)
                 {
-                    returnValue = MaxPercent;
+                    returnValue = MaxPercent / 100m;
                 }
                 else if (returnValue < 0)
                 {
@@ -75,9 +75,9 @@ namespace Belnedex.Seacd.Logic
             {
                 var point = CalcConstData(distance, height, capacityHeatingItems);
                 returnValue = CalcCapacity(distance, point);
-                if (returnValue > MaxPercent)
+                if (returnValue > MaxPercent / 100m)
                 {
-                    returnValue = MaxPercent;
+                    returnValue = MaxPercent / 100m;
                 }
                 else if (returnValue < 0)
                 {
@@ -629,7 +629,7 @@ namespace Belnedex.Seacd.Logic
                 points[1].Y = array[1].Capacity;
             }
             // 最大値以上なら最後から取る
-            else if (distance > heights[heights.Length - 1])
+            else if (distance >= heights[heights.Length - 1])
             {
                 points[0].X = heights[heights.Length - 2];
                 points[0].Y = array[heights.Length - 2].Capacity;
@@ -639,8 +639,8 @@ namespace Belnedex.Seacd.Logic
             // 範囲内なら該当区間から取る
             else
             {
-                // A distance equal to the last limit finds no limit greater than it, so the loop
-                // never breaks and both points keep the coordinates of the last row's height line.
+                // Every distance here is below the last limit, so the loop always finds a limit
+                // greater than it and breaks with the bracketing pair.
                 for (int i = 0; i < heights.Length; i++)
                 {
                     if (distance < heights[i])

@@ -413,11 +413,10 @@ namespace Belnedex.Seacd.Logic
             }
             else
             {
-                // Index 0 cannot match here because distance is at least yArray[0], so index - 1
-                // stays in range.
-                for (int index = 0; index < yArray.Length; index++)
+                // The loop starts at index 1, so index - 1 stays in range.
+                for (int index = 1; index < yArray.Length; index++)
                 {
-                    if (distance < yArray[index])
+                    if (distance <= yArray[index])
                     {
                         points[0].X = yArray[index - 1];
                         points[0].Y = array[index - 1].ChangeRate;

@@ -977,8 +977,8 @@ namespace Belnedex.Seacd.Logic
                                 }
 
                                 // シート情報取得
-                                pageInfo = project.ViewCache.AcDrawLayoutPageInfos[project.ViewCache.AcDrawLayoutPageInfos.Count - 1];
-                                curPage = project.ViewCache.AcDrawLayoutPageInfos.Count;
+                                pageInfo = project.ViewCache.AcDrawLayoutPageInfos[curPage];
+                                curPage = curPage + 1;
                             }
 
                             yCount = yDefaultCount;

@@ -694,7 +694,7 @@ namespace Belnedex.Seacd.Logic
 
                 SdoTextShape sdo0 = page.Shapes.AddText(
                     cellWriteX,
-                    downLineY,
+                    downLineY + rowHeight / 2,
                     cellValue,
                     layers.ME_CHTT.Key);
                 sdo0.TextFontHeight = (float)DrawingTools.PointToMillimeter(this.PaperInfo.TextPoint);
@@ -704,8 +704,8 @@ namespace Belnedex.Seacd.Logic
                 sdo0.TextMarginRight = (float)DrawingTools.PointToMillimeter(this.PaperInfo.TextPoint / 2);
                 sdo0.Width = (double)colFillWidth;
                 sdo0.Height = rowHeight;
-                // The text box is pinned at its centre on the row's bottom line.
-                sdo0.PinType = SdoShapePinTypes.Center;
+                // The text box is pinned at its left edge, centred vertically in the row.
+                sdo0.PinType = SdoShapePinTypes.Left;
                 sdo0.TextNonAutoSize = true;
                 sdo0.TextShrinkToFit = true;
                 sdo0.TextHAligin = halignType;

@@ -66,8 +66,9 @@ namespace Belnedex.Seacd.Logic
                         {
                             var resultSign = MessageBox.Show("計算データが見つかりません。", "汎用負荷計算CSVファイルのインポート",
                                                          MessageBoxButton.OK, MessageBoxImage.Stop);
-                            // Returning here leaves isInput false, so the record opened above is
-                            // cancelled below rather than committed.
+                            // The record opened above is cancelled here rather than committed,
+                            // which also undoes the flag change.
+                            Project.Current.DoRecordServer.CancelRecord(dr, true);
                             return;
                         }
                         var roomInfoMessage = CheckCsvtRoom(csvValues, csvFileHeaderIndexList);
@@ -77,7 +78,7 @@ namespace Belnedex.Seacd.Logic
                                                          MessageBoxButton.OKCancel, MessageBoxImage.Exclamation);
                             // Cancel returns with isInput false, so nothing from this import is
                             // committed.
-                            if (resultSign == MessageBoxResult.Cancel) { return; }
+                            if (resultSign == MessageBoxResult.Cancel) { Project.Current.DoRecordServer.CancelRecord(dr, true); return; }
                         }
                         ImportCsvLoadValue(csvValues, isImportOutdoorAir, csvFileHeaderIndexList);
 

@@ -77,7 +77,10 @@ namespace Belnedex.Seacd.Logic
                                     MessageBoxButton.OKCancel, MessageBoxImage.Warning);
 
                                 if (r == MessageBoxResult.Cancel)
+                                {
+                                    Project.Current.DoRecordServer.CancelRecord(record, true);
                                     return;
+                                }
                             }
 
                             ImportCsvLoadValue(csvData, confirm, csvFileHeaderIndexList);
@@ -89,6 +92,7 @@ namespace Belnedex.Seacd.Logic
                                 "汎用負荷計算CSVファイルのインポート",
                                 MessageBoxButton.OK, MessageBoxImage.Error);
 
+                            Project.Current.DoRecordServer.CancelRecord(record, true);
                             return;
                         }
                     }

@@ -151,7 +151,7 @@ namespace Belnedex.Seacd.Logic
                             {
                                 remainString += c;
                             }
-                            else if (bufString[cp + 1] == '"')
+                            else if (isIngoreDelimiter && bufString[cp + 1] == '"')
                             {
                                 sb.Append(c);
                                 cp++;//エスケープした'"'の分を送る
@@ -159,7 +159,7 @@ namespace Belnedex.Seacd.Logic
                             else
                             {
                                 // A single quote toggles quoted mode and is not stored; a doubled
-                                // quote inside or outside quotes is stored as one quote character.
+                                // quote inside quotes is stored as one quote character.
                                 isIngoreDelimiter = !isIngoreDelimiter;
                             }
                         }
@@ -226,12 +226,14 @@ namespace Belnedex.Seacd.Logic
             public string ToCsvLine(char columnDelimiter, string rowDelimiter)
             {
                 var sb = new StringBuilder();
+                bool isFirst = true;
                 foreach (var s in this)
                 {
-                    if (sb.Length > 0)
+                    if (!isFirst)
                     {
-                        sb.Append(columnDelimiter);//文字数が０以上であれば事前に区切り文字を入れる
+                        sb.Append(columnDelimiter);//２列目以降であれば事前に区切り文字を入れる
                     }
+                    isFirst = false;
 
                     //文字列内に区切り記号などが含まれているか
                     bool isContainsDelimiter = false;

@@ -147,9 +147,9 @@ namespace Belnedex.Seacd.Logic
                         if (!roomList.Any())
                         {
                             MessageBoxResult result = MessageBox.Show("計算データが見つかりません。", "汎用負荷計算CSVファイルのインポート", MessageBoxButton.OK, MessageBoxImage.Error);
-                            // Returning here leaves isEndRecord false. The code after the try
-                            // block then cancels the open record, which also discards the flag
-                            // change above.
+                            // The open record is cancelled before returning, which also discards
+                            // the flag change above.
+                            Project.Current.DoRecordServer.CancelRecord(recorder, true);
                             return;
                         }
 
@@ -161,7 +161,8 @@ namespace Belnedex.Seacd.Logic
                             if (result == MessageBoxResult.Cancel)
                             {
                                 // Cancelling the room-mismatch warning also skips the import, and
-                                // the record is cancelled below.
+                                // the record is cancelled here.
+                                Project.Current.DoRecordServer.CancelRecord(recorder, true);
                                 return;
                             }
                         }

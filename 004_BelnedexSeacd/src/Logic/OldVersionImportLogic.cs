@@ -256,10 +256,15 @@ namespace Belnedex.Seacd.Logic
       {
         // ファイルパスからプロジェクトを生成
         Root.Current.IsProjectFileDeserializing = true;
-        // The deserializing flag is not reset when LoadFile throws; the catch blocks do not reset
-        // it either.
-        result = EntityBase.LoadFile<Project>(filePath);
-        Root.Current.IsProjectFileDeserializing = false;
+        // The deserializing flag is reset whether or not LoadFile throws.
+        try
+        {
+          result = EntityBase.LoadFile<Project>(filePath);
+        }
+        finally
+        {
+          Root.Current.IsProjectFileDeserializing = false;
+        }
 
         // データIDとフォーマットバージョンの検証
         InformationEntity information = result.Information;
@@ -752,6 +757,7 @@ namespace Belnedex.Seacd.Logic
                     if (pair.Key.IsRoot == true || baseConnect.IsBase == false)
                     {
                       VAirflowNode firstNode = null;
+                      lastSupplyNode = null;
 
                       // 給気口から作成（子ダクトの場合は無し）
                       if (pair.Key.IsRoot == true)

@@ -50,6 +50,7 @@ namespace Belnedex.Seacd.Logic
 
                 // A missing VSystemUid maps to Guid.Empty, which is looked up like any other key.
                 var vSystem = project.VContainer.Systems.TryItem(roomAppInfo.VSystemUid ?? Guid.Empty);
+                if (vSystem == null) { continue; }
 
                 // 補正後の外気量を取得
                 var designingAirVolume = ApplianceContainer.GetDesigningAirVolume(appInfo.Spec, vSystem.AirSectionType);
@@ -126,10 +127,10 @@ namespace Belnedex.Seacd.Logic
             // Only the maker's first catalog is used as the figure source.
             var catalog = maker.Catalogs.FirstOrDefault();
 
-            var oaGroup = catalog.Entity.ApplianceGroups.FirstOrDefault(group => IsOAA(group.CategoryCode));
+            var oaGroup = catalog.Entity.ApplianceGroups.FirstOrDefault(group => IsOAA(group.CategoryCode) && group.CategoryCode != EqDataConstants.ApplianceCategoryCodes.送風機_00);
             var oaInfo = ApplianceSelectionInfo.CreateItem(catalog, oaGroup.Key);
 
-            var hexGroup = catalog.Entity.ApplianceGroups.FirstOrDefault(group => IsHEX(group.CategoryCode));
+            var hexGroup = catalog.Entity.ApplianceGroups.FirstOrDefault(group => IsHEX(group.CategoryCode) && !IsOAA(group.CategoryCode));
             var hexInfo = ApplianceSelectionInfo.CreateItem(catalog, hexGroup.Key);
 
             foreach (var selection in project.ApplianceContainer.SelectionInfos)
@@ -289,17 +290,20 @@ namespace Belnedex.Seacd.Logic
                         select ac);
                     var outdoorSelectionInfo = project.ApplianceContainer.SelectionInfos.TryItem(acSystem.OutdoorSelectionInfoUid);
 
-                    // If the current outdoor group is not in any catalog combination for this
-                    // indoor group, the original outdoor unit is replaced. When
+                    // If the indoor group has catalog combinations and the current outdoor group
+                    // is not in any of them, the original outdoor unit is replaced. When
                     // outdoorSelectionInfo is null, no key matches, so replacement also happens.
-                    if (acGroupCombinations.Any(item => item.OutdoorGroupKey == outdoorSelectionInfo?.Group.Key) == false)
+                    if (acGroupCombinations.Any() && acGroupCombinations.Any(item => item.OutdoorGroupKey == outdoorSelectionInfo?.Group.Key) == false)
                     {
                         var appInfo = (from uid in acSystem.OutdoorApplianceInfoUids
                             where project.ApplianceContainer.AppInfos.Contains(uid)
                             select project.ApplianceContainer.AppInfos.TryItem(uid)).FirstOrDefault(info => info.IsAddedAppliance == false);
                         // 空調系統の室外機を削除する
-                        acSystem.OutdoorApplianceInfoUids.Remove(appInfo.Uid);
-                        project.ApplianceContainer.RemoveAppInfo(appInfo.Uid);
+                        if (appInfo != null)
+                        {
+                            acSystem.OutdoorApplianceInfoUids.Remove(appInfo.Uid);
+                            project.ApplianceContainer.RemoveAppInfo(appInfo.Uid);
+                        }
 
                         // All candidates already share indoorGroupKey, so this takes the first
                         // listed combination's outdoor group.
@@ -352,8 +356,11 @@ namespace Belnedex.Seacd.Logic
                 var appSpec = entity.ApplianceSpecs.FirstOrDefault(item => item.Key == appInfo.Spec.Key);
                 // SpecialFunction is taken from the catalog spec. If the spec key is absent from
                 // ApplianceSpecs, appSpec is null.
-                var specOption = appSpec.GetStringValue(ApplianceSpecItemKeys.SpecialFunction);
-                appInfo.Spec.SetValue(ApplianceSpecItemKeys.SpecialFunction, specOption);
+                var specOption = appSpec?.GetStringValue(ApplianceSpecItemKeys.SpecialFunction);
+                if (appSpec != null)
+                {
+                    appInfo.Spec.SetValue(ApplianceSpecItemKeys.SpecialFunction, specOption);
+                }
 
                 // 選定情報IDのリンクの補正処理
                 var roomApp =
@@ -455,7 +462,7 @@ namespace Belnedex.Seacd.Logic
                         var vSystem = project.VContainer.Systems.TryItem(roomApp.VSystemUid ?? Guid.Empty);
                         // 排気系統の給気ファンは切り替えない
                         if (applianceGroup.CategoryCode != EqDataConstants.ApplianceCategoryCodes.給気ファン_10 ||
-                            vSystem.AirSectionType != ModelConstants.VSystemAirSectionTypes.排気)
+                            vSystem?.AirSectionType != ModelConstants.VSystemAirSectionTypes.排気)
                         {
                             appInfo.SelectionInfoUid = newSelectionInfo.Uid;
                             roomApp.SelectionInfoUid = newSelectionInfo.Uid;

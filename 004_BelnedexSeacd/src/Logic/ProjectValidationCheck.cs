@@ -207,7 +207,7 @@ namespace Belnedex.Seacd.Logic
             }
             else if (valueObjectType == typeof(int) || valueObjectType == typeof(int?) ||
                 valueObjectType == typeof(decimal) || valueObjectType == typeof(decimal?) ||
-                valueObjectType.IsEnum)
+                (valueObjectType != null && valueObjectType.IsEnum))
             {
                 // 数値または列挙型の場合
                 if (valueObject != null)
@@ -341,7 +341,7 @@ namespace Belnedex.Seacd.Logic
                         else
                         {
                             // プロパティまたはクラスの場合
-                            PropertyInfo property = item.GetType().GetProperty(objectName,
+                            PropertyInfo property = item?.GetType().GetProperty(objectName,
                                 BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
                             // Properties are looked up before fields, non-public members included;
                             // with neither, the node keeps a null value and type.
@@ -352,7 +352,7 @@ namespace Belnedex.Seacd.Logic
                             }
                             else
                             {
-                                FieldInfo field = item.GetType().GetField(objectName,
+                                FieldInfo field = item?.GetType().GetField(objectName,
                                     BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
                                 if (field != null)
                                 {

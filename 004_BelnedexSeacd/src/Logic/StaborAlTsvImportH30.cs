@@ -79,6 +79,8 @@ namespace Belnedex.Seacd.Logic
                                 "STABRO負荷計算TSVファイルのインポート",
                                 MessageBoxButton.OK,
                                 MessageBoxImage.Error);
+                            Project.Current.DoRecordServer
+                                .CancelRecord(doRecord, true);
                             return;
                         }
 
@@ -98,6 +100,8 @@ namespace Belnedex.Seacd.Logic
                             if (msResult == MessageBoxResult.Cancel)
                             {
                                 //インポートをキャンセルする
+                                Project.Current.DoRecordServer
+                                    .CancelRecord(doRecord, true);
                                 return;
                             }
                         }
@@ -174,17 +178,16 @@ namespace Belnedex.Seacd.Logic
                         // Each row is padded to the column count, so short lines leave null cells
                         // instead of making later index access fail.
                         var bufLine = new string[Enum.GetNames(typeof(TsvColumns)).Length];
-                        Array.Copy(temp, 0, bufLine, 0, temp.Length);
+                        Array.Copy(temp, 0, bufLine, 0, Math.Min(temp.Length, bufLine.Length));
 
                         returnList.Add(bufLine);
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                // On a read failure, the error is shown here and only the rows read so far are
-                // returned.
-                ExceptionLogic.Show(ex);
+                // On a read failure, the error is passed on to Import, which shows it.
+                throw;
             }
 
             // An empty list makes tsvList[0] in Import throw, which the catch there reports.
@@ -203,9 +206,9 @@ namespace Belnedex.Seacd.Logic
                 return (!String.IsNullOrEmpty(x[2])
                 && !String.IsNullOrEmpty(x[3])
                 && x[4] != "（合計）")
-                || (!String.IsNullOrEmpty(x[2])
+                && (!String.IsNullOrEmpty(x[2])
                 && x[3] != "ゾーン")
-                || (!String.IsNullOrEmpty(x[2])
+                && (!String.IsNullOrEmpty(x[2])
                 && x[3] != "系統");
             });
 

@@ -155,8 +155,9 @@ namespace Belnedex.Seacd.Logic
                         if (!roomList.Any())
                         {
                             MessageBox.Show("計算データが見つかりません。", "STABRO負荷計算TSVファイルのインポート", MessageBoxButton.OK, MessageBoxImage.Error);
-                            // Returning inside the try still runs the cancel branch below, because
-                            // isImportFlag is still false.
+                            // Returning inside the try skips the cancel branch below, so the record
+                            // is cancelled here.
+                            Project.Current.DoRecordServer.CancelRecord(doRecorder, true);
                             return;
                         }
 
@@ -168,7 +169,10 @@ namespace Belnedex.Seacd.Logic
                         {
                             var messageResult = MessageBox.Show(message, "STABRO負荷計算TSVファイルのインポート", MessageBoxButton.OKCancel, MessageBoxImage.Warning);
                             if (messageResult == MessageBoxResult.Cancel)
+                            {
+                                Project.Current.DoRecordServer.CancelRecord(doRecorder, true);
                                 return;
+                            }
                         }
 
                         // インポート処理
@@ -226,20 +230,20 @@ namespace Belnedex.Seacd.Logic
                         string[] splitData = readLine.Split('\t');
                         // Every row is sized to the full column count. Shorter lines are padded
                         // with nulls, so later index access by column never goes out of range for
-                        // them; a line with more fields than columns makes Array.Copy throw.
+                        // them; fields beyond the last column are dropped.
                         string[] strArray = new string[Enum.GetNames(typeof(TsvColumns)).Length];
 
-                        Array.Copy(splitData, 0, strArray, 0, splitData.Length);
+                        Array.Copy(splitData, 0, strArray, 0, Math.Min(splitData.Length, strArray.Length));
 
                         returnObj.Add(strArray);
                     }
                 }
             }
-            catch (Exception exp)
+            catch (Exception)
             {
-                // On a read error the exception is shown here and the rows read so far are still
-                // returned, so the caller continues with a partial or empty list.
-                ExceptionLogic.Show(exp);
+                // On a read error the exception is passed on to the caller, which shows it and
+                // cancels the import instead of continuing with a partial list.
+                throw;
             }
 
             return returnObj;
@@ -252,8 +256,8 @@ namespace Belnedex.Seacd.Logic
         /// <returns></returns>
         private static List<string[]> GetRoomList(List<string[]> tsvList)
         {
-            List<string[]> returnObj = tsvList.FindAll(x => !string.IsNullOrEmpty(x[2]) && !string.IsNullOrEmpty(x[3]) && x[4] != "（合計）" ||
-            !string.IsNullOrEmpty(x[2]) && x[3] != "ゾーン" ||
+            List<string[]> returnObj = tsvList.FindAll(x => !string.IsNullOrEmpty(x[2]) && !string.IsNullOrEmpty(x[3]) && x[4] != "（合計）" &&
+            !string.IsNullOrEmpty(x[2]) && x[3] != "ゾーン" &&
             !string.IsNullOrEmpty(x[2]) && x[3] != "系統");
 
             return returnObj;

@@ -450,6 +450,18 @@ namespace Belnedex.Seacd.Logic
             }
         }
 
+        private static int GetIndoorConditionRoomID(Project project, Model.Room room)
+        {
+            var items = project.BuildingInfo.IndoorConditionMasterContainer.Items;
+            var found = items.FirstOrDefault(item => item.Uid == room.IndoorCondition.Uid);
+            var index = items.IndexOf(found);
+            if (index < 0) return 0;
+            if (found.IsReadOnly || found.IsDirectInput) return index;
+            var count = items.Count(item => item.IsReadOnly || item.IsDirectInput);
+            return count + items.Take(index).Count(ic => !ic.IsReadOnly && !ic.IsDirectInput &&
+                project.RoomContainer.Items.Any(r => r.IsAirCondition && r.IndoorCondition.Uid == ic.Uid));
+        }
+
         private static Room CreateRoomData(Project project, MasterData masterData, Model.Room room)
         {
             var newRoom = new Room()
@@ -468,7 +480,7 @@ namespace Belnedex.Seacd.Logic
                 Volume = room.Volume,
                 RoomCount = 1,
 
-                IndoorConditionRoomID = project.BuildingInfo.IndoorConditionMasterContainer.Items.IndexOf(project.BuildingInfo.IndoorConditionMasterContainer.Items.FirstOrDefault(item => item.Uid == room.IndoorCondition.Uid)) >= 0 ? project.BuildingInfo.IndoorConditionMasterContainer.Items.IndexOf(project.BuildingInfo.IndoorConditionMasterContainer.Items.FirstOrDefault(item => item.Uid == room.IndoorCondition.Uid)) : 0,
+                IndoorConditionRoomID = GetIndoorConditionRoomID(project, room),
                 IndoorConditionSummerDB = room.IndoorCondition.Summer.DB,
                 IndoorConditionSummerRH = room.IndoorCondition.Summer.RH,
                 IndoorConditionSummerH = room.IndoorCondition.Summer.H,
@@ -582,6 +594,7 @@ namespace Belnedex.Seacd.Logic
             var list = new List<IAlmRoom>();
 
             var almDocument = GetAlmDocument(project, masterData);
+            if (almDocument == null) return list;
             foreach (var room in almDocument.Rooms)
             {
                 list.Add(new AlmRoomAdapterH30(room));

@@ -509,6 +509,13 @@ namespace Belnedex.Seacd.Logic
 
                 almRoom.ZoneID = floorId;
 
+                var exportedIndoorCondition = almDocument.IndoorConditions.FirstOrDefault(item =>
+                    Equals(item.Tag, room.IndoorCondition.Uid));
+                if (exportedIndoorCondition != null)
+                {
+                    almRoom.IndoorConditionRoomID = exportedIndoorCondition.ID;
+                }
+
                 almDocument.Rooms.Add(almRoom);
             }
         }
@@ -544,8 +551,8 @@ namespace Belnedex.Seacd.Logic
                 var indoorCondition = project.BuildingInfo.IndoorConditionMasterContainer.Items.FirstOrDefault(
                     item => item.Uid == room.IndoorCondition.Uid);
                 // The room's ID is the condition's position in the project container, which falls
-                // back to 0 when it is not found. It is a different numbering from the IDs
-                // assigned in SetIndoorConditions.
+                // back to 0 when it is not found. For exported editable conditions SetRoomData
+                // replaces it with the ID assigned in SetIndoorConditions.
                 int indoorCondition2 = project.BuildingInfo.IndoorConditionMasterContainer.Items.IndexOf(indoorCondition);
                 almRoom.IndoorConditionRoomID = (indoorCondition2 >= 0) ? indoorCondition2 : 0;
                 almRoom.IndoorConditionSummerDB = room.IndoorCondition.Summer.DB;

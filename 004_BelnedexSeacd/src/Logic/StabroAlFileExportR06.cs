@@ -430,8 +430,8 @@ namespace Belnedex.Seacd.Logic
 			// up IDs.
 			foreach (var indoorCondition in indoorConditions.Where(item => usedRoomIndoorConditionsUids.Contains(item.Uid ?? Guid.Empty)))
 			{
-				// When the Uid matches a master entry, that master object is overwritten instead
-				// of being added to the document.
+				// When the Uid matches a master entry, that master object is overwritten and then
+				// added to the document.
 				var almIndoorCondition = almMaster.IndoorConditions.FirstOrDefault(item => item.Uid == indoorCondition.Uid);
 				if (almIndoorCondition is not null)
 				{
@@ -450,6 +450,7 @@ namespace Belnedex.Seacd.Logic
 					almIndoorCondition.WinterH = indoorCondition.Winter.H;
 					almIndoorCondition.WinterX = indoorCondition.Winter.X;
 					almIndoorCondition.Note = indoorCondition.Note;
+					almDocument.IndoorConditions.Add(almIndoorCondition);
 				}
 				else
 				{
@@ -720,9 +721,13 @@ namespace Belnedex.Seacd.Logic
 		{
 			List<IAlmRoom> list = new List<IAlmRoom>();
 
-			// GetAlmDocument returns null when building the document fails, and in that case Rooms
-			// would throw here.
+			// GetAlmDocument returns null when building the document fails, and in that case an
+			// empty list is returned.
 			var almDocument = GetAlmDocument(project, masterData);
+			if (almDocument == null)
+			{
+				return list;
+			}
 			foreach (var room in almDocument.Rooms)
 			{
 				list.Add(CreatAlmRoom(almDocument, room));

@@ -63,20 +63,27 @@ namespace Belnedex.Seacd.Logic
         /// <returns>Taskの実行結果が帰る</returns>
         private async Task<T> RunAsync(TaskInfo taskInfo)
         {
-            T result = await Task.Run<T>(() =>
+            T result;
+            try
             {
-                // Every Run shares this lock, so calls queue up and taskFunc executes for only one
-                // of them at a time.
-                lock(taskLock)
+                result = await Task.Run<T>(() =>
                 {
-                    return this.taskFunc.Invoke();
-                }
-            });
+                    // Every Run shares this lock, so calls queue up and taskFunc executes for only one
+                    // of them at a time.
+                    lock(taskLock)
+                    {
+                        return this.taskFunc.Invoke();
+                    }
+                });
 
-            // After Close the callback is null and the result is silently discarded.
-            if (taskInfo.CallBackAction != null) taskInfo.CallBackAction.Invoke(result);
-            // Removing by reference leaves the stored Index values of other entries unchanged.
-            taskInfos.Remove(taskInfo);
+                // After Close the callback is null and the result is silently discarded.
+                if (taskInfo.CallBackAction != null) taskInfo.CallBackAction.Invoke(result);
+            }
+            finally
+            {
+                // Removing by reference leaves the stored Index values of other entries unchanged.
+                taskInfos.Remove(taskInfo);
+            }
 
             return result;
         }

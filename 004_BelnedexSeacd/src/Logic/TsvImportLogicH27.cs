@@ -99,9 +99,9 @@ namespace Belnedex.Seacd.Logic
                 {
                     roomList = GetTsvData(dlg.FileName);
 
-                    // If the file could not be read, GetTsvData returns an empty list and this
-                    // index throws into the catch below. The header row is removed before the data
-                    // rows are filtered.
+                    // If the file is empty, GetTsvData returns an empty list and this index throws
+                    // into the catch below. The header row is removed before the data rows are
+                    // filtered.
                     var tsvHeaders = roomList[0];
                     roomList.RemoveAt(0);
                     if (CanImportTsvFile(tsvHeaders, tsvFileHeaderNames))
@@ -126,8 +126,9 @@ namespace Belnedex.Seacd.Logic
                         if (!targetRoomList.Any())
                         {
                             MessageBoxResult messageResult = MessageBox.Show("計算データが見つかりません。", "STABRO負荷計算TSVファイルのインポート", MessageBoxButton.OK, MessageBoxImage.Error);
-                            // The early return leaves IsExec false, but the finally-style block
-                            // below is skipped too, so the started record is not cancelled here.
+                            // The early return skips the block below, so the started record is
+                            // cancelled here.
+                            Project.Current.DoRecordServer.CancelRecord(recorder, true);
                             return;
                         }
 
@@ -136,7 +137,10 @@ namespace Belnedex.Seacd.Logic
                         {
                             MessageBoxResult messageResult = MessageBox.Show(result, "STABRO負荷計算TSVファイルのインポート", MessageBoxButton.OKCancel, MessageBoxImage.Warning);
                             if (messageResult == MessageBoxResult.Cancel)
+                            {
+                                Project.Current.DoRecordServer.CancelRecord(recorder, true);
                                 return;
+                            }
                         }
                         ImportTsvLoadValue(targetRoomList, isOutdoorAirLoadManualInput);
                         IsExec = true;
@@ -179,8 +183,8 @@ namespace Belnedex.Seacd.Logic
 
             try
             {
-                // The file's encoding comes from ImportCommands.charCord. A read error is shown
-                // here, and whatever rows were read so far are still returned.
+                // The file's encoding comes from ImportCommands.charCord. A read error is passed
+                // on to the caller, which shows it.
                 using (stream = new StreamReader(filePath, Encoding.GetEncoding(ImportCommands.charCord)))
                 {
                     while (!stream.EndOfStream)
@@ -198,9 +202,9 @@ namespace Belnedex.Seacd.Logic
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                ExceptionLogic.Show(ex);
+                throw;
             }
             return roomList;
         }
@@ -212,17 +216,13 @@ namespace Belnedex.Seacd.Logic
         {
             var roomList = tsvList.FindAll(x =>
             {
-                // Rows with an empty floor or room number, or a "（合計）" name, are dropped only when
-                // the floor is empty or the number is "ゾーン". Other such rows are kept, and rows
-                // whose number is "系統" are dropped only when the floor is also empty.
+                // Rows with an empty floor or room number, a "（合計）" name, or a number of "ゾーン"
+                // or "系統" are total rows and are dropped.
                 if (string.IsNullOrEmpty(x[(int)TsvColumns.階]) || string.IsNullOrEmpty(x[(int)TsvColumns.区分_室番号]) || x[(int)TsvColumns.名称] == "（合計）")
                 {
-                    if (string.IsNullOrEmpty(x[(int)TsvColumns.階]) || x[(int)TsvColumns.区分_室番号] == "ゾーン")
-                    {
-                        return !string.IsNullOrEmpty(x[(int)TsvColumns.階]) && x[(int)TsvColumns.区分_室番号] != "系統";
-                    }
+                    return false;
                 }
-                return true;
+                return x[(int)TsvColumns.区分_室番号] != "ゾーン" && x[(int)TsvColumns.区分_室番号] != "系統";
             });
             return roomList;
         }

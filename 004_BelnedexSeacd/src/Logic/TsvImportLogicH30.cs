@@ -248,8 +248,9 @@ namespace Belnedex.Seacd.Logic
             {
               var r = MessageBox.Show("計算データが見つかりません。", "STABRO負荷計算TSVファイルのインポート",
                 MessageBoxButton.OK, MessageBoxImage.Error);
-              // Returning here leaves isImport false, but that branch is never reached, so the
-              // opened record is not cancelled on this path.
+              // Returning here skips the cancel branch below, so the opened record is cancelled
+              // on this path before returning.
+              Project.Current.DoRecordServer.CancelRecord( record, true );
               return;
             }
 
@@ -261,7 +262,8 @@ namespace Belnedex.Seacd.Logic
                 MessageBoxButton.OKCancel, MessageBoxImage.Warning);
               if (r == MessageBoxResult.Cancel)
               {
-                // Cancelling here also skips the cancel branch below, leaving the record open.
+                // Cancelling here also skips the cancel branch below, so the record is cancelled here.
+                Project.Current.DoRecordServer.CancelRecord( record, true );
                 return;
               }
             }
@@ -311,8 +313,7 @@ namespace Belnedex.Seacd.Logic
       var data = new List<string[]>();
       try
       {
-        // If reading fails, the error is shown here and whatever rows were read so far are
-        // returned, possibly an empty list.
+        // If reading fails, the error is passed on to the caller and no rows are returned.
         using (stream = new StreamReader(filePath, Encoding.GetEncoding(ImportCommands.charCord)))
         {
           // 全て読み込む
@@ -321,17 +322,17 @@ namespace Belnedex.Seacd.Logic
             var line = stream.ReadLine();
             var row = line.Split('\t');
             // Every row is padded to the full column count so later index access never goes out of
-            // range on short lines; missing cells stay null. A line with more fields than columns
-            // makes Array.Copy throw.
+            // range on short lines; missing cells stay null. Fields beyond the last column are
+            // dropped.
             var s = new string[Enum.GetNames(typeof(TsvColumns)).Length];
-            Array.Copy(row, 0, s, 0, row.Length);
+            Array.Copy(row, 0, s, 0, Math.Min(row.Length, s.Length));
             data.Add(s);
           }
         }
       }
-      catch (Exception ex)
+      catch (Exception)
       {
-        ExceptionLogic.Show(ex);
+        throw;
       }
 
       return data;
@@ -350,10 +351,10 @@ namespace Belnedex.Seacd.Logic
           && !string.IsNullOrEmpty(x[3])
           && x[4] != "（合計）"
           // 最初に現れる「ゾーン」行より下が合計行
-          || !string.IsNullOrEmpty(x[2])
+          && !string.IsNullOrEmpty(x[2])
           && x[3] != "ゾーン"
           // 系統（系統ごとの集計の場合）
-          || !string.IsNullOrEmpty(x[2])
+          && !string.IsNullOrEmpty(x[2])
           && x[3] != "系統");
       return result;
     }

@@ -83,7 +83,7 @@ namespace Belnedex.Seacd.Logic
                             }
                         }
                         // Rows are selected by floor and the room-number column. A row passes when
-                        // its floor is non-empty and any one of the three conditions holds.
+                        // its floor is non-empty and all three conditions hold.
                         var roomList = GetRoomList(tsvList);
                         //合計行以外がない場合はエラー
                         if (!roomList.Any())
@@ -92,6 +92,7 @@ namespace Belnedex.Seacd.Logic
                                     , "STABRO負荷計算TSVファイルのインポート"
                                     , MessageBoxButton.OK
                                     , MessageBoxImage.Error);
+                            Project.Current.DoRecordServer.CancelRecord(rcd, true);
                             return;
                         }
 
@@ -105,7 +106,10 @@ namespace Belnedex.Seacd.Logic
                             , MessageBoxButton.OKCancel
                             , MessageBoxImage.Exclamation);
                             if (dialogResult == MessageBoxResult.Cancel)
+                            {
+                                Project.Current.DoRecordServer.CancelRecord(rcd, true);
                                 return;
+                            }
                         }
 
                         //Projectデータ更新
@@ -170,19 +174,18 @@ namespace Belnedex.Seacd.Logic
                         string l = sr.ReadLine();
                         var row = l.Split('\t');
                         // Every row is padded to the enum length, so reads by TsvColumns index are
-                        // in range for shorter lines. A line with more fields than columns makes
-                        // Array.Copy throw.
+                        // in range for shorter lines. Fields beyond the last column are dropped.
                         string[] items = new string[Enum.GetNames(typeof(TsvColumns)).Length];
-                        Array.Copy(row, 0, items, 0, row.Length);
+                        Array.Copy(row, 0, items, 0, Math.Min(row.Length, items.Length));
                         returnList.Add(items);
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                // A read error is shown here and an empty or partial list is returned. On an empty
-                // list the caller's tsvList[0] then throws into its own catch.
-                ExceptionLogic.Show(ex);
+                // A read error is passed on to the caller, whose catch shows it. On an empty
+                // list the caller's tsvList[0] throws into its own catch.
+                throw;
             }
             return returnList;
         }
@@ -199,8 +202,8 @@ namespace Belnedex.Seacd.Logic
             // The check against "（合計）" relies on the exact full-width parentheses used in the
             // export.
             var returnList = tsvList.FindAll(x => (!string.IsNullOrEmpty(x[(int)TsvColumns.階]) && !string.IsNullOrEmpty(x[(int)TsvColumns.区分_室番号]) && x[(int)TsvColumns.名称] != "（合計）")
-                || (!string.IsNullOrEmpty(x[(int)TsvColumns.階]) && x[(int)TsvColumns.区分_室番号] != "ゾーン")
-                || (!string.IsNullOrEmpty(x[(int)TsvColumns.階]) && x[(int)TsvColumns.区分_室番号] != "系統"));
+                && (!string.IsNullOrEmpty(x[(int)TsvColumns.階]) && x[(int)TsvColumns.区分_室番号] != "ゾーン")
+                && (!string.IsNullOrEmpty(x[(int)TsvColumns.階]) && x[(int)TsvColumns.区分_室番号] != "系統"));
             return returnList;
         }
 

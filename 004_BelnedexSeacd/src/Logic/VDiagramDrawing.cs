@@ -3030,7 +3030,7 @@ namespace Belnedex.Seacd.Logic
                     TryItem(vDuct.BaseRoomConnection.Uid);
                 // Any HEX appliance in the base room whose system sits on the root duct at or
                 // beyond this branch position makes this true.
-                ret = roomApp.Infos.Any(info => info.IsVAppliance && info.SelectionInfo.Group.IsHEX &&
+                ret = roomApp != null && roomApp.Infos.Any(info => info.IsVAppliance && info.SelectionInfo.Group.IsHEX &&
                     info.VSystem.DuctPositionList.Any(item => item.Duct?.Uid == rootDuct?.Uid &&
                         item.Position >= vDuct.BranchIndex));
             }

@@ -138,12 +138,12 @@ namespace Belnedex.Seacd.Logic
                     }
                     else
                     {
-                        clipingRect.Y2 = clipingRect.Y2 - (clipingRect.Y2 + distance);
+                        clipingRect.Y2 = clipingRect.Y1;
                     }
                 }
                 else
                 {
-                    clipingRect.Y2 = clipingRect.Y2 - (clipingRect.Y2 + distance);
+                    clipingRect.Y2 = clipingRect.Y1;
                 }
             }
             //枠線を引く

@@ -211,6 +211,10 @@ namespace Belnedex.Seacd.Model
                 }
             }
 
+            // Zones with no rooms, or only rooftop rooms, are kept after the placed ones.
+            foreach (AcZone acZone in acZoneList)
+                t.Add(acZone);
+
             // A HashSet is used only to skip duplicates. Its enumeration order is treated as the
             // new order, and the list is replaced only when that order differs.
             if (!t.SequenceEqual(acZoneList))

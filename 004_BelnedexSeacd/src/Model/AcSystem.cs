@@ -435,12 +435,11 @@ namespace Belnedex.Seacd.Model
                 if (IsOutdoorApplianceMultiType.GetValueOrDefault() && ApplianceContainer.AcIndoorApplianceExists(Project.Current, this))
                 {
                     AcCapacity totalCapacity = TotalIndoorCapacity;
-                    // The first non-added outdoor unit is taken as the main unit. This assumes
-                    // such a unit exists whenever indoor units exist. If it does not, outdoorInfo
-                    // is null and the next line dereferences it.
+                    // The first non-added outdoor unit is taken as the main unit. If no such unit
+                    // exists, the count is passed as zero and the ratio is null.
                     ApplianceInfo outdoorInfo = OutdoorApplianceInfoList.FirstOrDefault(info => !info.IsAddedAppliance);
                     // A null outdoor count is passed as zero, which makes the ratio null.
-                    ratio = CalcOutdoorApplianceCapacityRatio(totalCapacity.Cooling, outdoorInfo.Spec.CoolingCapacity, outdoorInfo.Count.GetValueOrDefault());
+                    ratio = CalcOutdoorApplianceCapacityRatio(totalCapacity.Cooling, outdoorInfo?.Spec.CoolingCapacity, (outdoorInfo?.Count).GetValueOrDefault());
                 }
                 return ratio;
             }
@@ -673,7 +672,7 @@ namespace Belnedex.Seacd.Model
             // the outdoor capacity. This depends on the totals filled in by the selection step.
             foreach (ZoneApplianceInfo zoneInfo in zoneInfos)
             {
-                zoneInfo.AcIndoorUnitCapacity.SetOutdoorUnitDistributedCapacity(AcIndoorUnitCapacityTotal, AcOutdoorUnitCapacity);
+                zoneInfo.AcIndoorUnitCapacity?.SetOutdoorUnitDistributedCapacity(AcIndoorUnitCapacityTotal, AcOutdoorUnitCapacity);
             }
 
             // OutdoorAirUnitCapacities may be null, because it is set only by the maker-criterion

@@ -122,6 +122,8 @@ namespace Belnedex.Seacd.Model
             {
                 // The path is not serialized, so it has to be set again after loading.
                 appConfig.FilePath = filePath;
+                appConfig.mutexLockHeaderName = mutexLockHeaderName;
+                appConfig.mutexLockTimeout = mutexLockTimeout;
             }
             else
             {

@@ -56,8 +56,8 @@ namespace Belnedex.Seacd.Model
             // appliance infos at that moment.
             foreach (var system in project.VContainer.Systems)
             {
-                // Project.Current is read here, not the project argument.
-                var appInfo = Project.Current.ApplianceContainer.AppInfos.FirstOrDefault(item => item.VSystemUid == system.Uid);
+                // The project argument is read here, not Project.Current.
+                var appInfo = project.ApplianceContainer.AppInfos.FirstOrDefault(item => item.VSystemUid == system.Uid);
                 // Systems with no appliance info, no selection info, or a directly entered
                 // appliance are never auto-selected.
                 if (appInfo is null) continue;

@@ -128,8 +128,11 @@ namespace Belnedex.Seacd.Model
 
 		public string GetImageFilePath()
 		{
-			// Unlike the DXF getters there is no blank check; Path.Combine throws on a null
-			// ImageFileName.
+			// Like the DXF getters, blank names give null rather than the bare directory path.
+			if(string.IsNullOrWhiteSpace(ImageFileName))
+			{
+				return null;
+			}
 			return Path.Combine(GetDirPath(), ImageFileName);
 		}
 

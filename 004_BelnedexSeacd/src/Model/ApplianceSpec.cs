@@ -93,10 +93,12 @@ namespace Belnedex.Seacd.Model
                 Action<string> stateReader = (obj) =>
                 {
                     this.powerSupplyFrequencyKey = obj;
+                    this.powerSupplyFrequency = default(ModelConstants.AppliancePowerSupplyFrequencys);
                 };
                 Action<string> stateWriter = (obj) =>
                 {
                     this.powerSupplyFrequencyKey = obj;
+                    this.powerSupplyFrequency = default(ModelConstants.AppliancePowerSupplyFrequencys);
                 };
                 DoRecordServer.SetNewValue(
                     new DoRecordValue<string>(value, this.powerSupplyFrequencyKey, stateReader, stateWriter));

@@ -194,15 +194,15 @@ namespace Belnedex.Seacd.Model
                 }
             }
 
-            // Write failures are ignored, so the caller cannot tell whether the file was saved.
+            // A write failure is shown to the user, so a lost save does not go unnoticed.
             try
             {
                 // 外気条件情報
                 File.WriteAllText(filePath, container.SerializeJson(), Encoding.UTF8);
             }
-            catch
+            catch (Exception ex)
             {
-
+                ExceptionLogic.Show(ex);
             }
         }
 

@@ -865,7 +865,7 @@ namespace Belnedex.Seacd.Model
                     }
                     break;
                 case SpecialVentilationTypes.エレベーター機械室:
-                    if (specialVentilationDetail.ElevatorMachineRoom.VentilationVolume > 0)
+                    if (specialVentilationDetail.ElevatorMachineRoom?.VentilationVolume > 0)
                     {
                         ventilationVolume = specialVentilationDetail.ElevatorMachineRoom.VentilationVolume;
                     }

@@ -229,7 +229,7 @@ namespace Belnedex.Seacd.Model
                 foreach (var exhaustVSystem in exhaustVSystems)
                 {
                     var exhaustNode = cont.Nodes.Where(item => item.SystemUid == exhaustVSystem.Uid).FirstOrDefault();
-                    if (exhaustNode != null)
+                    if (exhaustNode != null && roomNode != null)
                     {
                         nodeLines.Add(new Tuple<VAirflowNode, VAirflowNode>(roomNode, exhaustNode));
                     }
@@ -242,7 +242,7 @@ namespace Belnedex.Seacd.Model
             project.VAirflowContainer.ClearCache();
 
             var locationX = SupplyOpeningX;
-            foreach (var node in project.VAirflowContainer.Nodes)
+            foreach (var node in project.VAirflowContainer.Nodes.Where(item => item.SheetUid == sheet.Uid))
             {
                 // A room gets 5 junctions on its top edge and 5 on its bottom edge; other nodes
                 // get 3 each. The side loop adds 3 on each side, so a room has 16 junctions and

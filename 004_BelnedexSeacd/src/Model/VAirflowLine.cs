@@ -129,8 +129,11 @@ namespace Belnedex.Seacd.Model
             {
                 // The sequence is stored as given, without copying. Callers should hand over a
                 // list they no longer change.
-                var action = new Action<IEnumerable<VAirflowPoint>>((obj) => this.vertexes = obj);
-                // Bounds is recomputed only when the record server reports that the value was
+                var action = new Action<IEnumerable<VAirflowPoint>>((obj) => {
+                    this.vertexes = obj;
+                    this.Bounds = this.GetBounds(obj);
+                });
+                // Bounds is also recomputed here when the record server reports that the value was
                 // accepted.
                 if (DoRecord.DoRecordServer.SetNewValue(
                     new DoRecord.DoRecordValue<IEnumerable<VAirflowPoint>>(value, this.vertexes, action, action))) {

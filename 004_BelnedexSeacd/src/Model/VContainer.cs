@@ -441,6 +441,7 @@ namespace Belnedex.Seacd.Model
             if (isChanged)
             {
                 project.VContainer.SystemLinkRooms = newSystemLinkRooms;
+                project.VContainer.ClearCache();
             }
         }
 
@@ -598,11 +599,10 @@ namespace Belnedex.Seacd.Model
         /// <returns></returns>
         public static decimal GetRoundUpAirVolume(decimal airVolume, decimal roundUpUnitValue)
         {
-            // Rounds up to a multiple of the unit using a minus-one step, which works for whole
-            // numbers: volume 101, unit 10 gives floor(110/10)*10 = 110, and 100 stays 100. For
-            // fractional volumes the minus one can round down instead (100.5 gives
-            // floor(109.5/10)*10 = 100). A unit of zero throws DivideByZeroException.
-            decimal result = Math.Floor((airVolume + roundUpUnitValue - 1) / roundUpUnitValue) * roundUpUnitValue;
+            // Rounds up to a multiple of the unit: volume 101, unit 10 gives ceiling(101/10)*10 =
+            // 110, and 100 stays 100. Fractional volumes and units also round up (100.5 gives
+            // 110). A unit of zero throws DivideByZeroException.
+            decimal result = Math.Ceiling(airVolume / roundUpUnitValue) * roundUpUnitValue;
             // The result is capped at 999999999 so a rounded volume never exceeds the upper bound
             // that GetEffectiveRangeAirVolume also enforces.
             if (result > 999999999m)

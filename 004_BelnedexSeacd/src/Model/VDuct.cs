@@ -141,11 +141,16 @@ namespace Belnedex.Seacd.Model
             get => this.specificType;
             set
             {
-                Action<ModelConstants.VDuctSpecificTypes> setter = obj => this.specificType = obj;
+                Action<ModelConstants.VDuctSpecificTypes> setter = obj =>
+                {
+                    this.specificType = obj;
+                    IsPass = obj == ModelConstants.VDuctSpecificTypes.パス;
+                    IsNatural = obj == ModelConstants.VDuctSpecificTypes.自然;
+                };
                 DoRecordServer.SetNewValue(new DoRecordValue<ModelConstants.VDuctSpecificTypes>(value, this.specificType, setter, setter));
 
-                // Choosing Pass or Natural sets the matching flag. Nothing ever clears it, and the
-                // flags are not part of the undo record.
+                // Choosing Pass or Natural sets the matching flag. The setter above keeps both
+                // flags in step with the type, including on undo and redo.
                 switch (value)
                 {
                     case ModelConstants.VDuctSpecificTypes.パス:

@@ -193,6 +193,11 @@ namespace Belnedex.Seacd.Model
 
             Project.ResumeRecord();
 
+            if (OpeningResistances == null)
+            {
+                OpeningResistances = new DoRecordKeyList<string, KeyValuePair<decimal?>>();
+            }
+
             // The list is replaced only when the new content differs, so an unchanged value adds
             // no undo step.
             if (!OpeningResistances.SequenceEqual(newOpenings))

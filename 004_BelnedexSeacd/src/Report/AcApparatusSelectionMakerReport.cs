@@ -257,7 +257,7 @@ namespace Belnedex.Seacd.Report {
                         #region ③<室外機療法換気>
 
                         //屋外空調機リスト更新
-                        if (system.AcIndoorUnitCapacityTotal.OutdoorAirUnitCapacities != null) {
+                        if (system.AcIndoorUnitCapacityTotal?.OutdoorAirUnitCapacities != null) {
                             // Appliance numbers on indoor and outdoor-air rows begin with a space,
                             // which sets them apart from the unprefixed outdoor-unit number.
                             foreach (AcOutdoorAirUnitCapacity appInfo in system.AcIndoorUnitCapacityTotal.OutdoorAirUnitCapacities) {

@@ -421,7 +421,7 @@ namespace Belnedex.Seacd.Report
           // and the carry keeps the overshoot. For example, widths 10,10,10,10 give a total of 40
           // and a third of 13.33. Column 1 reaches 20 and starts part 2, with a carry of 6.67.
           // Column 2 reaches 16.67 and starts part 3. The result is [0,1,2].
-          if (currentColumnWidth + excelColumnWidthList[columnIndex] > unitColumnWidth)
+          if (columnIndex > 0 && currentColumnWidth + excelColumnWidthList[columnIndex] > unitColumnWidth)
           {
             footerColIndexList.Add(columnIndex);
 

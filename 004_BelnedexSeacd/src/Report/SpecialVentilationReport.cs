@@ -153,7 +153,7 @@ namespace Belnedex.Seacd.Report
                     };
                     OutputData061.Add(item);
                     // Form 062 covers only systems whose fire rooms are gas only. Form 063 takes
-                    // any system that has a fire room with hoods.
+                    // any system that has a fire room with hoods whose fuel type is not 火気使用室フードなし.
                     if (fireRooms.Any() && item.SystemFireRoomFuelType == FireRoomFuelTypes.ガスのみ)
                     {
                         // Each form gets its own shallow copy with a narrowed room list. The
@@ -161,7 +161,7 @@ namespace Belnedex.Seacd.Report
                         // item.
                         OutputData062.Add(item.WithRooms(fireRooms));
                     }
-                    if (fireRooms.Any())
+                    if (fireRooms.Any(froom => SpecialVentilationFireRoom.GetFireRoomFuelType(froom.Ventilation.SpecialVentilationDetail.FireRoom) != FireRoomFuelTypes.火気使用室フードなし))
                     {
                         OutputData063.Add(item.WithRooms(fireRooms));
                     }

@@ -87,10 +87,10 @@ namespace Belnedex.Seacd.Report
             sheet.SetValue(0, 0, 0, Title);
 
             // Row positions are looked up from the template's markers: key 2 is the first record
-            // row and key 99 the last row.
+            // row and key 3 the last record row.
             var topRecordRow = sheet.GetRow(2);
-            var bottomRow = sheet.GetRow(99);
-            // Example: first record row 5 and last row 9 give 5 template rows; 8 records then need
+            var bottomRow = sheet.GetRow(3);
+            // Example: first record row 5 and last record row 9 give 5 template rows; 8 records then need
             // 3 more rows.
             var templateRows = bottomRow - topRecordRow + 1; //テンプレート行数
             if (TableRecordList.Count > templateRows)

@@ -252,7 +252,8 @@ namespace Belnedex.Seacd.View
                     // An appliance is accepted only when the zone under the cursor holds no room
                     // marked as not air-conditioned and the active system already has zone
                     // appliance entries.
-                    if (!project.AcContainer.Rooms.Any(item => item.ZoneUid == dropZone?.Uid && item.Room.IsAirCondition == false)
+                    if (currentAcSystem != null
+                        && !project.AcContainer.Rooms.Any(item => item.ZoneUid == dropZone?.Uid && item.Room.IsAirCondition == false)
                         && project.ApplianceContainer.ZoneApps.Any(item => item.SystemUid == currentAcSystem.Uid)) {
                         e.Effects = DragDropEffects.Move;
                         e.Handled = true;
@@ -1016,13 +1017,13 @@ namespace Belnedex.Seacd.View
 
             Belnedex.Seacd.Model.AcZone dropZone = null;
             // Returns null when no shape with an AcShapeTag lies under the point; otherwise the
-            // first zone shape among them gives the zone.
+            // first zone shape among them, if any, gives the zone.
             if (dropShapeList != null && dropShapeList.Any(item => item.Tag is AcShapeTag))
             {
                 var dropZoneShape = dropShapeList.FirstOrDefault(item => (item.Tag is AcShapeTag)
                     && ((AcShapeTag)item.Tag).IsZone);
-                AcShapeTag acShapeTag = (AcShapeTag)dropZoneShape.Tag;
-                dropZone = acShapeTag.Zone;
+                AcShapeTag acShapeTag = (AcShapeTag)dropZoneShape?.Tag;
+                dropZone = acShapeTag?.Zone;
             }
             return dropZone;
         }

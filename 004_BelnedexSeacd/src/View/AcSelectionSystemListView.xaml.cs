@@ -29,8 +29,8 @@ namespace Belnedex.Seacd.View{
                 vm = (AcSelectionSystemListViewModel)DataContext;
                 vm.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(vm_PropertyChanged);
             }
-            // Context-menu commands are enabled only while a system is selected; mouse hit tests
-            // and menu closing later update this flag.
+            // Context-menu commands are enabled only while a system is selected; mouse hit tests,
+            // selection changes and menu closing later update this flag.
             isMenuItemEnabled = vm != null && vm.SelectedSystem != null;
 
             // Bindings are added on every Loaded and removed on Unloaded, so the pair must stay
@@ -124,6 +124,7 @@ namespace Belnedex.Seacd.View{
 
         private void listView_SelectionChanged(object sender, SelectionChangedEventArgs e){
             var listView = this.systemListView;
+            isMenuItemEnabled = listView.SelectedItem != null;
             listView.ScrollIntoView(listView.SelectedItem);
         }
 

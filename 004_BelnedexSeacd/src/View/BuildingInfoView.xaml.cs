@@ -64,8 +64,11 @@ namespace Belnedex.Seacd.View
                 this.SetOutdoorConditionGcSpreadGrid(vm);
 
                 // コントロールの生成
-                outdoorGridControl = new EditGridControl<BuildingInfoViewModel.OutdoorConditionBase>(this.outdoorGrid, vm.OutdoorConditionGrid, true);
-                outdoorGridControl.AddEventHandler();
+                if (this.outdoorGrid != null)
+                {
+                    outdoorGridControl = new EditGridControl<BuildingInfoViewModel.OutdoorConditionBase>(this.outdoorGrid, vm.OutdoorConditionGrid, true);
+                    outdoorGridControl.AddEventHandler();
+                }
                 indoorGridControl = new EditGridControl<BuildingInfoViewModel.IndoorCondition>(this.indoorGrid, vm.IndoorConditionGrid, true);
                 indoorGridControl.AddEventHandler();
             }
@@ -189,6 +192,10 @@ namespace Belnedex.Seacd.View
         private void UpdateGrid<T>(GcSpreadGrid grid, EditGridControl<T> gridControl)
             where T : class
         {
+            if (grid == null)
+            {
+                return;
+            }
             for (int row = 0; row < grid.RowCount; row++)
             {
                 // 固定行・固定列以外の値をクリアする

@@ -514,9 +514,9 @@ namespace Belnedex.Seacd.View
                         trueValue.End = row - 1;
                         trueValues.Add(trueValue);
 
-                        // Unlike columns, scanning stops at the first run end, so only one
-                        // contiguous row range is ever returned.
-                        break;
+                        // As with columns, scanning goes on so several separate row runs can be
+                        // found.
+                        trueValue = null;
                     }
                 }
             }

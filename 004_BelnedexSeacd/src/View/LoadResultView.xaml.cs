@@ -112,8 +112,9 @@ namespace Belnedex.Seacd.View {
                 loadResultGridControl.LoadSetting(true);
 				roomGrid.Focus();
 				loadResultGridControl.AddCommandBindings();
-				// A ViewCellChanged handler is added on every Loaded, so the number of
-				// subscriptions grows with each load.
+				// The ViewCellChanged handler is removed before it is added on every Loaded, so
+				// only one subscription exists.
+				roomGrid.ViewCellChanged -= new GcSpreadGridEx.ViewCellChangedEventHandler(grid_ViewCellChanged);
 				roomGrid.ViewCellChanged += new GcSpreadGridEx.ViewCellChangedEventHandler(grid_ViewCellChanged);				
 			}
 			//部屋の行がない場合は修正係数グリッドにフォーカスを設定

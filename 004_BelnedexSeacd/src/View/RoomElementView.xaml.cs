@@ -540,8 +540,6 @@ namespace Belnedex.Seacd.View
 							for (int i = 0; i < pasteUseNum; i++)
 							{
 								int itemIndex = range.Row + (i * clipboardRoomElementList.Count);
-								RoomElementViewModel.RoomElement item = this.vm.RoomElementsGrid.GetRowItem(itemIndex);
-								if (item != null)
 								{
 									// Rows are filled in blocks of the clipboard size. With
 									// range.Row 10, three copied rooms and pasteUseNum 2, the
@@ -551,6 +549,7 @@ namespace Belnedex.Seacd.View
 									for (int j = 0; j < clipboardRoomElementList.Count && itemIndex < this.vm.RoomElementsGrid.MaxRoomCount; itemIndex++, j++)
 									{
 										RoomElementViewModel.RoomElement clipboardRoomElement = clipboardRoomElementList[j];
+										RoomElementViewModel.RoomElement item = this.vm.RoomElementsGrid.GetRowItem(itemIndex);
 										// The floor-name list is indexed by the same j as the room
 										// list. This relies on CopyExecute writing both lists in
 										// the same order and with the same length.
@@ -576,7 +575,7 @@ namespace Belnedex.Seacd.View
 										// 階は値が違う場合のみ変更できるかチェック
 										if (clipboardRoomElement != null)
 										{
-											if (clipboardRoomElementsGrid != item.FloorName)//値が違う場合のみテストを行わせる
+											if (clipboardRoomElementsGrid != item?.FloorName)//値が違う場合のみテストを行わせる
 											{
 												if (!this.vm.RoomElementsGrid.CanSetItemValue(itemIndex, RoomElementViewModel.ColumnIndex.ColFloor, clipboardRoomElementsGrid))
 												{
@@ -587,7 +586,7 @@ namespace Belnedex.Seacd.View
 										// 換気方法は値が異なる場合のみ変更できるかチェック
 										if (clipboardRoomElement != null)
 										{
-											if (clipboardRoomElement.VentilationType1 != item.VentilationType1)
+											if (clipboardRoomElement.VentilationType1 != item?.VentilationType1)
 											{
 												if (!this.vm.RoomElementsGrid.CanSetItemValue(itemIndex, RoomElementViewModel.ColumnIndex.ColVentilationType1, clipboardRoomElement.VentilationType1))
 												{
@@ -595,7 +594,7 @@ namespace Belnedex.Seacd.View
 												}
 											}
 
-											if (clipboardRoomElement.VentilationType2 != item.VentilationType2)
+											if (clipboardRoomElement.VentilationType2 != item?.VentilationType2)
 											{
 												if (!this.vm.RoomElementsGrid.CanSetItemValue(itemIndex, RoomElementViewModel.ColumnIndex.ColVentilationType2, clipboardRoomElement.VentilationType2))
 												{
@@ -603,7 +602,7 @@ namespace Belnedex.Seacd.View
 												}
 											}
 
-											if (clipboardRoomElement.VentilationType3 != item.VentilationType3)
+											if (clipboardRoomElement.VentilationType3 != item?.VentilationType3)
 											{
 												if (!this.vm.RoomElementsGrid.CanSetItemValue(itemIndex, RoomElementViewModel.ColumnIndex.ColVentilationType3, clipboardRoomElement.VentilationType3))
 												{
@@ -611,7 +610,7 @@ namespace Belnedex.Seacd.View
 												}
 											}
 
-											if (clipboardRoomElement.VentilationTypeNone != item.VentilationTypeNone)
+											if (clipboardRoomElement.VentilationTypeNone != item?.VentilationTypeNone)
 											{
 												if (!this.vm.RoomElementsGrid.CanSetItemValue(itemIndex, RoomElementViewModel.ColumnIndex.ColVentilationTypeNone, clipboardRoomElement.VentilationTypeNone))
 												{
@@ -623,7 +622,7 @@ namespace Belnedex.Seacd.View
 										// 空調系統Noは値が異なる場合のみ変更できるかチェック
 										if (clipboardRoomElement != null)
 										{
-											if (clipboardRoomElement.AcSystemNo != item.AcSystemNo)
+											if (clipboardRoomElement.AcSystemNo != item?.AcSystemNo)
 											{
 												if (!this.vm.RoomElementsGrid.CanSetItemValue(itemIndex, RoomElementViewModel.ColumnIndex.ColAcSystemNo, clipboardRoomElement.AcSystemNo))
 												{

@@ -187,7 +187,7 @@ namespace Belnedex.Seacd.View
 			    CellPosition cellPos = e.CellPosition;
 				// Only row 0 is the field mapping row, and the ViewModel is told about it. The
 				// other rows are locked.
-				if (cellPos.Row == 0)
+				if (cellPos.Row == 0 && itemGrid[cellPos].Value != null)
 				{
 				    string value = itemGrid[cellPos].Value.ToString();
 					vm.CellEditEndedRoomCol(cellPos.Column, value);

@@ -137,9 +137,9 @@ namespace Belnedex.Seacd.View
                 startupFrequencyFactorGridControl.AddCommandBindings();
             }
 
-            // Focus goes to the first grid of the tab that is open. Any other index leaves focus
-            // where it is.
-            switch (vm.SelectedTabIndex)
+            // Focus goes to the first grid of the tab that is open. Any other index, or no view
+            // model, leaves focus where it is.
+            switch (vm?.SelectedTabIndex)
             {
                 case 0:
                     hoodsGrid.Focus();

@@ -830,7 +830,8 @@ namespace Belnedex.Seacd.ViewModel
 				makerEntities = new UidCollection<ApplianceMakerEntity>();
 				makerEntities.AddRange(
 					new HashSet<ApplianceMakerEntity>(
-						catalogs.Select( item => item.Entity ) )
+						catalogs.Where( item => item.Entity != null )
+						.Select( item => item.Entity ) )
 					);
 				SelectedItem = List.FirstOrDefault();
 			}

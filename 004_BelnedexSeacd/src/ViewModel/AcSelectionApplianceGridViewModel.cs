@@ -2715,11 +2715,11 @@ namespace Belnedex.Seacd.ViewModel
                                 { Cooling = ahu.HeatLoadCooling, Heating = ahu.HeatLoadHeating };
 
                             // With zero total airflow, each unit gets the whole room load unsplit.
-                            // A unit whose count is 0 would divide by zero here.
+                            // A unit whose count is 0 is treated as one unit.
                             if (totalCapacity > 0)
                             {
                                 var delivery = appInfo.Spec.GetDecimalNValue(ApplianceSpecItemKeys.BlowSendOutputValue);
-                                var number = appInfo.Count.GetValueOrDefault();
+                                var number = Math.Max(appInfo.Count.GetValueOrDefault(), 1);
 
                                 capacity.Cooling = (capacity.Cooling * delivery / number / totalCapacity)
                                     .Round(2);

@@ -783,6 +783,9 @@ namespace Belnedex.Seacd.ViewModel
             {
                 SdoShape selectedGyokiShapes = searchAppShapeList.FirstOrDefault(item => ((AcShapeTag)item.Tag).Zone.Uid == acZone.Uid);
 
+                // 位置が取得できない場合
+                if (selectedGyokiShapes == null) return applianceIndex;
+
                 // 図形に設定されているタグ
                 AcShapeTag selectedGyokiTag = (AcShapeTag)selectedGyokiShapes.Tag;
 

@@ -253,7 +253,7 @@ namespace Belnedex.Seacd.ViewModel
                 if ((selectedMakerCatalog == null) || (newUid != SelectedMakerCatalog.MakerUid))
                 {
                     // 選択メーカー用のカタログを取得する
-                    Guid catalogUid = MakerCatalogList.FirstOrDefault(item => item.MakerUid == newUid).Uid;
+                    Guid catalogUid = MakerCatalogList.FirstOrDefault(item => item.MakerUid == newUid)?.Uid ?? Guid.Empty;
                     // The remembered catalog wins only if it is still in the displayed list, so a
                     // catalog that has dropped out of the list falls back to the maker's first
                     // one.

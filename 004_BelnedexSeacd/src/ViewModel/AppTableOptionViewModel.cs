@@ -219,7 +219,7 @@ namespace Belnedex.Seacd.ViewModel
 			get { return this.SelectetItem.HEXOutputFormatType == ModelConstants.HEXOutputFormatTypes.空調機器表に表示; }
 			set
 			{
-				if (this.SelectetItem.HEXOutputFormatType != ModelConstants.HEXOutputFormatTypes.空調機器表に表示)
+				if (value && this.SelectetItem.HEXOutputFormatType != ModelConstants.HEXOutputFormatTypes.空調機器表に表示)
 				{
 					this.SelectetItem.HEXOutputFormatType = ModelConstants.HEXOutputFormatTypes.空調機器表に表示;
 					this.OnBindReset();
@@ -235,7 +235,7 @@ namespace Belnedex.Seacd.ViewModel
 			get { return this.SelectetItem.HEXOutputFormatType == ModelConstants.HEXOutputFormatTypes.換気機器表に表示; }
 			set
 			{
-				if (this.SelectetItem.HEXOutputFormatType != ModelConstants.HEXOutputFormatTypes.換気機器表に表示)
+				if (value && this.SelectetItem.HEXOutputFormatType != ModelConstants.HEXOutputFormatTypes.換気機器表に表示)
 				{
 					this.SelectetItem.HEXOutputFormatType = ModelConstants.HEXOutputFormatTypes.換気機器表に表示;
 					this.OnBindReset();
@@ -251,7 +251,7 @@ namespace Belnedex.Seacd.ViewModel
 			get { return this.SelectetItem.VFOutputOrderType == ModelConstants.VFOutputOrderTypes.室ごとに出力; }
 			set
 			{
-				if (this.SelectetItem.VFOutputOrderType != ModelConstants.VFOutputOrderTypes.室ごとに出力)
+				if (value && this.SelectetItem.VFOutputOrderType != ModelConstants.VFOutputOrderTypes.室ごとに出力)
 				{
 					this.SelectetItem.VFOutputOrderType = ModelConstants.VFOutputOrderTypes.室ごとに出力;
 					this.OnBindReset();
@@ -267,7 +267,7 @@ namespace Belnedex.Seacd.ViewModel
 			get { return this.SelectetItem.VFOutputOrderType == ModelConstants.VFOutputOrderTypes.給気_排気順に出力; }
 			set
 			{
-				if (this.SelectetItem.VFOutputOrderType != ModelConstants.VFOutputOrderTypes.給気_排気順に出力)
+				if (value && this.SelectetItem.VFOutputOrderType != ModelConstants.VFOutputOrderTypes.給気_排気順に出力)
 				{
 					this.SelectetItem.VFOutputOrderType = ModelConstants.VFOutputOrderTypes.給気_排気順に出力;
 					this.OnBindReset();
@@ -433,6 +433,7 @@ namespace Belnedex.Seacd.ViewModel
 			// 再生成
 			this.UpdateVmItems();
 			this.ItemGrid.Update();
+			this.ItemGrid.ActiveRow = this.ItemGrid.ActiveRow;
 
 			this.OnBindReset();
 		}
@@ -460,11 +461,11 @@ namespace Belnedex.Seacd.ViewModel
 			var index = this.MasterCustomContainer.Items.IndexOf(temp);
 			this.MasterCustomContainer.Items.RemoveAt(index);
 			this.MasterCustomContainer.Items.Insert(index - 1, temp);
-			this.ItemGrid.ActiveRow--;
 
 			// 再生成
 			this.UpdateVmItems();
 			this.ItemGrid.Update();
+			this.ItemGrid.ActiveRow--;
 			this.OnBindReset();
 		}
 
@@ -494,10 +495,10 @@ namespace Belnedex.Seacd.ViewModel
 			var index = this.MasterCustomContainer.Items.IndexOf(temp);
 			this.MasterCustomContainer.Items.RemoveAt(index);
 			this.MasterCustomContainer.Items.Insert(index + 1, temp);
-			this.ItemGrid.ActiveRow++;
 			// 再生成
 			this.UpdateVmItems();
 			this.ItemGrid.Update();
+			this.ItemGrid.ActiveRow++;
 			this.OnBindReset();
 		}
 

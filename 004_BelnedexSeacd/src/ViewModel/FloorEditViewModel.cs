@@ -332,11 +332,18 @@ namespace Belnedex.Seacd.ViewModel
                 // 選択した行のうち、室を持っていたらエラー
                 var ok = true;
                 // The loop starts at 1 because the first selected row survives the merge. Only the
-                // rows that will be deleted must be free of rooms.
+                // rows that will be deleted must be free of rooms and outdoor units.
                 for (int i = 1; i < SelectedRows.Count; i++)
                 {
                     var row = SelectedRows[i];
                     var item = GetRowItem(row);
+
+                    if (vm.Project.AcContainer.Systems.Any((system) => system.OutdoorFloorUid == item.Floor.Uid))
+                    {
+                        vm.ShowOkMessage($"'{item.Name}' は室外機が設置されているため、基準階にできません。", "基準階");
+                        ok = false;
+                        break;
+                    }
 
                     var hasZone = item.Floor.Rooms.Any();
 

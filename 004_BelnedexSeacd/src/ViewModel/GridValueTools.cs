@@ -60,7 +60,7 @@ namespace Belnedex.Seacd.ViewModel
                     {
                         // Any other type goes through Convert.ChangeType on the raw value; a
                         // failed conversion gives null.
-                        newValue = Convert.ChangeType(value, type);
+                        newValue = Convert.ChangeType(value, Nullable.GetUnderlyingType(type) ?? type);
                     }
                     catch
                     {

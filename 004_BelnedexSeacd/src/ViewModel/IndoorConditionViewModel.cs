@@ -97,7 +97,8 @@ namespace Belnedex.Seacd.ViewModel
             // have a blank name do not count as master rows.
             int rowItemCount = rowItems.Count();
             // 行数を確認する
-            if (rowItemCount != this.IndoorConditionMasterContainer.Items.Count)
+            var editableMasterItems = this.IndoorConditionMasterContainer.Items.Where(item => !item.IsDirectInput && !item.IsReadOnly).ToList();
+            if (rowItemCount != editableMasterItems.Count)
             {
                 // 入力されている行数がマスターデータと異なる場合は、マスターデータを更新する必要がある
                 isModified = true;
@@ -108,8 +109,8 @@ namespace Belnedex.Seacd.ViewModel
                 for (int i = 0; i < rowItemCount; i++)
                 {
                     // 異なる場合はループを抜ける
-                    if (!ReferenceEquals(this.IndoorConditionGrid.RowItems[this.IndoorConditionMasterContainer.Items.Count + i].IndoorConditionMaster,
-                        this.IndoorConditionMasterContainer.Items[i]))
+                    if (!ReferenceEquals(rowItems.ElementAt(i).IndoorConditionMaster,
+                        editableMasterItems[i]))
                     {
                         isModified = true;
                         break;
@@ -371,6 +372,7 @@ namespace Belnedex.Seacd.ViewModel
                             base.SetItemValue(row, i, null);
                             this.RowItems.Remove(rowRec);
                         }
+                        this.Update();  // 行が削除されたため行の辞書を作り直す
                     }
                 }
 

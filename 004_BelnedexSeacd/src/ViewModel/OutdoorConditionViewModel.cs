@@ -113,7 +113,8 @@ namespace Belnedex.Seacd.ViewModel
             // グリッドのデータ行数を比較する
             var outdoorConditionBaseWithNames = outdoorConditionBases.Where(item => !item.IsReadOnly && !string.IsNullOrWhiteSpace(item.OutdoorConditionMaster.Name));
             int count = outdoorConditionBaseWithNames.Count();
-            if (count != this.OutdoorConditionMasterContainer.Items.Count)
+            var editableMasterItems = this.OutdoorConditionMasterContainer.Items.Where(item => !item.IsReadOnly).ToList();
+            if (count != editableMasterItems.Count)
             {
                 // データ行数違いの場合
                 hasGridUpdated = true;
@@ -123,11 +124,11 @@ namespace Belnedex.Seacd.ViewModel
                 // 各行を比較する
                 for (int gridRow = 0; gridRow < count; gridRow++)
                 {
-                    // Each editable master entry is matched against the grid row offset by the
-                    // container's item count. This check only tells whether the same object
+                    // Each editable master entry is matched against the named editable grid row
+                    // at the same position. This check only tells whether the same object
                     // references are still in place.
-                    var item1 = this.OutdoorConditionGrid.RowItems[this.OutdoorConditionMasterContainer.Items.Count + gridRow].OutdoorConditionMaster;
-                    var item2 = this.OutdoorConditionMasterContainer.Items[gridRow];
+                    var item1 = outdoorConditionBaseWithNames.ElementAt(gridRow).OutdoorConditionMaster;
+                    var item2 = editableMasterItems[gridRow];
                     // Rows were deep-cloned in the OutdoorConditionBase constructor, so equal
                     // values in a new object still count as a change here.
                     if (!ReferenceEquals(item1, item2))

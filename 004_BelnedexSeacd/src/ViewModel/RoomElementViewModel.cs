@@ -3280,10 +3280,10 @@ namespace Belnedex.Seacd.ViewModel
                 get { return this.AcSystem.SystemNo; }
                 set
                 {
-                    // The guard passes when the value is non-blank or differs from the current
-                    // number, so clearing an already blank number does nothing. Clearing a set
-                    // number still goes through, because the blank value differs from it.
-                    if (!string.IsNullOrWhiteSpace(value) || value != this.AcSystemNo)
+                    // The guard passes when the value is non-blank or the current number is not
+                    // blank, so clearing an already blank number does nothing. Clearing a set
+                    // number still goes through, because the current number is not blank.
+                    if (!string.IsNullOrWhiteSpace(value) || !string.IsNullOrWhiteSpace(this.AcSystemNo))
                     {
                         var acContainer = Project.Current.AcContainer;
                         var applianceContainer = Project.Current.ApplianceContainer;

@@ -724,6 +724,15 @@ namespace Belnedex.Seacd.ViewModel
                         }
                     }
                 }
+                else
+                {
+                    // 設計風量直接入力
+                    if (condition.SeacdRoom.Ventilation.DesigningVentilationVolume != condition.ImportRoom.Ventilation.DesigningVentilationVolume)
+                    {
+                        condition.SeacdRoom.Ventilation.IsDesigningVolumeDirectInput = true; //この部屋に換気系統が紐づいていなかったら直接入力
+                        condition.SeacdRoom.Ventilation.DesigningVentilationVolume = condition.ImportRoom.Ventilation.DesigningVentilationVolume;
+                    }
+                }
             }
         }
 

@@ -489,7 +489,7 @@ namespace Belnedex.Seacd.ViewModel
                 // Returns null when there is no list, when the room info is null through a failed
                 // lookup, or when its room is null. With these rules, the first matching entry
                 // wins when there are duplicates.
-                if ((roomInfoList == null) || (roomInfo.Room == null))
+                if ((roomInfoList == null) || (roomInfo == null) || (roomInfo.Room == null))
                 {
                     return null;
                 }
@@ -1685,16 +1685,20 @@ namespace Belnedex.Seacd.ViewModel
                     }
                     else
                     {
-                        // Only a room that is linked to design rooms but to no ventilation system
-                        // gets its own design volume overwritten, and it is marked as direct
-                        // input. A room with no design rooms at all never reaches this point, so
-                        // its design volume is left unchanged.
+                        // A room that is linked to no ventilation system gets its own design
+                        // volume overwritten, and it is marked as direct input. A room with no
+                        // design rooms at all is handled the same way below.
                         if (condition.SeacdRoom.Ventilation.DesigningVentilationVolume != condition.ImportRoom.Ventilation.DesigningVentilationVolume)
                         {
                             condition.SeacdRoom.Ventilation.IsDesigningVolumeDirectInput = true;
                             condition.SeacdRoom.Ventilation.DesigningVentilationVolume = condition.ImportRoom.Ventilation.DesigningVentilationVolume;
                         }
                     }
+                }
+                else if (condition.SeacdRoom.Ventilation.DesigningVentilationVolume != condition.ImportRoom.Ventilation.DesigningVentilationVolume)
+                {
+                    condition.SeacdRoom.Ventilation.IsDesigningVolumeDirectInput = true;
+                    condition.SeacdRoom.Ventilation.DesigningVentilationVolume = condition.ImportRoom.Ventilation.DesigningVentilationVolume;
                 }
             }
         }

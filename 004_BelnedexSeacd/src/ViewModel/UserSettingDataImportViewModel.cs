@@ -190,6 +190,7 @@ namespace Belnedex.Seacd.ViewModel
                 {
                     var bakFilePath = backupFileInfo.Item1;
                     var filePath = backupFileInfo.Item2;
+                    if (!File.Exists(bakFilePath)) { continue; }
 
                     File.Delete(filePath);
                     File.Move(bakFilePath, filePath);

@@ -124,6 +124,7 @@ namespace Belnedex.Seacd.ViewModel
             // project keeps its own instance and only the listed fields change.
             Garari grd = Project.VContainer.Gararis.TryItem( Node.GarariUid.Value );
 
+            grd.GarariType     = Garari.GarariType;
             grd.AppNumber      = Garari.AppNumber;
             grd.AirVolume      = Garari.AirVolume;
             grd.IsAirVolumeInput = Garari.IsAirVolumeInput;

@@ -1326,12 +1326,12 @@ namespace Belnedex.Seacd.ViewModel
                     // 配線された出入口の状態から処理を判断
                     if (junction.GateType == gateType)
                     {
-                        // The volume is added once for every matching junction, so a vent with two
-                        // matching connected junctions contributes its volume twice.
+                        // The volume is counted once per vent, however many matching connected
+                        // junctions it has.
                         var garari = node.GetGarari(project.VContainer);
                         if (garari != null)
                         {
-                            garariAirVolume += garari.AirVolume ?? 0;
+                            garariAirVolume = garari.AirVolume ?? 0;
                         }
                     }
                     else

@@ -163,7 +163,7 @@ namespace Belnedex.Seacd.ViewModel
                 var info = GetRowItem(row);
 
                 // The total volume cell is drawn differently when the value was entered directly.
-                if (col == (int)GarariCols.全風量 && info.IsAirVolumeInput)
+                if (col == (int)GarariCols.全風量 && info != null && info.IsAirVolumeInput)
                 {
                     return true;
                 }

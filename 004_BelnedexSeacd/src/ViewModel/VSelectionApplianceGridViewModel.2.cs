@@ -31,7 +31,7 @@ namespace Belnedex.Seacd.ViewModel
                 this.DataType = dataType;
                 this.vRoom = vRoom;
                 // 識別確認「子ダクト」をみて特殊換気室かどうか判定する。
-                if (vRoom.IsChild)
+                if (vRoom != null && vRoom.IsChild)
                 {
                     this.IsSpecialVentilation = true;
                 }
@@ -514,9 +514,9 @@ namespace Belnedex.Seacd.ViewModel
             {
                 get
                 {
-                    // Only the first step is null-conditional, so a row with RoomApplianceInfo but
-                    // no ApplianceInfo throws here.
-                    return this.RoomApplianceInfo?.ApplianceInfo.Count;
+                    // Both steps are null-conditional, so a row with RoomApplianceInfo but no
+                    // ApplianceInfo gives null here.
+                    return this.RoomApplianceInfo?.ApplianceInfo?.Count;
                 }
                 set
                 {

@@ -32,7 +32,9 @@ namespace Belnedex.Seacd.ViewModel
         /// <returns>[機器変更]ができる場合はTrue、できない場合はfalseを返します。</returns>
         public bool VAppChangeViewCanExecute()
         {
-            return true;
+            var rowItem = this.VApplianceGrid.GetRowItem(this.VApplianceGrid.ActiveRow);
+            return rowItem.RoomApplianceInfo != null
+                && rowItem.RoomApplianceInfo.ApplianceInfo != null;
         }
 
         /// <summary>

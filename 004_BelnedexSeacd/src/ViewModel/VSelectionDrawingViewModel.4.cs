@@ -390,9 +390,9 @@ namespace Belnedex.Seacd.ViewModel
         /// </summary>
         public bool DownSizeRoomHeightCanExecuted()
         {
-            // Project.Current is read before the IsCurrent check. This relies on Current being
-            // usable whenever the command is queried.
-            var container = Project.Current.VContainer;
+            // Project.Current is read only when IsCurrent is true, since the command can be
+            // queried while no project is open.
+            var container = Project.IsCurrent ? Project.Current.VContainer : null;
             var result = false;
             if (Project.IsCurrent && ActivePageInfo.SelectedShapes != null)
             {
@@ -447,7 +447,7 @@ namespace Belnedex.Seacd.ViewModel
             var result = false;
             // Zooming needs a page that is attached to a container and at least one room to fit.
             if (this.ActivePageInfo.Page.OwnerContainer != null &&
-                Project.Current.RoomContainer.Items.Any())
+                Project.IsCurrent && Project.Current.RoomContainer.Items.Any())
             {
                 result = true;
             }

@@ -49,13 +49,14 @@ namespace Belnedex.Seacd.ViewModel {
 						//通し換気ダクト数が規定数に達していないとき
 						var selectsConnectedRooms = selectDuct.RoomConnections.Select(room => room.Uid).ToList();
 						// The path being checked is the selected duct's rooms plus the rooms being
-						// selected. Only one existing pass duct with a different room set is
-						// needed to allow the connection.
+						// selected. Every existing pass duct must have a different room set to
+						// allow the connection.
 						selectsConnectedRooms = selectsConnectedRooms.Concat(selectRoomUids).ToList();
+						profit = true;
 						foreach (var dPassDuct in passDucts) {
 							var passRooms = dPassDuct.RoomConnections.Select(room => room.Uid).ToList();
-							if (IsUniquePassDuct(passRooms, selectsConnectedRooms)) {
-								profit = true;
+							if (!IsUniquePassDuct(passRooms, selectsConnectedRooms)) {
+								profit = false;
 							}
 						}
 					}
@@ -300,7 +301,7 @@ namespace Belnedex.Seacd.ViewModel {
 					//幹線ダクトであれば、関連する幹線ダクトも削除する。
 					if (roomConnection.IsBase) {
 						//削除対象のroomConnection.RoomUidと合致するroomConnectionを所有する幹線ダクトを検索
-						var targetDucts = new HashSet<VDuct>(container.Ducts.Where(duct => duct.Uid == deleteDuct.Uid && duct.AirSectionType == deleteDuct.AirSectionType && duct.RoomConnections.Any(room => room.IsBase && room.Uid == ductTagInfo.RoomUid)));
+						var targetDucts = new HashSet<VDuct>(container.Ducts.Where(duct => duct.AirSectionType == deleteDuct.AirSectionType && duct.RoomConnections.Any(room => room.IsBase && room.Uid == ductTagInfo.RoomUid && room.Position == roomConnection.Position)));
 
 						foreach (var relationDuct in targetDucts) {
 							//幹線ダクトに接続する設備システムを削除する

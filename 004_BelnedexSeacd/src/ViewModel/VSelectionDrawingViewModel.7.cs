@@ -176,11 +176,13 @@ namespace Belnedex.Seacd.ViewModel
                                     ductAndItemSet.Add(rootDuct);
                                 }
                             }
-                            // The branch lookup here matches on air type and branch index only,
-                            // without checking the base room.
+                            // The branch lookup here matches on air type, branch index and the
+                            // same base room and position as the parent.
                             var branchIndex = ductparent.BranchIndex > 0 ? ductparent.BranchIndex : position;
                             baseDuct = Project.Current.VContainer.Ducts.FirstOrDefault(item => item.AirSectionType == selectSystem.AirType
-                                                                                            && item.BranchIndex == branchIndex);//分岐******2はない　１オンリー
+                                                                                            && item.BranchIndex == branchIndex
+                                                                                            && item.RoomConnections.Any(room => room.IsBase && room.Uid == rootRoom.Uid
+                                                                                            && room.Position == rootRoom.Position));//分岐******2はない　１オンリー
                         }
 
                         //baseDuctがない場合のフォールバック
@@ -422,10 +424,10 @@ namespace Belnedex.Seacd.ViewModel
                             // from highest to lowest value, so a shape with Y1=40, Y2=120 sorts by
                             // 120.
                             double yPos = Math.Max(sortShape.RectRegion.Y1, sortShape.RectRegion.Y2);
-                            // Dictionary.Add throws on a duplicate key, so if more than one
-                            // non-vertical shape on the page tags the same duct and room, this
-                            // line throws an exception instead of keeping one position.
-                            sortPassList.Add(duct.Uid, yPos);
+                            // If more than one non-vertical shape on the page tags the same duct
+                            // and room, the first position found is kept.
+                            if (!sortPassList.ContainsKey(duct.Uid))
+                                sortPassList.Add(duct.Uid, yPos);
                         }
                     }
                 }

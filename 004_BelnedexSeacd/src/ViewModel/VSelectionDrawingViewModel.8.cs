@@ -46,7 +46,7 @@ namespace Belnedex.Seacd.ViewModel
                                 // A pass duct joining exactly the selected rooms sets the flag
                                 // false, so this room is left out and no second duct with the same
                                 // rooms gets made.
-                                flg = duct.RoomConnections.Count != passDuctCount;//同じ室パスだったら登録しない。  
+                                flg = flg && duct.RoomConnections.Count != passDuctCount;//同じ室パスだったら登録しない。  
                             }
                         }
                         if (flg)
@@ -358,6 +358,7 @@ namespace Belnedex.Seacd.ViewModel
                             firstRooms.Add(firstRoom);
                         }
                         firstRoom = null;
+                        lastConfirmedIndex = int.MaxValue;
                         groupUid = selectRoom.GroupUid;
                     }
                     // The room is resolved through RoomUid to the entry held in the container, so
@@ -424,6 +425,7 @@ namespace Belnedex.Seacd.ViewModel
                             lastRooms.Add(lastRoom);
                         }
                         lastRoom = null;
+                        lastConfirmedIndex = int.MinValue;
                         groupUid = selectRoom.GroupUid;
                     }
 

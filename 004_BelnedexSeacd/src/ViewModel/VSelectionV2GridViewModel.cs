@@ -1576,7 +1576,7 @@ namespace Belnedex.Seacd.ViewModel
                                     ApplianceInfo.UpdateApplianceInfoUidList(new ApplianceInfo[] { newApplianceSpec }, oldUids);
                                     Project.Current.ApplianceContainer.AddApplianceInfos(newApplianceSpec);
 
-                                    this.ApplianceInfo.Uid = newApplianceSpec.Uid;
+                                    this.ApplianceInfo = newApplianceSpec;
                                 }
                             }
                         }

@@ -1042,8 +1042,8 @@ namespace Belnedex.Seacd.ViewModel
             /// <returns>一致した室情報、一致しなかった場合はnullを返す</returns>
             public ImportRoomInfo GetMatchRoom(MatchConditions condition, List<ImportRoomInfo> roomInfoList, ImportRoomInfo roomInfo)
             {
-                // A room info without a Room gives no match.
-                if (roomInfoList == null || roomInfo.Room == null)
+                // A missing room info, or one without a Room, gives no match.
+                if (roomInfoList == null || roomInfo == null || roomInfo.Room == null)
                 {
                     return null;
                 }

@@ -121,6 +121,39 @@ namespace Seacd.Tests.Seacd.Import
             Assert.Equal(office.IndoorCondition.Uid, added.IndoorCondition.Uid);
         }
 
+        /// <summary>The office's design volume is typed (no design row links it to a system) and changed after the export.</summary>
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void AFile_ImportedIntoTheProject_PutsTheDesignVolumeBackOnARoomWithoutDesignRows(bool r06)
+        {
+            string path = Path.Combine(dir, "負荷計算" + (r06 ? ModelConstants.AlmExtensionNameR06 : ModelConstants.AlmExtensionNameR03));
+            NewProject(r06);
+            office.Ventilation.IsDesigningVolumeDirectInput = true;
+            office.Ventilation.DesigningVentilationVolume = 500m;
+            ViewModelBase viewModel;
+            System.Windows.Input.ICommand ok;
+            if (r06)
+            {
+                StabroAlFileExportR06.GetAlmDocument(project, masterData).SaveFileForApp(path);
+                office.Ventilation.DesigningVentilationVolume = 600m;
+                var r6 = new StabroFileImportViewModelR06(project, R6.AlmDocument.LoadFileForApp(path),
+                    EntityBase.DeserializeJsonFile<R6.AlmMaster>(ModelConstants.AlmConstantPathR06), path);
+                (viewModel, ok) = (r6, r6.OkCommand);
+            }
+            else
+            {
+                StabroAlFileExportR03.GetAlmDocument(project, masterData).SaveFileForApp(path);
+                office.Ventilation.DesigningVentilationVolume = 600m;
+                var r3 = new StabroFileImportViewModel(project, R3.AlmDocument.LoadFileForApp(path),
+                    EntityBase.DeserializeJsonFile<R3.AlmMaster>(ModelConstants.AlmConstantPathR03), path);
+                (viewModel, ok) = (r3, r3.OkCommand);
+            }
+            viewModel.Messenger.ShowMessage += (sender, e) => e.Result = MessageBoxResult.OK;
+            ok.Execute(null);
+            Assert.Equal(500m, office.Ventilation.DesigningVentilationVolume);
+        }
+
         [Fact]
         public void AnR3File_ImportedIntoTheProject_UpdatesTheMatchedRoomAndAddsTheMissingOne()
         {

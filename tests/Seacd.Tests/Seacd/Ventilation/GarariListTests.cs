@@ -87,6 +87,26 @@ namespace Seacd.Tests.Seacd.Ventilation
         }
 
         [Fact]
+        public void GarariSetting_Ok_KeepsTheTypeChosenInTheDialog()
+        {
+            try
+            {
+                var project = NewDrawing();
+                // 事務室's supply louvre made an exhaust one in its setting dialog, then OK.
+                var garari = new VAirflowGarariListGridViewModel().VAirflowGarariListsGrid.RowItems[0].Garari;
+                var node = project.VAirflowContainer.Nodes.Single(n => n.GarariUid == garari.Uid);
+                var vm = new VAirflowAppSettingViewModel(project, node);
+                vm.SelectedGarariType = Garari.GarariTypes.排気用ガラリ;
+                vm.OkCommand.Execute(null);
+                Assert.Equal(Garari.GarariTypes.排気用ガラリ, project.VContainer.Gararis.TryItem(garari.Uid).GarariType);
+            }
+            finally
+            {
+                Belnedex.Seacd.Model.Project.Current = null;
+            }
+        }
+
+        [Fact]
         public void GarariList_SizesEachLouvreFromTheVolumeThatFlowsThroughIt()
         {
             try

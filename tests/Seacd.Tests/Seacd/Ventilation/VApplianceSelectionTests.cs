@@ -159,6 +159,31 @@ namespace Seacd.Tests.Seacd.Ventilation
         }
 
         [Fact]
+        public void SelectionSheet_DirectInputTurnedOff_KeepsEditingTheUnitOfTheProject()
+        {
+            using (ShippedEqData.Use())
+            {
+                try
+                {
+                    var system = NewExhaustFan(90m);
+                    var project = Belnedex.Seacd.Model.Project.Current;
+                    Select(system, "EF-40", true, "EF-40", "EF-60");
+                    // Direct input on and off again on the sheet's row puts EF-40 from the catalogue back; then 2 units.
+                    var row = new VSelectionV2GridViewModel().VApplianceGrid.RowItems.Single(r => r.VSystem == system);
+                    row.IsDirectInput = true;
+                    row.IsDirectInput = false;
+                    row.MachineCount = 2m;
+                    var unit = project.ApplianceContainer.AppInfos.Single(app => app.VSystemUid == system.Uid);
+                    Assert.Equal(2m, unit.Count);
+                }
+                finally
+                {
+                    Belnedex.Seacd.Model.Project.Current = null;
+                }
+            }
+        }
+
+        [Fact]
         public void AutoSelection_ChoosesTheSmallestModelForTheDesignVolumeAndPressure()
         {
             using (ShippedEqData.Use())

@@ -119,15 +119,14 @@ namespace Belnedex.Seacd.Model
                     master.Items.Add(indoorCondition);
             }
 
-            // A failed write is swallowed, so the caller is never told the user entries were not
-            // saved.
+            // A failed write is shown to the user, so a lost save does not go unnoticed.
             try
             {
                 File.WriteAllText(filePath, master.SerializeJson(), Encoding.UTF8);
             }
-            catch
+            catch (Exception ex)
             {
-
+                ExceptionLogic.Show(ex);
             }
         }
 

@@ -100,12 +100,12 @@ namespace Belnedex.Seacd.Model
         {
             try
             {
-                // Write failures are swallowed, so the caller gets no notice that nothing was
-                // saved.
+                // A write failure is shown to the user, so a lost save does not go unnoticed.
                 File.WriteAllText(filePath, SerializeJson(), Encoding.UTF8);
             }
-            catch
+            catch (System.Exception ex)
             {
+                ExceptionLogic.Show(ex);
             }
         }
 

@@ -43,6 +43,29 @@ namespace Seacd.Tests.Seacd.Ventilation
         }
 
         [Fact]
+        public void AutoCreate_GivesEachNodeOneSetOfJunctionsOnEveryFloor()
+        {
+            try
+            {
+                var project = VentilationDesignTests.NewProject();
+                var floor = Floor.CreateFloor("2F", ModelConstants.FloorTypes.地上階);
+                project.FloorContainer.Items.Add(floor);
+                VentilationDesignTests.AddRoom(project, floor, "会議室", 200m);
+                project.Update();
+                VAirflowContainer.CreateDefaultData(project);
+
+                // A sheet a floor; a room has 16 junctions (5 on its top and bottom edges, 3 on each side), also on 1F.
+                var cont = project.VAirflowContainer;
+                Assert.Equal(2, cont.Sheets.Count);
+                Assert.All(cont.Nodes, node => Assert.Equal(node.NodeType == VAirflowNode.NodeTypes.室 ? 16 : 12, cont.Junctions.Count(j => j.NodeUid == node.Uid)));
+            }
+            finally
+            {
+                Belnedex.Seacd.Model.Project.Current = null;
+            }
+        }
+
+        [Fact]
         public void GarariListExcel_WritesEachRoomsLouvres()
         {
             string dir = Path.Combine(Path.GetTempPath(), "seacd-garari-" + Guid.NewGuid().ToString("N"));

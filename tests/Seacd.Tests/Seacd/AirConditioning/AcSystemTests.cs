@@ -64,6 +64,21 @@ namespace Seacd.Tests.Seacd.AirConditioning
         }
 
         [Fact]
+        public void PipeFactor_AtTheLastRowsPipeLengthIsThatRowsRate()
+        {
+            using (var ac = new AcProject().WithSystem())
+            {
+                // The pipe table's last row: 85 % from 150 m at a height difference of -40 m.
+                var correction = ac.Sys.Correction;
+                correction.IsOutdoorHeightDifferenceDirectInput = true;
+                correction.OutdoorHeightDifference = -40m;
+                correction.OutdoorPipeLength = 150m;
+                ac.Project.Update();
+                Assert.Equal(new decimal?[] { 0.85m, 0.85m }, new[] { correction.OutdoorPipeCooling, correction.OutdoorPipeHeating });
+            }
+        }
+
+        [Fact]
         public void SystemEdit_WritesTheDialogsValuesToTheSystemAndTheIndoorUnitFollowsTheNewNumber()
         {
             using (var ac = new AcProject().WithSystem())

@@ -119,5 +119,39 @@ namespace Seacd.Tests.Seacd.Project
                 }
             }
         }
+
+        [Fact]
+        public void ConvertV1_TakesASystemWithoutOutdoorUnitAndAFanWithoutSystem()
+        {
+            using (ShippedEqData.Use())
+            {
+                var maker = MasterData.Current.ApplianceMakerContainer.Items.Single();
+                // A 1.0.0.0 project: a system with its indoor unit but no outdoor unit yet, and a
+                // room's exhaust fan that no ventilation system takes.
+                var old = new Belnedex.Seacd.Model.Project();
+                old.Information.DataID = Belnedex.Seacd.Model.Project.DataID;
+                old.Information.FormatVersion = Belnedex.Seacd.Model.Project.Version1_0_0_0;
+                Belnedex.Seacd.Model.Project.Current = old;
+                old.FloorContainer.Items.Add(Floor.CreateFloor("1F", ModelConstants.FloorTypes.地上階));
+                var indoor = new ApplianceSelectionInfo { MakerUid = maker.Uid, Group = new ApplianceGroup { Key = "PAC-IN", CategoryCode = EqDataConstants.ApplianceCategoryCodes.パッケージエアコン_室内機 } };
+                var fan = new ApplianceSelectionInfo { Group = new ApplianceGroup { Key = "EF", CategoryCode = EqDataConstants.ApplianceCategoryCodes.排気ファン_20 } };
+                var fanUnit = new ApplianceInfo { SelectionInfoUid = fan.Uid, Spec = new ApplianceSpec { Key = "EF-25" }, Count = 1m };
+                var system = new AcSystem();
+                var roomApp = new RoomAppliance { AcSystemUid = system.Uid };
+                roomApp.Infos.Add(new RoomApplianceInfo { SelectionInfoUid = indoor.Uid });
+                roomApp.Infos.Add(new RoomApplianceInfo { SelectionInfoUid = fan.Uid, ApplianceInfoUid = fanUnit.Uid });
+                old.ApplianceContainer.SelectionInfos.Add(indoor);
+                old.ApplianceContainer.SelectionInfos.Add(fan);
+                old.ApplianceContainer.AppInfos.Add(fanUnit);
+                typeof(ApplianceContainer).GetProperty("RoomApps").SetValue(old.ApplianceContainer, new DoRecordUidList<RoomAppliance> { roomApp });
+                old.AcContainer.Systems.Add(system);
+                Belnedex.Seacd.Model.Project.Current = null;
+
+                Assert.True(ProjectFileVersionUp.ConvertV1(old));
+
+                Assert.Equal(Belnedex.Seacd.Model.Project.Version1_0_14_0, old.Information.FormatVersion);
+                Assert.Equal("PAC-OUT", old.ApplianceContainer.SelectionInfos[system.OutdoorSelectionInfoUid].Group.Key);
+            }
+        }
     }
 }

@@ -121,6 +121,7 @@ namespace Belnedex.Seacd.View
             {
                 gridControl.LoadSetting(true);
                 this.AddCommandBindings();
+                this.itemGrid.ViewCellChanged -= grid_ViewCellChanged;
                 this.itemGrid.ViewCellChanged += grid_ViewCellChanged;
             }
             if (totalGridControl != null) {

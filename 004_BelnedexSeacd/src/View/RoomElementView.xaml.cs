@@ -166,6 +166,7 @@ namespace Belnedex.Seacd.View
 
 				this.AddCommandBindings();
 
+				grid.ViewCellChanged -= this.grid_ViewCellChanged;
 				grid.ViewCellChanged += this.grid_ViewCellChanged;
 			}
 		}

@@ -111,6 +111,7 @@ namespace Belnedex.Seacd.View
 
                 // ViewCellChanged fills in cells lazily as they scroll into view, via
                 // UpdateGridCells.
+                grid.ViewCellChanged -= this.grid_ViewCellChanged;
                 grid.ViewCellChanged += this.grid_ViewCellChanged;
             }
         }

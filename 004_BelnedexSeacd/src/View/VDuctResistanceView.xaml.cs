@@ -115,8 +115,9 @@ namespace Belnedex.Seacd.View
                 // This binds commands on the grid itself, so this_Unloaded clearing the
                 // UserControl's bindings does not remove them.
                 AddCommandBindings();
-                // This is attached on every load, so each reload adds one more handler for the
-                // same event.
+                // The handler is removed before it is added on every load, so only one
+                // subscription exists.
+                this.resistanceGrid.ViewCellChanged -= new GcSpreadGridEx.ViewCellChangedEventHandler(this.grid_ViewCellChanged);
                 this.resistanceGrid.ViewCellChanged += new GcSpreadGridEx.ViewCellChangedEventHandler(this.grid_ViewCellChanged);
             }
 

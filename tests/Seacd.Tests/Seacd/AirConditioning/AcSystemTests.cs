@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
+using Belnedex.Seacd;
 using Belnedex.Seacd.Command;
 using Belnedex.Seacd.Model;
 using Belnedex.Seacd.ViewModel;
@@ -217,6 +219,41 @@ namespace Seacd.Tests.Seacd.AirConditioning
 
                 EditCommands.Undo.Execute(null);
                 Assert.Equal(new object[] { "PO-140", "PI-80", 2m }, new object[] { ac.Outdoor.Spec.Key, ac.Indoor.Spec.Key, ac.Indoor.Count });
+            }
+        }
+
+        [Fact]
+        public void FloorEdit_DoesNotCombineAwayTheFloorOfTheOutdoorUnit()
+        {
+            var root = Root.Current;
+            Root.Current = new Root();
+            try
+            {
+                using (var ac = new AcProject())
+                {
+                    var project = ac.Project;
+                    var top = Floor.CreateFloor("2F", ModelConstants.FloorTypes.地上階);
+                    project.FloorContainer.Items.Add(top);
+                    project.Update();
+                    // With no rooftop or penthouse floor the outdoor unit goes on the top floor.
+                    Assert.Equal(top.Uid, ac.WithSystem().Sys.OutdoorFloorUid);
+
+                    // 1F and 2F selected in the floor dialog (ViewCommands.FloorEdit), 基準階にする, Yes, OK.
+                    var vm = new FloorEditViewModel(project);
+                    string message = null;
+                    vm.Messenger.ShowMessage += (sender, e) => { message = e.Message.MessageText; e.Result = System.Windows.MessageBoxResult.Yes; };
+                    vm.FloorEditGrid.SelectedRows = new List<int> { 0, 1 };
+                    vm.FloorEditGrid.SelectedColumns = new List<int> { (int)FloorEditViewModel.FloorGrid.FloorCols.階名 };
+                    Assert.True(vm.CombineCommand.CanExecute(null));
+                    vm.CombineCommand.Execute(null);
+                    vm.OkCommand.Execute(null);
+                    Assert.Equal("2F", ac.Sys.OutdoorFloor?.Name);
+                    Assert.Equal("'2F' は室外機が設置されているため、基準階にできません。", message);
+                }
+            }
+            finally
+            {
+                Root.Current = root;
             }
         }
 

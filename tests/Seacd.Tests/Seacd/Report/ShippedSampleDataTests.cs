@@ -145,6 +145,33 @@ namespace Seacd.Tests.Seacd.Report
         }
 
         [Fact]
+        public void AppTableOption_EditsTheSetItsGridShowsAfterAMoveOrADelete()
+        {
+            using (new AcProject())
+            {
+                // As ViewCommands.AppTableOption opens it, then 新規 three times: 出力セット 1 to 3 after the default set.
+                var vm = new AppTableOptionViewModel(false, MasterData.Current.ApplianceTableCustomContainer.DeepClone<ApplianceTableCustomContainer>(),
+                    Belnedex.Seacd.Model.Project.Current.ApplianceTableCustom.DeepClone<ApplianceTableCustom>());
+                for (int i = 0; i < 3; i++)
+                {
+                    vm.NewCommand.Execute(null);
+                }
+                Func<ApplianceTableCustom> shown = () => vm.ItemGrid.GetRowItem(vm.ItemGrid.ActiveRow).ModelItem;
+                vm.UpCommand.Execute(null);
+                Assert.Equal(new[] { "出力セット 3", "出力セット 3" }, new[] { shown().Name, vm.SelectetItem.Name });
+                vm.DownCommand.Execute(null);
+                Assert.Same(shown(), vm.SelectetItem);
+
+                // 出力セット 1 deleted: its row shows 出力セット 2, which the HEX box then sets.
+                vm.ItemGrid.ActiveRow = vm.ItemGrid.RowItems.IndexOf(vm.ItemGrid.RowItems.Single(row => row.ModelItem.Name == "出力セット 1"));
+                vm.DeleteCommand.Execute(null);
+                vm.IsHEXOutputFormatTypeToVAcAppTable = true;
+                Assert.Equal(new[] { "出力セット 2 換気機器表に表示", "出力セット 3 空調機器表に表示" },
+                    vm.MasterCustomContainer.Items.Select(set => set.Name + " " + set.HEXOutputFormatType));
+            }
+        }
+
+        [Fact]
         public void UserVApplianceView_GivesANewTypeTheCataloguesFanFigure()
         {
             using (var eqData = ShippedEqData.Use())

@@ -694,11 +694,11 @@ namespace Belnedex.Seacd.ViewModel
                 }
                 decimal roommingVent = vm.Project.BuildingInfo.VentilationAutomaticSetting;
                 // Rounds the required volume up to the next multiple of the auto-setting unit:
-                // with volume 95 and unit 20, (95 + 20 - 1) / 20 = 5.7, floored to 5, giving 100.
-                // A volume already on a multiple stays as it is (100 gives 119 / 20 = 5.95,
-                // floored to 5, giving 100). A unit of zero would throw a DivideByZeroException
+                // with volume 95 and unit 20, 95 / 20 = 4.75, ceiled to 5, giving 100. A volume
+                // already on a multiple stays as it is (100 gives 5, giving 100), and a fractional
+                // one such as 100.5 gives 120. A unit of zero would throw a DivideByZeroException
                 // here.
-                recommendationAirVolume = Math.Floor((recommendationAirVolume.Value + roommingVent - decimal.One) / roommingVent) * roommingVent;
+                recommendationAirVolume = Math.Ceiling(recommendationAirVolume.Value / roommingVent) * roommingVent;
 
                 // 桁数超過は999999とする
                 if (recommendationAirVolume > new decimal(999999))

@@ -494,10 +494,10 @@ namespace Belnedex.Seacd.ViewModel {
 				if (airVolume == null) {
 					decimal airAutoSetting = Project.Current.BuildingInfo.VentilationAutomaticSetting;
 					// Rounds up to the next multiple of the setting: with a setting of 10 and a
-					// necessary volume of 23, (23 + 10 - 1) / 10 = 3.2, floored to 3, gives 30. An
-					// exact multiple such as 20 stays 20. A setting of zero makes the division
-					// throw.
-					returnRoundingAirVolume = Math.Floor(((decimal)(vRoom.NecessaryVentilationVolume + airAutoSetting - decimal.One)) / airAutoSetting) * airAutoSetting;
+					// necessary volume of 23, 23 / 10 = 2.3, ceiled to 3, gives 30. An exact
+					// multiple such as 20 stays 20, and a fractional volume such as 20.5 gives 30.
+					// A setting of zero makes the division throw.
+					returnRoundingAirVolume = Math.Ceiling((decimal)vRoom.NecessaryVentilationVolume / airAutoSetting) * airAutoSetting;
 
 					// The rounded value is capped at 999999.
 					if (returnRoundingAirVolume > 999999) {

@@ -82,7 +82,7 @@ namespace Belnedex.Seacd.ViewModel
         public bool ZoomAllCanExecute()
         {
             bool canExecute = false;
-            if (this.ActivePageInfo != null)
+            if (Project.IsCurrent && this.ActivePageInfo != null)
             {
                 canExecute = true;
             }

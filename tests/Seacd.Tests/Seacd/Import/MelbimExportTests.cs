@@ -1,10 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using Belnedex.Seacd;
 using Belnedex.Seacd.Command;
 using Belnedex.Seacd.Logic;
 using Belnedex.Seacd.Model;
+using Belnedex.Seacd.ViewModel;
 using NPOI.XSSF.UserModel;
 using Seacd.Tests.Seacd.Project;
 using Seacd.Tests.Seacd.Start;
@@ -106,6 +108,52 @@ namespace Seacd.Tests.Seacd.Import
             finally
             {
                 Trace.Listeners.Remove(messages);
+                Belnedex.Seacd.Model.Project.Current = null;
+                Root.Current = previousRoot;
+                Root.FileAccessDirPath = previousDir;
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void MelbimExport_WritesASystemWhoseOutdoorUnitIsNotChosenYet()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+            var previousRoot = Root.Current;
+            var previousDir = Root.FileAccessDirPath;
+            try
+            {
+                Root.Current = new Root { GeneralMasterDirPath = dir };
+                ShippedMasterData.Use();
+                // MasterData.Load reads the capacity correction tables with the other masters.
+                AcCoefficientLogicR06.InitData();
+                AcCoefficientLogicR03.InitData();
+                var project = new Belnedex.Seacd.Model.Project();
+                Belnedex.Seacd.Model.Project.Current = project;
+                project.BuildingInfo.Subject = "試験ビル";
+                project.BuildingInfo.SelectionMode = ModelConstants.SelectionModes.簡易選定モード;
+                ProjectFileLogic.conditionUpdating(project);
+                var floor = Floor.CreateFloor("1F", ModelConstants.FloorTypes.地上階);
+                project.FloorContainer.Items.Add(floor);
+                var office = AddRoom(project, floor, "101", "事務室", 20m, true);
+                // The system dialog's OK with the number typed and no outdoor unit picked yet; the office dropped on it.
+                new AcSystemViewModel(project, new AcSystem(false) { Number = "AC-1" }, true).SetValueToProject();
+                new AcSelectionDrawingViewModel().AddDroppedRoom(new List<object> { office });
+                project.Update();
+                Root.FileAccessDirPath = dir;
+
+                ExportCommands.MelbimExport.Execute(null);
+
+                using (var stream = File.OpenRead(Path.Combine(dir, "試験ビル MEL-BIM入力データ.xlsm")))
+                {
+                    // The system's row: its number, no outdoor unit type.
+                    var row = new XSSFWorkbook(stream).GetSheet("空調-系統情報").GetRow(4);
+                    Assert.Equal(new[] { "AC-1", "" }, new[] { row?.GetCell(1)?.ToString(), row?.GetCell(2)?.ToString() ?? "" });
+                }
+            }
+            finally
+            {
                 Belnedex.Seacd.Model.Project.Current = null;
                 Root.Current = previousRoot;
                 Root.FileAccessDirPath = previousDir;

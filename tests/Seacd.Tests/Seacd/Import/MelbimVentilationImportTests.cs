@@ -80,5 +80,70 @@ namespace Seacd.Tests.Seacd.Import
                 }
             }
         }
+
+        [Fact]
+        public void RoomsSharingAnApplianceNumber_ShareOneSystem()
+        {
+            var previousRoot = Root.Current;
+            var previousDir = Root.FileAccessDirPath;
+            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            try
+            {
+                Root.Current = new Root { GeneralMasterDirPath = dir };
+                using var eqData = ShippedEqData.Use();
+                var project = new Belnedex.Seacd.Model.Project();
+                Belnedex.Seacd.Model.Project.Current = project;
+                project.BuildingInfo.PowerSupplyFrequency = ModelConstants.PowerSupplyFrequencys.Value50Hz;
+                var floor = Floor.CreateFloor("1F", ModelConstants.FloorTypes.地上階);
+                project.FloorContainer.Items.Add(floor);
+                var rooms = new[] { "洗面所", "便所" }.Select((name, i) =>
+                {
+                    var room = Room.CreateRoom(i);
+                    room.FloorUid = floor.Uid;
+                    room.Name = name;
+                    project.RoomContainer.Items.Add(room);
+                    return room;
+                }).ToArray();
+
+                Directory.CreateDirectory(dir);
+                var book = new XSSFWorkbook();
+                var sheet = book.CreateSheet("換気-機器リスト詳細");
+                // EF-1 with its model in 便所 (the second room), and the same unit in 洗面所 with no model of its own.
+                var row = sheet.CreateRow(2);
+                row.CreateCell(0).SetCellValue("EF-1");
+                row.CreateCell(3).SetCellValue("便所");
+                row.CreateCell(4).SetCellValue(rooms[1].Uid.ToString());
+                row.CreateCell(5).SetCellValue("EF-10");
+                row.CreateCell(6).SetCellValue("1");
+                row.CreateCell(7).SetCellValue("50");
+                row.CreateCell(12).SetCellValue("排気");
+                row = sheet.CreateRow(3);
+                row.CreateCell(0).SetCellValue("EF-1");
+                row.CreateCell(3).SetCellValue("洗面所");
+                row.CreateCell(4).SetCellValue(rooms[0].Uid.ToString());
+                row.CreateCell(12).SetCellValue("排気");
+                using (var stream = File.Create(Path.Combine(dir, "機器リスト.xlsm")))
+                {
+                    book.Write(stream, false);
+                }
+
+                Root.FileAccessDirPath = dir;
+                ImportCommands.MelbimImport.Execute(null);
+
+                var system = Assert.Single(project.VContainer.Systems);
+                Assert.Equal("EF-1", system.AppNumber);
+                Assert.All(rooms, room => Assert.Contains(project.VContainer.DesignRooms, d => d.RoomUid == room.Uid && d.VSystemUid == system.Uid));
+            }
+            finally
+            {
+                Belnedex.Seacd.Model.Project.Current = null;
+                Root.Current = previousRoot;
+                Root.FileAccessDirPath = previousDir;
+                if (Directory.Exists(dir))
+                {
+                    Directory.Delete(dir, true);
+                }
+            }
+        }
     }
 }

@@ -49,7 +49,7 @@ namespace Belnedex.EqDataModel
             }
             set
             {
-                Action<string> undoAction = (obj) => { powerSupplyFrequencyKey = obj; };
+                Action<string> undoAction = (obj) => { powerSupplyFrequencyKey = obj; powerSupplyFrequency = EqDataConstants.AppliancePowerSupplyFrequencys.None; };
                 DoRecordServer.SetNewValue(new DoRecordValue<string>(value, powerSupplyFrequencyKey, undoAction, undoAction));
             }
         }
@@ -62,8 +62,7 @@ namespace Belnedex.EqDataModel
             get
             {
                 // None is the cached "not computed" marker, so the value is derived from
-                // PowerSupplyFrequencyKey on first read and then kept; later changes to the key
-                // are not reflected.
+                // PowerSupplyFrequencyKey on first read and then kept until the key changes.
                 if (powerSupplyFrequency == EqDataConstants.AppliancePowerSupplyFrequencys.None)
                 {
                     powerSupplyFrequency = GetPowerSupplyFrequency(PowerSupplyFrequencyKey);

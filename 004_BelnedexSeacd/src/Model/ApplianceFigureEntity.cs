@@ -275,6 +275,7 @@ namespace Belnedex.Seacd.Model
                         stream.Close();
                     }
                 }
+                img.Dispose();
             }
 
             return base64;

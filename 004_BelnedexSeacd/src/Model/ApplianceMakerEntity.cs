@@ -193,9 +193,9 @@ namespace Belnedex.Seacd.Model
                 catch (System.Exception ex)
                 {
                     var message = "\n\n" + Path.GetFileName(findFilePath) + "のロード失敗";
-                    // Shows the error and returns the entity anyway, partly loaded, rather than
-                    // null. The returned value is null only when no file was found.
+                    // Shows the error and returns null, as when no file was found.
                     ExceptionLogic.Show(ex, System.Windows.MessageBoxImage.Hand, message);
+                    entity = null;
                 }
             }
 

@@ -861,13 +861,13 @@ namespace Belnedex.Seacd.ViewModel
 						// One entry per distinct first group name, in source order.
 						var allGroups = appGroups.GroupBy(item => item.GroupName1).Select(item => item.FirstOrDefault()).Where(item => item != null);
 
-						Collection<ApplianceGroup> appGoop = new Collection<ApplianceGroup>();
-						foreach (var aaa in allGroups)
+						Collection<ApplianceGroup> groupCollection = new Collection<ApplianceGroup>();
+						foreach (var group in allGroups)
 						{
-							appGoop.Add( aaa );
+							groupCollection.Add( group );
 						}
 
-						comboBoxList = appGoop.Select( group => group.GroupName1 ).ToList();
+						comboBoxList = groupCollection.Select( group => group.GroupName1 ).ToList();
 					}
 					return comboBoxList;
 				}
@@ -1365,8 +1365,7 @@ namespace Belnedex.Seacd.ViewModel
 		private IEnumerable<AcMakerChangeItem> GetAcMakerChangeItem()
 		{
 			// Rows left on the "no change" entry have a null Maker and are excluded.
-			var hoge = MakerChangeGrid.RowItems.Where(item => item.MakerComboBox.SelectedItem.Maker != null);
-			return hoge;
+			return MakerChangeGrid.RowItems.Where(item => item.MakerComboBox.SelectedItem.Maker != null);
 		}
 
 		// メッセージボックス

@@ -47,14 +47,14 @@ namespace Belnedex.Seacd.Import
             }
 
             // Holds distinct room IDs. A blank V ID is kept, but blank AC IDs are skipped.
-            var list2 = new List<string>();
+            var roomUids = new List<string>();
             foreach (var item in vData)
             {
                 var roomUid = ConvertUtilities.ConvertToString(item[(int)VRegionKeys.室ID]);
 
-                if (!list2.Contains(roomUid))
+                if (!roomUids.Contains(roomUid))
                 {
-                    list2.Add(roomUid);
+                    roomUids.Add(roomUid);
                 }
             }
 
@@ -62,26 +62,26 @@ namespace Belnedex.Seacd.Import
             {
                 var roomUid = ConvertUtilities.ConvertToString(item[(int)AcRegionKeys.室ID]);
 
-                if (!string.IsNullOrWhiteSpace(roomUid) && !list2.Contains(roomUid))
+                if (!string.IsNullOrWhiteSpace(roomUid) && !roomUids.Contains(roomUid))
                 {
-                    list2.Add(roomUid);
+                    roomUids.Add(roomUid);
                 }
             }
 
             int nullCount = 0;
-            for (int i = 0; i < list2.Count(); i++)
+            for (int i = 0; i < roomUids.Count(); i++)
             {
                 // A blank ID counts as unmatched, the same as an ID that is not in the project's
                 // rooms.
-                if (string.IsNullOrWhiteSpace(list2[i]) || this.project.RoomContainer.Items.TryItem(ConvertUtilities.ToGuid(list2[i])) == null)
+                if (string.IsNullOrWhiteSpace(roomUids[i]) || this.project.RoomContainer.Items.TryItem(ConvertUtilities.ToGuid(roomUids[i])) == null)
                 {
                     nullCount++;
                 }
             }
 
-            // Also true when list2 is empty (0 == 0), so no collected IDs stops the import as
+            // Also true when roomUids is empty (0 == 0), so no collected IDs stops the import as
             // well.
-            if (list2.Count() == nullCount)
+            if (roomUids.Count() == nullCount)
             {
                 OutputMessage = MessageMismatchAllRoomUid;
 
@@ -89,16 +89,16 @@ namespace Belnedex.Seacd.Import
             }
             else
             {
-                var list = new List<string>();
+                var vErrorList = new List<string>();
 
                 // Rebuilt on every call, so RemoveNoRoomUidList acts only on the latest check.
                 noRoomUidList = new List<Guid?>();
                 foreach (var item in vData)
                 {
-                    CheckRoomUidV(item, list);
+                    CheckRoomUidV(item, vErrorList);
                 }
 
-                var list1 = new List<string>();
+                var acErrorList = new List<string>();
                 // Only AC rows classed as 室内機 are checked against rooms.
                 var acData =
                     from acLists in acImportList
@@ -107,21 +107,21 @@ namespace Belnedex.Seacd.Import
 
                 foreach (var item in acData)
                 {
-                    CheckRoomUidAc(item, list1);
+                    CheckRoomUidAc(item, acErrorList);
                 }
 
-                if (list.Any() || list1.Any())
+                if (vErrorList.Any() || acErrorList.Any())
                 {
                     OutputMessage = MessageMismatchRoomUid;
 
-                    if (list.Any())
+                    if (vErrorList.Any())
                     {
-                        OutputMessage += MessageVRoomTitle + GetOutputString(list);
+                        OutputMessage += MessageVRoomTitle + GetOutputString(vErrorList);
                     }
 
-                    if (list1.Any())
+                    if (acErrorList.Any())
                     {
-                        OutputMessage += MessageAcRoomTitle + GetOutputString(list1);
+                        OutputMessage += MessageAcRoomTitle + GetOutputString(acErrorList);
                     }
 
                     // The caller asks the user to confirm, and may then call RemoveNoRoomUidList.

@@ -363,17 +363,17 @@ namespace Belnedex.Seacd.Logic
                                 roomLoad.OutdoorAirCoolingTime.Value16 += Convert.ToDecimal(item2[(int)TsvColumns.冷房外気16時]);
                                 //全熱最大値の時間帯を探す
                                 int maxTimeStep = 0;
-                                TsvColumns[] taimeTsvColumns = new TsvColumns[] { TsvColumns.冷房全熱9時, TsvColumns.冷房全熱12時, TsvColumns.冷房全熱14時, TsvColumns.冷房全熱16時 };
-                                decimal maxQealthTotal = 0;
-                                for (int i = 0; i < taimeTsvColumns.Length; i++)
+                                TsvColumns[] totalHeatColumns = new TsvColumns[] { TsvColumns.冷房全熱9時, TsvColumns.冷房全熱12時, TsvColumns.冷房全熱14時, TsvColumns.冷房全熱16時 };
+                                decimal maxTotalHeat = 0;
+                                for (int i = 0; i < totalHeatColumns.Length; i++)
                                 {
                                     //同値の場合は、早い時間帯を優先する
-                                    decimal qealthTotal = Convert.ToDecimal(item2[(int)taimeTsvColumns[i]]);
+                                    decimal totalHeat = Convert.ToDecimal(item2[(int)totalHeatColumns[i]]);
                                     // A strict greater-than keeps the earlier hour on a tie and
                                     // ignores values not above zero.
-                                    if (qealthTotal > maxQealthTotal)
+                                    if (totalHeat > maxTotalHeat)
                                     {
-                                        maxQealthTotal = qealthTotal;
+                                        maxTotalHeat = totalHeat;
                                         maxTimeStep = i;
                                     }
                                 }

@@ -174,7 +174,7 @@ namespace Belnedex.Seacd.Logic
                                         (int)(rect.Height / page.PaperScale));
 
             // Paper key 0 is set after the size so the page keeps the custom size measured above.
-            page.PaperKey = (SdoPaperKeys)0;
+            page.PaperKey = SdoPaperKeys.未設定;
 
         }
 
@@ -199,7 +199,7 @@ namespace Belnedex.Seacd.Logic
                  new System.Drawing.Size((int)(rect.Width / page.PaperScale),
                                         (int)(rect.Height / page.PaperScale));
 
-            page.PaperKey = (SdoPaperKeys)0;
+            page.PaperKey = SdoPaperKeys.未設定;
         }
 
         /// <summary>
@@ -382,7 +382,7 @@ namespace Belnedex.Seacd.Logic
                  new System.Drawing.Size((int)(rect.Width / page.PaperScale),
                                         (int)(rect.Height / page.PaperScale));
 
-            page.PaperKey = (SdoPaperKeys)0;
+            page.PaperKey = SdoPaperKeys.未設定;
 
             page.Draw();
         }

@@ -142,7 +142,7 @@ namespace Belnedex.Seacd.Report {
                         // For package types the connection-ratio cell is never written, so it
                         // keeps whatever the inserted row holds.
                         if (ApplianceGroup.IsPackageType(applianceInfo.SelectionInfo.Group.EqCategoryCode) == false) { 
-                        //#370 パッケージタイプの場合は負荷定格比はレポートに出力しない
+                        //パッケージタイプの場合は負荷定格比はレポートに出力しない
                         sheet.SetValue((int)AcApparatusCellKeys.機器選定結果_定格能力_接続容量比, outputRow, 0, system.OutdoorApplianceCapacityRatio);
                         }
                         //機器選定結果_補正能力_冷房_全熱	
@@ -308,9 +308,9 @@ namespace Belnedex.Seacd.Report {
                         #endregion
 
                         #region ④<室内機合計>
-                        //パッケージ系は室内機情報を持たないため室内機合計では出力処理不要 ↔ #370対応
+                        //パッケージ系は室内機情報を持たないため室内機合計では出力処理不要
                         if (ApplianceGroup.IsPackageType(applianceInfo.SelectionInfo.Group.EqCategoryCode) == false) {
-                        //室内機合計行 #309対応 室内機１台でも、室内機合計行を出力する。#370 パッケージタイプは行を追加しない
+                        //室内機合計行 室内機１台でも、室内機合計行を出力する。パッケージタイプは行を追加しない
                         if (system.AcIndoorUnitCapacityTotal != null) {
                             //1行追加
                             InsertRow(sheet, baseRow + outputRow, 1);
@@ -334,12 +334,12 @@ namespace Belnedex.Seacd.Report {
                     }
                 }
 
-                //枠線正規化 #309対応
+                //枠線正規化
                 sheet.XlBook.Pos(0, baseRow, lastColumnNumber, baseRow + outputRow).Attr.LineBottom(xlBorderStyle.Hair, xlColor.Black);
 
-                //4～6行目行を削除する #337対応
+                //4～6行目行を削除する
                 sheet.DeleteRow(baseRow + outputRow, 1);
-                //4～6行目の罫線を削除する #337対応
+                //4～6行目の罫線を削除する
                 sheet.XlBook.Pos(0, baseRow + outputRow - 1, lastColumnNumber, baseRow + outputRow - 1).Attr.LineBottom(xlBorderStyle.Thin, xlColor.Black);
             }
             // Always true; callers cannot tell an empty report from a filled one by this value.

@@ -659,7 +659,7 @@ namespace Belnedex.Seacd.View
 							// The new row selection covers the pasted rows but is clipped to the
 							// grid. With RowCount 100, a start of 98 and 2 × 2 pasted rows, 98 + 4
 							// is not below 100, so only 2 rows are selected.
-							grid.Select(cell, SelectionType.New);// #737 貼り付けしたら行選択に切り替える
+							grid.Select(cell, SelectionType.New);// 貼り付けしたら行選択に切り替える
 
 							this.vm.RoomElementsGrid.Redraw();
 

@@ -75,16 +75,16 @@ namespace Belnedex.Seacd.ViewModel
         private void AcAppChangeViewExecute()
         {
             var rowItem = this.AcApplianceGrid.GetRowItem(this.AcApplianceGrid.ActiveRow);
-            ApplianceInfo outdoorAppInfo = null;
-            ApplianceInfo indoorAppInfo = null;
+            ApplianceInfo mainAppInfo = null;
+            ApplianceInfo subAppInfo = null;
             // The system type decides which units the change view gets. For multi type, the row's
-            // own appliance is passed as the outdoor unit and there is no indoor unit. For package
-            // type, the outdoor unit comes from the system's first AC zone appliance and the row's
-            // appliance is passed as the indoor unit.
+            // own appliance is the main unit and there is no sub unit. For package type, the main
+            // unit comes from the system's first AC zone appliance and the row's appliance is the
+            // sub unit.
             if (rowItem.System.IsOutdoorApplianceMultiType == true)
             {
                 // マルチタイプ
-                outdoorAppInfo = rowItem.ApplianceInfo;
+                mainAppInfo = rowItem.ApplianceInfo;
             }
             else if (rowItem.System.IsOutdoorAppliancePackageType == true)
             {
@@ -92,14 +92,14 @@ namespace Belnedex.Seacd.ViewModel
                 try
                 {
                     // FirstOrDefault gives null when the system has no AC zone appliance. Reading
-                    // .ApplianceInfo then throws, and the catch leaves outdoorAppInfo null, so the
+                    // .ApplianceInfo then throws, and the catch leaves mainAppInfo null, so the
                     // view is not opened.
-                    outdoorAppInfo = Project.Current.ApplianceContainer.ZoneApps
+                    mainAppInfo = Project.Current.ApplianceContainer.ZoneApps
                       .Where(zoneApp => zoneApp.SystemUid == rowItem.System.Uid)
                       .SelectMany(zoneApp => zoneApp.Infos)
                       .FirstOrDefault(info => info.IsAcAppliance)
                       .ApplianceInfo;
-                    indoorAppInfo = rowItem.ApplianceInfo;
+                    subAppInfo = rowItem.ApplianceInfo;
                 }
                 catch
                 {
@@ -107,10 +107,10 @@ namespace Belnedex.Seacd.ViewModel
                 }
             }
 
-            // The change view opens only when an outdoor unit was found. Systems that are neither
+            // The change view opens only when a main unit was found. Systems that are neither
             // multi nor package type never open it.
-            if (outdoorAppInfo != null)
-                ViewCommands.ShowAcAppChangeView(outdoorAppInfo, indoorAppInfo, rowItem.ApplianceInfo.Spec.Key);
+            if (mainAppInfo != null)
+                ViewCommands.ShowAcAppChangeView(mainAppInfo, subAppInfo, rowItem.ApplianceInfo.Spec.Key);
         }
 
         #endregion

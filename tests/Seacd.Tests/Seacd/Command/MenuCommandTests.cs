@@ -27,7 +27,7 @@ namespace Seacd.Tests.Seacd.Command
     /// row of each); paste into the room group grid through EditGridControl's paste, which reads the clipboard text.
     /// </summary>
     [Collection(Project.ProjectCollection.Name)]
-    public class SmallGapsTests
+    public class MenuCommandTests
     {
         [Fact]
         public void AlmExport_IsOfferedByTheButtonOfTheProjectsEdition()

@@ -480,17 +480,9 @@ namespace Belnedex.Seacd.Logic
 
             // 室内条件
             {
-                // 既存のマスタ上から編集対象のマスタを探す
-                IndoorConditionMaster indoorCondition = project.BuildingInfo.IndoorConditionMasterContainer.Items.FirstOrDefault(item => item.Uid == room.IndoorCondition.Uid);
-
-                // 新しくコレクションを作成してitem番号を名の番号指定を行うようにする
-                var exportedIndoorConditions = project.BuildingInfo.IndoorConditionMasterContainer.Items
-                    .Where(item => item.IsReadOnly || item.IsDirectInput || project.RoomContainer.Items.Any(r => r.IsAirCondition && r.IndoorCondition.Uid == item.Uid)).ToList();
-                var index = exportedIndoorConditions.IndexOf(indoorCondition);
-                // When the room's indoor condition is not among the exported ones, IndexOf yields -1
-                // and the ID falls back to 0; the design values below are copied from the room
-                // either way.
-                result.IndoorConditionRoomID = index >= 0 ? index : 0;
+                // The ID SetIndoorConditions gives the room's condition, 0 when it is not found;
+                // the design values below are copied from the room either way.
+                result.IndoorConditionRoomID = StabroAlFileExportH30.GetIndoorConditionRoomID(project, room);
                 result.IndoorConditionSummerDB = room.IndoorCondition.Summer.DB;
                 result.IndoorConditionSummerRH = room.IndoorCondition.Summer.RH;
                 result.IndoorConditionSummerH = room.IndoorCondition.Summer.H;

@@ -453,13 +453,8 @@ namespace Belnedex.Seacd.Logic
             ar.RoomCount = 1;
 
             //室内条件
-            var twoIndecies = project.BuildingInfo.IndoorConditionMasterContainer.Items.FirstOrDefault(item => item.Uid == room.IndoorCondition.Uid);
-            // Position among the exported indoor conditions; if the room's condition is not
-            // found, IndexOf gives -1 and 0 is used instead.
-            var exportedIndoorConditions = project.BuildingInfo.IndoorConditionMasterContainer.Items
-                .Where(item => item.IsReadOnly || item.IsDirectInput || project.RoomContainer.Items.Any(r => r.IsAirCondition && r.IndoorCondition.Uid == item.Uid)).ToList();
-            int idx = exportedIndoorConditions.IndexOf(twoIndecies);
-            ar.IndoorConditionRoomID = idx >= 0 ? idx : 0; //室CSV履歴の IndoorConditionRoomID	要素名	0を割り当てる。
+            // The ID SetIndoorConditions gives the room's condition; 0 when it is not found.
+            ar.IndoorConditionRoomID = StabroAlFileExportH30.GetIndoorConditionRoomID(project, room); //室CSV履歴の IndoorConditionRoomID	要素名	0を割り当てる。
             ar.IndoorConditionSummerDB = room.IndoorCondition.Summer.DB;
             ar.IndoorConditionSummerRH = room.IndoorCondition.Summer.RH;
             ar.IndoorConditionSummerH = room.IndoorCondition.Summer.H;

@@ -450,7 +450,13 @@ namespace Belnedex.Seacd.Logic
             }
         }
 
-        private static int GetIndoorConditionRoomID(Project project, Model.Room room)
+        /// <summary>
+        /// The room's indoor-condition ID as SetIndoorConditions numbers the exported conditions:
+        /// a read-only or direct-input condition keeps its position, a user condition follows
+        /// them in the order of the user conditions that air-conditioned rooms use, and 0 when
+        /// the room's condition is not in the project.
+        /// </summary>
+        internal static int GetIndoorConditionRoomID(Project project, Model.Room room)
         {
             var items = project.BuildingInfo.IndoorConditionMasterContainer.Items;
             var found = items.FirstOrDefault(item => item.Uid == room.IndoorCondition.Uid);

@@ -133,14 +133,10 @@ namespace Belnedex.Seacd.Model
                     this.vertexes = obj;
                     this.Bounds = this.GetBounds(obj);
                 });
-                // Bounds is also recomputed here when the record server reports that the value was
-                // accepted.
-                if (DoRecord.DoRecordServer.SetNewValue(
-                    new DoRecord.DoRecordValue<IEnumerable<VAirflowPoint>>(value, this.vertexes, action, action))) {
-                    // Bounds is derived from the current field, so it always matches the vertexes
-                    // just stored.
-                    this.Bounds = this.GetBounds(this.vertexes);
-                }
+                // Bounds is derived in the action from the vertexes it stores, so it matches them
+                // after a set, an undo and a redo.
+                DoRecord.DoRecordServer.SetNewValue(
+                    new DoRecord.DoRecordValue<IEnumerable<VAirflowPoint>>(value, this.vertexes, action, action));
             }
         }
 

@@ -43,6 +43,21 @@ namespace Seacd.Tests.Seacd.Import
             return room;
         }
 
+        /// <summary>A new project named 試験ビル in simple selection mode, with the shipped masters and its 1F, made current.</summary>
+        private static (Belnedex.Seacd.Model.Project, Floor) NewProject(string dir)
+        {
+            Root.Current = new Root { GeneralMasterDirPath = dir };
+            ShippedMasterData.Use();
+            var project = new Belnedex.Seacd.Model.Project();
+            Belnedex.Seacd.Model.Project.Current = project;
+            project.BuildingInfo.Subject = "試験ビル";
+            project.BuildingInfo.SelectionMode = ModelConstants.SelectionModes.簡易選定モード;
+            ProjectFileLogic.conditionUpdating(project);
+            var floor = Floor.CreateFloor("1F", ModelConstants.FloorTypes.地上階);
+            project.FloorContainer.Items.Add(floor);
+            return (project, floor);
+        }
+
         [Fact]
         public void MelbimExport_WritesTheBuildingAndItsRoomsIntoTheTemplatesSheets()
         {
@@ -53,16 +68,8 @@ namespace Seacd.Tests.Seacd.Import
             var messages = new TraceMessages();
             try
             {
-                Root.Current = new Root { GeneralMasterDirPath = dir };
-                ShippedMasterData.Use();
-                var project = new Belnedex.Seacd.Model.Project();
-                Belnedex.Seacd.Model.Project.Current = project;
-                project.BuildingInfo.Subject = "試験ビル";
+                var (project, floor) = NewProject(dir);
                 project.BuildingInfo.GroundFloorCount = 3;
-                project.BuildingInfo.SelectionMode = ModelConstants.SelectionModes.簡易選定モード;
-                ProjectFileLogic.conditionUpdating(project);
-                var floor = Floor.CreateFloor("1F", ModelConstants.FloorTypes.地上階);
-                project.FloorContainer.Items.Add(floor);
                 var office = AddRoom(project, floor, "101", "事務室", 20m, true);
                 var store = AddRoom(project, floor, "101", "倉庫", 10m, false);
                 project.Update();
@@ -124,18 +131,10 @@ namespace Seacd.Tests.Seacd.Import
             var previousDir = Root.FileAccessDirPath;
             try
             {
-                Root.Current = new Root { GeneralMasterDirPath = dir };
-                ShippedMasterData.Use();
+                var (project, floor) = NewProject(dir);
                 // MasterData.Load reads the capacity correction tables with the other masters.
                 AcCoefficientLogicR06.InitData();
                 AcCoefficientLogicR03.InitData();
-                var project = new Belnedex.Seacd.Model.Project();
-                Belnedex.Seacd.Model.Project.Current = project;
-                project.BuildingInfo.Subject = "試験ビル";
-                project.BuildingInfo.SelectionMode = ModelConstants.SelectionModes.簡易選定モード;
-                ProjectFileLogic.conditionUpdating(project);
-                var floor = Floor.CreateFloor("1F", ModelConstants.FloorTypes.地上階);
-                project.FloorContainer.Items.Add(floor);
                 var office = AddRoom(project, floor, "101", "事務室", 20m, true);
                 // The system dialog's OK with the number typed and no outdoor unit picked yet; the office dropped on it.
                 new AcSystemViewModel(project, new AcSystem(false) { Number = "AC-1" }, true).SetValueToProject();

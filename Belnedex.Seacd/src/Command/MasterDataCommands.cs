@@ -479,9 +479,13 @@ namespace Belnedex.Seacd.Command
             var master = MasterData.Current;
             var container = MasterData.GetRoomGroupContainer(master, stabroNumber);
             var path = RoomGroupContainer.GetFilePath(Root.Current.GeneralMasterDirPath, stabroNumber);
-            // Unlike the condition dialogs, the room group data is not reloaded from the file
-            // after the lock is taken.
+            // As in the condition dialogs, the room group data is reloaded from the file after the
+            // lock is taken, so edits start from what another session saved.
             var lockSet = FileLockSet.Lock(path);
+            if (lockSet != null)
+            {
+                container.Items = RoomGroupContainer.LoadData(path).Items;
+            }
             var isReadOnly = lockSet == null;
 
             var dialog = new Seacd.View.RoomGroupView(isReadOnly);

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Belnedex.Seacd;
+using Belnedex.Seacd.Command;
 using Belnedex.Seacd.Model;
 using Belnedex.Seacd.ViewModel;
 using Seacd.Tests.Seacd.Start;
@@ -15,7 +16,8 @@ namespace Seacd.Tests.Seacd.Support
     /// view's OK puts a new row after the shipped ones into the master container, the command saves the
     /// container's user rows into the general master folder (SaveUserJson), and the next load (LoadData, as
     /// MasterData.Load reads it, or RecreateMastarData when the view opens again) has it again. Master room groups
-    /// (ShowMasterDataRoomGroupView) through their view model, saved with SaveData.
+    /// (ShowMasterDataRoomGroupView) through their view model, saved with SaveData, and read again from the file
+    /// when the command opens them.
     /// </summary>
     [Collection(Project.ProjectCollection.Name)]
     public class ConditionMasterTests : IDisposable
@@ -104,6 +106,27 @@ namespace Seacd.Tests.Seacd.Support
             Assert.Equal(group.Uid, loaded.Uid);
             Assert.Equal("試験事務室", loaded.Name);
             Assert.Equal(25.5m, loaded.IndoorCondition.Summer.DB);
+        }
+
+        [Fact]
+        public void MasterRoomGroup_OpensWithTheGroupsAnotherSessionSavedSinceTheLoad()
+        {
+            var container = MasterData.Current.RoomGroupContainerR06;
+            var loadedItems = container.Items;
+            try
+            {
+                var saved = new RoomGroupContainer();
+                saved.Items.Add(new RoomGroup { Name = "他の端末の事務室" });
+                saved.SaveData(RoomGroupContainer.GetFilePath(dir, ModelConstants.StabroNumbers.令和06年版));
+
+                MasterDataCommands.MasterDataRoomGroupR6.Execute(null);
+
+                Assert.Equal("他の端末の事務室", Assert.Single(container.Items).Name);
+            }
+            finally
+            {
+                container.Items = loadedItems;
+            }
         }
 
         private static OutdoorConditionMasterContainer Reopened(string dir, ModelConstants.StabroNumbers edition)

@@ -476,8 +476,8 @@ namespace Belnedex.Seacd.Logic
         {
             // 送風機の形状DXFデータをカタログの値で設定する
             var mhiMakerUid = new Guid("4F4AFF3B-FF67-46D9-9E72-9A1026A0A979");
-            // Every fan group in every catalog of this maker is visited. Each pass overwrites all
-            // fan selections, so the last fan group in iteration order decides the figures.
+            // Every fan group in every catalog of this maker is visited. Each pass sets the figures
+            // of the fan selections of that group.
             var maker = MasterData.Current.EqData.MakerContainer.Items.Where(item => item.Uid == mhiMakerUid);
             foreach (var catalog in maker.SelectMany(item => item.Catalogs))
             {
@@ -486,7 +486,7 @@ namespace Belnedex.Seacd.Logic
                     var newInfo = ApplianceSelectionInfo.CreateItem(catalog, group.Key);
                     foreach(var info in project.ApplianceContainer.SelectionInfos)
                     {
-                        if(info.Group.CategoryCode == EqDataConstants.ApplianceCategoryCodes.送風機_00)
+                        if(info.Group.CategoryCode == EqDataConstants.ApplianceCategoryCodes.送風機_00 && info.Group.CatalogUid == group.CatalogUid && info.Group.Key == group.Key)
                         {
                             info.FigureDxfZipBase64V = newInfo.FigureDxfZipBase64V;
                             info.FigureDxfZipBase64AC = newInfo.FigureDxfZipBase64AC;

@@ -799,10 +799,10 @@ namespace Belnedex.Seacd.Logic {
                 ZoneFloor floors = GetAcZoneFloor(project, acZone.Uid);
                 double width = GetZoneWidth(acZone, project);
 
-                // This filter must match IndoorUnitExists and GetZoneApplianceInfoList. A unit
-                // that is counted in the width but excluded here shifts the later pipes off their
-                // units.
-                var appList = ApplianceContainer.GetZoneApplianceInfos(project, acZone.Uid, true).Where(info => ((info.IsAcAppliance) || (info.IsVAppliance && info.SelectionInfo != null && ApplianceGroup.IsOutdoorAirTreatment(info.SelectionInfo.Group.EqCategoryCode)))).ToList();
+                // This filter and order must match IndoorUnitExists and GetZoneApplianceInfoList
+                // (indoor units first, then outdoor-air units). A unit that is counted in the width
+                // but excluded or placed otherwise here shifts the later pipes off their units.
+                var appList = ApplianceContainer.GetZoneApplianceInfos(project, acZone.Uid, true).Where(info => ((info.IsAcAppliance) || (info.IsVAppliance && info.SelectionInfo != null && ApplianceGroup.IsOutdoorAirTreatment(info.SelectionInfo.Group.EqCategoryCode)))).OrderBy(info => !info.IsAcAppliance).ToList();
                 startX = endX;
                 endX = startX + width;
 

@@ -237,9 +237,9 @@ namespace Belnedex.Seacd.View
         /// <param name="maxValue"></param>
         public static void SetGridColumnFormat(NumberCellType cellType, string format, decimal? minValue, decimal? maxValue)
         {
-            // When the spin button is visible, spinning is turned off, so the button shows but
-            // does not change the value.
-            if (cellType.SpinButtonVisibility == CellButtonVisibility.Visible)
+            // When the spin button is not shown, spinning is turned off, so the value does not
+            // change without the button.
+            if (cellType.SpinButtonVisibility == CellButtonVisibility.NotShown)
             {
                 cellType.AllowSpin = false;
             }

@@ -17,10 +17,10 @@ namespace Belnedex.Seacd
         public string DefaultDeployDocsTxtFileName { get; }
 
 
-        public string DefaultUpdateHtmlFileName { get; }
+        public string DefaultUpdateHtmlFileName { get; set; }
 
-        public string DefaultUpdaterOtherUrl { get; }
-        public string DefaultUpdaterOtherFileListFileName { get; }
+        public string DefaultUpdaterOtherUrl { get; set; }
+        public string DefaultUpdaterOtherFileListFileName { get; set; }
 
         public ContentsFileUpdater( string startupPathDefaultDocs, string startupPathDocuments, string localApplicationDataFolderPath, string defaultDeployTxtFileName, string defaultDeployDocsTxtFileName )
         {
